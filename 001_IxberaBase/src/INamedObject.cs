@@ -1,0 +1,10 @@
+namespace Ixbera.Base
+{
+	/// <summary>
+	/// Object with a display name that can be read and set.
+	/// </summary>
+	public interface INamedObject
+	{
+		string Name { get; set; }
+	}
+}

@@ -1,0 +1,14 @@
+namespace Ixbera.Base.Input
+{
+    /// <summary>
+    /// Whether a key is currently pressed or released.
+    /// </summary>
+    public enum KeyState
+    {
+
+        Up,
+
+        Down
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace Ixbera.Base.Ixbera.Base.Binding
+{
+	/// <summary>
+	/// Empty placeholder type in its own namespace.
+	/// </summary>
+	class EntityTableRow
+	{
+		public EntityTableRow()
+		{
+		}
+	}
+}

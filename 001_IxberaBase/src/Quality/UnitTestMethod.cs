@@ -1,0 +1,7 @@
+namespace Ixbera.Base.Quality
+{
+    /// <summary>
+    /// Event delegate for method invokation.
+    /// </summary>
+    public delegate void UnitTestMethod(UnitTestEvaluation evaluation);
+}

@@ -1,0 +1,21 @@
+using System;
+using Ixbera.Base.Async;
+using Ixbera.Base.Binding;
+using Ixbera.Main.Data;
+
+namespace Ixbera.Main.Analysis
+{
+    /// <summary>
+    /// Execute returns a task; read the workspace shape only after that task has finished.
+    /// </summary>
+    public interface IDualScanline : ISharedObject, IDisposable
+    {       
+        /// <summary>
+        /// Extracts surface partitions of a mesh using the scanline algorithm.
+        /// </summary>
+        /// <remarks>
+        /// The result is stored in the workspace shape.
+        /// </remarks>
+        ITask Execute();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Ixbera.Main.Analysis
+{
+    /// <summary>
+    /// Categories for a subdomain to be declared.
+    /// </summary>
+    public enum PartCategory : ulong
+    {
+        Mold,
+        Cast
+    }
+}

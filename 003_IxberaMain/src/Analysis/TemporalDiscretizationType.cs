@@ -1,0 +1,13 @@
+namespace Ixbera.Main.Analysis
+{
+    /// <summary>
+    /// Adaptive is zero and is therefore the default.
+    /// </summary>
+    public enum TemporalDiscretizationType : ulong
+    {
+        Adaptive,
+        Constant,
+        Increasing,
+        Predefined
+    }
+}

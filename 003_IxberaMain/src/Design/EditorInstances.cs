@@ -1,0 +1,319 @@
+#region Using Directives
+
+using Ixbera.Base.Async;
+using Ixbera.Base.Binding;
+using Ixbera.Base.Math;
+using Ixbera.Base.Text;
+using Ixbera.Base.Collections;
+using Ixbera.Base.Supervision;
+
+#endregion
+
+namespace Ixbera.Main.Design
+{
+	/// <summary>
+	/// Editor panel listing model instances; its commands run the longer operations as coroutine
+	/// tasks on the interface's default clock.
+	/// </summary>
+	public class EditorInstances : EditorBase, IMenuContext
+	{
+#region IMenuContext Boundary
+
+		/// <summary>
+		///   Gets the basic description for this menu context.
+		/// </summary>
+		public string Description => "Listing of instantiated models for the current mold.";
+
+#endregion
+
+#region EditorBase Boundary
+
+		protected override string GetCaption()
+			=> "Instances";
+
+		/// <summary>
+		/// Entering switches all views to design mode and, when the project's view menu is a
+		/// ViewMenu, shows the layout rather than the bounds.
+		/// </summary>
+		protected override void OnEnter()
+		{
+			base.OnEnter();
+
+			foreach ( WorkspaceView view in Application.Instance.UserInterface.Views )
+				view.Mode = ViewMode.Design;
+
+			if ( this.Project.ViewMenu is ViewMenu viewMenu )
+				viewMenu.ShowLayout();
+		}
+
+		protected override void OnExit()
+		{
+			base.OnExit();
+		}
+
+		protected override void OnShow()
+		{
+			base.OnShow();
+		}
+
+		protected override void OnHide()
+		{
+			base.OnHide();
+		}
+
+#endregion
+
+#region EditorInstances Interface
+
+		public ICommandToggle MenuToggle { get; }
+		public ICommand CreateCommand { get; }
+		public ICommand ReplaceCommand { get; }
+		public ICommand DuplicateCommand { get; }
+		public ICommand RemoveCommand { get; }
+		public ICommand ClearCommand { get; }
+		public ICommand AssignDomainCommand { get; }
+		public ICommand ShowAllCommand { get; }
+		public ICommand ShowNoneCommand { get; }
+		public ICommand MarkAllCommand { get; }
+		public ICommand MarkNoneCommand { get; }
+		public ICommand SortAscendingCommand { get; }
+		public ICommand SortDescendingCommand { get; }
+
+		/// <summary>
+		/// Returns AlignedBox.Empty on every call; no instance is looked at.
+		/// </summary>
+		public AlignedBox FindBounds() 
+		{
+			AlignedBox box = AlignedBox.Empty;
+
+			return box;
+		}
+		/// <summary>
+		/// Create, Replace, Remove, Clear and AssignDomain each wrap a coroutine of the matching
+		/// purpose in a task and start it, so they share one pattern.
+		/// </summary>
+		public void Create()
+		{
+			var task = new CoroutineTask( this.CreateInstance, nameof( this.CreateInstance ), Application.Instance.UserInterface.DefaultClock );
+			task.Execute();
+		}
+
+		public void Replace()
+		{
+			var task = new CoroutineTask( this.ReplaceInstance, nameof( this.ReplaceInstance ), Application.Instance.UserInterface.DefaultClock );
+			task.Execute();
+		}
+
+		public void Duplicate()
+		{
+		}
+
+		public void Remove()
+		{
+			var task = new CoroutineTask( this.RemoveInstances, nameof( this.RemoveInstances ), Application.Instance.UserInterface.DefaultClock );
+			task.Execute();
+		}
+
+		public void Clear()
+		{
+			var task = new CoroutineTask( this.ClearInstances, nameof( this.ClearInstances ), Application.Instance.UserInterface.DefaultClock );
+			task.Execute();
+		}
+
+		public void AssignDomain()
+		{
+			// The method group here binds to the private coroutine overload that takes an
+			// ICoroutineExecution, not to this parameterless method, because only that overload
+			// matches the coroutine delegate.
+			var task = new CoroutineTask( this.AssignDomain, nameof( this.AssignDomain ), Application.Instance.UserInterface.DefaultClock );
+			task.Execute();
+		}
+
+		public void ShowAll()
+		{
+		}
+
+		public void ShowNone()
+		{
+		}
+
+		public void MarkAll()
+		{
+		}
+
+		public void MarkNone()
+		{
+		}
+
+		public void SortAscending()
+		{
+		}
+
+		public void SortDescending()
+		{
+		}
+		/// <summary>
+		/// Each coroutine yields once with null and then ends.
+		/// </summary>
+		private System.Collections.IEnumerator CreateInstance( ICoroutineExecution execution )
+		{
+			yield return null;
+		}
+
+		private System.Collections.IEnumerator ReplaceInstance( ICoroutineExecution execution )
+		{
+			yield return null;
+		}
+
+		private System.Collections.IEnumerator RemoveInstances( ICoroutineExecution execution )
+		{
+
+			yield return null;
+		}
+
+		private System.Collections.IEnumerator ClearInstances( ICoroutineExecution execution )
+		{
+			yield return null;
+		}
+
+		private System.Collections.IEnumerator AssignDomain( ICoroutineExecution execution )
+		{
+
+			yield return null;
+		}
+
+		
+		/// <summary>
+		/// Builds one command per operation and registers each as a feature. The caption is taken
+		/// from the method name through nameof, so renaming a method also renames its caption.
+		/// </summary>
+		public EditorInstances( Project project ) : base( project )
+		{
+			// menu toggle
+			var menuToggle = new CommandToggle
+			{
+				Caption = this.Caption,
+				Description = this.Description,
+				Glyph = GlyphType.Drawer2,
+				Action = this.ShowMenuWindow
+			};
+			AddFeature( this.MenuToggle = menuToggle );
+
+			var create = new Command
+			{
+				Caption = nameof( this.Create ).Caption(),
+				Description = "Creates a new model instance for this discretization.",
+				Glyph = GlyphType.TagsPlus,
+				Action = this.Create
+			};
+			AddFeature( this.CreateCommand = create );
+
+			var replace = new Command
+			{
+				Caption = nameof( this.Replace ).Caption(),
+				Description = "Replaces the model of all marked instances with another model.",
+				Glyph = GlyphType.ArrowsRight2,
+				Action = this.Replace
+			};
+			AddFeature( this.ReplaceCommand = replace );
+
+			var duplicate = new Command
+			{
+				Caption = nameof( this.Duplicate ).Caption(),
+				Description = "Duplicates the currently marked instances.",
+				Glyph = GlyphType.Duplicate,
+				Action = this.Duplicate
+			};
+			AddFeature( this.DuplicateCommand = duplicate );
+
+			var remove = new Command
+			{
+				Caption = nameof( this.Remove ).Caption(),
+				Description = "Removes the currently marked instances.",
+				Glyph = GlyphType.Scissors,
+				Action = this.Remove
+			};
+			AddFeature( this.RemoveCommand = remove );
+
+			var clear = new Command
+			{
+				Caption = nameof( this.Clear ).Caption(),
+				Description = "Clears all model instances from this discretization.",
+				Glyph = GlyphType.Tags,
+				Action = this.Clear
+			};
+			AddFeature( this.ClearCommand = clear );
+
+			// The command's action binds to the public parameterless AssignDomain, which starts
+			// the coroutine overload of the same name.
+			var assignDomain = new Command
+			{
+				Caption = nameof( this.AssignDomain ).Caption(),
+				Description = "Assigns a new domain to all marked instances.",
+				Glyph = GlyphType.Beaker,
+				Action = this.AssignDomain
+			};
+			AddFeature( this.AssignDomainCommand = assignDomain );
+
+			var showAll = new Command
+			{
+				Caption = nameof( this.ShowAll ).Caption(),
+				Description = "Makes all instances visible.",
+				Glyph = GlyphType.Eye,
+				Action = this.ShowAll
+			};
+			AddFeature( this.ShowAllCommand = showAll );
+
+			var showNone = new Command
+			{
+				Caption = nameof( this.ShowNone ).Caption(),
+				Description = "Makes all instances invisible.",
+				Glyph = GlyphType.EyeWithLine,
+				Action = this.ShowNone
+			};
+			AddFeature( this.ShowNoneCommand = showNone );
+
+			var markAll = new Command
+			{
+				Caption = nameof( this.MarkAll ).Caption(),
+				Description = "Selects all instances in the project.",
+				Glyph = GlyphType.AppMenu,
+				Action = this.MarkAll
+			};
+			AddFeature( this.MarkAllCommand = markAll );
+
+			var markNone = new Command
+			{
+				Caption = nameof( this.MarkNone ).Caption(),
+				Description = "Deselects all instances in the project.",
+				Glyph = GlyphType.CheckmarkBoldish,
+				Action = this.MarkNone
+			};
+			AddFeature( this.MarkNoneCommand = markNone );
+
+			var sortAscending = new Command
+			{
+				Caption = nameof( this.SortAscending ).Caption(),
+				Description = "Sorts all instances by their name in ascending order.",
+				Glyph = GlyphType.SortAsc,
+				Action = this.SortAscending
+			};
+			AddFeature( this.SortAscendingCommand = sortAscending );
+
+			var sortDescending = new Command
+			{
+				Caption = nameof( this.SortDescending ).Caption(),
+				Description = "Sorts all instances by their name in descending order.",
+				Glyph = GlyphType.SortDesc,
+				Action = this.SortDescending
+			};
+			AddFeature( this.SortDescendingCommand = sortDescending );
+		}
+
+		private void ShowMenuWindow()
+		{
+			Application.Instance.UserInterface.ShowMenuDialog( this );
+		}
+        #endregion
+    }
+}

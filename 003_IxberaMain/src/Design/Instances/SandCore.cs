@@ -1,0 +1,160 @@
+using System;
+using Ixbera.Base;
+using Ixbera.Base.Binding;
+using Ixbera.Base.Data.Persistence;
+using Ixbera.Base.Geometry.Primitives;
+using Ixbera.Base.Graphics.Drawing.Brushes;
+using Ixbera.Base.Graphics.Drawing.Pens;
+using Ixbera.Base.IO;
+using Ixbera.Base.Math;
+using Ixbera.Base.Text;
+using Ixbera.Main.Cascade;
+
+namespace Ixbera.Main.Design.Instances
+{
+	/// <summary>
+	/// Placed sand core that counts as molding, not casting, and has no state beyond the base
+	/// instance.
+	/// </summary>
+	public sealed class SandCore : Instance
+	{
+		#region Properties
+
+		public override Boolean IsCasting
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		public override Boolean IsMolding
+		{
+			get					
+			{
+				return true;
+			}
+		}
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// Any instance already on the origin is destroyed first, so the clone replaces it there
+		/// rather than sitting beside it.
+		/// </summary>
+		public override Instance Clone(ProjectWorkspace workspace, ProjectData project, Origin origin)
+		{
+			// Destroy origin instance, if not null.
+			origin?.Instance?.Destroy();
+			// Create clone.
+			SandCore clone = SandCore.Create(workspace, project, origin, this.Data);
+			// Copy properties.
+			SandCore.CopyProperties(this, clone);
+			// Return clone.
+			return clone;
+		}
+		/// <summary>
+		/// Runs after Create, so the copied name overwrites the one the constructor took from the
+		/// model.
+		/// </summary>
+		public static new void CopyProperties(SandCore source, SandCore target)
+		{
+			Instance.CopyProperties(source, target);
+			target.Name = source.Name;
+		}
+
+		protected override void OnInitialize(IReadOnlyEntityList dependencies)
+		{
+			// Call the base class's method.
+			base.OnInitialize(dependencies);
+		}
+		protected override void OnDestroy()
+		{
+			// Call the base class's method.
+			base.OnDestroy();
+		}
+
+		[EntityConstruction]
+		public static void Create(IEntityConstructionContext context, out IEntity entity)
+		{
+			// Returns null for any other entity type, leaving construction to the class that
+			// matches.
+			entity = (context.EntityType == typeof(SandCore) ? new SandCore(context.EntityId, null) : null);
+		}
+		[EntityDeserialization]
+		public static new void Deserialize(IEntityDeserializationContext context, IEntity entity)
+		{
+			Instance.Deserialize(context, entity);
+		}
+		[EntityInitialization]
+		public static void Initialize(IEntityInitializationContext context, IEntity entity)
+		{
+			if (entity is SandCore sandcore)
+			{
+				// If no workspace is found, the dependency list holds whatever TryFind left in the
+				// out variable.
+				context.Environment.TryFind(out ProjectWorkspace workspace);
+				sandcore.Initialize(new EntityList() { workspace });
+			}
+		}
+		[EntitySerialization]
+		public static new void Serialize(IEntitySerializationContext context, IEntity entity)
+		{
+			Instance.Serialize(context, entity);
+		}
+
+		/// <summary>
+		/// All four arguments are required; the instance is initialized with workspace and origin
+		/// before it is attached to the project.
+		/// </summary>
+		public static SandCore Create(ProjectWorkspace workspace, ProjectData project, Origin origin, IModelData model)
+		{
+			if (workspace is null)
+			{
+				throw new ArgumentNullException(nameof(workspace));
+			}
+			if (project is null)
+			{
+				throw new ArgumentNullException(nameof(project));
+			}
+			if (origin is null)
+			{
+				throw new ArgumentNullException(nameof(origin));
+			}
+			if (model is null)
+			{
+				throw new ArgumentNullException(nameof(model));
+			}
+			EntityList dependencies = new EntityList();
+			// Add dependencies.
+			dependencies.Add(workspace);
+			dependencies.Add(origin);
+			// Create instance.
+			SandCore instance = new SandCore(model);
+			instance.Initialize(dependencies);
+			// Add instance to project.
+			project.Attach(instance);
+			// Return the new instance.
+			return instance;
+		}
+		private SandCore(IModelData model)
+			: this(UniqueId.CreateFromPRNG(), model)
+		{
+		}
+		/// <summary>
+		/// Also used by the persistence constructor with a null model, which falls back to the
+		/// captioned type name.
+		/// </summary>
+		public SandCore(UniqueId id, IModelData model)
+			: base(id, model)
+		{
+			// Set other properties.
+			this.Name = model?.Name ?? "SandCore".Caption();
+			this.Glyph = GlyphType.ImageryOrangeShape;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,28 @@
+using Ixbera.Base;
+using Ixbera.Base.Binding;
+using Ixbera.Base.IO;
+using Ixbera.Base.Math;
+using Ixbera.Base.Serialization;
+using Cascade = Ixbera.Main.Cascade;
+using Data = Ixbera.Main.Data;
+using Ixbera.Main.Geometry;
+using Patterns = Ixbera.Main.Patterns;
+using Ixbera.Main.Render;
+using Ixbera.Main.Shading;
+using Snap = Ixbera.Main.Snapshot;
+
+namespace Ixbera.Main.Design
+{
+	/// <summary>
+	/// Generic is zero and is the default shape.
+	/// </summary>
+	public enum ProfileShape : ulong
+	{
+		Generic,
+		Compact,
+		Rectangular,
+		Circular,
+		Square,
+		Diamond
+	}
+}

@@ -1,0 +1,11 @@
+namespace Ixbera.Main.Engine
+{
+	/// <summary>
+	/// None is zero and is the default.
+	/// </summary>
+	public enum DitheringMode : ulong
+	{
+		None,
+		Noise
+	}
+}

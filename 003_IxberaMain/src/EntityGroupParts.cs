@@ -1,0 +1,10 @@
+namespace Ixbera.Main
+{
+    public sealed class EntityGroupParts : EntityGroup
+    {
+        public EntityGroupParts()
+        {
+            this.Name = "Parts";
+        }
+    }
+}

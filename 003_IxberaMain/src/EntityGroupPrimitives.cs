@@ -1,0 +1,10 @@
+namespace Ixbera.Main
+{
+    public sealed class EntityGroupPrimitives : EntityGroup
+    {
+        public EntityGroupPrimitives()
+        {
+            this.Name = "Primitives";
+        }
+    }
+}

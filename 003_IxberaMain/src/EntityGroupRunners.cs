@@ -1,0 +1,10 @@
+namespace Ixbera.Main
+{
+    public sealed class EntityGroupRunners : EntityGroup
+    {
+        public EntityGroupRunners()
+        {
+            this.Name = "Runners";
+        }
+    }
+}

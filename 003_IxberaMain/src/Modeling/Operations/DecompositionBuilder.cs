@@ -1,0 +1,28 @@
+using System;
+using Ixbera.Base;
+using Ixbera.Base.Binding;
+using Ixbera.Base.IO;
+using Ixbera.Base.Math;
+using Ixbera.Base.Serialization;
+using Cascade = Ixbera.Main.Cascade;
+using Data = Ixbera.Main.Data;
+using Ixbera.Main.Design;
+using Ixbera.Main.Geometry;
+using Patterns = Ixbera.Main.Patterns;
+using Ixbera.Main.Render;
+using Ixbera.Main.Shading;
+using Snap = Ixbera.Main.Snapshot;
+
+namespace Ixbera.Main.Modeling.Operations
+{
+	/// <summary>
+	/// Index selects which part of Compound to extract. The index is unsigned, so it can never be
+	/// negative.
+	/// </summary>
+	public interface DecompositionBuilder:
+		OperationBuilder
+	{
+		Cascade.IModelData Compound { get; set; }
+		UInt64 Index { get; set; }
+	}
+}

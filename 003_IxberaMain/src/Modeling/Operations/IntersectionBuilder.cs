@@ -1,0 +1,25 @@
+using Ixbera.Base;
+using Ixbera.Base.Binding;
+using Ixbera.Base.IO;
+using Ixbera.Base.Math;
+using Ixbera.Base.Serialization;
+using Cascade = Ixbera.Main.Cascade;
+using Data = Ixbera.Main.Data;
+using Ixbera.Main.Design;
+using Ixbera.Main.Geometry;
+using Patterns = Ixbera.Main.Patterns;
+using Ixbera.Main.Render;
+using Ixbera.Main.Shading;
+using Snap = Ixbera.Main.Snapshot;
+
+namespace Ixbera.Main.Modeling.Operations
+{
+	/// <summary>
+	/// Intersection of all the operands in OperandsList.
+	/// </summary>
+	public interface IntersectionBuilder:
+		OperationBuilder
+	{
+		IEntityList OperandsList { get; }
+	}
+}

@@ -1,0 +1,26 @@
+using Ixbera.Base;
+using Ixbera.Base.Binding;
+using Ixbera.Base.IO;
+using Ixbera.Base.Math;
+using Ixbera.Base.Serialization;
+using Cascade = Ixbera.Main.Cascade;
+using Data = Ixbera.Main.Data;
+using Ixbera.Main.Design;
+using Ixbera.Main.Geometry;
+using Patterns = Ixbera.Main.Patterns;
+using Ixbera.Main.Render;
+using Ixbera.Main.Shading;
+using Snap = Ixbera.Main.Snapshot;
+
+namespace Ixbera.Main.Modeling.Operations
+{
+	/// <summary>
+	/// The result is Minuend minus Subtrahend, so swapping the two changes the result.
+	/// </summary>
+	public interface SubtractionBuilder:
+		OperationBuilder
+	{
+		Cascade.IModelData Minuend { get; set; }
+		Cascade.IModelData Subtrahend { get; set; }
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+using Ixbera.Base;
+using Ixbera.Base.Binding;
+using Ixbera.Base.IO;
+using Ixbera.Base.Math;
+using Ixbera.Base.Serialization;
+using Cascade = Ixbera.Main.Cascade;
+using Data = Ixbera.Main.Data;
+using Ixbera.Main.Design;
+using Ixbera.Main.Geometry;
+using Patterns = Ixbera.Main.Patterns;
+using Ixbera.Main.Render;
+using Ixbera.Main.Shading;
+using Snap = Ixbera.Main.Snapshot;
+
+namespace Ixbera.Main.Modeling.Primitives
+{
+	/// <summary>
+	/// Radius holds two values, one for each end of the cone.
+	/// </summary>
+	public interface ConeBuilder: 
+		PrimitiveBuilder
+	{
+		Real2 Radius { get; set; }
+		Double Height { get; set; }
+		Real2 Angle { get; set; }
+		/// <summary>
+		/// Closed and Inverted are both false by default.
+		/// </summary>
+		Boolean Closed { get; set; }
+		Boolean Inverted { get; set; }
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+using Ixbera.Base;
+using Ixbera.Base.Binding;
+using Ixbera.Base.IO;
+using Ixbera.Base.Math;
+using Ixbera.Base.Serialization;
+using Cascade = Ixbera.Main.Cascade;
+using Data = Ixbera.Main.Data;
+using Ixbera.Main.Design;
+using Ixbera.Main.Geometry;
+using Patterns = Ixbera.Main.Patterns;
+using Ixbera.Main.Render;
+using Ixbera.Main.Shading;
+using Snap = Ixbera.Main.Snapshot;
+
+namespace Ixbera.Main.Modeling.Primitives
+{
+	/// <summary>
+	/// Semidiameter is the half size on each of the three axes.
+	/// </summary>
+	public interface EllipsoidBuilder: 
+		PrimitiveBuilder
+	{
+		Real3 Semidiameter { get; set; }
+		Real2 Cap { get; set; }
+		Real2 Angle { get; set; }
+		Boolean Closed { get; set; }
+		Boolean Inverted { get; set; }
+	}
+}

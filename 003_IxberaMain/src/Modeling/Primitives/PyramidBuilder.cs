@@ -1,0 +1,27 @@
+using System;
+using Ixbera.Base;
+using Ixbera.Base.Binding;
+using Ixbera.Base.IO;
+using Ixbera.Base.Math;
+using Ixbera.Base.Serialization;
+using Cascade = Ixbera.Main.Cascade;
+using Data = Ixbera.Main.Data;
+using Ixbera.Main.Design;
+using Ixbera.Main.Geometry;
+using Patterns = Ixbera.Main.Patterns;
+using Ixbera.Main.Render;
+using Ixbera.Main.Shading;
+using Snap = Ixbera.Main.Snapshot;
+
+namespace Ixbera.Main.Modeling.Primitives
+{
+	/// <summary>
+	/// Width holds two values, one for each base direction.
+	/// </summary>
+	public interface PyramidBuilder: 
+		PrimitiveBuilder
+	{
+		Real2 Width { get; set; }
+		Double Height { get; set; }
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+using Ixbera.Base;
+using Ixbera.Base.Binding;
+using Ixbera.Base.Math;
+using Ixbera.Base.Serialization;
+
+namespace Ixbera.Main.Protection
+{
+	/// <summary>
+	/// Selected and Available are bindable through their property objects.
+	/// </summary>
+	public interface ILicenseProviderInfo:
+		IEntity
+	{
+		Boolean Selected { get; set; }
+		IPropertyLogical SelectedProperty { get; }
+		Boolean Available { get; set; }
+		IPropertyLogical AvailableProperty { get; }
+	}
+}

@@ -1,0 +1,26 @@
+using System;
+using Ixbera.Base;
+using Ixbera.Base.Binding;
+using Ixbera.Base.IO;
+using Ixbera.Base.Math;
+using Ixbera.Base.Serialization;
+
+namespace Ixbera.Main.Protection
+{
+	/// <summary>
+	/// ProductFeatures may hold several bits. Test it with AND, not with equality.
+	/// </summary>
+	public interface ILicenseSession:
+		ISharedObject
+	{
+		UniqueId SessionId { get; }
+		UniqueId LicenseId { get; }
+		String TenantName { get; }
+		Timestamp CurrentTime { get; }
+		Timestamp IssueTime { get; }
+		Timestamp ExpiryTime { get; }
+		ProductFeatureCode ProductFeatures { get; }
+		UsageContextCode UsageContext { get; }
+		Boolean IsValid { get; }
+	}
+}

@@ -1,0 +1,16 @@
+using Ixbera.Base;
+using Ixbera.Base.Math;
+using Ixbera.Base.Runtime;
+using Ixbera.Main.Binding;
+
+namespace Ixbera.Main.Sculpting {
+  /// <summary>
+  /// Brush that differs from the base brush only by its icon.
+  /// </summary>
+  public sealed class BrushFlatten : BrushEntity {
+
+    public BrushFlatten(MenuSculpting sculpting) : base(sculpting) {
+      Icon = new RenderIcon("SculptingBrushFlatten");
+    }
+  }
+}

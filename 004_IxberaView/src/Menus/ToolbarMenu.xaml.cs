@@ -1,0 +1,23 @@
+using System.Windows;
+using System.Windows.Controls;
+using Ixbera.Base.Binding;
+using Ixbera.View.Forms;
+using Ixbera.View.Misc;
+
+namespace Ixbera.View.Menus {
+	/// <summary>
+	/// A lookless control; its template comes from the default style keyed by this type.
+	/// </summary>
+	public class ToolbarMenu : Control {
+
+		static ToolbarMenu() {
+
+			DefaultStyleKeyProperty.OverrideMetadata(typeof(ToolbarMenu), new FrameworkPropertyMetadata(typeof(ToolbarMenu)));
+		}
+
+		public ToolbarMenu() {
+
+
+		}
+	}
+}
