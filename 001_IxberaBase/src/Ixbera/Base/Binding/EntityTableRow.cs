@@ -1,4 +1,4 @@
-namespace Ixbera.Base.Ixbera.Base.Binding
+namespace Ixbera.Base.Binding
 {
 	/// <summary>
 	/// Empty placeholder type in its own namespace.
