@@ -8,7 +8,10 @@ namespace Ixbera.Base
 		None,
 		Lite,
 		Pro,
-		Max
+		Max,
+		Standard,
+		Enterprise,
+		Development
 	}
 
 	public enum ProductUsage : ulong

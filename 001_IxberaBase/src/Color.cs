@@ -47,15 +47,15 @@ namespace Ixbera.Base {
                 if (Chroma == 0) {
                     m = 0;
                 }
-                else if (ToReal3().ComponentMax() == Rf) {
+                else if (ToReal3().ComponentMax == Rf) {
                     // Adding 6 when G < B wraps a negative sector into range. For magenta (1, 0,
                     // 1), red wins the tie: ((0 - 1) / 1 + 6) / 6 = 0.833.
                     m = ((Gf - Bf) / Chroma + ((Gf < Bf) ? 6 : 0)) / 6;
                 }
-                else if (ToReal3().ComponentMax() == Gf) {
+                else if (ToReal3().ComponentMax == Gf) {
                     m = ((Bf - Rf) / Chroma + 2) / 6;
                 }
-                else if (ToReal3().ComponentMax() == Bf) {
+                else if (ToReal3().ComponentMax == Bf) {
                     // For blue (0, 0, 1): (0 / 1 + 4) / 6 = 0.667.
                     m = ((Rf - Gf) / Chroma + 4) / 6;
                 }
@@ -67,13 +67,13 @@ namespace Ixbera.Base {
             }
         }
 
-        public Double Chroma => ToReal3().ComponentMax() - ToReal3().ComponentMin();
+        public Double Chroma => ToReal3().ComponentMax - ToReal3().ComponentMin;
 
         public Double Intensity => (Rf + Gf + Bf) / 3.0;
 
-        public Double Value => ToReal3().ComponentMax();
+        public Double Value => ToReal3().ComponentMax;
 
-        public Double Lightness => (ToReal3().ComponentMin() + ToReal3().ComponentMax()) / 2.0;
+        public Double Lightness => (ToReal3().ComponentMin + ToReal3().ComponentMax) / 2.0;
 
         public Double LumaSRGB => 0.2126 * Rf + 0.7152 * Gf + 0.0722 * Bf;
 
@@ -89,7 +89,7 @@ namespace Ixbera.Base {
         /// <summary>
         /// Intensity 0 only happens for black, which would otherwise divide by zero.
         /// </summary>
-        public Double SaturationHSI => (Intensity == 0) ? 0.0 : 1.0 - ToReal3().ComponentMin() / Intensity;
+        public Double SaturationHSI => (Intensity == 0) ? 0.0 : 1.0 - ToReal3().ComponentMin / Intensity;
 
         #endregion
         #region Public Properties, Virtual Color Array

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 
 using Ixbera.Base.Binding;
-using Ixbera.Base.Extension;
 using Ixbera.Base.Input;
 using Ixbera.Base.Math;
 using Ixbera.Main.Input;

@@ -1,8 +1,6 @@
 using System;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
-using Ixbera.Base.IO;
-using Ixbera.Base.Utilities;
 using Ixbera.Base.Math;
 
 namespace Ixbera.Main

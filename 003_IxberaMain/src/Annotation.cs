@@ -4,7 +4,6 @@ using System.Linq;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data;
-using Ixbera.Base.Data.Import;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
@@ -217,7 +216,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption(nameof(Style)),
                 Type = typeof(AnnotationStyle),
-                Value = (ulong)AnnotationStyle.Default,
+                Value = (ulong)AnnotationStyle.Note,
                 Visible = false
             };
             AddFeature(StyleProperty = propertyEnumeration);

@@ -6,8 +6,6 @@ using Ixbera.Base.Data;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Math;
 using Ixbera.Main.Data;
-using Ixbera.Main.Imaging;
-using Ixbera.Main.Rendering;
 
 namespace Ixbera.Main
 {

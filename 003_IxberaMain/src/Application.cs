@@ -5,15 +5,12 @@ using System.Threading;
 using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
-using Ixbera.Base.IO;
+using Ixbera.Base.Scripting.Python;
 using Ixbera.Base.Text;
 using ProtectedLicense = Ixbera.Main.Protection.ILicenseSession;
-using Ixbera.Base.Execution;
-using Ixbera.Base.Utilities;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Input;
 using Ixbera.Main.Protection;
-using Ixbera.Base.Scripting.Python;
 
 namespace Ixbera.Main
 {
@@ -241,9 +238,9 @@ namespace Ixbera.Main
         {
             // Opening is deferred until a license id is assigned, so the project loads only after
             // licensing completes. The wait reads LicenseSession each time, and that session can
-            // be null.
-            yield return Coroutine.Wait(() => this.LicenseSession.LicenseId != UniqueId.Nil);
-            this.ProjectManager.BeginOpen(filepath);
+            // be null until a provider is current.
+            yield return Coroutine.Wait(() => this.LicenseSession != null && this.LicenseSession.LicenseId != UniqueId.Nil);
+            this.ProjectManager.BeginOpen(filepath, null, true);
         }
 
         public void Initialize

@@ -6,8 +6,6 @@ using Ixbera.Base.Data;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Math;
 using Ixbera.Main.Data;
-using Ixbera.Main.Rendering;
-using Ixbera.Main.Imaging;
 using Ixbera.Base.Text;
 
 namespace Ixbera.Main

@@ -779,9 +779,8 @@ namespace Ixbera.Main
                 // pipeline closes the previous project without asking, so only one project is
                 // loaded at a time.
                 CoroutineTask taskOpen = BeginOpen(file, null, false);
-                // The loop waits for the status to become Success, not for any finished state. A
-                // failed or canceled open will therefore stay here until the status changes.
-                while (taskOpen.Status != TaskStatus.Success)
+                // The loop waits for the task to terminate; the result is checked below.
+                while (taskOpen.Status != TaskStatus.Terminated)
                     yield return null;
 
                 yield return Coroutine.Wait(500);
@@ -805,10 +804,9 @@ namespace Ixbera.Main
                     // If last operation is a Task, track its progress.
                     if (visitor.Task is CoroutineTask pluginTask)
                     {
-                        // The loop only ends when the plugin's task reaches Success, so a plugin
-                        // task that fails keeps the batch waiting. Progress is reported once per
-                        // frame while the loop runs.
-                        while (pluginTask.Status != TaskStatus.Success)
+                        // The loop ends when the plugin's task terminates. Progress is reported
+                        // once per frame while the loop runs.
+                        while (pluginTask.Status != TaskStatus.Terminated)
                         {
                             // Progress is measured in whole projects. Each finished project adds
                             // 1.0 and the running one adds its own fraction. For example, with 4
@@ -1333,12 +1331,12 @@ namespace Ixbera.Main
         /// </summary>
         private void HandleDirectoryListChanged(Object sender, ListItemsChangedArgs e)
         {
-            if (e.Action == ListItemsChangedAction.Added)
+            if (e.Action == ListItemsChangedAction.Insert)
             {
                 if (e.Item is DirectoryItem item)
                     SubscribeDirectoryItem(item);
             }
-            else if (e.Action == ListItemsChangedAction.Removed)
+            else if (e.Action == ListItemsChangedAction.Remove)
             {
                 if (e.Item is DirectoryItem item)
                     UnsubscribeDirectoryItem(item);

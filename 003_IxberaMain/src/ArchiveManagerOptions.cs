@@ -159,9 +159,9 @@ namespace Ixbera.Main
                 Caption = Format.Caption(nameof(this.SortingCriterion)),
                 Type = typeof(ArchiveSortingCriterion)
             };
-            // Default sort is by archive, ascending, with all files included, so a fresh browser
+            // Default sort is by file path, ascending, with all files included, so a fresh browser
             // shows everything.
-            sortingCriterionProperty.Value = (ulong)ArchiveSortingCriterion.Archive;
+            sortingCriterionProperty.Value = (ulong)ArchiveSortingCriterion.Filepath;
             this.AddFeature(this.SortingCriterionProperty = sortingCriterionProperty);
 
             IPropertyEnumeration sortingOrderProperty = new PropertyEnumeration
@@ -177,7 +177,7 @@ namespace Ixbera.Main
                 Caption = Format.Caption(nameof(this.IncludedFiles)),
                 Type = typeof(ArchiveFileFilter)
             };
-            includedFilesProperty.Value = (ulong)ArchiveFileFilter.All;
+            includedFilesProperty.Value = (ulong)ArchiveFileFilter.Everything;
             this.AddFeature(this.IncludedFilesProperty = includedFilesProperty);
 
             // The text filter starts empty rather than null, so filtering code can treat it as a

@@ -3,6 +3,7 @@ using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
+using Ixbera.Main.Binding;
 using Math = System.Math;
 
 namespace Ixbera.Main

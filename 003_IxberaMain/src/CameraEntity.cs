@@ -339,7 +339,7 @@ namespace Ixbera.Main
       // The field of view is a full vertical angle in degrees, so half of it is taken. At 45
       // degrees the half angle is 22.5 degrees, its cotangent is about 2.414, and that is then
       // multiplied by Scale.X2.
-      var verticalAngle = 0.5 * FieldOfView * Function.Deg2Rad;
+      var verticalAngle = 0.5 * FieldOfView * Constant.DegToRad;
 
       var cotVerticalAngle = Scale.X2 * Math.Cos(verticalAngle) / Math.Sin(verticalAngle);
       // The horizontal factor is divided by the aspect ratio. At aspect 2 with unit scale it is
@@ -383,7 +383,7 @@ namespace Ixbera.Main
     /// </summary>
     public double GetVerticalSizeAt(double distance)
     {
-      return 2.0 * Function.Tan(0.5 * FieldOfView * Function.Deg2Rad) * distance;
+      return 2.0 * Function.Tan(0.5 * FieldOfView * Constant.DegToRad) * distance;
     }
 
     public CameraEntity()
@@ -493,7 +493,7 @@ namespace Ixbera.Main
 
       // The box diagonal is divided by 1.5 times the tangent of the half angle. At 45 degrees and
       // a diagonal of 10 this gives about 16.1.
-      var distance = bounds.Diagonal / (1.5 * Function.Tan(0.5 * FieldOfView * Function.Deg2Rad));
+      var distance = bounds.Diagonal / (1.5 * Function.Tan(0.5 * FieldOfView * Constant.DegToRad));
 
       switch (direction)
       {
@@ -543,7 +543,7 @@ namespace Ixbera.Main
 
       var angle = new CameraAngle();
 
-      var distance = bounds.Diagonal / (1.5 * Function.Tan(0.5 * FieldOfView * Function.Deg2Rad));
+      var distance = bounds.Diagonal / (1.5 * Function.Tan(0.5 * FieldOfView * Constant.DegToRad));
       angle.Target = bounds.Center;
       // The direction is assumed to be unit length, since it is scaled by distance as is. It
       // points from the camera toward the box.
@@ -586,7 +586,7 @@ namespace Ixbera.Main
     /// </summary>
     protected static Quaternion FromLookRotation(Real3 forward, Real3 upward, WorkspaceBasis basis)
     {
-      var sideSign = basis.Handedness == Orientation.Clockwise ? 1.0 : -1.0;
+      var sideSign = basis.Handedness == Orientation.LeftHanded ? 1.0 : -1.0;
       Real3 sideway = Function.ProductCross((sideSign * upward), forward).Normalized;
       Real3 trueUpward = Function.ProductCross((sideSign * forward), sideway).Normalized;
 

@@ -22,7 +22,7 @@ namespace Ixbera.Main
     {
       if (Workspace is not null && UpdateGuard.TryEnter())
       {
-        if (Workspace.Basis.Handedness == Orientation.Clockwise)
+        if (Workspace.Basis.Handedness == Orientation.LeftHanded)
         {
           // Input is mirrored for a clockwise basis so drag direction feels the same in both
           // handednesses.
@@ -50,7 +50,7 @@ namespace Ixbera.Main
     {
       if (Workspace is not null && UpdateGuard.TryEnter())
       {
-        if (Workspace.Basis.Handedness == Orientation.Clockwise)
+        if (Workspace.Basis.Handedness == Orientation.LeftHanded)
         {
           deltaAngle = -deltaAngle;
         }

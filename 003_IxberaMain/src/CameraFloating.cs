@@ -74,19 +74,19 @@ namespace Ixbera.Main
         {
             // Negating the delta keeps drag direction consistent when the workspace basis is
             // left-handed.
-            if (Workspace.Basis.Handedness == Orientation.Left)
+            if (Workspace.Basis.Handedness == Orientation.LeftHanded)
                 delta = -delta;
 
             // The product 2π·(180/π) is 360, so a screen delta of 1 turns a full circle at speed
             // 1; at the default 0.5, a delta of 0.1 turns 18 degrees.
             Yaw -= delta.X * (2 * Math.PI) * (180 / Math.PI) * RotatingSpeed;
-            Pitch -= (InvertedMouse == Logical.Yes ? -delta.Y : delta.Y) * (2 * Math.PI) * (180 / Math.PI) * RotatingSpeed;
+            Pitch -= (InvertedMouse == Logical.True ? -delta.Y : delta.Y) * (2 * Math.PI) * (180 / Math.PI) * RotatingSpeed;
             Update();
         }
         public void Tilt(double deltaAngle)
         {
             // The sign flip for a left-handed basis matches the one in Rotate.
-            Roll += Workspace.Basis.Handedness == Orientation.Left
+            Roll += Workspace.Basis.Handedness == Orientation.LeftHanded
                 ? -deltaAngle
                 : deltaAngle;
             Update();
@@ -125,7 +125,7 @@ namespace Ixbera.Main
             {
                 // Ctrl with the middle button tilts, a plain middle drag rotates, and Shift with
                 // the middle button does neither.
-                if (e.HoveredView.Keyboard.GetState(KeyModifier.Ctrl) == KeyState.Down)
+                if (e.HoveredView.Keyboard.GetState(KeyModifier.Control) == KeyState.Down)
                     Tilting = true;
                 else if (e.HoveredView.Keyboard.GetState(KeyModifier.Shift) != KeyState.Down)
                     Rotating = true;
@@ -172,7 +172,7 @@ namespace Ixbera.Main
             // The wheel zooms only with no modifier held.
             if (e.HoveredView.Camera == this &&
                 e.HoveredView.Keyboard.GetState(KeyModifier.Shift) == KeyState.Up &&
-                e.HoveredView.Keyboard.GetState(KeyModifier.Ctrl) == KeyState.Up &&
+                e.HoveredView.Keyboard.GetState(KeyModifier.Control) == KeyState.Up &&
                 e.HoveredView.Keyboard.GetState(KeyModifier.Alt) == KeyState.Up)
             {
                 // The step is proportional to the current size, so zoom is exponential; with the
@@ -291,7 +291,7 @@ namespace Ixbera.Main
             InvertedMouseProperty = new PropertyLogical
             {
                 Caption = "InvertedMouse",
-                Value = Logical.No
+                Value = Logical.False
             };
             AddFeature(InvertedMouseProperty);
 

@@ -1,7 +1,6 @@
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
-using Ixbera.Base.Visual;
 using Ixbera.Main.Input;
 
 namespace Ixbera.Main

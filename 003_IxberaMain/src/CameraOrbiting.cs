@@ -131,7 +131,7 @@ namespace Ixbera.Main
             if (Workspace != null && UpdateGuard.TryEnter())
             {                
                 //Global fix angle
-                if (Workspace.Basis.Handedness == Orientation.CCW) screenDelta = -screenDelta;
+                if (Workspace.Basis.Handedness == Orientation.RightHanded) screenDelta = -screenDelta;
 
                 // In left-handed, it rotates around up-axis vector
                 // In right-handed, it rotates around down-axis vector
@@ -162,7 +162,7 @@ namespace Ixbera.Main
             if (UpdateGuard.TryEnter())
             {
                 // Global fix angle.
-                if (Workspace.Basis.Handedness == Orientation.CCW) deltaAngle = -deltaAngle;
+                if (Workspace.Basis.Handedness == Orientation.RightHanded) deltaAngle = -deltaAngle;
 
                 // In left-handed, it rotates around forward axis vector.
                 // In right-handed, it rotates around backward axis vector.
@@ -260,7 +260,7 @@ namespace Ixbera.Main
                     // Visible world height at the target distance: 2*tan(FOV/2)*Elevation; with
                     // FOV 90 and Elevation 10 this is 20, so a full-screen drag moves the target
                     // by about one screen span.
-                    var worldPanningSpan = (2.0 * Function.Tan(FieldOfView * 0.5 * Constants.DEGREE2RADIAN)) * Elevation;
+                    var worldPanningSpan = (2.0 * Function.Tan(FieldOfView * 0.5 * Constant.DegToRad)) * Elevation;
                     var worldPanningDim = new Real2(
                         worldPanningSpan * (e.HoveredView.ScreenResolution.X / e.HoveredView.ScreenResolution.Y),
                         worldPanningSpan);
@@ -308,7 +308,7 @@ namespace Ixbera.Main
             if (e.HoveredView?.Camera == this &&
                 e.HoveredView?.Keyboard.GetState(KeyModifier.Shift) == KeyState.Released &&
                 e.HoveredView?.Keyboard.GetState(KeyModifier.Control) == KeyState.Released &&
-                e.HoveredView?.Keyboard.GetState(KeyModifier.Alternate) == KeyState.Released)
+                e.HoveredView?.Keyboard.GetState(KeyModifier.Alt) == KeyState.Released)
             {
                 Zoom(e.ScrollDelta);
             }
@@ -336,7 +336,7 @@ namespace Ixbera.Main
                 Elevation = (Target - Position).Magnitude;
                 // Orthographic size is set to the perspective view height at the target distance,
                 // so switching projection keeps the apparent scale.
-                OrthographicSize = 2.0 * Function.Tan(FieldOfView * 0.5 * Constants.DEGREE2RADIAN) * Elevation;
+                OrthographicSize = 2.0 * Function.Tan(FieldOfView * 0.5 * Constant.DegToRad) * Elevation;
                 
                 UpdateGuard.Exit();
             }
@@ -352,9 +352,9 @@ namespace Ixbera.Main
             if (Workspace != null && UpdateGuard.TryEnter())
             {
                 Rotation = Quaternion.FromEulerAngles(new Real3(
-                    Latitude * Constants.DEGREE2RADIAN,
-                    Inclination * Constants.DEGREE2RADIAN,
-                    Longitude * Constants.DEGREE2RADIAN));
+                    Latitude * Constant.DegToRad,
+                    Inclination * Constant.DegToRad,
+                    Longitude * Constant.DegToRad));
 
                 // Compose position
                 Position =
@@ -373,7 +373,7 @@ namespace Ixbera.Main
             if (Workspace != null && UpdateGuard.TryEnter())
             {
                 // Compute elevation
-                var elevation = OrthographicSize / (2.0 * Function.Tan(FieldOfView * 0.5 * Constants.DEGREE2RADIAN));
+                var elevation = OrthographicSize / (2.0 * Function.Tan(FieldOfView * 0.5 * Constant.DegToRad));
                 
                 // Compose position
                 Position =
@@ -413,7 +413,7 @@ namespace Ixbera.Main
                 // When the view direction is nearly parallel to the current up vector, Forward is
                 // used as the reference instead, so the look rotation does not degenerate.
                 var projectedUp =
-                    Function.Abs(Function.ProductDot(lookDirection, Transform.Upward)).IsApproxEqual(1.0)
+                    Function.IsApproxEqual(Function.Abs(Function.ProductDot(lookDirection, Transform.Upward)), 1.0)
                         ? Transform.Forward
                         : Transform.Upward;
 
@@ -457,7 +457,7 @@ namespace Ixbera.Main
                 var lookDirection = (e.CurrentValue - Position).Normalized;
 
                 var projectedUp =
-                    Function.Abs(Function.ProductDot(lookDirection, Transform.Upward)).IsApproxEqual(1.0)
+                    Function.IsApproxEqual(Function.Abs(Function.ProductDot(lookDirection, Transform.Upward)), 1.0)
                         ? Transform.Forward
                         : Transform.Upward;
 

@@ -2,7 +2,6 @@ using System.Drawing.Design;
 using Ixbera.Base;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Main.Data;
-using Ixbera.Main.Imaging;
 
 namespace Ixbera.Main
 {

@@ -5,14 +5,12 @@ using System.Collections.ObjectModel;
 using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Collections;
-using Ixbera.Base.Data.DataFrame;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Input;
 using Ixbera.Base.Scripting;
 using Ixbera.Base.Text;
 
-using static Ixbera.Base.Application;
+using static Ixbera.Main.Application;
 
 namespace Ixbera.Main
 {
@@ -71,7 +69,7 @@ namespace Ixbera.Main
                 Glyph = GlyphType.Console_ToggleButton,
                 Hotkey = new Hotkey("F2"),
                 Action = () => { Instance.UserInterface.ShowMenuDialog(this); },
-                Requirements = CommandRequirements.EmptyBackground
+                Requirements = 128ul
             });
             AddFeature(ClearCommand = new Command()
             {

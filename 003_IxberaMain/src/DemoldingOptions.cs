@@ -1,7 +1,6 @@
 using System;
 
 using Ixbera.Base;
-using Ixbera.Base.Data.DataFrame;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Math;

@@ -2,7 +2,6 @@ using System;
 
 using Ixbera.Base;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Data.DataFrame;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Text;
 

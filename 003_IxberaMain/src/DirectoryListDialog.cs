@@ -5,7 +5,6 @@ using System.Linq;
 using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Data.DataFrame;
 using Ixbera.Base.Input;
 using Ixbera.Base.Text;
 using Ixbera.Main.Binding;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;
-using Ixbera.Base.Geometry;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
 using Ixbera.Main.Analysis;

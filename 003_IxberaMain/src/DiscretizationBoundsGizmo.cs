@@ -1,5 +1,4 @@
 using Ixbera.Base;
-using Ixbera.Base.Geometry;
 using Ixbera.Main.Data;
 using Ixbera.Main.Engine;
 

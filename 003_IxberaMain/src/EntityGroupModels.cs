@@ -270,8 +270,8 @@ namespace Ixbera.Main
         /// </summary>
         private IEnumerator WaitRoutine(ICoroutineExecution execution)
         {
-            // The loop ends only on Success; any other final status keeps it polling.
-            while (CurrentTask == null || CurrentTask.Status != TaskStatus.Success)
+            // The loop ends when the import task terminates.
+            while (CurrentTask == null || CurrentTask.Status != TaskStatus.Terminated)
             {
                 execution.Progress = CurrentTask.Progress * 0.5;
                 yield return null;
@@ -295,7 +295,7 @@ namespace Ixbera.Main
                 converter.Mesh = model.Mesh;
                 ITask task = converter.ShapeToMesh();
                 task.Execute();
-                while (task == null || task.Status != TaskStatus.Success)
+                while (task == null || task.Status != TaskStatus.Terminated)
                 {
                     // Example: with 4 models, index 1, and the task at 50%, progress is 0.5 +
                     // 0.5·2/4·0.5 = 0.625.

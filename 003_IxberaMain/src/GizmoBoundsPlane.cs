@@ -53,7 +53,7 @@ namespace Ixbera.Main
 
                 switch (Direction)
                 {
-                    case Real3.Direction.NEGATIVE_X1:
+                    case Real3.Direction.NegativeX1:
                         {
                             // For a negative face, d is positive when Offset lies below Min, and
                             // stepping from Min along the negative direction by d lands exactly on
@@ -68,7 +68,7 @@ namespace Ixbera.Main
                             bounds.Box = AlignedBox.FromLimits(v, box.Max);
                             break;
                         }
-                    case Real3.Direction.POSITIVE_X1:
+                    case Real3.Direction.PositiveX1:
                         {
                             // For a positive face, d is Offset minus Max, so the step along +X1
                             // from Max lands on Offset.X1.
@@ -79,7 +79,7 @@ namespace Ixbera.Main
                             bounds.Box = AlignedBox.FromLimits(box.Min, v);
                             break;
                         }
-                    case Real3.Direction.NEGATIVE_X2:
+                    case Real3.Direction.NegativeX2:
                         {
                             double d = box.Min.X2 - Offset.X2;
                             Real3 v = box.Min + Real3.FromDirection(Direction) * d;
@@ -87,7 +87,7 @@ namespace Ixbera.Main
                             bounds.Box = AlignedBox.FromLimits(v, box.Max);
                             break;
                         }
-                    case Real3.Direction.POSITIVE_X2:
+                    case Real3.Direction.PositiveX2:
                         {
                             double d = Offset.X2 - box.Max.X2;
                             Real3 v = box.Max + Real3.FromDirection(Direction) * d;
@@ -95,7 +95,7 @@ namespace Ixbera.Main
                             bounds.Box = AlignedBox.FromLimits(box.Min, v);
                             break;
                         }
-                    case Real3.Direction.NEGATIVE_X3:
+                    case Real3.Direction.NegativeX3:
                         {
                             double d = box.Min.X3 - Offset.X3;
                             Real3 v = box.Min + Real3.FromDirection(Direction) * d;
@@ -103,7 +103,7 @@ namespace Ixbera.Main
                             bounds.Box = AlignedBox.FromLimits(v, box.Max);
                             break;
                         }
-                    case Real3.Direction.POSITIVE_X3:
+                    case Real3.Direction.PositiveX3:
                         {
                             double d = Offset.X3 - box.Max.X3;
                             Real3 v = box.Max + Real3.FromDirection(Direction) * d;
@@ -133,7 +133,7 @@ namespace Ixbera.Main
 
                 switch (Direction)
                 {
-                    case Real3.Direction.NEGATIVE_X1:
+                    case Real3.Direction.NegativeX1:
                         vertices[0] = new Real3(box.Min.X, box.Min.Y, box.Min.Z);
                         vertices[1] = new Real3(box.Min.X, box.Max.Y, box.Min.Z);
                         vertices[2] = new Real3(box.Min.X, box.Min.Y, box.Max.Z);
@@ -152,7 +152,7 @@ namespace Ixbera.Main
                         faces[0] = new Natural3(2, 3, 1);
                         faces[1] = new Natural3(1, 0, 2);
                         break;
-                    case Real3.Direction.POSITIVE_X1:
+                    case Real3.Direction.PositiveX1:
                         vertices[0] = new Real3(box.Max.X, box.Min.Y, box.Min.Z);
                         vertices[1] = new Real3(box.Max.X, box.Max.Y, box.Min.Z);
                         vertices[2] = new Real3(box.Max.X, box.Min.Y, box.Max.Z);
@@ -168,7 +168,7 @@ namespace Ixbera.Main
                         faces[0] = new Natural3(0, 1, 3);
                         faces[1] = new Natural3(3, 2, 0);
                         break;
-                    case Real3.Direction.NEGATIVE_X2:
+                    case Real3.Direction.NegativeX2:
                         vertices[0] = new Real3(box.Min.X, box.Min.Y, box.Min.Z);
                         vertices[1] = new Real3(box.Max.X, box.Min.Y, box.Min.Z);
                         vertices[2] = new Real3(box.Min.X, box.Min.Y, box.Max.Z);
@@ -184,7 +184,7 @@ namespace Ixbera.Main
                         faces[0] = new Natural3(0, 1, 3);
                         faces[1] = new Natural3(3, 2, 0);
                         break;
-                    case Real3.Direction.POSITIVE_X2:
+                    case Real3.Direction.PositiveX2:
                         vertices[0] = new Real3(box.Min.X, box.Max.Y, box.Min.Z);
                         vertices[1] = new Real3(box.Max.X, box.Max.Y, box.Min.Z);
                         vertices[2] = new Real3(box.Min.X, box.Max.Y, box.Max.Z);
@@ -200,7 +200,7 @@ namespace Ixbera.Main
                         faces[0] = new Natural3(2, 3, 1);
                         faces[1] = new Natural3(1, 0, 2);
                         break;
-                    case Real3.Direction.NEGATIVE_X3:
+                    case Real3.Direction.NegativeX3:
                         vertices[0] = new Real3(box.Min.X, box.Min.Y, box.Min.Z);
                         vertices[1] = new Real3(box.Max.X, box.Min.Y, box.Min.Z);
                         vertices[2] = new Real3(box.Min.X, box.Max.Y, box.Min.Z);
@@ -216,7 +216,7 @@ namespace Ixbera.Main
                         faces[0] = new Natural3(2, 3, 1);
                         faces[1] = new Natural3(1, 0, 2);
                         break;
-                    case Real3.Direction.POSITIVE_X3:
+                    case Real3.Direction.PositiveX3:
                         vertices[0] = new Real3(box.Min.X, box.Min.Y, box.Max.Z);
                         vertices[1] = new Real3(box.Max.X, box.Min.Y, box.Max.Z);
                         vertices[2] = new Real3(box.Min.X, box.Max.Y, box.Max.Z);
@@ -387,12 +387,12 @@ namespace Ixbera.Main
             // Opposite faces share a colour per axis: X1 red, X2 green, X3 blue.
             switch (direction)
             {
-                case Real3.Direction.NEGATIVE_X1: return Color.Red;
-                case Real3.Direction.POSITIVE_X1: return Color.Red;
-                case Real3.Direction.NEGATIVE_X2: return Color.Green;
-                case Real3.Direction.POSITIVE_X2: return Color.Green;
-                case Real3.Direction.NEGATIVE_X3: return Color.Blue;
-                case Real3.Direction.POSITIVE_X3: return Color.Blue;
+                case Real3.Direction.NegativeX1: return Color.Red;
+                case Real3.Direction.PositiveX1: return Color.Red;
+                case Real3.Direction.NegativeX2: return Color.Green;
+                case Real3.Direction.PositiveX2: return Color.Green;
+                case Real3.Direction.NegativeX3: return Color.Blue;
+                case Real3.Direction.PositiveX3: return Color.Blue;
             }
             // A direction outside the six gives the default colour.
             return default(Color);

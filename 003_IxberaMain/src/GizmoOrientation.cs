@@ -59,11 +59,11 @@ namespace Ixbera.Main
 		}
 		public GizmoOrientation(WorkspaceBasis basis)
 		{
-			AxisX = new GizmoOrientationAxis(Real3.Axis.X, basis);
+			AxisX = new GizmoOrientationAxis(Real3.Axis.X1, basis);
 			AxisX.Parent = this;
-			AxisY = new GizmoOrientationAxis(Real3.Axis.Y, basis);
+			AxisY = new GizmoOrientationAxis(Real3.Axis.X2, basis);
 			AxisY.Parent = this;
-			AxisZ = new GizmoOrientationAxis(Real3.Axis.Z, basis);
+			AxisZ = new GizmoOrientationAxis(Real3.Axis.X3, basis);
 			AxisZ.Parent = this;
 			VisibleProperty.ValueChanged += HandleVisibleChanged;
 		}

@@ -14,11 +14,11 @@ namespace Ixbera.Main
 			{
 				switch (Axis)
 				{
-				case Real3.Axis.X:
+				case Real3.Axis.X1:
 					return "Ixbera.Main.Resources\\GizmoOrientationX.stl";
-				case Real3.Axis.Y:
+				case Real3.Axis.X2:
 					return "Ixbera.Main.Resources\\GizmoOrientationY.stl";
-				case Real3.Axis.Z:
+				case Real3.Axis.X3:
 					return "Ixbera.Main.Resources\\GizmoOrientationZ.stl";
 				}
 				// Any other axis value gives an empty path, and the import has nothing to load.
@@ -31,11 +31,11 @@ namespace Ixbera.Main
 			{
 				switch (Axis)
 				{
-				case Real3.Axis.X:
+				case Real3.Axis.X1:
 					return Color.Red;
-				case Real3.Axis.Y:
+				case Real3.Axis.X2:
 					return Color.Green;
-				case Real3.Axis.Z:
+				case Real3.Axis.X3:
 					return Color.Blue;
 				}
 				return Color.Clear;
@@ -118,11 +118,11 @@ namespace Ixbera.Main
 		{
 			switch (Axis)
 			{
-			case Real3.Axis.X:
+			case Real3.Axis.X1:
 				return "X";
-			case Real3.Axis.Y:
+			case Real3.Axis.X2:
 				return "Y";
-			case Real3.Axis.Z:
+			case Real3.Axis.X3:
 				return "Z";
 			}
 			// Returns null for an axis outside X, Y and Z; the overlay then gets null text.
@@ -169,15 +169,15 @@ namespace Ixbera.Main
 			case GizmoBasisLabeling.None:
 				Overlay.Text = string.Empty;
 				return;
-			case GizmoBasisLabeling.Direction:
+			case GizmoBasisLabeling.Visual:
 				Overlay.Text = GetAxisDirection();
 				return;
-			case GizmoBasisLabeling.Name:
+			case GizmoBasisLabeling.Technical:
 				Overlay.Text = GetAxisName();
 				return;
-			case GizmoBasisLabeling.Identifier:
-				// Identifier uses the enum member name, which can differ from the short name in
-				// Name mode.
+			case GizmoBasisLabeling.Mathematical:
+				// Mathematical uses the enum member name, which can differ from the short name in
+				// Technical mode.
 				Overlay.Text = Axis.ToString();
 				return;
 			}

@@ -4,6 +4,7 @@ namespace Ixbera.Main
     using Ixbera.Base.Binding;
     using Ixbera.Base.Math;
     using Ixbera.Main.Data;
+    using Ixbera.Main.Engine;
     using Ixbera.Main.Input;
 
     /// <summary>

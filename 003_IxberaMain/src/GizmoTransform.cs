@@ -2,9 +2,11 @@ namespace Ixbera.Main
 {
     using System;
     using Ixbera.Base;
+    using Text = Ixbera.Base.Text;
     using Ixbera.Base.Binding;
     using Ixbera.Base.Math;
     using Ixbera.Main.Data;
+    using Ixbera.Main.Engine;
     using Ixbera.Main.Design;
 
     /// <summary>
@@ -42,21 +44,21 @@ namespace Ixbera.Main
             switch (this)
             {
                 case GizmoTransformPosition position:
-                    AxisX = new GizmoTransformPositionAxis(Real3.Axis.X);
-                    AxisY = new GizmoTransformPositionAxis(Real3.Axis.Y);
-                    AxisZ = new GizmoTransformPositionAxis(Real3.Axis.Z);
+                    AxisX = new GizmoTransformPositionAxis(Real3.Axis.X1);
+                    AxisY = new GizmoTransformPositionAxis(Real3.Axis.X2);
+                    AxisZ = new GizmoTransformPositionAxis(Real3.Axis.X3);
                     break;
 
                 case GizmoTransformRotation rotation:
-                    AxisX = new GizmoTransformRotationAxis(Real3.Axis.X);
-                    AxisY = new GizmoTransformRotationAxis(Real3.Axis.Y);
-                    AxisZ = new GizmoTransformRotationAxis(Real3.Axis.Z);
+                    AxisX = new GizmoTransformRotationAxis(Real3.Axis.X1);
+                    AxisY = new GizmoTransformRotationAxis(Real3.Axis.X2);
+                    AxisZ = new GizmoTransformRotationAxis(Real3.Axis.X3);
                     break;
 
                 case GizmoTransformScale scale:
-                    AxisX = new GizmoTransformScaleAxis(Real3.Axis.X);
-                    AxisY = new GizmoTransformScaleAxis(Real3.Axis.Y);
-                    AxisZ = new GizmoTransformScaleAxis(Real3.Axis.Z);
+                    AxisX = new GizmoTransformScaleAxis(Real3.Axis.X1);
+                    AxisY = new GizmoTransformScaleAxis(Real3.Axis.X2);
+                    AxisZ = new GizmoTransformScaleAxis(Real3.Axis.X3);
                     break;
 
                 default: throw new Exception();

@@ -1,4 +1,5 @@
 using Ixbera.Base;
+using Text = Ixbera.Base.Text;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Main.Binding;

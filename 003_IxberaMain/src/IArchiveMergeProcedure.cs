@@ -3,14 +3,10 @@ using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;
-using Ixbera.Base.Media;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Data;
-using Ixbera.Main.Imaging;
-using Ixbera.Main.Rendering;
-using Ixbera.Main.Settings;
 
 namespace Ixbera.Main
 {

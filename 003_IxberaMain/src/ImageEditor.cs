@@ -1140,7 +1140,7 @@ namespace Ixbera.Main
             // The cap of 20 keeps labels short. A resolution whose reduced ratio needs a larger
             // term, such as 1366x768 (683:384), shows as "Current" instead.
             bool
-                converged = Reduce(new Integer2(resolution.N1, resolution.N2), 20, ref ratio);
+                converged = Reduce(new Integer2((long)resolution.N1, (long)resolution.N2), 20, ref ratio);
             // "Current" is also accepted by the input pattern, but ParseAspectRatioString rejects
             // it, so that text never changes the stored ratio.
             return converged ? $"{ratio.N1}:{ratio.N2}" : "Current";

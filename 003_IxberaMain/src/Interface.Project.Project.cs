@@ -228,7 +228,7 @@ namespace Ixbera.Main
             // Plain L shows the locator panel only when Control, Shift and Alt are all up. If
             // e.View is null, none of the L branches fire, because a null state never equals UP or
             // DOWN.
-            if( e.Code == KeyCode.L && e.View?.Keyboard.GetState(KeyModifier.CONTROL) == KeyState.UP && e.View?.Keyboard.GetState(KeyModifier.SHIFT) == KeyState.UP && e.View?.Keyboard.GetState(KeyModifier.ALT) == KeyState.UP )
+            if( e.Code == KeyCode.L && e.View?.Keyboard.GetState(KeyModifier.Control) == KeyState.Up && e.View?.Keyboard.GetState(KeyModifier.Shift) == KeyState.Up && e.View?.Keyboard.GetState(KeyModifier.Alt) == KeyState.Up )
             {
                 Workspace.Locator.ShowContextPanel(); 
                 return;
@@ -266,12 +266,12 @@ namespace Ixbera.Main
             }
             // Shift is tested before Alt, and Alt before Control. For example, Shift+Alt+L resets
             // the locator to the origin.
-            if (e.Code == KeyCode.L && e.View?.Keyboard.GetState(KeyModifier.SHIFT) == KeyState.DOWN)
+            if (e.Code == KeyCode.L && e.View?.Keyboard.GetState(KeyModifier.Shift) == KeyState.Down)
             {
                 Workspace.Locator.Position = Real3.Zero;
                 return;
             }
-            if (e.Code == KeyCode.L && e.View?.Keyboard.GetState(KeyModifier.ALT) == KeyState.DOWN)
+            if (e.Code == KeyCode.L && e.View?.Keyboard.GetState(KeyModifier.Alt) == KeyState.Down)
             {
                 // Alt+L moves the locator to the mean global position of the selected layout
                 // items. For example, selected items at (0,0,0) and (2,4,0) give (1,2,0).
@@ -293,7 +293,7 @@ namespace Ixbera.Main
                 return;
             }
             // Control+L toggles locator visibility.
-            if ( e.Code == KeyCode.L && e.View?.Keyboard.GetState( KeyModifier.CONTROL ) == KeyState.DOWN )
+            if ( e.Code == KeyCode.L && e.View?.Keyboard.GetState( KeyModifier.Control ) == KeyState.Down )
                 Workspace.Locator.Visible = !Workspace.Locator.Visible;
         }
 

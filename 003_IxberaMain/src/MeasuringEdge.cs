@@ -115,9 +115,9 @@ namespace Ixbera.Main
             Label.Transform.GlobalPosition = (Head.Position + Tail.Position) / 2.0;
             Label.Foreground = Color.White;
 
-            // The label is shown only while the tool is in Drawing mode and is rebuilt whenever
+            // The label is shown only while the tool is in Length mode and is rebuilt whenever
             // the tool mode changes.
-            if (Tool.Mode == MeasuringTool.MeasuringMode.Drawing)
+            if (Tool.Mode == MeasuringTool.ModeType.Length)
                 Label.Visible = true;
             else
                 Label.Visible = false;

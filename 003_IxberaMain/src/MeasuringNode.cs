@@ -1,5 +1,6 @@
 using System;
 using Ixbera.Base;
+using Text = Ixbera.Base.Text;
 using Ixbera.Base.Binding;
 using Ixbera.Main.Data;
 using Ixbera.Main.Engine;
@@ -105,9 +106,9 @@ namespace Ixbera.Main
 				Label.Text = Position.ToString();
 				Label.Visible = true;
 			}
-			else if (Tool.Mode == MeasuringTool.ModeType.Line)
+			else if (Tool.Mode == MeasuringTool.ModeType.Length)
 			{
-				// In Line mode only the last node carries the total, so the sum appears once at
+				// In Length mode only the last node carries the total, so the sum appears once at
 				// the end of the chain.
 				if (IsLast)
 				{
@@ -124,7 +125,7 @@ namespace Ixbera.Main
 			}
 			else if (Tool.Mode == MeasuringTool.ModeType.Surface)
 			{
-				// As in Line mode, only the last node shows the area.
+				// As in Length mode, only the last node shows the area.
 				if (IsLast)
 				{
 					Label.Text = "Surface Area: " + string.Format("{0:0.00}", Tool.SurfaceArea) + " " + Tool.SurfaceAreaProperty.Unit;

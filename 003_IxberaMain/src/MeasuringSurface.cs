@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Ixbera.Base;
+using Text = Ixbera.Base.Text;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Main.Engine;

@@ -6,7 +6,6 @@ using Ixbera.Base.Binding;
 using Ixbera.Base.Input;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
-using Ixbera.Base.Storage;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Engine;
 using Ixbera.Main.Input;

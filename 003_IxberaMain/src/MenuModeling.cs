@@ -1,11 +1,7 @@
 using Ixbera.Base.Binding;
-using Ixbera.Base.Geometry;
-using Ixbera.Base.Integer;
-using Ixbera.Base.Real;
 using Ixbera.Base.Text;
 
 using Ixbera.Main.Binding;
-using Ixbera.Main.Item;
 using Ixbera.Main.Modeling;
 using Ixbera.Main.Modeling.Primitives;
 using Ixbera.Main.Modeling.Operations;
@@ -230,7 +226,7 @@ namespace Ixbera.Main
       Project  = project;
 
 
-      // Every modeling command needs Requirements.ProjectView, since the actions use the project's
+      // Every modeling command needs the constructive solid geometry feature (8); the actions use the project's
       // workspace and locator.
       AddCommand(CubeCommand = new Command()
                                   { Caption      = Format.Caption("Cube"),
@@ -238,7 +234,7 @@ namespace Ixbera.Main
                                     Icon         = Modeling.Primitives.Cube.Icon,
                                     Glyph        = GlyphType.Cube,
                                     Action       = Cube,
-                                    Requirements = Requirements.ProjectView
+                                    Requirements = 8ul
                                   } );
 
       AddCommand(CuboidCommand = new Command()
@@ -247,7 +243,7 @@ namespace Ixbera.Main
                                     Icon         = Modeling.Primitives.Cuboid.Icon,
                                     Glyph        = GlyphType.Cuboid,
                                     Action       = Cuboid,
-                                    Requirements = Requirements.ProjectView
+                                    Requirements = 8ul
                                   } );
 
       AddCommand(SphereCommand = new Command()
@@ -256,7 +252,7 @@ namespace Ixbera.Main
                                     Icon         = Modeling.Primitives.Sphere.Icon,
                                     Glyph        = GlyphType.Sphere,
                                     Action       = Sphere,
-                                    Requirements = Requirements.ProjectView
+                                    Requirements = 8ul
                                   } );
 
       AddCommand(EllipsoidCommand = new Command()
@@ -265,7 +261,7 @@ namespace Ixbera.Main
                                     Icon         = Modeling.Primitives.Ellipsoid.Icon,
                                     Glyph        = GlyphType.Ellipsoid,
                                     Action       = Ellipsoid,
-                                    Requirements = Requirements.ProjectView
+                                    Requirements = 8ul
                                   } );
 
 
@@ -275,7 +271,7 @@ namespace Ixbera.Main
                                      Icon         = Modeling.Primitives.Cylinder.Icon,
                                      Glyph        = GlyphType.Cylinder,
                                      Action       = Cylinder,
-                                     Requirements = Requirements.ProjectView
+                                     Requirements = 8ul
                                    } );
 
       AddCommand(ConeCommand = new Command()
@@ -284,7 +280,7 @@ namespace Ixbera.Main
                                      Icon         = Modeling.Primitives.Cone.Icon,
                                      Glyph        = GlyphType.Cone,
                                      Action       = Cone,
-                                     Requirements = Requirements.ProjectView
+                                     Requirements = 8ul
                                    } );
 
       AddCommand(PyramidCommand = new Command()
@@ -293,7 +289,7 @@ namespace Ixbera.Main
                                       Icon         = Modeling.Primitives.Pyramid.Icon,
                                       Glyph        = GlyphType.Pyramid,
                                       Action       = Pyramid,
-                                      Requirements = Requirements.ProjectView
+                                      Requirements = 8ul
                                     } );
 
       AddCommand(PrismCommand = new Command()
@@ -302,7 +298,7 @@ namespace Ixbera.Main
                                     Icon         = Modeling.Primitives.Prism.Icon,
                                     Glyph        = GlyphType.Prism,
                                     Action       = Prism,
-                                    Requirements = Requirements.ProjectView
+                                    Requirements = 8ul
                                   } );
 
 
@@ -312,7 +308,7 @@ namespace Ixbera.Main
                                       Icon         = Modeling.Primitives.Frustum.Icon,
                                       Glyph        = GlyphType.Frustum,
                                       Action       = Frustum,
-                                      Requirements = Requirements.ProjectView
+                                      Requirements = 8ul
                                     } );
 
       AddCommand(TorusCommand = new Command()
@@ -321,7 +317,7 @@ namespace Ixbera.Main
                                     Icon         = Modeling.Primitives.Torus.Icon,
                                     Glyph        = GlyphType.Torus,
                                     Action       = Torus,
-                                    Requirements = Requirements.ProjectView
+                                    Requirements = 8ul
                                   } );
 
 
@@ -333,7 +329,7 @@ namespace Ixbera.Main
                                     Icon         = Modeling.Operations.Union.Icon,
                                     Glyph        = GlyphType.Union,
                                     Action       = Union,
-                                    Requirements = Requirements.ProjectView
+                                    Requirements = 8ul
                                   } );
 
       AddCommand(IntersectionCommand = new Command()
@@ -342,7 +338,7 @@ namespace Ixbera.Main
                                            Icon         = Modeling.Operations.Intersection.Icon,
                                            Glyph        = GlyphType.Intersection,
                                            Action       = Intersection,
-                                           Requirements = Requirements.ProjectView
+                                           Requirements = 8ul
                                          } );
 
       AddCommand(SubtractionCommand = new Command()
@@ -351,7 +347,7 @@ namespace Ixbera.Main
                                           Icon         = Modeling.Operations.Subtraction.Icon,
                                           Glyph        = GlyphType.Subtraction,
                                           Action       = Subtraction,
-                                          Requirements = Requirements.ProjectView
+                                          Requirements = 8ul
                                         } );
 
       AddCommand(DifferenceCommand = new Command()
@@ -360,7 +356,7 @@ namespace Ixbera.Main
                                          Icon         = Modeling.Operations.Difference.Icon,
                                          Glyph        = GlyphType.Difference,
                                          Action       = Difference,
-                                         Requirements = Requirements.ProjectView
+                                         Requirements = 8ul
                                        } );
 
       AddCommand(DecompositionCommand = new Command()
@@ -369,7 +365,7 @@ namespace Ixbera.Main
                                             Icon         = Modeling.Operations.Decomposition.Icon,
                                             Glyph        = GlyphType.Decomposition,
                                             Action       = Decomposition,
-                                            Requirements = Requirements.ProjectView
+                                            Requirements = 8ul
                                           } );
     }
   }

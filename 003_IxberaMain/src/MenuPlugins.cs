@@ -89,7 +89,7 @@ namespace Ixbera.Main
                                  Glyph        = GlyphType.Plugin,
                                  Hotkey       = new Hotkey("F3"),
                                  Action       = () => Application.Instance.UserInterface.ShowMenuDialog(this), 
-                                 Requirements = Requirements.Application,
+                                 Requirements = 128ul,
                                } );
 
 

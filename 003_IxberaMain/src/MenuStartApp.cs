@@ -33,14 +33,14 @@ namespace Ixbera.Main
 
     public void  About()
     {
-      var  popup = new DialogMessage("About", Application.About, TextAlignment.Centered, GlyphType.Ixbera);
+      var  popup = new DialogMessage("About", Application.About, TextAlignment.Center, GlyphType.Ixbera);
 
       popup.Open();
     }
 
     public void  Support()
     {
-      var  popup = new DialogMessage("Support", Application.Support, TextAlignment.Centered, GlyphType.Warning);
+      var  popup = new DialogMessage("Support", Application.Support, TextAlignment.Center, GlyphType.Warning);
 
       popup.Open();
     }

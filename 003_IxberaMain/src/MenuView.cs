@@ -2,13 +2,8 @@ using System.Collections.Generic;
 
 using Ixbera.Base;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Geometry;
-using Ixbera.Base.Real;
 
 using Ixbera.Main.Binding;
-using Ixbera.Main.Item;
-using Ixbera.Main.Simulation;
-using Ixbera.Main.Tools;
 
 
 namespace Ixbera.Main

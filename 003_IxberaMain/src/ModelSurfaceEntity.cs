@@ -18,24 +18,24 @@ namespace Ixbera.Main
 		private void CreateSurfaceConfig()
 		{
 			SurfaceConfig cModel = GetSurfaceConfig(ViewMode.Model);
-			cModel.Visible    = Logical.FALSE;
+			cModel.Visible    = Logical.False;
 
 			SurfaceConfig cDesign = GetSurfaceConfig(ViewMode.Design);
-			cDesign.Visible    = Logical.FALSE;
+			cDesign.Visible    = Logical.False;
 
 			SurfaceConfig cSculpting = GetSurfaceConfig(ViewMode.Sculpting);
-			cSculpting.Visible    = Logical.FALSE;
+			cSculpting.Visible    = Logical.False;
 
 			SurfaceConfig cProjection = GetSurfaceConfig(ViewMode.Projection);
 			cProjection.Tint        = Color.White;
-			cProjection.Graticule   = Logical.TRUE;
-			cProjection.Pointer     = Logical.FALSE;
-			cProjection.Clipped     = Logical.TRUE;
+			cProjection.Graticule   = Logical.True;
+			cProjection.Pointer     = Logical.False;
+			cProjection.Clipped     = Logical.True;
 			cProjection.Bounding    = BoundingMode.None;
-			cProjection.Visible     = Logical.TRUE;
+			cProjection.Visible     = Logical.True;
 			cProjection.Mapping     = MappingMode.Volume;
-			cProjection.Rescaling   = Logical.FALSE;
-			cProjection.PlaneProjection = Logical.FALSE;
+			cProjection.Rescaling   = Logical.False;
+			cProjection.PlaneProjection = Logical.False;
 			cProjection.Filling     = FillingMode.Faces;
 			cProjection.Culling     = CullingMode.BackFaces;
 			cProjection.Blending    = BlendingMode.Opaque;
@@ -46,14 +46,14 @@ namespace Ixbera.Main
 			// Mid-grey with alpha 0.4, paired with translucent blending so inner structure stays
 			// visible through the surface.
 			cIsosurface.Tint        = Color.FromHSL(0.0, 0.0, 0.5, 0.4);
-			cIsosurface.Graticule   = Logical.FALSE;
-			cIsosurface.Pointer     = Logical.FALSE;
-			cIsosurface.Clipped     = Logical.TRUE;
+			cIsosurface.Graticule   = Logical.False;
+			cIsosurface.Pointer     = Logical.False;
+			cIsosurface.Clipped     = Logical.True;
 			cIsosurface.Bounding    = BoundingMode.None;
-			cIsosurface.Visible     = Logical.TRUE;
+			cIsosurface.Visible     = Logical.True;
 			cIsosurface.Mapping     = MappingMode.None;
-			cIsosurface.Rescaling   = Logical.FALSE;
-			cIsosurface.PlaneProjection = Logical.FALSE;
+			cIsosurface.Rescaling   = Logical.False;
+			cIsosurface.PlaneProjection = Logical.False;
 			cIsosurface.Filling     = FillingMode.Faces;
 			// Culling is off because a translucent surface should show its back faces through the
 			// front ones.
@@ -63,28 +63,28 @@ namespace Ixbera.Main
 			cIsosurface.RenderLayer = 0;
 
 			SurfaceConfig cCustom = GetSurfaceConfig(ViewMode.Custom);
-			cCustom.Visible    = Logical.FALSE;
+			cCustom.Visible    = Logical.False;
 		}
 
 		private void CreateWireframeConfig()
 		{
 			WireframeConfig wModel = GetWireframeConfig(ViewMode.Model);
-			wModel.Visible = Logical.FALSE;
+			wModel.Visible = Logical.False;
 
 			WireframeConfig wDesign = GetWireframeConfig(ViewMode.Design);
-			wDesign.Visible = Logical.FALSE;
+			wDesign.Visible = Logical.False;
 
 			WireframeConfig wSculpting = GetWireframeConfig(ViewMode.Sculpting);
-			wSculpting.Visible = Logical.FALSE;
+			wSculpting.Visible = Logical.False;
 
 			WireframeConfig wProjection = GetWireframeConfig(ViewMode.Projection);
-			wProjection.Visible = Logical.FALSE;
+			wProjection.Visible = Logical.False;
 
 			WireframeConfig wIsosurface = GetWireframeConfig(ViewMode.Isosurface);
-			wIsosurface.Visible = Logical.FALSE;
+			wIsosurface.Visible = Logical.False;
 
 			WireframeConfig wCustom = GetWireframeConfig(ViewMode.Custom);
-			wCustom.Visible = Logical.FALSE;
+			wCustom.Visible = Logical.False;
 		}
 
 		/// <summary>

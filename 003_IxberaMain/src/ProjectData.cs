@@ -4,8 +4,6 @@ using System.Linq;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
-using Ixbera.Base.Math.Real3;
-using Ixbera.Base.Telemetry;
 using Ixbera.Base.Text;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Design;
@@ -559,10 +557,10 @@ namespace Ixbera.Main
         public ProjectData(ProjectWorkspace workspace) : base(UniqueId.CreateFromPRNG())
         {
             if (workspace == null) throw new ArgumentNullException(nameof(workspace));
-            // Default basis: North is up, East is forward, and handedness is positive.
-            AddFeature(BasisUpwardDirectionProperty = new PropertyEnumeration { Type = typeof(Direction), Value = (ulong)Direction.North });
-            AddFeature(BasisForwardDirectionProperty = new PropertyEnumeration { Type = typeof(Direction), Value = (ulong)Direction.East });
-            AddFeature(BasisHandednessProperty = new PropertyEnumeration { Type = typeof(Orientation), Value = (ulong)Orientation.Positive });
+            // Default basis as in WorkspaceBasis: up is -X2 (north), forward is +X1 (east), right-handed.
+            AddFeature(BasisUpwardDirectionProperty = new PropertyEnumeration { Type = typeof(Real3.Direction), Value = (ulong)Real3.Direction.NegativeX2 });
+            AddFeature(BasisForwardDirectionProperty = new PropertyEnumeration { Type = typeof(Real3.Direction), Value = (ulong)Real3.Direction.PositiveX1 });
+            AddFeature(BasisHandednessProperty = new PropertyEnumeration { Type = typeof(Orientation), Value = (ulong)Orientation.RightHanded });
             {
                 // The layout root cannot be unlinked, edited or seen from the property UI. It is
                 // managed only by OnInitialize and OnDestroy.

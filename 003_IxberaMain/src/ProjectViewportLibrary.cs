@@ -8,15 +8,8 @@ using Ixbera.Base.Data;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Input;
 using Ixbera.Base.Math;
-using Ixbera.Base.Media;
 using Ixbera.Base.Text;
 using Ixbera.Main.Data;
-using Ixbera.Main.Imaging;
-using Ixbera.Main.Overlay;
-using Ixbera.Main.Probabilities;
-using Ixbera.Main.Rendering;
-using Ixbera.Main.Settings;
-using Ixbera.Main.Symbols;
 
 namespace Ixbera.Main
 {

@@ -22,7 +22,7 @@ namespace Ixbera.Main
 			OriginalRotation = rotationProperty.Value;
 			PreviousRotation = rotationProperty.Value;
 
-			base.AddFeature(ModeProperty = new PropertyEnumeration() { Caption = Text.Format.Caption("Mode"), Type = typeof(QuaternionEditorMode), Value = (ulong)QuaternionEditorMode.AxisAngle });
+			base.AddFeature(ModeProperty = new PropertyEnumeration() { Caption = Text.Format.Caption("Mode"), Type = typeof(QuaternionEditorMode), Value = (ulong)QuaternionEditorMode.Assign });
 
 
 			CommandMenu presetMenu;
@@ -100,7 +100,7 @@ namespace Ixbera.Main
 				Coercion = (x) => Function.Repeat(x, 0, 360),
 				Precision = 2,
 				Unit = "deg",
-				Value = OriginalRotation.RotationAngle * Constant.RadiansToDegrees,
+				Value = OriginalRotation.RotationAngle * Constant.RadToDeg,
 				Increment = (x) => x + 5,
 				Decrement = (x) => x - 5
 			});
@@ -181,7 +181,7 @@ namespace Ixbera.Main
 
 		/// <summary>
 		/// Compose commits the current result as the new base and zeroes the extra turn. The lock
-		/// stops the zeroing from recomputing the rotation. In AxisAngle mode nothing is committed.
+		/// stops the zeroing from recomputing the rotation. In Assign mode nothing is committed.
 		/// </summary>
 		public void Apply()
 		{
@@ -199,7 +199,7 @@ namespace Ixbera.Main
 
 		/// <summary>
 		/// The stored rotation is restored directly because the lock suppresses the handlers. The
-		/// fields are then set to match the mode: the original axis and angle in AxisAngle, or the
+		/// fields are then set to match the mode: the original axis and angle in Assign, or the
 		/// identity turn in Compose.
 		/// </summary>
 		public void Reset()
@@ -209,10 +209,10 @@ namespace Ixbera.Main
 			RotationProperty.Value = OriginalRotation;
 			PreviousRotation = OriginalRotation;
 
-			if (Mode == QuaternionEditorMode.AxisAngle)
+			if (Mode == QuaternionEditorMode.Assign)
 			{
 				Axis = OriginalRotation.RotationAxis;
-				Angle = OriginalRotation.RotationAngle * Constant.RadiansToDegrees;
+				Angle = OriginalRotation.RotationAngle * Constant.RadToDeg;
 			}
 			else if (Mode == QuaternionEditorMode.Compose)
 			{
@@ -258,7 +258,7 @@ namespace Ixbera.Main
 				axis = Axis.Normalized;
 			}
 
-			double angle = Angle * Constant.DegreesToRadians;
+			double angle = Angle * Constant.DegToRad;
 
 			Quaternion result = Quaternion.FromAxisAngle(axis, angle);
 
@@ -272,7 +272,7 @@ namespace Ixbera.Main
 				return;
 			}
 
-			if (Mode == QuaternionEditorMode.AxisAngle)
+			if (Mode == QuaternionEditorMode.Assign)
 			{
 				RotationProperty.Value = GetQuaternion();
 			}
@@ -296,7 +296,7 @@ namespace Ixbera.Main
 		{
 			LockPropertyUpdate = true;
 
-			if (Mode == QuaternionEditorMode.AxisAngle)
+			if (Mode == QuaternionEditorMode.Assign)
 			{
 				if (RotationProperty.Value.IsIdentity)
 				{
@@ -306,7 +306,7 @@ namespace Ixbera.Main
 				else if (RotationProperty.Value.IsValid)
 				{
 					Axis = RotationProperty.Value.RotationAxis;
-					Angle = RotationProperty.Value.RotationAngle * Constant.RadiansToDegrees;
+					Angle = RotationProperty.Value.RotationAngle * Constant.RadToDeg;
 				}
 				else
 				{

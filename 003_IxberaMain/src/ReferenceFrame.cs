@@ -1,5 +1,6 @@
 using System;
 using Ixbera.Base;
+using Text = Ixbera.Base.Text;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
@@ -776,7 +777,7 @@ namespace Ixbera.Main
             {
                 var property = new PropertyInteger2 { Caption = Text.Format.Caption("Position") };
                 property.Value = Integer2.Zero;
-                property.Alignment = VectorAlignment.Default;
+                property.Alignment = VectorAlignment.Row;
                 property.Visible = true;
                 IPropertyInteger2 propertyInterface = property;
                 PositionProperty = property;

@@ -158,7 +158,7 @@ namespace Ixbera.Main
                     ScaleGizmo.Parent = null;
                     break;
 
-                case TransformMode.Position:
+                case TransformMode.Translation:
                     TranslationGizmo.Parent = PivotGizmo;
                     RotationGizmo.Parent = null;
                     ScaleGizmo.Parent = null;
@@ -217,19 +217,19 @@ namespace Ixbera.Main
         {
             switch (Pivot)
             {
-                case TransformPivot.Active:
+                case TransformPivot.ActiveEntity:
                     PivotGizmo.Transform.GlobalPosition = Workspace.Selection.ActiveEntity?.Transform.GlobalPosition ?? Real3.Zero;
                     break;
 
-                case TransformPivot.Origin:
+                case TransformPivot.WorkspaceOrigin:
                     PivotGizmo.Transform.GlobalPosition = Real3.Zero;
                     break;
 
-                case TransformPivot.Center:
+                case TransformPivot.BoundingBoxCenter:
                     PivotGizmo.Transform.GlobalPosition = Workspace.Selection.Bounds.Center;
                     break;
 
-                case TransformPivot.Locator:
+                case TransformPivot.LocatorGizmo:
                     PivotGizmo.Transform.GlobalPosition = Workspace.Locator.Position;
                     break;
             }
@@ -298,7 +298,7 @@ namespace Ixbera.Main
                 property.Caption = Format.Caption("Pivot");
 
                 property.Type = typeof(TransformPivot);
-                property.Value = (UInt64)TransformPivot.Active;
+                property.Value = (UInt64)TransformPivot.ActiveEntity;
 
                 this.PivotProperty = property;
                 this.AddFeature(property);

@@ -153,7 +153,7 @@ namespace Ixbera.Main
 				Rotation = Quaternion.FromRotationMatrix(Real3x3.FromRows(left, fwd, up));
 				Scale    = Real3.One;
 
-				if (Handedness == Orientation.Left)
+				if (Handedness == Orientation.LeftHanded)
 				{
 					// Mirrors along the axis that the left vector lies on. For left = (1,0,0), Abs
 					// gives (1,0,0) and the scale is (1,1,1) - (2,0,0) = (-1,1,1), so one axis
@@ -321,7 +321,7 @@ namespace Ixbera.Main
 			{
 				Caption = Format.Caption(nameof(Handedness)),
 				Type    = typeof(Orientation),
-				Value   = (UID)Orientation.Right
+				Value   = (UID)Orientation.RightHanded
 			};
 			AddFeature(HandednessProperty);
 
@@ -377,7 +377,7 @@ namespace Ixbera.Main
 			{
 				Caption = Format.Caption(nameof(GizmoLabeling)),
 				Type    = typeof(GizmoBasisLabeling),
-				Value   = (UID)GizmoBasisLabeling.Compact
+				Value   = (UID)GizmoBasisLabeling.Technical
 			};
 			AddFeature(GizmoLabelingProperty);
 

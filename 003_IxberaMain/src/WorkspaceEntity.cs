@@ -527,7 +527,7 @@ namespace Ixbera.Main
 			{
 				Caption      = "Parent",
 				Value        = null,
-				Presentation = EntityPresenter.ExpandedChildren
+				Presentation = EntityPresenter.Link
 			};
 			AddFeature(ParentProperty);
 
@@ -537,7 +537,7 @@ namespace Ixbera.Main
 			{
 				Caption      = "Transform",
 				Value        = new WorkspaceTransform(this),
-				Presentation = EntityPresenter.Expanded,
+				Presentation = EntityPresenter.Panel,
 				Mutable      = false
 			};
 			AddFeature(TransformProperty);

@@ -51,13 +51,13 @@ public sealed class WorkspaceMenu : CommandMenu
          Description = "Shows the inspector panel for the 3D locator gizmo.",
          Glyph = GlyphType.Locator,
          Hotkey = new Hotkey("Shift + L"),
-         Action = CommandAction.From(() =>
+         Action = () =>
          {
             // The workspace is read when the command runs, not when the menu is built, so a
             // workspace replaced on the project after construction is still the one whose locator
             // is shown.
             Application.Instance.UserInterface.ShowEntityDialog(project.Workspace.Locator);
-         }),
+         },
       };
 
       this.LocatorCommand = command;
@@ -69,10 +69,10 @@ public sealed class WorkspaceMenu : CommandMenu
          Description = "Shows the inspector panel for the graticule projection.",
          Glyph = GlyphType.Graticule,
          Hotkey = new Hotkey("Shift + G"),
-         Action = CommandAction.From(() =>
+         Action = () =>
          {
             Application.Instance.UserInterface.ShowEntityDialog(project.Workspace.Graticule);
-         }),
+         },
       };
 
       this.GraticuleCommand = command;
@@ -84,12 +84,12 @@ public sealed class WorkspaceMenu : CommandMenu
          Description = "Shows the inspector panel for the tapeline measuring tool.",
          Glyph = GlyphType.Tapeline,
          Hotkey = new Hotkey("Shift + T"),
-         Action = CommandAction.From(() =>
+         Action = () =>
          {
             // The tapeline caption maps to the workspace's MeasuringTool, not to a member named
             // after the caption.
             Application.Instance.UserInterface.ShowEntityDialog(project.Workspace.MeasuringTool);
-         }),
+         },
       };
 
       this.TapelineCommand = command;
@@ -101,10 +101,10 @@ public sealed class WorkspaceMenu : CommandMenu
          Description = "Shows the inspector panel for the vector space basis.",
          Glyph = GlyphType.Basis,
          Hotkey = new Hotkey("Shift + B"),
-         Action = CommandAction.From(() =>
+         Action = () =>
          {
             Application.Instance.UserInterface.ShowEntityDialog(project.Workspace.Basis);
-         }),
+         },
       };
 
       this.BasisCommand = command;

@@ -17,6 +17,7 @@ using Ixbera.Main.Data;
 using Ixbera.Main.Engine;
 using Ixbera.Main.Graphics;
 using Ixbera.Main.Input;
+using Algorithm = Ixbera.Base.Physics.Algorithm;
 
 namespace Ixbera.Main
 {
@@ -380,7 +381,7 @@ namespace Ixbera.Main
             {
                 Caption = "Mode",
                 Type = typeof(ViewMode),
-                Value = (ulong)ViewMode.Modeling
+                Value = (ulong)ViewMode.Model
             });
 
             AddFeature(BackgroundProperty = new PropertyEntity
@@ -1186,9 +1187,8 @@ namespace Ixbera.Main
 
             if (e.Code == KeyCode.Numpad5)
             {
-                // Numpad5 switches Custom to Perspective, and Perspective to Orthographic. An
-                // orthographic camera stays as it is.
-                if (Camera.ProjectionMode == CameraProjectionMode.Custom)
+                // Numpad5 switches Orthographic to Perspective, and Perspective to Orthographic.
+                if (Camera.ProjectionMode == CameraProjectionMode.Orthographic)
                 {
                     Camera.ProjectionMode = CameraProjectionMode.Perspective;
                 }
@@ -1200,7 +1200,7 @@ namespace Ixbera.Main
             else if
             (
 				e.Code == KeyCode.Numpad1 &&
-				Keyboard.GetState(KeyModifier.Control) == KeyState.Idle
+				Keyboard.GetState(KeyModifier.Control) == KeyState.Up
 			)
             {
                 CameraMenu.ViewFront();
@@ -1216,7 +1216,7 @@ namespace Ixbera.Main
             else if
             (
 				e.Code == KeyCode.Numpad3 &&
-				Keyboard.GetState(KeyModifier.Control) == KeyState.Idle
+				Keyboard.GetState(KeyModifier.Control) == KeyState.Up
 			)
             {
                 CameraMenu.ViewRight();
@@ -1232,7 +1232,7 @@ namespace Ixbera.Main
             else if
             (
 				e.Code == KeyCode.Numpad7 &&
-				Keyboard.GetState(KeyModifier.Control) == KeyState.Idle
+				Keyboard.GetState(KeyModifier.Control) == KeyState.Up
 			)
             {
                 CameraMenu.ViewTop();
@@ -1295,7 +1295,7 @@ namespace Ixbera.Main
             else if
             (
 				e.Code == KeyCode.A &&
-				Keyboard.GetState(KeyModifier.Shift) == KeyState.Idle
+				Keyboard.GetState(KeyModifier.Shift) == KeyState.Up
 			)
             {
                 // Without Shift, A moves the camera to the first saved camera angle, if any
@@ -1459,7 +1459,7 @@ namespace Ixbera.Main
                     !Function.IsApproxEqual(clipPosition, givenClipPosition, 0.000001)
                 )
                 {
-                    evaluation.Result = UnitTestResult.Failure;
+                    evaluation.Result = UnitTestResult.Failed;
                     evaluation.Comment = "One or more incorrect conversions.";
                     return;
                 }
@@ -1480,13 +1480,13 @@ namespace Ixbera.Main
                     !Function.IsApproxEqual(clipPosition, givenClipPosition, 0.000001)
                 )
                 {
-                    evaluation.Result = UnitTestResult.Failure;
+                    evaluation.Result = UnitTestResult.Failed;
                     evaluation.Comment = "One or more incorrect conversions.";
                     return;
                 }
             }
 
-            evaluation.Result = UnitTestResult.Success;
+            evaluation.Result = UnitTestResult.Passed;
             evaluation.Comment = "All conversions ok.";
         }
 

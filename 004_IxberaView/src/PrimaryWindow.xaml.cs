@@ -11,7 +11,6 @@ using System.Windows.Threading;
 using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Execution;
 using Ixbera.Main;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Data;

@@ -19,13 +19,8 @@ using Ixbera.Main.Input;
 using Ixbera.View.Abstractions;
 using Ixbera.View.Binding;
 using Ixbera.View.Dialogs;
-using Binding = Ixbera.Base.Binding.Binding;
 using Color = Ixbera.Base.Color;
 using Conversion = Ixbera.View.Bindings.Conversion;
-using Cursor = Ixbera.Base.Cursor;
-using Keyboard = Ixbera.View.Binding.Keyboard;
-using Mouse = Ixbera.View.Binding.Mouse;
-using Point = Ixbera.Base.Point;
 
 namespace Ixbera.View
 {

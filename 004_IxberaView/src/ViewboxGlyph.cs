@@ -1,11 +1,6 @@
 using Ixbera.Base.Binding;
-using Ixbera.Base.Info;
-using Ixbera.Base.Service;
-using Ixbera.Interop.Inwork;
-using Ixbera.Main.Controllers;
 using Ixbera.View.Abstractions;
 using Ixbera.View.Glyphs;
-using Ixbera.View.Services;
 
 using System;
 using System.Windows;

@@ -15,7 +15,7 @@ namespace Ixbera.View
     using System.Windows.Media.Effects;
     using System.Windows.Input;
     using Engine = Ixbera.Main.Engine;
-    using Binding = Ixbera.Base.Binding;
+    using BaseBinding = Ixbera.Base.Binding;
 
     public class GlassEffectSecondPass : ShaderEffect
     {
@@ -225,7 +225,7 @@ namespace Ixbera.View
         {
             // The command is created once per control and reads the current data context when run,
             // so it keeps working after the bound property changes.
-            this.NavigateCommand = new Binding.Command
+            this.NavigateCommand = new BaseBinding.Command
             {
                 Caption = "Navigate",
                 Description = "Shows this entity in the inspector panel.",
@@ -242,7 +242,7 @@ namespace Ixbera.View
                 Main.Application.Instance.UserInterface.ShowEntityDialog(entity);
         }
 
-        public Binding.ICommand NavigateCommand
+        public BaseBinding.ICommand NavigateCommand
         {
             get;
         }

@@ -83,6 +83,18 @@ namespace Ixbera.Base.Async
             }
         }
 
+        /// <inheritdoc/>
+        public void Await()
+        {
+            // Takes the remaining steps on the calling thread, one clock interval apart, since a
+            // clock that ticks on this thread could not tick while it waits.
+            while (Status == TaskStatus.Executing || Status == TaskStatus.Cancelled)
+            {
+                Subtask?.Await();
+                HandleClockTick(Clock, new CoroutineClockTickArgs(DateTime.Now, Clock.Interval));
+            }
+        }
+
         #endregion
 
         #region Additional

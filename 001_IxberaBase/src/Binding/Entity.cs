@@ -106,13 +106,24 @@ namespace Ixbera.Base.Binding
 		protected virtual void OnInitialize(IReadOnlyEntityList dependencies) { }
 		protected virtual void OnDestroy() { }
 
-		protected void AddFeature(IFeature feature, Int32 index = -1)
+		protected T AddFeature<T>(T feature, Int32 index = -1) where T : IFeature
 		{
 			// A negative index appends; any other index is inserted and must lie within 0..Count.
 			if (index < 0)
 				this.Features.Add(feature);
 			else
 				this.Features.Insert(index, feature);
+			return feature;
+		}
+
+		/// <summary>
+		/// Creates a feature, lets init set it up, then adds it as the overload above does.
+		/// </summary>
+		protected T AddFeature<T>(Int32 index, Action<T> init) where T : IFeature, new()
+		{
+			var feature = new T();
+			init(feature);
+			return AddFeature(feature, index);
 		}
 
 		//
@@ -158,7 +169,7 @@ namespace Ixbera.Base.Binding
 
 		private void HandleFeaturePropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			if (e.PropertyName == nameof(IProperty.Value))
+			if (e.PropertyName == nameof(IProperty<object>.Value))
 			{
 				if (sender is IProperty p)
 				{

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Ixbera.Base.Async;
-using Ixbera.Base.Binding.Access;
 
 namespace Ixbera.Base.Binding
 {

@@ -34,7 +34,7 @@ namespace Ixbera.Base.Binding
         /// current Mutable, Editable, Precision, Unit and value. The array order must match the
         /// index order used by Composite.Component and Composite.Create.
         /// </summary>
-        protected void RegisterComponents(PropertyScalar<TScalar>[] components)
+        protected void RegisterComponents(params PropertyScalar<TScalar>[] components)
         {
             this.ScalarComponents = components;
 

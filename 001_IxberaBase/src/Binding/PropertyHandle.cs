@@ -5,7 +5,7 @@ namespace Ixbera.Base.Binding
     /// <summary>
     /// Property that holds a native handle value.
     /// </summary>
-    public sealed class PropertyHandle : Property<IntPtr>
+    public sealed class PropertyHandle : Property<IntPtr>, IPropertyHandle
     {
 
     }

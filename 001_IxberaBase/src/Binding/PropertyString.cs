@@ -1,6 +1,8 @@
 using System.Diagnostics.CodeAnalysis;
 using System.ComponentModel;
 using Ixbera.Base.Extraction;
+using DisplayNameAttribute = Ixbera.Base.Extraction.DisplayNameAttribute;
+using DescriptionAttribute = Ixbera.Base.Extraction.DescriptionAttribute;
 using Ixbera.Base.Math;
 using Ixbera.Base.Runtime;
 

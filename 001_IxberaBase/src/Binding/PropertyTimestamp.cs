@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.ComponentModel;
 using Ixbera.Base.Extraction;
+using DisplayNameAttribute = Ixbera.Base.Extraction.DisplayNameAttribute;
+using DescriptionAttribute = Ixbera.Base.Extraction.DescriptionAttribute;
 using Ixbera.Base.Runtime;
 using Ixbera.Base.Text;
 

@@ -8,7 +8,11 @@ namespace Ixbera.Base.Input
 
         Up,
 
-        Down
+        Down,
+
+        Released = Up,
+
+        Pressed = Down
 
     }
 }

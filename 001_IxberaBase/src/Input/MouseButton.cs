@@ -12,7 +12,9 @@ namespace Ixbera.Base.Input
 
         Middle,
 
-        Right
+        Right,
+
+        Primary = Left
 
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using Ixbera.Base;
 using Ixbera.Base.Quality;
+using Ixbera.Base.Physics;
 
 namespace Ixbera.Base.Math
 {

@@ -420,7 +420,7 @@ namespace Ixbera.Base.Math
 			);
 		}
 
-		public static double Max(double x1, double x2)
+		public static double Max(this double x1, double x2)
 		{
 			// If either argument is NaN, System.Math.Max returns NaN, and the vector overloads do
 			// the same per component.
@@ -523,7 +523,7 @@ namespace Ixbera.Base.Math
 			);
 		}
 
-		public static double Min(double x1, double x2)
+		public static double Min(this double x1, double x2)
 		{
 			return System.Math.Min(x1, x2);
 		}
@@ -918,7 +918,7 @@ namespace Ixbera.Base.Math
 			return QuotientScalar(v, v.Magnitude);
 		}
 
-		public static Real3 Normalization(Real3 v)
+		public static Real3 Normalization(this Real3 v)
 		{
 			return QuotientScalar(v, v.Magnitude);
 		}

@@ -479,7 +479,7 @@ namespace Ixbera.Base.Math
         /// Every entry costs four multiplications and three additions, so a full product is 64
         /// multiplications. ProductMatrix(params) repeats this once per extra operand.
         /// </summary>
-        public static Real4x4 ProductMatrix(Real4x4 a, Real4x4 b)
+        public static Real4x4 ProductMatrix(this Real4x4 a, Real4x4 b)
         {
             return new Real4x4(a.X11*b.X11 + a.X12*b.X21 + a.X13*b.X31 + a.X14*b.X41,
                                a.X11*b.X12 + a.X12*b.X22 + a.X13*b.X32 + a.X14*b.X42,

@@ -431,7 +431,7 @@ namespace Ixbera.Base.Math
         /// truncates, the result depends on the sign of n − min. Equal bounds throw
         /// DivideByZeroException.
         /// </summary>
-        public static long Repeat(long n, long min, long max)
+        public static long Repeat(this long n, long min, long max)
             => n - (QuotientFloor(n - min, max - min) * (max - min));
 
         /// <summary>
@@ -439,7 +439,7 @@ namespace Ixbera.Base.Math
         /// example, 5.5 with min 0 and max 2 floors 2.75 to 2, giving 5.5 − 4 = 1.5. Equal bounds
         /// make the quotient NaN or infinite.
         /// </summary>
-        public static double Repeat(double x, double min = 0, double max = 1)
+        public static double Repeat(this double x, double min = 0, double max = 1)
             => x - (QuotientFloor(x - min, max - min) * (max - min));
 
         /// <summary>

@@ -989,7 +989,7 @@ namespace Ixbera.Base.Math
         /// A w of 1 applies the translation column. The w of the product is dropped without a
         /// divide, so this is correct for affine matrices but not for a projection.
         /// </summary>
-        public static Real3 TransformPosition(Real4x4 m, Real3 v)
+        public static Real3 TransformPosition(this Real4x4 m, Real3 v)
         {
             return ProductMatrix(m, new Real4(v, 1)).XYZ;
         }

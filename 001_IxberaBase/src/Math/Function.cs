@@ -1056,7 +1056,7 @@ namespace Ixbera.Base.Math
 			);
 		}
 
-		public static Real3 Clamp(Real3 v, double min = 0, double max = 1)
+		public static Real3 Clamp(this Real3 v, double min = 0, double max = 1)
 		{
 			return new Real3(
 				System.Math.Min(

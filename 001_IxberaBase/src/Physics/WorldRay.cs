@@ -38,6 +38,10 @@ namespace Ixbera.Base.Physics
             // producing the same hash.
             unchecked { return (Origin.GetHashCode() * 397) ^ Direction.GetHashCode(); }
         }
+        public Line ToLine()
+        {
+            return new Line(Origin, Direction);
+        }
         public override String ToString()
         {
             return string.Format("[WorldRay: Origin={0}, Direction={1}]", Origin, Direction);

@@ -8,6 +8,14 @@ namespace Ixbera.Base.Text
 	{
 		#region Additional
 		/// <summary>
+		/// The display caption of a name, see Format.Caption.
+		/// </summary>
+		public static string Caption (this string s)
+		{
+			return Format.Caption (s);
+		}
+
+		/// <summary>
 		/// Because of useUserOverride false, the machine user's regional settings cannot change the
 		/// result. TextInfo.ToTitleCase leaves words that are entirely upper case unchanged, so
 		/// "ABC def" becomes "ABC Def".

@@ -72,7 +72,7 @@ namespace Ixbera.Base.Text
         private static double GetEntropy(int L, int N)
         {
             // entropy is L * log2(N) == L * ( ln(N) / ln(2) )
-            return L * ( Math.Log(N) / Math.Log(2) ) ;
+            return L * ( System.Math.Log(N) / System.Math.Log(2) ) ;
         }
 
 #region Testing

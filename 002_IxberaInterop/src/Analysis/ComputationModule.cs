@@ -4,7 +4,6 @@ using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data;
 using Ixbera.Base.Math;
-using Ixbera.Base.Reactive;
 using Ixbera.Interop.Analysis.Algorithm;
 using Ixbera.Interop.Analysis.Data;
 using Ixbera.Interop.Common.Binding;
@@ -13,7 +12,6 @@ using Ixbera.Main;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Data;
 using Ixbera.Main.Design;
-using Ixbera.Main.Discourse;
 using IEntity = Ixbera.Base.Binding.IEntity;
 using IEntityList = Ixbera.Base.Binding.IEntityList;
 

@@ -88,7 +88,7 @@ namespace Ixbera.Interop.Common
 
         public bool TryLockAccess()
         {
-            return (Native.TryLockAccess(NativeHandle) == Logical.Positive);
+            return (Native.TryLockAccess(NativeHandle) == Logical.True);
         }
 
         public void UnlockAccess()

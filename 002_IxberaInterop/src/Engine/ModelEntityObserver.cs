@@ -2,7 +2,6 @@ using System;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data;
-using Ixbera.Base.Execution;
 using Ixbera.Base.Math;
 using Ixbera.Main;
 using Ixbera.Main.Engine;

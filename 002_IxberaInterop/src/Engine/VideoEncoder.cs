@@ -1,10 +1,11 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Engine
 {
     using System;
     using System.Runtime.InteropServices;
 
     using Ixbera.Base;
-    using Ixbera.Base.Binding;
     using Ixbera.Base.Data.Persistence;
     using Ixbera.Base.Math;
     using Ixbera.Interop.Common.Binding;

@@ -447,14 +447,14 @@ namespace Ixbera.Interop.Engine
 			// Per-plane property subscriptions are kept matched to list membership, so removed
 			// planes stop raising projection updates. The projection is resent for every list
 			// change.
-			if (e.Action == ListItemsChangedAction.Added)
+			if (e.Action == ListItemsChangedAction.Insert)
 			{
 				if (e.Item is PlaneEntity plane)
 				{
 					SubscribePlaneEvents(plane);
 				}
 			}
-			else if (e.Action == ListItemsChangedAction.Removed)
+			else if (e.Action == ListItemsChangedAction.Remove)
 			{
 				if (e.Item is PlaneEntity plane)
 				{

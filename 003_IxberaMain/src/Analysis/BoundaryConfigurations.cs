@@ -6,10 +6,7 @@ using Ixbera.Base.Data;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Math;
 using Ixbera.Main.Data;
-using Ixbera.Main.Rendering;
-using Ixbera.Main.Imaging;
 using Ixbera.Base.Text;
-using Ixbera.Main.Settings;
 
 namespace Ixbera.Main.Analysis
 {

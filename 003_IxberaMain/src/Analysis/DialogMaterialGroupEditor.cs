@@ -3,7 +3,6 @@ using System;
 using Ixbera.Base;
 using Ixbera.Base.Math;
 using Ixbera.Base.Async;
-using Ixbera.Base.Events;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Text;
 

@@ -6,7 +6,6 @@ using Ixbera.Base.Math;
 using Ixbera.Base.Text;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Async;
-using Ixbera.Base.Events;
 
 using Ixbera.Main.Data;
 using Ixbera.Main.Binding;

@@ -3,7 +3,6 @@ using System.Linq;
 
 using Ixbera.Base;
 using Ixbera.Base.Math;
-using Ixbera.Base.Events;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Text;
 

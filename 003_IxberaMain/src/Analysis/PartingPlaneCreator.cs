@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
-using Ixbera.Main.Utility;
 using Ixbera.Main.Binding;
 
 namespace Ixbera.Main.Analysis

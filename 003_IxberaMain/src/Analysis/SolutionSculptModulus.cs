@@ -70,7 +70,7 @@ public sealed class SolutionSculptModulus : SolutionBase {
          var license = Application.Instance.LicenseSession;
          // HasFlag with a combined value requires both modulus calculation and sculpt modeling to
          // be licensed.
-         return license != null && license.ProductFeatures.HasFlag(ProductFeatureCode.ModulusCalculation | ProductFeatureCode.SculptModeling);
+         return license != null && license.ProductFeatures.HasFlag(ProductFeatureCode.ModulusCalculation | ProductFeatureCode.SculptingToolkit);
       }
    }
 

@@ -60,7 +60,7 @@ public sealed class SolutionSculptThickness : SolutionBase {
       get {
          var license = Application.Instance.LicenseSession;
          // Both sculpt modeling and geometric analysis must be licensed.
-         return license != null && license.ProductFeatures.HasFlag(ProductFeatureCode.SculptModeling | ProductFeatureCode.GeometricAnalysis);
+         return license != null && license.ProductFeatures.HasFlag(ProductFeatureCode.SculptingToolkit | ProductFeatureCode.GeometricAnalysis);
       }
    }
 

@@ -388,15 +388,15 @@ namespace Ixbera.Main.Analysis
             yield return null;
 
             // Rasterize the sphere.
-            Application.Instance.ComputationModule.SampleGeometry(domainMap, proximityField, displacementMap, parityMap, sphereTree, true, layout.Range, castingDomain.Id);
+            Application.Instance.ComputationModule.SampleGeometry(domainMap, proximityField, displacementMap, parityMap, sphereTree, true, layout.Range, castingDomain.Id, 5UL);
             execution.Progress += 0.02;
             yield return null;
 
             // Extract the geometry boundaries.
-            Application.Instance.ComputationModule.GeoSurfaceExtraction(displacementMap, domainMap, indexMap, layout.Range, castingDomain.Id, Logical.False, Logical.True, Logical.True, scalarBuffer);
+            Application.Instance.ComputationModule.GeoSurfaceExtraction(displacementMap, domainMap, indexMap, layout.Range, castingDomain.Id, Logical.False, Logical.True, Logical.True, scalarBuffer, null, null);
             execution.Progress += 0.02;
             yield return null;
-            Application.Instance.ComputationModule.GeoSurfaceExtraction(displacementMap, domainMap, indexMap, layout.Range, moldingDomain.Id, Logical.False, Logical.True, Logical.True, scalarBuffer);
+            Application.Instance.ComputationModule.GeoSurfaceExtraction(displacementMap, domainMap, indexMap, layout.Range, moldingDomain.Id, Logical.False, Logical.True, Logical.True, scalarBuffer, null, null);
             execution.Progress += 0.02;
             yield return null;
 

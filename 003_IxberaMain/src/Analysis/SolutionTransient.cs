@@ -10,7 +10,6 @@ using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Main.Data;
-using Ixbera.Main.IO;
 
 namespace Ixbera.Main.Analysis
 {

@@ -8,7 +8,6 @@ using Ixbera.Main.Data;
 using Ixbera.Base.Binding;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Analysis;
-using Ixbera.Main.Imaging;
 
 namespace Ixbera.Main.Analysis
 {

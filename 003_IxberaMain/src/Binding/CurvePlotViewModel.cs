@@ -5,7 +5,9 @@ using Ixbera.Base.Text;
 using Ixbera.Base.Math;
 using Ixbera.Base.Binding;
 using Ixbera.Main.Data;
-using Ixbera.Base.File;
+using ICurve = Ixbera.Main.Data.ICurve;
+using ICurveReal = Ixbera.Main.Data.ICurveReal;
+using ICurveReal2 = Ixbera.Main.Data.ICurveReal2;
 
 namespace Ixbera.Main.Binding
 {
@@ -448,23 +450,23 @@ namespace Ixbera.Main.Binding
 			{
 				// The parameter axis uses the declared parameter bounds, while position axes use
 				// the measured min and max of the samples.
-				case AxisData.ParameterPosition:
+				case AxisData.ParameterT:
 					values = parameters;
 					range = new Range<double>(curve.ParameterMin, curve.ParameterMax);
 					return;
-				case AxisData.PositionX:
+				case AxisData.ValueX:
 					values = EvaluateCurve(curve, parameters, 0);
 					range = FindRange(values);
 					return;
-				case AxisData.PositionY:
+				case AxisData.ValueY:
 					values = EvaluateCurve(curve, parameters, 1);
 					range = FindRange(values);
 					return;
-				case AxisData.PositionZ:
+				case AxisData.ValueZ:
 					values = EvaluateCurve(curve, parameters, 2);
 					range = FindRange(values);
 					return;
-				case AxisData.PositionW:
+				case AxisData.ValueW:
 					values = EvaluateCurve(curve, parameters, 3);
 					range = FindRange(values);
 					return;
@@ -669,7 +671,7 @@ namespace Ixbera.Main.Binding
 					Caption = Format.Caption(nameof(HorizontalData)),
 					Editable = true,
 					Type = typeof(AxisData),
-					Value = (ulong)AxisData.ParameterPosition,
+					Value = (ulong)AxisData.ParameterT,
 				}
 			);
 
@@ -679,7 +681,7 @@ namespace Ixbera.Main.Binding
 					Caption = Format.Caption(nameof(VerticalData)),
 					Editable = true,
 					Type = typeof(AxisData),
-					Value = (ulong)AxisData.PositionX,
+					Value = (ulong)AxisData.ValueX,
 				}
 			);
 		}

@@ -99,9 +99,9 @@ namespace Ixbera.Main.Binding
 		public void Update()
 		{
 			Progress = Task?.Progress ?? 0.0d;
-			Status = Task?.Status ?? TaskStatus.Inactive;
+			Status = Task?.Status ?? TaskStatus.Pending;
 			// The dialog closes itself as soon as the task reports Ended.
-			if (Status == TaskStatus.Ended)
+			if (Status == TaskStatus.Terminated)
 				Close();
 		}
 		

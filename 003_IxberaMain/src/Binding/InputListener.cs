@@ -212,7 +212,7 @@ namespace Ixbera.Main.Binding
             string result = string.Empty;
             if (Keyboard.GetState(KeyModifier.Shift) == KeyState.Pressed) result += "Shift + ";
             if (Keyboard.GetState(KeyModifier.Control) == KeyState.Pressed) result += "Control + ";
-            if (Keyboard.GetState(KeyModifier.Alternate) == KeyState.Pressed) result += "Alt + ";
+            if (Keyboard.GetState(KeyModifier.Alt) == KeyState.Pressed) result += "Alt + ";
             return result;
         }
         

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 
 using Ixbera.Base;
 using Ixbera.Base.Math;
-using Ixbera.Base.Events;
 using Ixbera.Base.Binding;
 
 namespace Ixbera.Main.Binding

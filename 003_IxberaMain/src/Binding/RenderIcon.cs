@@ -23,7 +23,7 @@ namespace Ixbera.Main.Binding
             // to solid colour textures so the icon still shows.
             try
             {
-                var input = TextureHelper.ReadFromResource($"{nameof(Ixbera)}.{nameof(Main)}.{nameof(Resources)}\\{name}.png");
+                var input = TextureHelper.ReadFromResource($"{nameof(Ixbera)}.{nameof(Main)}.Resources\\{name}.png");
 
                 baseTexture = TextureHelper.Copy(input, new Natural2(0u, 0u), Natural2.One * 64u);
                 hoverTexture = TextureHelper.Copy(input, new Natural2(64u, 0u), Natural2.One * 64u);

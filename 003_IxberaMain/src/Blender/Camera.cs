@@ -1,6 +1,6 @@
 using Ixbera.Base;
 using Ixbera.Base.Data.Persistence;
-using Ixbera.Main.FileData;
+using static Ixbera.Main.Blender.FileData;
 using Ixbera.Main.Blender.Types;
 
 namespace Ixbera.Main.Blender

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Ixbera.Base.Math;
 using Ixbera.Base;
-using Ixbera.Main.FileData;
+using static Ixbera.Main.Blender.FileData;
 using Ixbera.Main.Blender.Types;
 
 namespace Ixbera.Main.Blender
@@ -65,7 +65,7 @@ namespace Ixbera.Main.Blender
       var aspect = 16.0 / 9.0; // INITIAL ASPECT IS ALWAYS 16:9 -> Hence, vertical fov will bite.
       // Converts degrees to radians; a vertical fov of 90 gives a horizontal fov of about 121.3
       // degrees.
-      var hfov = 2.0 * Function.Arctan(aspect * Function.Tan(fov * (Function.Pi / 180.0) * 0.5)); // Both in radians
+      var hfov = 2.0 * Function.Arctan(aspect * Function.Tan(fov * (Constant.Pi / 180.0) * 0.5)); // Both in radians
 
       // Focal length from sensor width: lens = sensorX / 2 / tan(hfov / 2).
       cam.Lens       = (float)(cam.SensorX / 2.0 / Function.Tan(hfov * 0.5)); // Compute focal width from horizontal fov & sensor width

@@ -7,7 +7,6 @@ using Ixbera.Base.Math;
 using Ixbera.Base.Async;
 using Ixbera.Main;
 using Ixbera.Main.Blender.Types;
-using Ixbera.Main.Blender.Conversion;
 using Ixbera.Main.Blender.Utility;
 
 namespace Ixbera.Main.Blender

@@ -92,7 +92,7 @@ namespace Ixbera.Main.Data
 
 			// Progress is forced to 1.0 here because the loops report it only at intervals.
 			execution.Progress = 1.0;
-			execution.Result = TaskResult.Succeeded;
+			execution.Result = TaskResult.Success;
 		}
 		private void Execute(IParallelExecution execution, string filepath, IRenderMesh mesh)
 		{
@@ -126,7 +126,7 @@ namespace Ixbera.Main.Data
 			}
 
 			execution.Progress = 1.0;
-			execution.Result = TaskResult.Succeeded;
+			execution.Result = TaskResult.Success;
 		}
 
 		private FileFormat DetectFileFormat(string filepath, bool embedded)

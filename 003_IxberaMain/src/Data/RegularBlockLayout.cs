@@ -173,6 +173,40 @@ namespace Ixbera.Main.Data
 		RegularBlock[,,] BlockData { get; set; } = null;
 
 		/// <summary>
+		/// Builds one block per BlockRange position. With MarginalBlocks the first and last block
+		/// on an axis hold the lower and upper margin cells; without, margin cells lie in no block.
+		/// </summary>
+		private void InitializeBlocks()
+		{
+			BlockData = new RegularBlock[GridBlockResolution.N1, GridBlockResolution.N2, GridBlockResolution.N3];
+
+			foreach (Natural3 position in BlockRange)
+			{
+				Natural3 min = new Natural3(
+					BlockStart(position.N1, GridLowerMargin.N1, BlockCellResolution.N1, GridCellResolution.N1),
+					BlockStart(position.N2, GridLowerMargin.N2, BlockCellResolution.N2, GridCellResolution.N2),
+					BlockStart(position.N3, GridLowerMargin.N3, BlockCellResolution.N3, GridCellResolution.N3));
+				Natural3 max = new Natural3(
+					BlockStart(position.N1 + 1, GridLowerMargin.N1, BlockCellResolution.N1, GridCellResolution.N1),
+					BlockStart(position.N2 + 1, GridLowerMargin.N2, BlockCellResolution.N2, GridCellResolution.N2),
+					BlockStart(position.N3 + 1, GridLowerMargin.N3, BlockCellResolution.N3, GridCellResolution.N3));
+				AlignedBox bounds = AlignedBox.FromLimits(GridBounds.Min + (Real3)min * GridCellSize, GridBounds.Min + (Real3)max * GridCellSize);
+
+				BlockData[position.N1, position.N2, position.N3] = new RegularBlock(position, new RegularRange(min, max), bounds);
+			}
+		}
+
+		/// <summary>
+		/// First cell of the block at index on one axis; index one past the last block gives the
+		/// end. Example: 10 cells, blocks of 4, lower margin 1, marginal blocks: 0, 1, 5, 9, 10.
+		/// </summary>
+		private ulong BlockStart(ulong index, ulong lowerMargin, ulong blockCells, ulong gridCells)
+		{
+			long offset = (long)lowerMargin - ((MarginalBlocks && lowerMargin > 0) ? (long)blockCells : 0L);
+			return (ulong)System.Math.Min(System.Math.Max(offset + (long)(index * blockCells), 0L), (long)gridCells);
+		}
+
+		/// <summary>
 		/// Yields the block itself and every block up to one step away on each axis, clamped at the
 		/// grid edges. For a block at 0 on an axis the range there starts at 0, not below it.
 		/// </summary>

@@ -239,7 +239,7 @@ namespace Ixbera.Main.Data
 
       // Each property is added to the entity and kept in a read-only accessor; all are read-only,
       // since only Create or deserialization sets them.
-      Add(resolutionProperty = new PropertyNatural3()
+      AddFeature(resolutionProperty = new PropertyNatural3()
       {
         Caption  = Format.Caption(nameof(Resolution)),
         Editable = false
@@ -250,7 +250,7 @@ namespace Ixbera.Main.Data
 
       PropertyNatural cellCountProperty;
 
-      Add(cellCountProperty = new PropertyNatural()
+      AddFeature(cellCountProperty = new PropertyNatural()
       {
         Caption  = Format.Caption(nameof(CellCount)),
         Editable = false
@@ -261,7 +261,7 @@ namespace Ixbera.Main.Data
 
       PropertyReal3 sizeProperty;
 
-      Add(sizeProperty = new PropertyReal3()
+      AddFeature(sizeProperty = new PropertyReal3()
       {
         Caption   = Format.Caption(nameof(CellSize)),
         Precision = 2,
@@ -273,7 +273,7 @@ namespace Ixbera.Main.Data
 
       PropertyReal spacingProperty;
 
-      Add(spacingProperty = new PropertyReal()
+      AddFeature(spacingProperty = new PropertyReal()
       {
         Caption   = Format.Caption(nameof(Spacing)),
         Precision = 2,
@@ -286,7 +286,7 @@ namespace Ixbera.Main.Data
 
       PropertyAlignedBox boundsProperty;
 
-      Add(boundsProperty = new PropertyAlignedBox()
+      AddFeature(boundsProperty = new PropertyAlignedBox()
       {
         Caption  = Format.Caption(nameof(Bounds)),
         Editable = false

@@ -1,8 +1,6 @@
 using System;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Graphics;
 using Ixbera.Base.Input;
-using Ixbera.Base.Markup.XmlDom;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
 

@@ -4,11 +4,7 @@ using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Main.Design.Patterns;
-using Ixbera.Base.Settings;
-using Ixbera.Base.Interoperability;
-using Ixbera.Base.Serialization;
 using Ixbera.Base.Text;
-using Ixbera.Base.Systems;
 
 #endregion
 

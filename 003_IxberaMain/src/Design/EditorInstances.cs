@@ -4,8 +4,6 @@ using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
-using Ixbera.Base.Collections;
-using Ixbera.Base.Supervision;
 
 #endregion
 

@@ -1901,14 +1901,14 @@ namespace Ixbera.Main.Design
 
             this.AddFeature(command);
 
-            // Building patterns is available only while a project is active.
+            // Building patterns needs the gating and feeding design feature (2).
             c = new Command()
             {
                 Caption = Format.Caption("BuildPatterns"),
                 Description = "Builds the CAD models for all patterns in the layout.",
                 Glyph = GlyphType.Object_3D,
                 Action = this.BuildPatterns,
-                Requirements = CommandVariable.ActiveProject,
+                Requirements = 2,
             };
 
             command = c;

@@ -1,13 +1,7 @@
 using Ixbera.Base.Binding;
-using Ixbera.Base.Labeling;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Graphics;
 using Ixbera.Main.Input;
-using Ixbera.Main.Rendering;
-using Ixbera.Main.Rendering.Fonts;
-using Ixbera.Main.Simulation;
-using Ixbera.Main.Simulation.Cameras;
-using Ixbera.Main.Specification;
 using System;
 using Ixbera.Base.Text;
 namespace Ixbera.Main.Design

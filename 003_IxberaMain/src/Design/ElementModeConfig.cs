@@ -1,13 +1,7 @@
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Text;
-using Ixbera.Main.Desktop;
 using Ixbera.Main.Binding;
-using Ixbera.Main.Rendering;
-using Ixbera.Main.Rendering.Controllables;
-using Ixbera.Main.Rendering.Primitives;
-using Ixbera.Main.Rendering.Renderables;
-using Ixbera.Main.Rendering.Shapes;
 using System;
 using System.Reflection.Emit;
 using System.Runtime;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ixbera.Main.Design.Patterns;
 using Ixbera.Main.Design.Instances;
-using Ixbera.Main.Design.Subdomains;
 
 namespace Ixbera.Main.Design
 {

@@ -9,7 +9,6 @@ using Ixbera.Base.Math;
 using Ixbera.Base.Physics;
 using Ixbera.Base.Text;
 using Ixbera.Main.Cascade;
-using Ixbera.Main.GUI;
 
 namespace Ixbera.Main.Design
 {

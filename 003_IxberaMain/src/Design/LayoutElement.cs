@@ -2,7 +2,6 @@ using System;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;
-using Ixbera.Base.Mathematics;
 using Ixbera.Base.Text;
 
 using Ixbera.Main.Binding;

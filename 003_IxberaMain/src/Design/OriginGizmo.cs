@@ -12,7 +12,6 @@ namespace Ixbera.Main.Design
     using Ixbera.Main.Cascade;
     using Ixbera.Main.Data;
     using Ixbera.Main.Engine;
-    using Ixbera.Main.UI;
 
     /// <summary>
     /// Workspace handle for an origin point: it places itself on the point's constraints, tints

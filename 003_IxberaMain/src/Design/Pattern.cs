@@ -11,7 +11,6 @@ namespace Ixbera.Main.Design
     using Ixbera.Base.Text;
     using Ixbera.Main.Cascade;
     using Ixbera.Main.Data;
-    using Ixbera.Main.Design.Binding;
 
     /// <summary>
     /// Abstract cast part. The builder produces the shapes; this class turns them into meshes and

@@ -1,8 +1,6 @@
 using System;
 
 using Ixbera.Base.Binding;
-using Ixbera.Base.Graphics;
-using Ixbera.Base.Linq;
 using Ixbera.Base.Text;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Design.Patterns;
@@ -238,7 +236,7 @@ namespace Ixbera.Main.Design
 			// Set the Project.
 			Project = project ?? throw new ArgumentNullException(nameof(project));
 
-			// Every command needs a selection and a documented project before it can run. Each one
+			// Every command needs the gating and feeding design feature (2). Each one
 			// is added right after it is built, so the menu lists them in the order written here.
 			SetStraightCommand = (new Command()
 			{
@@ -247,7 +245,7 @@ namespace Ixbera.Main.Design
 				Glyph = GlyphType.Straight,
                 Icon = Design.Patterns.Straight.Icon,
 				Action = SetStraight,
-				Requirements = Requirement.Selection + Requirement.Documented,
+				Requirements = 2,
 			}); AddCommand(SetStraightCommand);
 
 			// This command stays listed and enabled like the others, but its action only shows the
@@ -259,7 +257,7 @@ namespace Ixbera.Main.Design
 				Glyph = GlyphType.Arc,
                 Icon = Design.Patterns.Curve.Icon,
 				Action = SetCurve,
-				Requirements = Requirement.Selection + Requirement.Documented,
+				Requirements = 2,
 			}); AddCommand(SetCurveCommand);
 
 			SetFilterCommand = (new Command()
@@ -269,7 +267,7 @@ namespace Ixbera.Main.Design
 				Glyph = GlyphType.TriangleShapes,
                 Icon = Design.Patterns.Filter.Icon,
 				Action = SetFilter,
-				Requirements = Requirement.Selection + Requirement.Documented,
+				Requirements = 2,
 			}); AddCommand(SetFilterCommand);
 
 			SetDownsprueCommand = (new Command()
@@ -279,7 +277,7 @@ namespace Ixbera.Main.Design
 				Glyph = GlyphType.BackgroundShape,
                 Icon = Design.Patterns.Downsprue.Icon,
 				Action = SetDownsprue,
-				Requirements = Requirement.Selection + Requirement.Documented,
+				Requirements = 2,
 			}); AddCommand(SetDownsprueCommand);
 
 			// From here on the commands act on vertices, not edges, though they share the same
@@ -291,7 +289,7 @@ namespace Ixbera.Main.Design
 				Glyph = GlyphType.Finish,
                 Icon = Design.Patterns.End.Icon,
 				Action = SetEnd,
-				Requirements = Requirement.Selection + Requirement.Documented,
+				Requirements = 2,
 			}); AddCommand(SetEndCommand);
 
 			SetJointCommand = (new Command()
@@ -301,7 +299,7 @@ namespace Ixbera.Main.Design
 				Glyph = GlyphType.FlowBranch,
                 Icon = Design.Patterns.Joint.Icon,
 				Action = SetJoint,
-				Requirements = Requirement.Selection + Requirement.Documented,
+				Requirements = 2,
 			}); AddCommand(SetJointCommand);
 
 			SetSlopeCommand = (new Command()
@@ -311,7 +309,7 @@ namespace Ixbera.Main.Design
 				Glyph = GlyphType.TriangleArrowNorth,
                 Icon = Design.Patterns.Slope.Icon,
 				Action = SetSlope,
-				Requirements = Requirement.Selection + Requirement.Documented,
+				Requirements = 2,
 			}); AddCommand(SetSlopeCommand);
 
 			SetFunnelCommand = (new Command()
@@ -321,7 +319,7 @@ namespace Ixbera.Main.Design
 				Glyph = GlyphType.Funnel,
                 Icon = Design.Patterns.Funnel.Icon,
 				Action = SetFunnel,
-				Requirements = Requirement.Selection + Requirement.Documented,
+				Requirements = 2,
 			}); AddCommand(SetFunnelCommand);
 
 			SetFeederConeCommand = (new Command()
@@ -331,7 +329,7 @@ namespace Ixbera.Main.Design
 				Glyph = GlyphType.ArrowSolid,
                 Icon = Design.Patterns.FeederCone.Icon,
 				Action = SetFeederCone,
-				Requirements = Requirement.Selection + Requirement.Documented,
+				Requirements = 2,
 			}); AddCommand(SetFeederConeCommand);
 
 			SetFeederVerticalCommand = (new Command()
@@ -341,7 +339,7 @@ namespace Ixbera.Main.Design
 				Glyph = GlyphType.ArrowDown,
                 Icon = Design.Patterns.FeederVertical.Icon,
 				Action = SetFeederVertical,
-				Requirements = Requirement.Selection + Requirement.Documented,
+				Requirements = 2,
 			}); AddCommand(SetFeederVerticalCommand);
 
 		}

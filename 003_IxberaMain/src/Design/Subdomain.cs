@@ -7,11 +7,6 @@ using Vector4 = Ixbera.Base.Math.Real4;
 using Matrix3 = Ixbera.Base.Math.Real3x3;
 using Matrix4 = Ixbera.Base.Math.Real4x4;
 using Color = Ixbera.Base.Color;
-using IndexPair = Ixbera.Base.IndexPair;
-using IndexSlice = Ixbera.Base.IndexSlice;
-using IndexTriplet = Ixbera.Base.IndexTriplet;
-using IndexQuad = Ixbera.Base.IndexQuad;
-using IndexRectangle = Ixbera.Base.IndexRectangle;
 using UniqueId = Ixbera.Base.UniqueId;
 
 using Ixbera.Main.Data;

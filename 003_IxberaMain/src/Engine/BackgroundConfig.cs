@@ -56,7 +56,7 @@ namespace Ixbera.Main.Engine
             {
                 Caption = "Dithering",
                 Type = typeof(DitheringMode),
-                Value = (ulong)DitheringMode.Temporal,
+                Value = (ulong)DitheringMode.Noise,
             };
 
             this.AddFeature(this.DitheringProperty);

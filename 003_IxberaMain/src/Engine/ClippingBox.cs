@@ -96,7 +96,7 @@ namespace Ixbera.Main.Engine
             // u is the minimum gap kept between opposite faces. For example, with Max.X1 = 2,
             // dragging the Min face past 1.9 is clamped to 1.9.
             double u = 0.1;
-            if (direction == Real3.Direction.X1Positive)
+            if (direction == Real3.Direction.PositiveX1)
             {
                 // The Positive directions move only the Min corner along their axis, and the Max
                 // corner is kept. The clamp stops Min from coming closer than u to Max on that
@@ -111,7 +111,7 @@ namespace Ixbera.Main.Engine
                 this.Shape = AlignedBox.FromLimits(min, this.Shape.Max);
             }
 
-            else if (direction == Real3.Direction.X2Positive)
+            else if (direction == Real3.Direction.PositiveX2)
             {
                 double x = this.Shape.Min.X2 - position.X2;
                 Real3 min = this.Shape.Min + (Real3.FromDirection(direction) * x);
@@ -123,7 +123,7 @@ namespace Ixbera.Main.Engine
                 this.Shape = AlignedBox.FromLimits(min, this.Shape.Max);
             }
 
-            else if (direction == Real3.Direction.X3Positive)
+            else if (direction == Real3.Direction.PositiveX3)
             {
                 double x = this.Shape.Min.X3 - position.X3;
                 Real3 min = this.Shape.Min + (Real3.FromDirection(direction) * x);
@@ -135,7 +135,7 @@ namespace Ixbera.Main.Engine
                 this.Shape = AlignedBox.FromLimits(min, this.Shape.Max);
             }
 
-            else if (direction == Real3.Direction.X1Negative)
+            else if (direction == Real3.Direction.NegativeX1)
             {
                 // The Negative directions move only the Max corner, and the clamp keeps Max at
                 // least u above Min on that axis.
@@ -149,7 +149,7 @@ namespace Ixbera.Main.Engine
                 this.Shape = AlignedBox.FromLimits(this.Shape.Min, max);
             }
 
-            else if (direction == Real3.Direction.X2Negative)
+            else if (direction == Real3.Direction.NegativeX2)
             {
                 double x = position.X2 - this.Shape.Max.X2;
                 Real3 max = this.Shape.Max + (Real3.FromDirection(direction) * x);
@@ -161,7 +161,7 @@ namespace Ixbera.Main.Engine
                 this.Shape = AlignedBox.FromLimits(this.Shape.Min, max);
             }
 
-            else if (direction == Real3.Direction.X3Negative)
+            else if (direction == Real3.Direction.NegativeX3)
             {
                 double x = position.X3 - this.Shape.Max.X3;
                 Real3 max = this.Shape.Max + (Real3.FromDirection(direction) * x);
@@ -246,7 +246,7 @@ namespace Ixbera.Main.Engine
             // pointing in the negative direction of that axis. A Negative direction draws the Max
             // side with a positive normal. The triangle winding differs between faces, so keep
             // each winding paired with its normal when editing.
-            if (direction == Real3.Direction.X1Positive)
+            if (direction == Real3.Direction.PositiveX1)
             {
                 // Vertices.
                 vertices.Add(new Real3(shape.Min.X, shape.Min.Y, shape.Min.Z));
@@ -270,7 +270,7 @@ namespace Ixbera.Main.Engine
                 tris.Add(new Natural3(2ul, 3ul, 1ul));
                 tris.Add(new Natural3(1ul, 0ul, 2ul));
             }
-            else if (direction == Real3.Direction.X1Negative)
+            else if (direction == Real3.Direction.NegativeX1)
             {
                 // Vertices.
                 vertices.Add(new Real3(shape.Max.X, shape.Min.Y, shape.Min.Z));
@@ -294,7 +294,7 @@ namespace Ixbera.Main.Engine
                 tris.Add(new Natural3(0ul, 1ul, 3ul));
                 tris.Add(new Natural3(3ul, 2ul, 0ul));
             }
-            else if (direction == Real3.Direction.X2Positive)
+            else if (direction == Real3.Direction.PositiveX2)
             {
                 // Vertices.
                 vertices.Add(new Real3(shape.Min.X, shape.Min.Y, shape.Min.Z));
@@ -318,7 +318,7 @@ namespace Ixbera.Main.Engine
                 tris.Add(new Natural3(0ul, 1ul, 3ul));
                 tris.Add(new Natural3(3ul, 2ul, 0ul));
             }
-            else if (direction == Real3.Direction.X2Negative)
+            else if (direction == Real3.Direction.NegativeX2)
             {
                 // Vertices.
                 vertices.Add(new Real3(shape.Min.X, shape.Max.Y, shape.Min.Z));
@@ -342,7 +342,7 @@ namespace Ixbera.Main.Engine
                 tris.Add(new Natural3(2ul, 3ul, 1ul));
                 tris.Add(new Natural3(1ul, 0ul, 2ul));
             }
-            else if (direction == Real3.Direction.X3Positive)
+            else if (direction == Real3.Direction.PositiveX3)
             {
                 // Vertices.
                 vertices.Add(new Real3(shape.Min.X, shape.Min.Y, shape.Min.Z));
@@ -366,7 +366,7 @@ namespace Ixbera.Main.Engine
                 tris.Add(new Natural3(2ul, 3ul, 1ul));
                 tris.Add(new Natural3(1ul, 0ul, 2ul));
             }
-            else if (direction == Real3.Direction.X3Negative)
+            else if (direction == Real3.Direction.NegativeX3)
             {
                 // Vertices.
                 vertices.Add(new Real3(shape.Min.X, shape.Min.Y, shape.Max.Z));

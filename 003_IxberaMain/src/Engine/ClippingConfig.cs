@@ -2,7 +2,6 @@ using System;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
-using Ixbera.Base.Renderer;
 using Ixbera.Base.Text;
 using Ixbera.Main.Design;
 
@@ -392,8 +391,8 @@ namespace Ixbera.Main.Engine
             // Starts with no volume entity, so VolumeEntity returns null and both enclose commands
             // do nothing until Box or Cylinder has been run.
             prop_l.Value = null;
-            // The entity shown through this property is presented as managed by its parent.
-            prop_l.Presentation = EntityPresenter.ParentManagedPresentation;
+            // The entity shown through this property is presented inside its parent's panel.
+            prop_l.Presentation = EntityPresenter.Panel;
             this.AddFeature(prop_l, -1);
             this.VolumeEntityProperty = prop_l;
 

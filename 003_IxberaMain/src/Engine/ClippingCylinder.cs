@@ -82,8 +82,8 @@ namespace Ixbera.Main.Engine
         private void UpdateMesh()
         {
             // CU Calculate Angles
-            var angleStart = AngleStart * Function.DegreesToRadians;
-            var angleEnd = AngleEnd * Function.DegreesToRadians;
+            var angleStart = AngleStart * Constant.DegToRad;
+            var angleEnd = AngleEnd * Constant.DegToRad;
             if (angleEnd < angleStart)
             {
                 var a = angleStart;
@@ -364,10 +364,10 @@ namespace Ixbera.Main.Engine
                 {
                     if (cylinder.Mesh != null)
                     {
-                        if (cylinder.Direction == Real3.Direction.NegZ)
+                        if (cylinder.Direction == Real3.Direction.NegativeX3)
                             cylinder.Mesh.SetData((ulong)vertices0.Count, (ulong)edges0.Count, (ulong)triangles0.Count,
                                 vertices0.ToArray(), normals0.ToArray(), edges0.ToArray(), triangles0.ToArray());
-                        else if (cylinder.Direction == Real3.Direction.PosZ)
+                        else if (cylinder.Direction == Real3.Direction.PositiveX3)
                         {
                             cylinder.Mesh.SetData((ulong)vertices1.Count, (ulong)edges1.Count, (ulong)triangles1.Count,
                                 vertices1.ToArray(), normals1.ToArray(), edges1.ToArray(), triangles1.ToArray());
@@ -464,9 +464,9 @@ namespace Ixbera.Main.Engine
             }
 
             // Bottom cap.
-            var surfaceZ = new ClippingCylinderBase(Real3.Direction.NegZ);
+            var surfaceZ = new ClippingCylinderBase(Real3.Direction.NegativeX3);
             // Top cap.
-            var surfaceX = new ClippingCylinderBase(Real3.Direction.PosZ);
+            var surfaceX = new ClippingCylinderBase(Real3.Direction.PositiveX3);
 
             var side = new ClippingCylinderSide();
             var front0 = new ClippingCylinderFront(ClippingCylinderFront.FrontType.Start);

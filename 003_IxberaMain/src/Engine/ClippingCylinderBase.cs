@@ -20,14 +20,14 @@ namespace Ixbera.Main.Engine
             if (Parent is ClippingCylinder cylinder && e.HoveredView.FindLineProjection(draggingStart, cylinder.Transform.Upward, e.ScreenPosition, out endPosition))
             {
                 var deltaTolerance = 0.1;
-                if (Direction == Real3.Direction.NegZ)
+                if (Direction == Real3.Direction.NegativeX3)
                 {
                     var delta = Function.Distance(draggingStart, endPosition) * Function.Sign(Function.ProductDot(endPosition - draggingStart, cylinder.Transform.Upward));
                     var bottom = cylinder.Bottom + delta;
                     if (bottom > cylinder.Top - deltaTolerance) bottom = cylinder.Top - deltaTolerance;
                     cylinder.Bottom = bottom;
                 }
-                else if (Direction == Real3.Direction.PosZ)
+                else if (Direction == Real3.Direction.PositiveX3)
                 {
                     // The sign is taken from the downward direction and subtracted, so dragging up
                     // still raises the top.

@@ -36,7 +36,7 @@ namespace Ixbera.Main.Engine
 
                 // Angle gives only a magnitude; the sign of the local Z cross component gives the
                 // turning direction.
-                var angleOffset = Function.Angle(straight, displaced) * Function.RadiansToDegrees * Function.Sign(cross.X3);
+                var angleOffset = Function.Angle(straight, displaced) * Constant.RadToDeg * Function.Sign(cross.X3);
 
                 var tolAngle = 0.1;
                 if (Type is FrontType.Start)

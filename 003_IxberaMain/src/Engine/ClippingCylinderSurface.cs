@@ -1,7 +1,6 @@
 using Ixbera.Base.Input;
 using Ixbera.Base.Math;
 using Ixbera.Main.Input;
-using Ixbera.Main.Standard;
 
 namespace Ixbera.Main.Engine
 {
@@ -60,9 +59,9 @@ namespace Ixbera.Main.Engine
 
                 var endPosition = Real3.Zero;
 
-                // With Caps Lock switched on, dragging moves the whole volume instead of reshaping
+                // With Caps Lock held down, dragging moves the whole volume instead of reshaping
                 // it.
-                if (e.HoveredView.Keyboard.GetState(KeyModifier.CapsLock) is KeyState.Switch)
+                if (e.HoveredView.Keyboard.GetState(KeyCode.CapsLock) is KeyState.Down)
                 {
                     endPosition = MoveObject(e);
                 }

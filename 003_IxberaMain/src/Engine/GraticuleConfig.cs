@@ -160,7 +160,7 @@ namespace Ixbera.Main.Engine
                 feature.Value = 5;
                 // Limited to 0 through 20 subdivisions; 0 is allowed, and a set value of 25 is
                 // stored as 20.
-                feature.Coercion = (n) => n.Clamp((System.UInt64)0, (System.UInt64)20);
+                feature.Coercion = (n) => Function.Clamp(n, (System.UInt64)0, (System.UInt64)20);
                 AddFeature(feature);
                 SubdivisionsProperty = feature;
             }
@@ -170,7 +170,7 @@ namespace Ixbera.Main.Engine
                 feature.Value = Real3.One * 10.0;
                 // Each component is clamped to be non-negative, e.g. (-2, 5, 10) becomes (0, 5,
                 // 10); the default is 10 on every axis.
-                feature.Coercion = (x) => x.Clamp(0.0, double.MaxValue);
+                feature.Coercion = (x) => Function.Clamp(x, 0.0, double.MaxValue);
                 AddFeature(feature);
                 BaseSizeProperty = feature;
             }
@@ -179,7 +179,7 @@ namespace Ixbera.Main.Engine
                 var feature = new PropertyReal() { Caption = "LineWidth" };
                 feature.Value = 1.00;
                 // Line width is kept within 0 to 10; setting 12 stores 10, and 0 is accepted.
-                feature.Coercion = (x) => x.Clamp(0.00, 10.00);
+                feature.Coercion = (x) => Function.Clamp(x, 0.00, 10.00);
                 AddFeature(feature);
                 LineWidthProperty = feature;
             }

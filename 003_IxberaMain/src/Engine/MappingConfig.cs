@@ -103,7 +103,7 @@ namespace Ixbera.Main.Engine
                               new Color(31,   0,  95, 255),
                               new Color(0,   0,  63, 255)
                 },
-                resolution: 0);
+                subdivision: 0);
 
             {
                 var feature = new PropertyLogical() { Caption = "Enabled" };

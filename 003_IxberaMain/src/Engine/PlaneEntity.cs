@@ -70,7 +70,7 @@ namespace Ixbera.Main.Engine
                 // Coercion runs before the default value is set so every stored normal has unit
                 // length; a near-zero vector (within 1e-6) becomes +X, as it has no direction to
                 // keep.
-                feature.Coercion = (v) => v.IsApproxZero(1.0e-6) ? Real3.PositiveX1 : v.Normalization();
+                feature.Coercion = (v) => Function.IsApproxZero(v, 1.0e-6) ? Real3.PositiveX1 : v.Normalization();
                 feature.Value = Real3.PositiveX1;
                 AddFeature(feature);
                 NormalProperty = feature;
@@ -88,7 +88,7 @@ namespace Ixbera.Main.Engine
             {
                 var feature = new PropertyReal() { Caption = Format.Caption("Thickness") };
                 // Thickness is kept in 0 to 10, e.g. 15 is stored as 10.
-                feature.Coercion = (x) => x.Clamp(0.0, 10.0);
+                feature.Coercion = (x) => Function.Clamp(x, 0.0, 10.0);
                 feature.Value = 1.00;
                 AddFeature(feature);
                 ThicknessProperty = feature;

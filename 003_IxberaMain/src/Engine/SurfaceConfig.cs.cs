@@ -136,7 +136,7 @@ namespace Ixbera.Main.Engine
             // The Type assignment records which enum the raw UInt64 belongs to; it must name the
             // same enum the wrapper property casts to, or the stored value and its enum type fall
             // out of step.
-            var mappingProperty = new PropertyEnumeration { Type = typeof(MappingMode), Caption = "Mapping", Value = (System.UInt64)MappingMode.Isometry };
+            var mappingProperty = new PropertyEnumeration { Type = typeof(MappingMode), Caption = "Mapping", Value = (System.UInt64)MappingMode.None };
             MappingProperty = mappingProperty;
             AddFeature(mappingProperty);
 
@@ -170,21 +170,21 @@ namespace Ixbera.Main.Engine
             HatchThicknessProperty = hatchThicknessProperty;
             AddFeature(hatchThicknessProperty);
 
-            // Default drawing uses FillingMode.Mesh with CullingMode.BackFace, no blending and
+            // Default drawing uses FillingMode.Faces with CullingMode.BackFaces, no blending and
             // flat lighting.
-            var fillingProperty = new PropertyEnumeration { Type = typeof(FillingMode), Caption = "Filling", Value = (System.UInt64)FillingMode.Mesh };
+            var fillingProperty = new PropertyEnumeration { Type = typeof(FillingMode), Caption = "Filling", Value = (System.UInt64)FillingMode.Faces };
             FillingProperty = fillingProperty;
             AddFeature(fillingProperty);
 
-            var cullingProperty = new PropertyEnumeration { Type = typeof(CullingMode), Caption = "Culling", Value = (System.UInt64)CullingMode.BackFace };
+            var cullingProperty = new PropertyEnumeration { Type = typeof(CullingMode), Caption = "Culling", Value = (System.UInt64)CullingMode.BackFaces };
             CullingProperty = cullingProperty;
             AddFeature(cullingProperty);
 
-            var blendingProperty = new PropertyEnumeration { Type = typeof(BlendingMode), Caption = "Blending", Value = (System.UInt64)BlendingMode.None };
+            var blendingProperty = new PropertyEnumeration { Type = typeof(BlendingMode), Caption = "Blending", Value = (System.UInt64)BlendingMode.Opaque };
             BlendingProperty = blendingProperty;
             AddFeature(blendingProperty);
 
-            var lightingProperty = new PropertyEnumeration { Type = typeof(LightingMode), Caption = "Lighting", Value = (System.UInt64)LightingMode.Flat };
+            var lightingProperty = new PropertyEnumeration { Type = typeof(LightingMode), Caption = "Lighting", Value = (System.UInt64)LightingMode.Unlit };
             LightingProperty = lightingProperty;
             AddFeature(lightingProperty);
 

@@ -4,10 +4,8 @@ namespace Ixbera.Main.Plotting
     using System.Linq;
     using Ixbera.Base;
     using Ixbera.Base.Binding;
-    using Ixbera.Base.Engine;
     using Ixbera.Base.Input;
     using Ixbera.Base.Math;
-    using Ixbera.Base.Render;
     using Ixbera.Main.Engine;
     using Ixbera.Main.Input;
 

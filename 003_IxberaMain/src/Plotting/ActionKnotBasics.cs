@@ -4,7 +4,6 @@ namespace Ixbera.Main.Plotting
     using Ixbera.Base;
     using Ixbera.Base.Input;
     using Ixbera.Base.Math;
-    using Ixbera.Base.Render;
     using Ixbera.Main.Engine;
     using Ixbera.Main.Input;
 
@@ -71,7 +70,7 @@ namespace Ixbera.Main.Plotting
                         // With Control held a click toggles selection and starts no drag; without
                         // it the knot becomes the dragged gizmo and its selection is left
                         // unchanged.
-                        if (this.Keyboard.GetState(KeyModifier.Control) == KeyState.Press)
+                        if (this.Keyboard.GetState(KeyModifier.Control) == KeyState.Pressed)
                         {
                             gizmo.Selected = !gizmo.Selected;
                         }

@@ -4,6 +4,8 @@ using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
 using Ixbera.Main.Data;
+using ICurve = Ixbera.Main.Data.ICurve;
+using ISpline = Ixbera.Main.Data.ISpline;
 using Ixbera.Main.Engine;
 
 

@@ -3,6 +3,10 @@ using System.Linq;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Main.Data;
+using ISpline = Ixbera.Main.Data.ISpline;
+using ICurve = Ixbera.Main.Data.ICurve;
+using ICurveReal = Ixbera.Main.Data.ICurveReal;
+using ICurveReal2 = Ixbera.Main.Data.ICurveReal2;
 
 namespace Ixbera.Main.Plotting
 {
@@ -42,20 +46,20 @@ namespace Ixbera.Main.Plotting
 
             switch (axis)
             {
-                case CurveAxis.Parameter:
+                case CurveAxis.ParameterT:
                     values = parameters;
                     return true;
 
-                case CurveAxis.CurveX:
+                case CurveAxis.ValueX:
                     return TryEvaluateCurve(curve, 0, parameters, out values);
 
-                case CurveAxis.CurveY:
+                case CurveAxis.ValueY:
                     return TryEvaluateCurve(curve, 1, parameters, out values);
 
-                case CurveAxis.CurveZ:
+                case CurveAxis.ValueZ:
                     return TryEvaluateCurve(curve, 2, parameters, out values);
 
-                case CurveAxis.CurveA:
+                case CurveAxis.ValueW:
                     return TryEvaluateCurve(curve, 3, parameters, out values);
             }
 

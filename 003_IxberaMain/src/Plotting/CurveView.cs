@@ -6,13 +6,13 @@ namespace Ixbera.Main.Plotting
 	using System.Linq;
 	using Ixbera.Base;
 	using Ixbera.Base.Binding;
-	using Ixbera.Base.Graphics;
 	using Ixbera.Base.Input;
 	using Ixbera.Base.Math;
 	using Ixbera.Base.Text;
 	using Ixbera.Main.Design;
 	using Ixbera.Main.Input;
 	using Color = Ixbera.Base.Color;
+	using Application = Ixbera.Main.Application;
 
 	/// <summary>
 	/// Represents a view for curve plots.
@@ -50,7 +50,7 @@ namespace Ixbera.Main.Plotting
 			this.AddFeature(this.HorizontalAxisProperty = new PropertyEnumeration()
 			{
 				Caption = Format.Caption(nameof(this.HorizontalAxis)),
-				Value = (ulong)CurveAxis.Parameter,
+				Value = (ulong)CurveAxis.ParameterT,
 				Type = typeof(CurveAxis),
 			});
 
@@ -83,7 +83,7 @@ namespace Ixbera.Main.Plotting
 			this.AddFeature(this.VerticalAxisProperty = new PropertyEnumeration()
 			{
 				Caption = Format.Caption(nameof(this.VerticalAxis)),
-				Value = (ulong)CurveAxis.Value1,
+				Value = (ulong)CurveAxis.ValueX,
 				Type = typeof(CurveAxis),
 			});
 
@@ -136,11 +136,11 @@ namespace Ixbera.Main.Plotting
 
 			this.AddFeature(this.BackgroundProperty = new PropertyLogical()
 			{
-				Caption = Format.Caption(nameof(this.Background)),
+				Caption = Format.Caption(nameof(this.View.Background)),
 				GlyphTrue = GlyphType.Checked,
 				GlyphFalse = GlyphType.Unchecked,
 			});
-			this.BackgroundProperty.ToggleCommand.Caption = Format.Caption(nameof(this.Background));
+			this.BackgroundProperty.ToggleCommand.Caption = Format.Caption(nameof(this.View.Background));
 			this.BackgroundProperty.ToggleCommand.Description = "Toggles the visibility of the background.";
 
 			this.AddFeature(this.GraticuleProperty = new PropertyLogical()
@@ -691,8 +691,8 @@ namespace Ixbera.Main.Plotting
 			// ROOT
 			this.Workspace.Basis.Gizmo.Visible = false;
 			this.Workspace.Locator.Visible = false;
-			this.Workspace.Basis.ForwardDirection = Real3.Direction.PlusZ;
-			this.Workspace.Basis.UpwardDirection = Real3.Direction.PlusY;
+			this.Workspace.Basis.ForwardDirection = Real3.Direction.PositiveX3;
+			this.Workspace.Basis.UpwardDirection = Real3.Direction.PositiveX2;
 			this.Workspace.Basis.Handedness = Orientation.LeftHanded;
 
 			// CAMERA
@@ -1053,12 +1053,12 @@ namespace Ixbera.Main.Plotting
 			}
 
 			// Set Text
-			if (config.NumericFormat == PlotLabelConfig.NumericFormatValue.FixedPoint)
+			if (config.NumericFormat == PlotLabelConfig.NumericFormatMode.Decimal)
 			{
 				// Setup
 				string format = "0.";
 
-				if (config.PrecisionFormat == PlotLabelConfig.PrecisionFormatValue.DecimalPlaces)
+				if (config.PrecisionFormat == PlotLabelConfig.PrecisionFormatMode.Fixed)
 					for (ulong i = 0; i < config.DecimalPlaces; i++)
 						format += "0";
 				else
@@ -1080,7 +1080,7 @@ namespace Ixbera.Main.Plotting
 				// Setup
 				string format = "0.";
 
-				if (config.PrecisionFormat == PlotLabelConfig.PrecisionFormatValue.DecimalPlaces)
+				if (config.PrecisionFormat == PlotLabelConfig.PrecisionFormatMode.Fixed)
 					for (ulong i = 0; i < config.DecimalPlaces; i++)
 						format += "0";
 				else

@@ -6,6 +6,7 @@ using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
 using Ixbera.Main.Data;
+using ICurve = Ixbera.Main.Data.ICurve;
 using Ixbera.Main.Design;
 
 namespace Ixbera.Main.Plotting {
@@ -68,7 +69,8 @@ namespace Ixbera.Main.Plotting {
         public DialogCurveView(
             IEnumerable<ICurve> curves,
             IEnumerable<BasicGizmo> gizmos = null
-            ) : base(typeof(DialogCurveView).Name) {
+            ) : base() {
+            Name = typeof(DialogCurveView).Name;
 
             // Curves are checked before any view or list is built, so a null argument leaves
             // nothing half made.

@@ -6,6 +6,7 @@ using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Main.Analysis;
+using Math = Ixbera.Base.Math;
 
 namespace Ixbera.Main.Plotting {
     /// <summary>
@@ -156,7 +157,8 @@ namespace Ixbera.Main.Plotting {
         /// </summary>
         public DialogProtocolCurves(
             IEnumerable<ISimulationLog> protocols
-        ) : base(typeof(DialogProtocolCurves).Name) {
+        ) : base() {
+            Name = typeof(DialogProtocolCurves).Name;
 
             // The check comes before the list is filled, so a null argument fails before any UI is
             // built.

@@ -5,10 +5,9 @@ using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
-using Ixbera.Base.Runtime;
 using Ixbera.Base.Text;
-using Ixbera.Main.Algorithm;
 using Ixbera.Main.Data;
+using ISpline = Ixbera.Main.Data.ISpline;
 using Ixbera.Main.Design;
 
 namespace Ixbera.Main.Plotting {
@@ -71,7 +70,8 @@ namespace Ixbera.Main.Plotting {
         public DialogSplineEditor(
             ISpline spline,
             IEnumerable<BasicGizmo> gizmos = null
-            ) : base(typeof(DialogSplineEditor).Name) {
+            ) : base() {
+            Name = typeof(DialogSplineEditor).Name;
 
             // A null spline fails before any plot or editor is created.
             Spline = spline ?? throw new ArgumentNullException(nameof(spline));

@@ -2,7 +2,6 @@ using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
-using Ixbera.Main.Algorithm;
 using Ixbera.Main.Data;
 using Ixbera.Main.Design;
 using Ixbera.Main.Engine;
@@ -132,29 +131,13 @@ namespace Ixbera.Main.Plotting {
         }
         void UpdateSurfaceConfig(SurfaceConfig config, BasicVisualState state) {
             switch(state) {
-            case BasicVisualState.Unselected:
-            case BasicVisualState.Hovered:
-            case BasicVisualState.Back:
-            case BasicVisualState.Secondary:
-            case BasicVisualState.Frozen:
-            case BasicVisualState.Highlighted:
-            case BasicVisualState.Selected:
-            case BasicVisualState.Active:
-            case BasicVisualState.Frontal:
+            default:
                 break;
             }
         }
         void UpdateWireframeConfig(WireframeConfig config, BasicVisualState state) {
             switch(state) {
-            case BasicVisualState.Unselected:
-            case BasicVisualState.Hovered:
-            case BasicVisualState.Back:
-            case BasicVisualState.Secondary:
-            case BasicVisualState.Frozen:
-            case BasicVisualState.Highlighted:
-            case BasicVisualState.Selected:
-            case BasicVisualState.Active:
-            case BasicVisualState.Frontal:
+            default:
                 // Every visual state gets the same dashed, unclipped, opaque line in the tint,
                 // drawn on layer 100, so the handle looks the same whether or not it is selected.
                 config.Tint = Tint;

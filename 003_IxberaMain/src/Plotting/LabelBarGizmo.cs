@@ -215,7 +215,7 @@ namespace Ixbera.Main.Plotting
             // The point (0, 1) is the screen corner that both mesh origins are anchored to. It is
             // carried from clip space to view space to world space so the bar stays fixed on
             // screen while the camera pans or zooms.
-            var screenCorner = View.View.ScreenToClip(new Real2(0, 1));
+            var screenCorner = View.View.ScreenToClip(new Real2(0, 1), 0.0);
             var viewCorner = View.View.ClipToView(screenCorner);
             var worldCorner = View.View.ViewToWorld(viewCorner);
 

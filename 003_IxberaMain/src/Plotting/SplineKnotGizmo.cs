@@ -1,5 +1,6 @@
 using System;
 using Ixbera.Base;
+using Text = Ixbera.Base.Text;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Main.Data;
@@ -131,7 +132,7 @@ namespace Ixbera.Main.Plotting
         {
             switch (state)
             {
-                case BasicVisualState.Idle:
+                case BasicVisualState.IdleBase:
                     config.Tint = new Color(72, 72, 72, 255);
                     config.Visible = true;
                     config.Graticule = true;
@@ -140,68 +141,68 @@ namespace Ixbera.Main.Plotting
                     // two layers in a fixed order relative to each other.
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.Highlighted:
+                case BasicVisualState.IdleHovered:
                     config.Tint = new Color(128, 128, 128, 255);
                     config.Visible = true;
                     config.Graticule = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.Press:
+                case BasicVisualState.IdlePushed:
                     config.Tint = new Color(16, 16, 16, 255);
                     config.Visible = true;
                     config.Graticule = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.Locked:
+                case BasicVisualState.SelectedBase:
                     config.Tint = Color.FromHSL(0.14, 1, 0.5);
                     config.Visible = true;
                     config.Graticule = false;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.LockedHighlighted:
+                case BasicVisualState.SelectedHovered:
                     config.Tint = Color.FromHSL(0.14, 1, 0.8);
                     config.Visible = true;
                     config.Graticule = false;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.LockedDisabled:
+                case BasicVisualState.SelectedPushed:
                     config.Tint = Color.FromHSL(0.14, 1, 0.2);
                     config.Visible = true;
                     config.Graticule = false;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.LockedSelected:
+                case BasicVisualState.ActiveBase:
                     config.Tint = Color.FromHSL(0.07, 1, 0.5);
                     config.Visible = true;
                     config.Graticule = false;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.LockedSelectedHighlighted:
+                case BasicVisualState.ActiveHovered:
                     config.Tint = Color.FromHSL(0.07, 1, 0.8);
                     config.Visible = true;
                     config.Graticule = false;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.LockedSelectedDisabled:
+                case BasicVisualState.ActivePushed:
                     config.Tint = Color.FromHSL(0.07, 1, 0.2);
                     config.Visible = true;
                     config.Graticule = false;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.Selected:
+                case BasicVisualState.GeneralFaint:
                     throw new NotSupportedException();
-                case BasicVisualState.Invisible:
+                case BasicVisualState.GeneralHidden:
                     config.Visible = false;
                     break;
-                case BasicVisualState.Disabled:
+                case BasicVisualState.ShadowCopy:
                     throw new NotSupportedException();
                 default:
                     throw new ArgumentOutOfRangeException(nameof(state));
@@ -229,75 +230,75 @@ namespace Ixbera.Main.Plotting
         {
             switch (state)
             {
-                case BasicVisualState.Idle:
+                case BasicVisualState.IdleBase:
                     config.Tint = Tint;
                     config.Thickness = 2;
                     config.Visible = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
-                case BasicVisualState.Highlighted:
+                case BasicVisualState.IdleHovered:
                     config.Tint = Tint.MakeLightest;
                     config.Thickness = 3;
                     config.Visible = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
-                case BasicVisualState.Press:
+                case BasicVisualState.IdlePushed:
                     config.Tint = Tint.MakeDarkest;
                     config.Thickness = 3;
                     config.Visible = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
-                case BasicVisualState.Locked:
+                case BasicVisualState.SelectedBase:
                     config.Tint = Tint;
                     config.Thickness = 2;
                     config.Visible = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
-                case BasicVisualState.LockedHighlighted:
+                case BasicVisualState.SelectedHovered:
                     config.Tint = Tint.MakeLightest;
                     config.Thickness = 3;
                     config.Visible = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
-                case BasicVisualState.LockedDisabled:
+                case BasicVisualState.SelectedPushed:
                     config.Tint = Tint.MakeDarkest;
                     config.Thickness = 3;
                     config.Visible = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
-                case BasicVisualState.LockedSelected:
+                case BasicVisualState.ActiveBase:
                     config.Tint = Tint;
                     config.Thickness = 2;
                     config.Visible = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
-                case BasicVisualState.LockedSelectedHighlighted:
+                case BasicVisualState.ActiveHovered:
                     config.Tint = Tint.MakeLightest;
                     config.Thickness = 3;
                     config.Visible = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
-                case BasicVisualState.LockedSelectedDisabled:
+                case BasicVisualState.ActivePushed:
                     config.Tint = Tint.MakeDarkest;
                     config.Thickness = 3;
                     config.Visible = true;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
-                case BasicVisualState.Selected:
+                case BasicVisualState.GeneralFaint:
                     throw new NotSupportedException();
-                case BasicVisualState.Invisible:
+                case BasicVisualState.GeneralHidden:
                     config.Visible = false;
                     break;
-                case BasicVisualState.Disabled:
+                case BasicVisualState.ShadowCopy:
                     throw new NotSupportedException();
                 default:
                     throw new ArgumentOutOfRangeException(nameof(state));
@@ -378,7 +379,7 @@ namespace Ixbera.Main.Plotting
         {
             switch (axis)
             {
-                case CurveAxis.Parameter:
+                case CurveAxis.ParameterT:
                     return t => knot.Parameter = t;
                 case CurveAxis.ValueX:
                     return x => knot.Value = x;
@@ -391,15 +392,15 @@ namespace Ixbera.Main.Plotting
         {
             switch (axis)
             {
-                case CurveAxis.Parameter:
+                case CurveAxis.ParameterT:
                     return t => knot.Parameter = t;
                 case CurveAxis.ValueX:
                     // A single component of a vector value is replaced by reading the whole value,
                     // setting one axis and assigning it back. The other components are kept. For
                     // example, with Value (1, 2), setting Y to 5 gives (1, 5).
-                    return x => knot.Value = Real2.Set(knot.Value, Axis2.X, x);
+                    return x => knot.Value = Real2.Set(knot.Value, 0ul, x);
                 case CurveAxis.ValueY:
-                    return y => knot.Value = Real2.Set(knot.Value, Axis2.Y, y);
+                    return y => knot.Value = Real2.Set(knot.Value, 1ul, y);
                 default:
                     return null;
             }
@@ -409,14 +410,14 @@ namespace Ixbera.Main.Plotting
         {
             switch (axis)
             {
-                case CurveAxis.Parameter:
+                case CurveAxis.ParameterT:
                     return t => knot.Parameter = t;
                 case CurveAxis.ValueX:
-                    return x => knot.Value = Real3.Set(knot.Value, Axis3.X, x);
+                    return x => knot.Value = Real3.Set(knot.Value, 0ul, x);
                 case CurveAxis.ValueY:
-                    return y => knot.Value = Real3.Set(knot.Value, Axis3.Y, y);
+                    return y => knot.Value = Real3.Set(knot.Value, 1ul, y);
                 case CurveAxis.ValueZ:
-                    return z => knot.Value = Real3.Set(knot.Value, Axis3.Z, z);
+                    return z => knot.Value = Real3.Set(knot.Value, 2ul, z);
                 default:
                     return null;
             }
@@ -426,16 +427,16 @@ namespace Ixbera.Main.Plotting
         {
             switch (axis)
             {
-                case CurveAxis.Parameter:
+                case CurveAxis.ParameterT:
                     return t => knot.Parameter = t;
                 case CurveAxis.ValueX:
-                    return x => knot.Value = Real4.Set(knot.Value, Axis4.X, x);
+                    return x => knot.Value = Real4.Set(knot.Value, 0ul, x);
                 case CurveAxis.ValueY:
-                    return y => knot.Value = Real4.Set(knot.Value, Axis4.Y, y);
+                    return y => knot.Value = Real4.Set(knot.Value, 1ul, y);
                 case CurveAxis.ValueZ:
-                    return z => knot.Value = Real4.Set(knot.Value, Axis4.Z, z);
+                    return z => knot.Value = Real4.Set(knot.Value, 2ul, z);
                 case CurveAxis.ValueW:
-                    return w => knot.Value = Real4.Set(knot.Value, Axis4.W, w);
+                    return w => knot.Value = Real4.Set(knot.Value, 3ul, w);
                 default:
                     return null;
             }
@@ -449,7 +450,7 @@ namespace Ixbera.Main.Plotting
         {
             switch (axis)
             {
-                case CurveAxis.Parameter:
+                case CurveAxis.ParameterT:
                     return () => knot.Parameter;
                 case CurveAxis.ValueX:
                     return () => knot.Value;
@@ -462,7 +463,7 @@ namespace Ixbera.Main.Plotting
         {
             switch (axis)
             {
-                case CurveAxis.Parameter:
+                case CurveAxis.ParameterT:
                     return () => knot.Parameter;
                 case CurveAxis.ValueX:
                     return () => knot.Value.X;
@@ -477,7 +478,7 @@ namespace Ixbera.Main.Plotting
         {
             switch (axis)
             {
-                case CurveAxis.Parameter:
+                case CurveAxis.ParameterT:
                     return () => knot.Parameter;
                 case CurveAxis.ValueX:
                     return () => knot.Value.X;
@@ -494,7 +495,7 @@ namespace Ixbera.Main.Plotting
         {
             switch (axis)
             {
-                case CurveAxis.Parameter:
+                case CurveAxis.ParameterT:
                     return () => knot.Parameter;
                 case CurveAxis.ValueX:
                     return () => knot.Value.X;

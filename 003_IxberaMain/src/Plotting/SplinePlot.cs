@@ -109,7 +109,7 @@ namespace Ixbera.Main.Plotting
             {
                 // Only Added and Removed are handled; any other action leaves the gizmo list
                 // unchanged.
-                if (e.Action == ListItemsChangedAction.Added)
+                if (e.Action == ListItemsChangedAction.Insert)
                 {
                     if (e.Item is ISplineKnot splineKnot)
                     {
@@ -123,7 +123,7 @@ namespace Ixbera.Main.Plotting
                         gizmo.VerticalAxisProperty.Source = this.VerticalAxisProperty;
                     }
                 }
-                else if (e.Action == ListItemsChangedAction.Removed)
+                else if (e.Action == ListItemsChangedAction.Remove)
                 {
                     if (e.Item is ISplineKnot splineKnot)
                     {

@@ -1,13 +1,8 @@
 using System;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
-using Ixbera.Base.IO;
 using Ixbera.Base.Math;
-using Ixbera.Base.Serialization;
 using Ixbera.Main.Design;
-using K = Ixbera.Base.Kernel.Kernel;
-using C = Ixbera.Base.Message.Constants;
-using M = Ixbera.Base.Message.MessageConfig;
 
 namespace Ixbera.Main.Protection
 {

@@ -2,8 +2,6 @@ using System;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
-using Ixbera.Base.Serialization;
-using RemoteConfiguration = Ixbera.Main.Design.Remote.RemoteConfiguration;
 
 namespace Ixbera.Main.Protection
 {

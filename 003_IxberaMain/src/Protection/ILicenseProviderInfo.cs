@@ -2,7 +2,6 @@ using System;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
-using Ixbera.Base.Serialization;
 
 namespace Ixbera.Main.Protection
 {

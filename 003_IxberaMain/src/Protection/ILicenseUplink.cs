@@ -1,9 +1,7 @@
 using System;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
-using Ixbera.Base.IO;
 using Ixbera.Base.Math;
-using Ixbera.Base.Serialization;
 
 namespace Ixbera.Main.Protection
 {

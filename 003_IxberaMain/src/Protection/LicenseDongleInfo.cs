@@ -1,4 +1,3 @@
-using Ixbera.Main.Hardware;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;

@@ -1,9 +1,6 @@
 using System;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Binding.Nodes;
-using Ixbera.Base.Data.Streaming;
-using Ixbera.Base.Geometry;
 using Ixbera.Base.Text;
 
 namespace Ixbera.Main.Protection

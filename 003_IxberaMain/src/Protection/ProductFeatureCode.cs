@@ -1,8 +1,6 @@
 using System;
 using Ixbera.Base;
-using Ixbera.Base.IO;
 using Ixbera.Base.Math;
-using Ixbera.Base.Serialization;
 
 namespace Ixbera.Main.Protection
 {

@@ -1,6 +1,5 @@
 using Ixbera.Base;
 using Ixbera.Base.Math;
-using Ixbera.Base.Runtime;
 using Ixbera.Main.Binding;
 
 namespace Ixbera.Main.Sculpting {

@@ -37,7 +37,7 @@ namespace Ixbera.Main.Sculpting
                 Description = Description,
                 Glyph = GlyphType.Hand,
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this),
-                Requirements = OperandType.Mesh
+                Requirements = 4
             };
             AddFeature(MenuToggle = toggle);
 
@@ -954,7 +954,7 @@ namespace Ixbera.Main.Sculpting
         {
             execution.CheckStatus();
             var field = this.Project.Data.Sculpt.DistanceField;
-            Application.Instance.DataProvider.FastMarchingMethod(field, field.GridRange, field.CellSize.X1, double.MaxValue);
+            Application.Instance.DataProvider.FastMarchingMethod(field, field.GridRange, field.CellSize.X1, double.MaxValue, false);
             execution.Progress += share;
         }
 

@@ -1,12 +1,8 @@
 using Ixbera.Base;
 using Ixbera.Base.Math;
-using Ixbera.Base.Process;
 using Ixbera.Main.Binding;
-using Ixbera.Main.ChannelSampling;
 using Ixbera.Main.Engine;
-using Ixbera.Main.Font;
 using Ixbera.Main.Input;
-using Ixbera.Main.Render;
 
 namespace Ixbera.Main.Sculpting
 {

@@ -3,10 +3,6 @@ using Ixbera.Base.Binding;
 using Ixbera.Base.Input;
 using Ixbera.Base.Text;
 using Ixbera.Main.Binding;
-using Ixbera.Main.ChannelSampling;
-using Ixbera.Main.Drawing;
-using Ixbera.Main.Font;
-using Ixbera.Main.Mode;
 
 namespace Ixbera.Main.Sculpting
 {

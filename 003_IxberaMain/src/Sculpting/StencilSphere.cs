@@ -3,7 +3,6 @@ using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data;
 using Ixbera.Base.Math;
-using Ixbera.Base.Scene;
 using Ixbera.Base.Text;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Data;

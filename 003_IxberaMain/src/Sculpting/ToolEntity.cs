@@ -1,6 +1,5 @@
 using System;
 using Ixbera.Base;
-using Ixbera.Base.Scene;
 using Ixbera.Base.Binding;
 
 namespace Ixbera.Main.Sculpting

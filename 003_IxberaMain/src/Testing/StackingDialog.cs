@@ -2,12 +2,10 @@ using System;
 using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Buffer;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Engine;
-using Style = Ixbera.Main.Binding.Style;
 
 namespace Ixbera.Main.Testing {
   /// <summary>

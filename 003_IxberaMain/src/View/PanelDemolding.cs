@@ -5,7 +5,6 @@ using System.Linq;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
-using Ixbera.Base.Modeling;
 using Ixbera.Base.Text;
 using Ixbera.Main.Data;
 using Ixbera.Main.Design;

@@ -14,6 +14,7 @@ namespace Ixbera.Main.View
     using Ixbera.Main.Data;
     using Ixbera.Main.Design;
     using Ixbera.Main.Design.Patterns;
+    using Application = Ixbera.Main.Application;
 
     /// <summary>
     /// Settings panel for the workspace discretization. Cell count (in millions) and cell spacing
@@ -129,7 +130,7 @@ namespace Ixbera.Main.View
                 Caption = "Sculpting Update",
                 Action = () => SculptingUpdate(false),
                 Glyph = GlyphType.Update,
-                Requirements = UIRequirements.Casting
+                Requirements = 4ul
             }, -1);
 
             // These handlers keep the count, the spacing, the grid layout and the graticule in
@@ -400,7 +401,7 @@ namespace Ixbera.Main.View
                     DialogFailure dlg = new DialogFailure("The specified bounding box is invalid.");
                     yield return dlg.Begin(null);
                 }
-                execution.Result = TaskResult.Failed;
+                execution.Result = TaskResult.Failure;
                 yield break;
             }
 
@@ -416,7 +417,7 @@ namespace Ixbera.Main.View
                     DialogFailure dlg = new DialogFailure("The specified cell count is out of range.");
                     yield return dlg.Begin(null);
                 }
-                execution.Result = TaskResult.Failed;
+                execution.Result = TaskResult.Failure;
                 yield break;
             }
 
@@ -434,7 +435,7 @@ namespace Ixbera.Main.View
                         DialogFailure dlg = new DialogFailure("Valid materials must be assigned to all domains.");
                         yield return dlg.Begin(null);
                     }
-                    execution.Result = TaskResult.Failed;
+                    execution.Result = TaskResult.Failure;
                     yield break;
                 }
             }
@@ -451,7 +452,7 @@ namespace Ixbera.Main.View
                     DialogFailure dlg = new DialogFailure("The project has no default casting domain.");
                     yield return dlg.Begin(null);
                 }
-                execution.Result = TaskResult.Failed;
+                execution.Result = TaskResult.Failure;
                 yield break;
             }
 
@@ -467,7 +468,7 @@ namespace Ixbera.Main.View
                     DialogFailure dlg = new DialogFailure("The project has no default molding domain.");
                     yield return dlg.Begin(null);
                 }
-                execution.Result = TaskResult.Failed;
+                execution.Result = TaskResult.Failure;
                 yield break;
             }
 
@@ -485,12 +486,12 @@ namespace Ixbera.Main.View
                         DialogFailure dlg = new DialogFailure("The subdomain '" + child.Name + "' is not assigned to a domain.");
                         yield return dlg.Begin(null);
                     }
-                    execution.Result = TaskResult.Failed;
+                    execution.Result = TaskResult.Failure;
                     yield break;
                 }
             }
 
-            execution.Result = TaskResult.Completed;
+            execution.Result = TaskResult.Success;
         }
 
         public IEnumerator UpdateRoutine(ICoroutineExecution execution, Boolean quiet)
@@ -519,7 +520,7 @@ namespace Ixbera.Main.View
             if (quiet)
             {
                 // Spin loop.
-                while (parallelTask.Status == TaskStatus.Running)
+                while (parallelTask.Status == TaskStatus.Executing)
                 {
                     execution.Progress = parallelTask.Progress;
                     yield return null;
@@ -670,8 +671,8 @@ namespace Ixbera.Main.View
             // Sort origins with respect to discretization rank of the instanced domain.
             originList.Sort((Origin m1, Origin m2) =>
             {
-                Int32 x = m1.Instance.Domain.DiscretizationRank;
-                Int32 y = m2.Instance.Domain.DiscretizationRank;
+                Int64 x = m1.Instance.Domain.DiscretizationRank;
+                Int64 y = m2.Instance.Domain.DiscretizationRank;
                 return x.CompareTo(y);
             });
 

@@ -7,15 +7,14 @@ using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
-using Ixbera.Base.Presentation;
 using Ixbera.Base.Text;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Data;
+using ICurveReal = Ixbera.Main.Data.ICurveReal;
 using Ixbera.Main.Design;
 using Ixbera.Main.Design.Instances;
 using Ixbera.Main.Design.Patterns;
-using Ixbera.Main.Markup;
 
 namespace Ixbera.Main.View
 {
@@ -184,7 +183,7 @@ namespace Ixbera.Main.View
                 Description = this.Description,
                 Glyph = GlyphType.Wall,
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this),
-                Requirements = CommandRequirement.ReadyAndNotBusy
+                Requirements = 2ul
             });
 
             // The computed values are read-only; the background routine overwrites them every
@@ -755,7 +754,7 @@ namespace Ixbera.Main.View
 
             // A failed or canceled task creates no zones. A failure dialog appears only when the
             // computation reports an error text.
-            if (task.Result != TaskResult.Completed)
+            if (task.Result != TaskResult.Success)
             {
                 if (!string.IsNullOrEmpty(computation.LastError))
                 {
@@ -1044,7 +1043,7 @@ namespace Ixbera.Main.View
         {
             if (e.Item is FeedingZone zone)
             {
-                if (e.Action == ListItemsChangedAction.Add)
+                if (e.Action == ListItemsChangedAction.Insert)
                 {
                     zone.VolumeShareProperty.PropertyChanged += HandleFeedingZoneVolumeFractionPropertyChanged;
                 }

@@ -7,6 +7,8 @@ namespace Ixbera.View.Abstractions {
 
     using Ixbera.Base.Binding;
 
+    using ICommand = Ixbera.Base.Binding.ICommand;
+
     /// <summary>
     /// Mirrors a bound command as visual states: Base, Hover and Push, each with a True or False
     /// variant. A toggle's State picks the variant, while a plain command always uses False.

@@ -24,9 +24,9 @@ namespace Ixbera.View.Dialogs {
 		}
 
 		/// <summary>
-		/// Null unless DataContext is a DialogSelectEntity.
+		/// Null unless DataContext is the Main.Binding.DialogColorPicker model.
 		/// </summary>
-		public DialogSelectEntity Model => DataContext as DialogSelectEntity;
+		public Main.Binding.DialogColorPicker Model => DataContext as Main.Binding.DialogColorPicker;
 		private Storyboard ShowAnimation { get; set; }
 		private Storyboard HideAnimation { get; set; }
 

@@ -41,10 +41,10 @@ namespace Ixbera.View.Dialogs
 		}
 
 		/// <summary>
-		/// DialogGeneric is read from the same DataContext as Dialog; this panel attaches no
+		/// The session model is read from the same DataContext as Dialog; this panel attaches no
 		/// handlers to the model.
 		/// </summary>
-		public DialogGeneric Model => DataContext as DialogGeneric;
+		public Main.Protection.Frontend.DialogSession Model => DataContext as Main.Protection.Frontend.DialogSession;
 
 		#endregion
 

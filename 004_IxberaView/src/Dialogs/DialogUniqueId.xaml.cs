@@ -59,11 +59,11 @@ namespace Ixbera.View.Dialogs
             }
         }
 
-        public DialogGeneric Model
+        public DialogEnterUniqueId Model
         {
             get
             {
-                return DataContext as DialogGeneric;
+                return DataContext as DialogEnterUniqueId;
             }
         }
 

@@ -90,14 +90,14 @@ namespace Ixbera.View.Dialogs
 
             if ( targetPosition == DialogPosition.Left )
             {
-                // Example: ActualWidth 300, Restored: Canvas.Left goes from -300 to 0, sliding in
+                // Example: ActualWidth 300, Active: Canvas.Left goes from -300 to 0, sliding in
                 // from the left; any other state goes from 0 to -300. ActualWidth is read now, so
                 // a dialog not yet measured (width 0) only fades.
                 property = "(Canvas.Left)";
                 positionAnimation = new DoubleAnimation
                 {
-                    From = targetState == DialogState.Restored ? -ActualWidth : 0.0,
-                    To = targetState == DialogState.Restored ? 0.0 : -ActualWidth,
+                    From = targetState == DialogState.Active ? -ActualWidth : 0.0,
+                    To = targetState == DialogState.Active ? 0.0 : -ActualWidth,
                     Duration = new Duration( TimeSpan.FromSeconds( 0.25 ) )
                 };
             }
@@ -108,8 +108,8 @@ namespace Ixbera.View.Dialogs
                 property = "(Canvas.Right)";
                 positionAnimation = new DoubleAnimation
                 {
-                    From = targetState == DialogState.Restored ? -ActualWidth : 0.0,
-                    To = targetState == DialogState.Restored ? 0.0 : -ActualWidth,
+                    From = targetState == DialogState.Active ? -ActualWidth : 0.0,
+                    To = targetState == DialogState.Active ? 0.0 : -ActualWidth,
                     Duration = new Duration( TimeSpan.FromSeconds( 0.25 ) )
                 };
             }
@@ -119,8 +119,8 @@ namespace Ixbera.View.Dialogs
                 property = "(Canvas.Bottom)";
                 positionAnimation = new DoubleAnimation
                 {
-                    From = targetState == DialogState.Restored ? -ActualHeight : 0.0,
-                    To = targetState == DialogState.Restored ? 0.0 : -ActualHeight,
+                    From = targetState == DialogState.Active ? -ActualHeight : 0.0,
+                    To = targetState == DialogState.Active ? 0.0 : -ActualHeight,
                     Duration = new Duration( TimeSpan.FromSeconds( 0.25 ) )
                 };
             }
@@ -132,8 +132,8 @@ namespace Ixbera.View.Dialogs
             // slide.
             DoubleAnimation opacyAnimation = new DoubleAnimation
             {
-                From = targetState == DialogState.Restored ? 0.0 : 1.0,
-                To = targetState == DialogState.Restored ? 1.0 : 0.0,
+                From = targetState == DialogState.Active ? 0.0 : 1.0,
+                To = targetState == DialogState.Active ? 1.0 : 0.0,
                 Duration = new Duration( TimeSpan.FromSeconds( 0.25 ) )
             };
 

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Ixbera.Base.Binding;
 using Ixbera.View.Forms;
-using Ixbera.View.Misc;
 
 namespace Ixbera.View.Menus {
 	/// <summary>

@@ -201,7 +201,7 @@ namespace Ixbera.View.Pages
                 case MenuDomains _: { this.ShowMenuPanel<MenuAnalysisDomains>(context); break; }
                 case MenuBoundaryConditions _: { this.ShowMenuPanel<MenuAnalysisBoundaryConditions>(context); break; }
                 case PanelDiscretization _: { this.ShowMenuPanel<MenuAnalysisDiscretization>(context); break; }
-                case MenuSolution _: { this.ShowMenuPanel<PanelAnalysis>(context); break; }
+                case MenuSolution _: { this.ShowMenuPanel<MenuAnalysisComputation>(context); break; }
                 case MenuSculpting _: { this.ShowMenuPanel<PanelSculpting>(context); break; }
                 case EditorOverview _: { this.ShowMenuPanel<MenuDesignOverview>(context); break; }
                 case EditorModels _: { this.ShowMenuPanel<MenuDesignModels>(context); break; }

@@ -45,7 +45,7 @@ namespace Ixbera.Base.Data.Collections
 				index++;
 			}
 
-			evaluation.Result = success ? UnitTestResult.Pass : UnitTestResult.Fail;
+			evaluation.Result = success ? UnitTestResult.Passed : UnitTestResult.Failed;
 
 			evaluation.Comment = comment.Length > 0 ? comment : "Min-heap dequeue order correct.";
 		}
@@ -82,7 +82,7 @@ namespace Ixbera.Base.Data.Collections
 				index++;
 			}
 
-			evaluation.Result = success ? UnitTestResult.Pass : UnitTestResult.Fail;
+			evaluation.Result = success ? UnitTestResult.Passed : UnitTestResult.Failed;
 
 			evaluation.Comment = comment.Length > 0 ? comment : "Max-heap dequeue order correct.";
 		}
@@ -99,7 +99,7 @@ namespace Ixbera.Base.Data.Collections
             int expected = 1;
 
 			bool success = peek == expected;
-			evaluation.Result = success ? UnitTestResult.Pass : UnitTestResult.Fail;
+			evaluation.Result = success ? UnitTestResult.Passed : UnitTestResult.Failed;
 
 			evaluation.Comment = $"Expected Peek: {expected}, Got: {peek}";
 		}
@@ -124,7 +124,7 @@ namespace Ixbera.Base.Data.Collections
 				exceptionThrown = true;
 			}
 
-			evaluation.Result = exceptionThrown ? UnitTestResult.Pass : UnitTestResult.Fail;
+			evaluation.Result = exceptionThrown ? UnitTestResult.Passed : UnitTestResult.Failed;
 
 			evaluation.Comment = exceptionThrown ? "Correctly threw InvalidOperationException." : "Failed to throw InvalidOperationException.";
 		}
@@ -157,7 +157,7 @@ namespace Ixbera.Base.Data.Collections
 				index++;
 			}
 
-			evaluation.Result = success ? UnitTestResult.Pass : UnitTestResult.Fail;
+			evaluation.Result = success ? UnitTestResult.Passed : UnitTestResult.Failed;
 
 			evaluation.Comment = comment.Length > 0 ? comment : "Min-heap constructed from collection correctly.";
 		}
@@ -186,7 +186,7 @@ namespace Ixbera.Base.Data.Collections
 			{
 			}
 
-			evaluation.Result = success ? UnitTestResult.Pass : UnitTestResult.Fail;
+			evaluation.Result = success ? UnitTestResult.Passed : UnitTestResult.Failed;
 			evaluation.Comment = comment;
 		}
 
@@ -201,7 +201,7 @@ namespace Ixbera.Base.Data.Collections
 
 			// Also checks that the count returns to zero after the only element is removed.
 			bool success = result == expected && queue.Count == 0;
-			evaluation.Result = success ? UnitTestResult.Pass : UnitTestResult.Fail;
+			evaluation.Result = success ? UnitTestResult.Passed : UnitTestResult.Failed;
 
 			evaluation.Comment = success ? "Single element handled correctly." : $"Expected: {expected}, Got: {result}, Count: {queue.Count}";
 		}

@@ -90,7 +90,7 @@ namespace Ixbera.Base.Data.Persistence
             var stream = reader.BaseStream;
             // On seekable streams the length is checked against the remaining bytes before
             // allocating. This stops a corrupt length from forcing a huge allocation.
-            if (stream.CanSeek && length > (ulong)Math.Max(0L, stream.Length - stream.Position))
+            if (stream.CanSeek && length > (ulong)System.Math.Max(0L, stream.Length - stream.Position))
             {
                 throw new System.IO.InvalidDataException("Entity data length exceeds the remaining archive data.");
             }

@@ -128,7 +128,6 @@ namespace Ixbera.Base.Data.Persistence
             // Forces a full blocking collection after large serialization buffers are released.
             System.GC.Collect(System.GC.MaxGeneration, GCCollectionMode.Forced, blocking: true, compacting: false);
             System.GC.WaitForPendingFinalizers();
-            System.GC.WaitForFullGCComplete();
         }
 
         public void WriteToFileJson(string filepath)

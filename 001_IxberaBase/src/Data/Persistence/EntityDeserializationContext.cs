@@ -11,7 +11,7 @@ namespace Ixbera.Base.Data.Persistence
     /// must consume exactly the bytes its matching Serialize overload in EntitySerializationContext
     /// wrote, in the same order, or every later read is shifted.
     /// </summary>
-    internal class EntityDeserializationContext : IEntityDeserializationContext
+    internal class EntityDeserializationContext : IEntityDeserializationContext, IDisposable
     {
         public IArchiveManifest Manifest => Archive.Manifest;
 

@@ -9,7 +9,7 @@ namespace Ixbera.Base.Data.Persistence
     /// Writes one entity's property values to an in-memory binary stream; the layout of each
     /// overload is what EntityDeserializationContext reads back.
     /// </summary>
-    internal class EntitySerializationContext : IEntitySerializationContext
+    internal class EntitySerializationContext : IEntitySerializationContext, IDisposable
     {
         public byte[] Buffer { get; }
 

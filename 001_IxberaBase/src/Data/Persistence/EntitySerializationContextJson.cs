@@ -10,7 +10,7 @@ namespace Ixbera.Base.Data.Persistence
     /// through links or lists are handed to the archive queue rather than written inline, so a
     /// linked entity appears here only by its id.
     /// </summary>
-    internal class EntitySerializationContextJson : IEntitySerializationContext
+    internal class EntitySerializationContextJson : IEntitySerializationContext, IDisposable
     {
         /// <summary>
         /// Shared scratch buffer taken from the archive at construction; this class never fills or
@@ -72,7 +72,7 @@ namespace Ixbera.Base.Data.Persistence
             Writer.WriteStartObject(instance.Caption);
             // The type tag is the Math.AlignedBox type name, independent of the interface that
             // carried the value.
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.AlignedBox).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.AlignedBox).FullName);
             Writer.WriteStartObject("Min");
             Writer.WriteNumber("X", instance.Value.Min.X);
             Writer.WriteNumber("Y", instance.Value.Min.Y);
@@ -93,7 +93,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyColor instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Color).FullName);
+            Writer.WriteString("PropertyType", typeof(Color).FullName);
             Writer.WriteNumber("R", instance.Value.R);
             Writer.WriteNumber("G", instance.Value.G);
             Writer.WriteNumber("B", instance.Value.B);
@@ -135,7 +135,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyEnumeration instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), instance.Type.FullName);
+            Writer.WriteString("PropertyType", instance.Type.FullName);
             // Enum.GetName throws if Value is not of the declared enum type's underlying kind.
             Writer.WriteString("PropertyValue", Enum.GetName(instance.Type, instance.Value));
             Writer.WriteEndObject();
@@ -148,7 +148,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyInteger instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(long).FullName);
+            Writer.WriteString("PropertyType", typeof(long).FullName);
             Writer.WriteNumber("PropertyValue", instance.Value);
             Writer.WriteEndObject();
         }
@@ -156,7 +156,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyInteger2 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Integer2).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Integer2).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X", instance.Value.X);
             Writer.WriteNumber("Y", instance.Value.Y);
@@ -167,7 +167,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyInteger3 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Integer3).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Integer3).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X", instance.Value.X);
             Writer.WriteNumber("Y", instance.Value.Y);
@@ -179,7 +179,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyInteger4 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Integer4).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Integer4).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X", instance.Value.X);
             Writer.WriteNumber("Y", instance.Value.Y);
@@ -197,7 +197,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyInteger2x2 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Integer2x2).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Integer2x2).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("N11", instance.Value.N11);
             Writer.WriteNumber("N12", instance.Value.N12);
@@ -210,7 +210,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyInteger3x3 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Integer3x3).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Integer3x3).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("N11", instance.Value.N11);
             Writer.WriteNumber("N12", instance.Value.N12);
@@ -228,7 +228,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyInteger4x4 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Integer4x4).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Integer4x4).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("N11", instance.Value.N11);
             Writer.WriteNumber("N12", instance.Value.N12);
@@ -257,7 +257,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyLogical instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Logical).FullName);
+            Writer.WriteString("PropertyType", typeof(Logical).FullName);
             Writer.WriteBoolean("PropertyValue", instance.Boolean);
             Writer.WriteEndObject();
         }
@@ -265,7 +265,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyNatural instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(UInt64).FullName);
+            Writer.WriteString("PropertyType", typeof(UInt64).FullName);
             Writer.WriteNumber("PropertyValue", instance.Value);
             Writer.WriteEndObject();
         }
@@ -273,7 +273,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyNatural2 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Natural2).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Natural2).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X", instance.Value.X);
             Writer.WriteNumber("Y", instance.Value.Y);
@@ -284,7 +284,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyNatural3 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Natural3).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Natural3).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X", instance.Value.X);
             Writer.WriteNumber("Y", instance.Value.Y);
@@ -296,7 +296,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyNatural4 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Natural4).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Natural4).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X", instance.Value.X);
             Writer.WriteNumber("Y", instance.Value.Y);
@@ -309,7 +309,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyNatural2x2 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Natural2x2).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Natural2x2).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("N11", instance.Value.N11);
             Writer.WriteNumber("N12", instance.Value.N12);
@@ -322,7 +322,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyNatural3x3 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Natural3x3).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Natural3x3).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("N11", instance.Value.N11);
             Writer.WriteNumber("N12", instance.Value.N12);
@@ -340,7 +340,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyNatural4x4 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Natural4x4).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Natural4x4).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("N11", instance.Value.N11);
             Writer.WriteNumber("N12", instance.Value.N12);
@@ -370,7 +370,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyPassword instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), "Password");
+            Writer.WriteString("PropertyType", "Password");
             Writer.WriteString("PropertyValue", "(redacted)");
             Writer.WriteEndObject();
         }
@@ -382,7 +382,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyQuaternion instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Quaternion).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Quaternion).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X", instance.Value.X);
             Writer.WriteNumber("Y", instance.Value.Y);
@@ -399,7 +399,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyReal instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Double).FullName);
+            Writer.WriteString("PropertyType", typeof(Double).FullName);
             Writer.WriteNumber("PropertyValue", instance.Value);
             Writer.WriteEndObject();
         }
@@ -407,7 +407,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyReal2 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Real2).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Real2).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X", instance.Value.X);
             Writer.WriteNumber("Y", instance.Value.Y);
@@ -418,7 +418,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyReal3 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Real3).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Real3).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X", instance.Value.X);
             Writer.WriteNumber("Y", instance.Value.Y);
@@ -430,7 +430,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyReal4 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Real4).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Real4).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X", instance.Value.X);
             Writer.WriteNumber("Y", instance.Value.Y);
@@ -447,7 +447,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyReal2x2 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Real2x2).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Real2x2).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X11", instance.Value.X11);
             Writer.WriteNumber("X12", instance.Value.X12);
@@ -460,7 +460,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyReal3x3 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Real3x3).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Real3x3).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X11", instance.Value.X11);
             Writer.WriteNumber("X12", instance.Value.X12);
@@ -478,7 +478,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyReal4x4 instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(Math.Real4x4).FullName);
+            Writer.WriteString("PropertyType", typeof(Math.Real4x4).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber("X11", instance.Value.X11);
             Writer.WriteNumber("X12", instance.Value.X12);
@@ -507,7 +507,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyShortId instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(ShortId).FullName);
+            Writer.WriteString("PropertyType", typeof(ShortId).FullName);
             Writer.WriteString("PropertyValue", instance.Value.ToString());
             Writer.WriteEndObject();
         }
@@ -525,7 +525,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyUniqueId instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(UniqueId).FullName);
+            Writer.WriteString("PropertyType", typeof(UniqueId).FullName);
             Writer.WriteString("PropertyValue", instance.Value.ToCanonicalFormat());
             Writer.WriteEndObject();
         }
@@ -538,7 +538,7 @@ namespace Ixbera.Base.Data.Persistence
         public void Serialize(IPropertyVersion instance)
         {
             Writer.WriteStartObject(instance.Caption);
-            Writer.WriteString(nameof(instance.PropertyType), typeof(ProductVersion).FullName);
+            Writer.WriteString("PropertyType", typeof(ProductVersion).FullName);
             Writer.WriteStartObject("PropertyValue");
             Writer.WriteNumber(nameof(instance.Value.Major), instance.Value.Major);
             Writer.WriteNumber(nameof(instance.Value.Minor), instance.Value.Minor);

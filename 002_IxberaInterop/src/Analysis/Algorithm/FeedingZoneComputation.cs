@@ -4,7 +4,6 @@ using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
-using Ixbera.Data;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Data;
 using Ixbera.Interop.Common;

@@ -60,13 +60,13 @@ namespace Ixbera.Interop.Analysis.Algorithm
 
 		private static class Native
 		{
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypeName + nameof(Execute))] public static extern void Execute(IntPtr handleInputField, IntPtr handleOutputField, IntPtr handleTempField, UInt64 kernelRadius, Double standardDeviation, RegularRange gridRange);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypeName + nameof(Execute))] public static extern void Execute(IntPtr handleInputField, IntPtr handleOutputField, IntPtr handleTempField, UInt64 kernelRadius, Double standardDeviation, RegularRange gridRange);
 
 			/// <summary>
 			/// Converts the derived native pointer into the base-object pointer that SharedObject
 			/// expects.
 			/// </summary>
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypeName + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypeName + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
 		}
 	}
 }

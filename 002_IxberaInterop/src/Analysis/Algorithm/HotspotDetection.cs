@@ -29,25 +29,25 @@ namespace Ixbera.Interop.Analysis.Algorithm
 
 		private static class Native
 		{
-			public const string TypePrefix = Library.Prefix + "Analysis_Algorithm_HotspotDetection_";
+			public const string TypePrefix = NativeNamespace.AnalysisAlgorithm + "_HotspotDetection_";
 
 			/// <summary>
 			/// Blocks until the native pass ends. The task info lets the native side report
 			/// progress.
 			/// </summary>
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Execute))] public static extern void Execute(IntPtr handleSelf, IntPtr handleTaskInfo);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Execute))] public static extern void Execute(IntPtr handleSelf, IntPtr handleTaskInfo);
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(GetResultsCount))] public static extern UInt64 GetResultsCount(IntPtr instanceHandle);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(GetResultsCount))] public static extern UInt64 GetResultsCount(IntPtr instanceHandle);
 
 			/// <summary>
 			/// The native side writes count values into data. The array must hold at least
 			/// GetResultsCount() elements, or native code writes past its end.
 			/// </summary>
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(CopyResults))] public static extern void CopyResults(IntPtr instanceHandle, [Out] UInt64[] data);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(CopyResults))] public static extern void CopyResults(IntPtr instanceHandle, [Out] UInt64[] data);
 			
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Instantiate))] public static extern IntPtr Instantiate(IntPtr handleValueField, IntPtr handleDistanceField, IntPtr handleExclusionField, UInt64 kernelRadius, UInt64 maximumResults, Double valueThreshold, Double distanceThreshold);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Instantiate))] public static extern IntPtr Instantiate(IntPtr handleValueField, IntPtr handleDistanceField, IntPtr handleExclusionField, UInt64 kernelRadius, UInt64 maximumResults, Double valueThreshold, Double distanceThreshold);
 			
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr handleSelf);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr handleSelf);
 		}
 
 		//-----------------------------------------------------------------------------

@@ -29,17 +29,17 @@ namespace Ixbera.Interop.Analysis.Algorithm
 
 		private static class Native
 		{
-			public const string TypePrefix = Library.Prefix + "Analysis_Algorithm_InterfaceComputation_";
+			public const string TypePrefix = NativeNamespace.AnalysisAlgorithm + "_InterfaceComputation_";
 
 			/// <summary>
 			/// Blocking native call. The task info carries progress and cancellation state between
 			/// the two sides.
 			/// </summary>
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Execute))] public static extern void Execute(IntPtr handleSelf, IntPtr handleTaskInfo);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Execute))] public static extern void Execute(IntPtr handleSelf, IntPtr handleTaskInfo);
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Instantiate))] public static extern IntPtr Instantiate(IntPtr handleDomainMap, IntPtr handleSurfaceMap, IntPtr handleInterfaceMap);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Instantiate))] public static extern IntPtr Instantiate(IntPtr handleDomainMap, IntPtr handleSurfaceMap, IntPtr handleInterfaceMap);
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
 		}
 
 		//-----------------------------------------------------------------------------

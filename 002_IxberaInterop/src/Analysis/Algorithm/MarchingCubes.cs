@@ -17,7 +17,7 @@ namespace Ixbera.Interop.Analysis.Algorithm
 	/// </summary>
 	public sealed class MarchingCubes : SharedObject
 	{
-		private const string NativeLibrary = Library.PackageAnalysis;
+		private const string NativeLibrary = NativeDependency.Analysis;
 		private const string NativeType = "Ixbera_Analysis_Algorithm_MarchingCubes_";
 
 		//-----------------------------------------------------------------------------
@@ -103,19 +103,19 @@ namespace Ixbera.Interop.Analysis.Algorithm
 		{
 			// Surface Extraction from Generic Data =======================================
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = NativeType + nameof(IsoSurfaceExtraction))] public static extern void IsoSurfaceExtraction(IntPtr handleFieldSamplingData, IntPtr handleIndexMap, RegularRange gridRange, Double surfaceThreshold, Logical averagedNormals, IntPtr handleMeshExtractedSurface);
+			[DllImport(NativeDependency.Analysis, EntryPoint = NativeType + nameof(IsoSurfaceExtraction))] public static extern void IsoSurfaceExtraction(IntPtr handleFieldSamplingData, IntPtr handleIndexMap, RegularRange gridRange, Double surfaceThreshold, Logical averagedNormals, IntPtr handleMeshExtractedSurface);
 
 			// Surface Extraction from Geometries =========================================
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = NativeType + nameof(GeoSurfaceExtraction))] public static extern void GeoSurfaceExtraction(IntPtr handleFieldDisplacementMap, IntPtr handleFieldGeometryMap, IntPtr indexMap, RegularRange gridRange, UniqueId geometryMask, Logical createMeshData, Logical averagedNormals, Logical displacedVertices, IntPtr handleFieldSurfaceArea, IntPtr handleFieldCellVolume, IntPtr handleMeshExtractedSurface);
+			[DllImport(NativeDependency.Analysis, EntryPoint = NativeType + nameof(GeoSurfaceExtraction))] public static extern void GeoSurfaceExtraction(IntPtr handleFieldDisplacementMap, IntPtr handleFieldGeometryMap, IntPtr indexMap, RegularRange gridRange, UniqueId geometryMask, Logical createMeshData, Logical averagedNormals, Logical displacedVertices, IntPtr handleFieldSurfaceArea, IntPtr handleFieldCellVolume, IntPtr handleMeshExtractedSurface);
 
 			// Surface Extraction from Combined Data ======================================
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = NativeType + nameof(JointSurfaceExtraction))] public static extern void JointSurfaceExtraction(IntPtr handleFieldSamplingData, IntPtr handleFieldDisplacementMap, IntPtr handleFieldGeometryMap, IntPtr handleIndexMap, RegularRange gridRange, UniqueId geometryMask, Double surfaceThreshold, Logical createMeshData, Logical averagedNormals, Logical displacedVertices, IntPtr handleFieldSurfaceArea, IntPtr handleFieldCellVolume, IntPtr handleMeshExtractedSurface);
+			[DllImport(NativeDependency.Analysis, EntryPoint = NativeType + nameof(JointSurfaceExtraction))] public static extern void JointSurfaceExtraction(IntPtr handleFieldSamplingData, IntPtr handleFieldDisplacementMap, IntPtr handleFieldGeometryMap, IntPtr handleIndexMap, RegularRange gridRange, UniqueId geometryMask, Double surfaceThreshold, Logical createMeshData, Logical averagedNormals, Logical displacedVertices, IntPtr handleFieldSurfaceArea, IntPtr handleFieldCellVolume, IntPtr handleMeshExtractedSurface);
 
 			// Integrated Functions =======================================================
 			
-			[DllImport(Library.PackageAnalysis, EntryPoint = NativeType + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
+			[DllImport(NativeDependency.Analysis, EntryPoint = NativeType + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
 		}
 	}
 }

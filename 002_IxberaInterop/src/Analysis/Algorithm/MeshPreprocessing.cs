@@ -31,9 +31,9 @@ namespace Ixbera.Interop.Analysis.Algorithm
 			/// NativeType is a const declared further down. Its position does not matter, because
 			/// constants are resolved at compile time.
 			/// </summary>
-			[DllImport(Library.PackageAnalysis, EntryPoint = NativeType + nameof(Create))] public static extern void Create(IntPtr handleTree, IntPtr handleMesh, Real4x4 transform);
+			[DllImport(NativeDependency.Analysis, EntryPoint = NativeType + nameof(Create))] public static extern void Create(IntPtr handleTree, IntPtr handleMesh, Real4x4 transform);
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = NativeType + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
+			[DllImport(NativeDependency.Analysis, EntryPoint = NativeType + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
 		}
 		
 		private const string NativeType = "Ixbera_Analysis_Algorithm_MeshPreprocessing_";

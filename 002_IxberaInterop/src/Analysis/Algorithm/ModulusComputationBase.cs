@@ -28,11 +28,11 @@ namespace Ixbera.Interop.Analysis.Algorithm
 
 		private static class Native
 		{
-			public const string TypePrefix = Library.Prefix + "Analysis_Algorithm_ModulusComputationBase_";
+			public const string TypePrefix = NativeNamespace.AnalysisAlgorithm + "_ModulusComputationBase_";
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Execute))] public static extern void Execute(IntPtr handleSelf, IntPtr handleTaskInfo);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Execute))] public static extern void Execute(IntPtr handleSelf, IntPtr handleTaskInfo);
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
 		}
 
 		//-----------------------------------------------------------------------------

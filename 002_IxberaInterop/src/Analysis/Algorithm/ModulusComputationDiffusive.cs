@@ -27,15 +27,15 @@ namespace Ixbera.Interop.Analysis.Algorithm
 
 		private static class Native
 		{
-			public const string TypePrefix = Library.Prefix + "Analysis_Algorithm_ModulusComputationDiffusive_";
+			public const string TypePrefix = NativeNamespace.AnalysisAlgorithm + "_ModulusComputationDiffusive_";
 
 			/// <summary>
 			/// The handle that comes back is the diffusive-type pointer. The constructor below
 			/// upcasts it before it reaches the base class.
 			/// </summary>
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Instantiate))] public static extern IntPtr Instantiate(IntPtr handleModulusField, IntPtr handleProximityField, IntPtr handleScalarBuffer, Logical useGraphicsDevice);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Instantiate))] public static extern IntPtr Instantiate(IntPtr handleModulusField, IntPtr handleProximityField, IntPtr handleScalarBuffer, Logical useGraphicsDevice);
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
 		}
 
 		//-----------------------------------------------------------------------------

@@ -28,15 +28,15 @@ namespace Ixbera.Interop.Analysis.Algorithm
 
 		private static class Native
 		{
-			public const string TypePrefix = Library.Prefix + "Analysis_Algorithm_ModulusComputationThermal_";
+			public const string TypePrefix = NativeNamespace.AnalysisAlgorithm + "_ModulusComputationThermal_";
 
 			/// <summary>
 			/// The parameter order must match the native signature exactly. Reordering silently
 			/// misassigns handles or numbers, because most of them share a type.
 			/// </summary>
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Instantiate))] public static extern IntPtr Instantiate(IntPtr handleDisplacementField, IntPtr handleInterfaceField, IntPtr handleDomainMap, IntPtr handleModulusField, IntPtr handleNiyamaField, IntPtr handleTemperatureField, IntPtr handleScalarBuffer, IntPtr handleDomainList, IntPtr handleInterfaceList, IntPtr handleLogCurveList, IntPtr handleTimeStepList, IntPtr handleTimeIntervalTable, IntPtr handleDefaultCastingMaterial, IntPtr handleDefaultMoldingMaterial, UInt64 temporalDiscretization, UInt64 phaseTransition, UInt64 terminationCriterion, UInt64 solverIterationsLimit, UInt64 solverIterationsTarget, Double solverAbsoluteTolerance, Double initialTimeStep, Double timeStepLimit, Double timeStepRatio, Double terminationTime, Double processFactor, Double modulusPower, Double ambientTemperature, Double boundaryFilmCoefficient, Double niyamaEvaluationPoint, Double snapshotInterval, Logical useGraphicsDevice, Logical importInitialTemperatures);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Instantiate))] public static extern IntPtr Instantiate(IntPtr handleDisplacementField, IntPtr handleInterfaceField, IntPtr handleDomainMap, IntPtr handleModulusField, IntPtr handleNiyamaField, IntPtr handleTemperatureField, IntPtr handleScalarBuffer, IntPtr handleDomainList, IntPtr handleInterfaceList, IntPtr handleLogCurveList, IntPtr handleTimeStepList, IntPtr handleTimeIntervalTable, IntPtr handleDefaultCastingMaterial, IntPtr handleDefaultMoldingMaterial, UInt64 temporalDiscretization, UInt64 phaseTransition, UInt64 terminationCriterion, UInt64 solverIterationsLimit, UInt64 solverIterationsTarget, Double solverAbsoluteTolerance, Double initialTimeStep, Double timeStepLimit, Double timeStepRatio, Double terminationTime, Double processFactor, Double modulusPower, Double ambientTemperature, Double boundaryFilmCoefficient, Double niyamaEvaluationPoint, Double snapshotInterval, Logical useGraphicsDevice, Logical importInitialTemperatures);
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
 		}
 
 		//-----------------------------------------------------------------------------

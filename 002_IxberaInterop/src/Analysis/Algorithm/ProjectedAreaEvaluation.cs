@@ -24,16 +24,16 @@ namespace Ixbera.Interop.Analysis.Algorithm
 
 		private static class Native
 		{
-			public const string TypePrefix = Library.Prefix + "Analysis_Algorithm_ProjectedAreaEvaluation_";
+			public const string TypePrefix = NativeNamespace.AnalysisAlgorithm + "_ProjectedAreaEvaluation_";
 
 			/// <summary>
 			/// Blocking call that reads the bound properties and updates ProjectedArea.
 			/// </summary>
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Execute))] public static extern void Execute(IntPtr handleSelf, IntPtr handleTaskInfo);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Execute))] public static extern void Execute(IntPtr handleSelf, IntPtr handleTaskInfo);
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Instantiate))] public static extern IntPtr Instantiate();
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Instantiate))] public static extern IntPtr Instantiate();
 
-			[DllImport(Library.PackageAnalysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr handleSelf);
+			[DllImport(NativeDependency.Analysis, EntryPoint = TypePrefix + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr handleSelf);
 		}
 
 		//-----------------------------------------------------------------------------

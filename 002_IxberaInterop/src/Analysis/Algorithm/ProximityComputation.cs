@@ -37,9 +37,9 @@ namespace Ixbera.Interop.Analysis.Algorithm
 			/// <summary>
 			/// Argument order must match the native signature. The proximity field is the output.
 			/// </summary>
-			[DllImport(Library.PackageAnalysis, EntryPoint = NativeType + nameof(Execute))] public static extern void Execute(IntPtr handleGeometryField, IntPtr handleCavityFaces, RegularRange gridRange, Double profileRadius, UniqueId geometryMask, IntPtr handleProximityField);
+			[DllImport(NativeDependency.Analysis, EntryPoint = NativeType + nameof(Execute))] public static extern void Execute(IntPtr handleGeometryField, IntPtr handleCavityFaces, RegularRange gridRange, Double profileRadius, UniqueId geometryMask, IntPtr handleProximityField);
 			
-			[DllImport(Library.PackageAnalysis, EntryPoint = NativeType + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
+			[DllImport(NativeDependency.Analysis, EntryPoint = NativeType + nameof(Upcast))] public static extern IntPtr Upcast(IntPtr instance);
 		}
 
 		//-----------------------------------------------------------------------------

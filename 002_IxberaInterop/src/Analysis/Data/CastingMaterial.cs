@@ -1,12 +1,12 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Analysis.Data
 {
     using System;
     using System.Runtime.InteropServices;
 
     using Ixbera.Base;
-    using Ixbera.Base.Binding;
     using Ixbera.Base.Data.Persistence;
-    using Ixbera.Base.Persistence;
     using Ixbera.Base.Text;
 
     using Ixbera.Main;
@@ -17,6 +17,7 @@ namespace Ixbera.Interop.Analysis.Data
 
     using Ixbera.Interop.Common;
     using Ixbera.Interop.Common.Binding;
+    using Command = Ixbera.Base.Binding.Command;
 
     /// <summary>
     /// Viele Gießharze reagieren exotherm, einige auch endotherm. Im Besonderen sind die Reaktionsgeschwindigkeit, die Reaktionszeiten und die Reaktionswärme abhängig vom Dosierungsverhältnis beider Komponenten (Stoffmengen). Der

@@ -1,14 +1,13 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Analysis.Data
 {
     using System;
     using System.Runtime.InteropServices;
 
     using Ixbera.Base;
-    using Ixbera.Base.Binding;
     using Ixbera.Base.Data.Persistence;
     using Ixbera.Base.Math;
-    using Ixbera.Base.Naming;
-    using Ixbera.Base.Persistence;
 
     using Ixbera.Main;
     using Ixbera.Main.Analysis;

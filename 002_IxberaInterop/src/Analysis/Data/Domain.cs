@@ -1,3 +1,5 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Analysis.Data
 {
     using System;
@@ -5,10 +7,7 @@ namespace Ixbera.Interop.Analysis.Data
     using System.Runtime.InteropServices;
 
     using Ixbera.Base;
-    using Ixbera.Base.Binding;
     using Ixbera.Base.Data.Persistence;
-    using Ixbera.Base.Naming;
-    using Ixbera.Base.Persistence;
     using Ixbera.Base.Text;
 
     using Ixbera.Main;
@@ -18,6 +17,7 @@ namespace Ixbera.Interop.Analysis.Data
 
     using Ixbera.Interop.Common;
     using Ixbera.Interop.Common.Binding;
+    using Command = Ixbera.Base.Binding.Command;
 
     /// <summary>
     /// Jede Modellierungsdomäne besitzt einen dreidimensionalen Koordinatenraum in welchem das Berechnungsverfahren die Temperaturverteilung eines bestimmten, homogenen Materiales

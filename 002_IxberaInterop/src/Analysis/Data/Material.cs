@@ -3,19 +3,16 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Collections;
 using Ixbera.Base.Data;
 using Ixbera.Base.Data.Persistence;
-using Ixbera.Base.Devices;
-using Ixbera.Base.IO;
 using Ixbera.Base.Text;
-using Ixbera.Base.Workspace;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Data;
 using Ixbera.Main.Design;
 using Ixbera.Main.Plotting;
 using Ixbera.Interop.Common;
 using Ixbera.Interop.Common.Binding;
+using Command = Ixbera.Base.Binding.Command;
 
 namespace Ixbera.Interop.Analysis.Data
 {

@@ -1,7 +1,6 @@
 using Ixbera.Base;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Math;
-using Ixbera.Data;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Data;
 using Ixbera.Main.Graphics;

@@ -1,9 +1,10 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Common.Algorithm
 {
     using System;
     using System.Runtime.InteropServices;
     using Ixbera.Base;
-    using Ixbera.Base.Binding;
     using Ixbera.Interop.Common.Binding;
     using Ixbera.Main.Data;
     using Command = Ixbera.Interop.Common.Binding.Command;

@@ -1,10 +1,11 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Common.Algorithm
 {
     using System;
     using System.Runtime.InteropServices;
     using Ixbera.Base;
     using Ixbera.Base.Async;
-    using Ixbera.Base.Binding;
     using Ixbera.Base.Data.Persistence;
     using Ixbera.Base.Text;
     using Ixbera.Interop.Common.Binding;

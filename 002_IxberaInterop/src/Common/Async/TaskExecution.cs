@@ -1,9 +1,10 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Common.Async
 {
     using System;
     using System.Runtime.InteropServices;
     using Ixbera.Base.Async;
-    using Ixbera.Base.Binding;
     using Ixbera.Interop.Common.Binding;
 
     /// <summary>

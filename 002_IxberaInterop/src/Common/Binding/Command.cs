@@ -111,6 +111,12 @@ public class Command : Feature, ICommand
 
 
     /// <summary>
+    /// Gets or sets a managed action, run after the native command.
+    /// </summary>
+    public CommandAction Action { get; set; }
+
+
+    /// <summary>
     /// Gets or sets the hotkey of the command.
     /// </summary>
     public Hotkey Hotkey
@@ -164,6 +170,7 @@ public class Command : Feature, ICommand
     {
         // Executed is raised after the native call returns, and only if that call does not throw.
         Native.Execute(NativeHandle);
+        Action?.Invoke();
         _Executed?.Invoke(this, EventArgs.Empty);
     }
 }

@@ -8,7 +8,6 @@ using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Main;
-using Ixbera.Base.Geometry;
 
 namespace Ixbera.Interop.Common.Binding {
 	/// <summary>

@@ -202,7 +202,7 @@ namespace Ixbera.Interop.Common.Binding {
 					
 					this.Cache.Insert((int)e.Index, item);
 
-					this._ItemsChanged?.Invoke(this, new ListItemsChangedArgs(ListItemsChangedAction.Added, item, e.Index));
+					this._ItemsChanged?.Invoke(this, new ListItemsChangedArgs(ListItemsChangedAction.Insert, item, e.Index));
 
 					this._CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, (int) e.Index));
 				}
@@ -219,7 +219,7 @@ namespace Ixbera.Interop.Common.Binding {
 					// A null cache entry skips the check, since a zero native handle maps to null.
 					if (itemInCache != null && itemInCache.NativeHandle != e.HandleItem) throw new Exception("Native handle mismatch due to corrupted entity cache.");
 
-					this._ItemsChanged?.Invoke(this, new ListItemsChangedArgs(ListItemsChangedAction.Removed, itemInCache, e.Index));
+					this._ItemsChanged?.Invoke(this, new ListItemsChangedArgs(ListItemsChangedAction.Remove, itemInCache, e.Index));
 
 					this._CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, itemInCache, (int)e.Index));
 				}

@@ -184,7 +184,7 @@ namespace Ixbera.Interop.Common.Binding
         /// Every instance shares the default presenter.
         /// </summary>
         public EntityPresenter Presentation => 
-            EntityPresenter.Default;
+            EntityPresenter.Link;
 
         public ICommand CreateCommand { get; }
         public ICommand SelectCommand { get; }

@@ -77,7 +77,7 @@ namespace Ixbera.Interop.Common.Binding
         {
             get
             {
-                return NumericFormat.Default;
+                return NumericFormat.Fixed;
             }
         }
         #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 
 using Ixbera.Base.Math;
-using Ixbera.Base.Reactive;
 using Ixbera.Base.Binding;
 
 namespace Ixbera.Interop.Common.Binding

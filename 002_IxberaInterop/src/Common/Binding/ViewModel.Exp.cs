@@ -70,7 +70,7 @@ namespace Ixbera.Interop.Common.Binding
         /// <summary>
         /// Assigns a value to a field and raises <see cref="PropertyChanged"/> if it differs.
         /// </summary>
-        protected void Set<PropertyType>(ref PropertyType field, PropertyType value, string name)
+        protected void Set<PropertyType>(ref PropertyType field, PropertyType value, [System.Runtime.CompilerServices.CallerMemberName] string name = "")
         {
             // object.Equals handles null on either side, and an unchanged value raises no event.
             // For example, setting "a" over "a" does nothing.

@@ -16,6 +16,7 @@ namespace Ixbera.Interop.Common.Data
     {
         private static class Native
         {
+            public const string NativeLibrary = NativeDependency.Common;
             public const string TypePrefix = "Ixbera_Common_Data_RegularField_";
 
             /// <summary>

@@ -17,6 +17,7 @@ namespace Ixbera.Interop.Common.Data
 
         private static class Native
         {
+            public const string NativeLibrary = NativeDependency.Common;
             public const string TypePrefix = "Ixbera_Common_Data_RegularFieldHelper_";
 
             [DllImport(NativeLibrary, EntryPoint = TypePrefix + "Lerp")]

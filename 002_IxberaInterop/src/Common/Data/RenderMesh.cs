@@ -7,6 +7,7 @@ using Ixbera.Base.Math;
 using Ixbera.Interop.Common.Binding;
 using Ixbera.Main;
 using Ixbera.Main.Data;
+using Command = Ixbera.Interop.Common.Binding.Command;
 
 namespace Ixbera.Interop.Common.Data {
     /// <summary>

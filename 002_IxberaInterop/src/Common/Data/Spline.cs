@@ -1,10 +1,11 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Common.Data
 {
     using System;
     using System.Collections.Generic;
     using System.Runtime.InteropServices;
     using Ixbera.Base;
-    using Ixbera.Base.Binding;
     using Ixbera.Main;
     using Ixbera.Main.Data;
     using Ixbera.Interop.Common.Binding;

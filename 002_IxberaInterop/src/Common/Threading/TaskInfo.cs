@@ -47,6 +47,30 @@ namespace Ixbera.Interop.Common.Threading
             Native.CheckStatus(NativeHandle);
         }
 
+        public void Sleep(ulong milliseconds)
+        {
+            System.Threading.Thread.Sleep((int)milliseconds);
+        }
+
+        public void Wait(TimeSpan idleTime)
+        {
+            System.Threading.Thread.Sleep(idleTime);
+        }
+
+        /// <summary>
+        /// Waits while the condition holds, polling every 50 ms, as ParallelExecution does.
+        /// </summary>
+        public void Wait(Func<bool> condition)
+        {
+            Wait(condition, TimeSpan.FromMilliseconds(50));
+        }
+
+        public void Wait(Func<bool> condition, TimeSpan updateInterval)
+        {
+            while (condition != null && condition())
+                System.Threading.Thread.Sleep(updateInterval);
+        }
+
         /// <summary>
         /// Wraps a new native task; the base constructor then adds its own reference to it.
         /// </summary>

@@ -9,6 +9,7 @@ using Ixbera.Main.Cascade;
 
 using Ixbera.Interop.Common;
 using Ixbera.Interop.Common.Binding;
+using Command = Ixbera.Interop.Common.Binding.Command;
 
 namespace Ixbera.Interop.Geometry.Cascade
 {

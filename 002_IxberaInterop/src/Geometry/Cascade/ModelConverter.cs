@@ -1,10 +1,11 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Geometry.Cascade
 {
   using System.Runtime.InteropServices;
 
   using Ixbera.Base;
   using Ixbera.Base.Async;
-  using Ixbera.Base.Binding;
   using Ixbera.Base.Data.Persistence;
   using Ixbera.Interop.Common;
   using Ixbera.Interop.Common.Binding;

@@ -1,9 +1,10 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Geometry.Cascade
 {
   using System.Runtime.InteropServices;
 
   using Ixbera.Base;
-  using Ixbera.Base.Binding;
   using Ixbera.Base.Data.Persistence;
   using Ixbera.Base.Math;
   using Ixbera.Interop.Common;

@@ -1,3 +1,5 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Geometry.Cascade
 {
   using System.Collections;
@@ -5,7 +7,6 @@ namespace Ixbera.Interop.Geometry.Cascade
 
   using Ixbera.Base;
   using Ixbera.Base.Async;
-  using Ixbera.Base.Binding;
   using Ixbera.Base.Data.Persistence;
   using Ixbera.Interop.Common;
   using Ixbera.Interop.Common.Binding;

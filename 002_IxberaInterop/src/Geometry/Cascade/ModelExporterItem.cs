@@ -1,9 +1,10 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Geometry.Cascade
 {
   using System;
   using System.Runtime.InteropServices;
   using Ixbera.Base;
-  using Ixbera.Base.Binding;
   using Ixbera.Base.Math;
   using Ixbera.Interop.Common;
   using Ixbera.Interop.Common.Binding;

@@ -1,16 +1,18 @@
+using Ixbera.Base.Binding;
+
 namespace Ixbera.Interop.Geometry.Cascade
 {
   using System;
   using System.Runtime.InteropServices;
   using Ixbera.Base;
   using Ixbera.Base.Async;
-  using Ixbera.Base.Binding;
   using Ixbera.Base.Data.Persistence;
   using Ixbera.Interop.Common;
   using Ixbera.Interop.Common.Binding;
   using Ixbera.Interop.Common.Threading;
   using Ixbera.Main.Binding;
   using Ixbera.Main.Cascade;
+  using Command = Ixbera.Base.Binding.Command;
 
   /// <summary>
   /// Wrapper over a native healer that repairs Shape within the tolerance range and precision set

@@ -1,6 +1,5 @@
 using Ixbera.Base;
 using Ixbera.Interop.Common;
-using Ixbera.Interop.Common.Base;
 using Ixbera.Interop.Common.Binding;
 using Ixbera.Interop.Common.Threading;
 using Ixbera.Base.Async;
@@ -11,6 +10,7 @@ using Ixbera.Main.Cascade;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
+using Command = Ixbera.Base.Binding.Command;
 
 namespace Ixbera.Interop.Geometry.Cascade {
     /// <summary>

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Interop;
+using NativeType = System.IntPtr;
 using Ixbera.Base.Math;
 using Ixbera.Interop.Common;
 using Ixbera.Interop.Common.Binding;

@@ -6,12 +6,10 @@ using Ixbera.Main.Modeling;
 using Ixbera.Main.Modeling.Operations;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Collections;
-using Ixbera.Base.Front;
-using Ixbera.Base.IO;
 using Ixbera.Base.Math;
 using Ixbera.Interop.Common;
 using Ixbera.Interop.Common.Binding;
+using Command = Ixbera.Interop.Common.Binding.Command;
 
 namespace Ixbera.Interop.Geometry.Design
 {

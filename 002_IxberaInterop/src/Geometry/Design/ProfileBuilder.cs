@@ -10,7 +10,6 @@ using Ixbera.Main.Data;
 
 using Ixbera.Interop.Common;
 using Ixbera.Interop.Common.Binding;
-using Ixbera.Interop.Geometry.Data;
 
 namespace Ixbera.Interop.Geometry.Design
 {

@@ -7,6 +7,7 @@ using Ixbera.Interop.Common.Binding;
 using Ixbera.Main.Cascade;
 using Ixbera.Main.Design;
 using Ixbera.Main.Modeling;
+using Command = Ixbera.Interop.Common.Binding.Command;
 
 namespace Ixbera.Interop.Geometry.Modeling
 {

@@ -2,7 +2,6 @@ using System;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;
-using Ixbera.Base.Graphics.Drawing.Brushes;
 using Ixbera.Base.Text;
 
 namespace Ixbera.Main.Design.Extension

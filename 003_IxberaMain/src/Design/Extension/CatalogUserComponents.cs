@@ -25,6 +25,24 @@ namespace Ixbera.Main.Design.Extension
             return item;
         }
 
+        /// <inheritdoc />
+        public override AssetCatalog Clone()
+        {
+            var instance = new CatalogUserComponents();
+            instance.Initialize(new EntityList());
+            instance.CopyFrom(this);
+            instance.Name = this.Name + " (Clone)";
+
+            foreach (var asset in this.Assets)
+            {
+                var item = asset.Clone();
+                item.Name = asset.Name;
+                instance.AssetList.Add(item);
+            }
+
+            return instance;
+        }
+
         #region EVENT HANDLING
 
         private void SubscribeEvents()

@@ -1,6 +1,5 @@
 using System;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Serialization;
 
 namespace Ixbera.Main.Design.Extension
 {

@@ -6,19 +6,13 @@ using Ixbera;
 using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Binding.Visual;
 using Ixbera.Base.Data.Persistence;
-using Ixbera.Base.Numerics;
 using Ixbera.Base.Text;
 using Ixbera.Main.Analysis;
-using Ixbera.Main.Analysis.Check;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Cascade;
 using Ixbera.Main.Design;
-using Ixbera.Main.Design.Constraint;
 using Ixbera.Main.Design.Instances;
-using Ixbera.Main.Transformation;
-using Ixbera.Main.Visual;
 
 
 namespace Ixbera.Main.Design.Extension

@@ -3,12 +3,8 @@ using System.Linq;
 using MathNet.Numerics.LinearAlgebra;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Binding.ViewModels;
-using Ixbera.Base.Data.Datasets;
 using Ixbera.Base.Data.Persistence;
-using Ixbera.Base.Location;
 using Ixbera.Base.Math;
-using Ixbera.Base.Math.Geometry;
 using Ixbera.Base.Text;
 
 namespace Ixbera.Main.Design.Patterns

@@ -7,13 +7,11 @@ using Ixbera.Base.Math;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Text;
 using Ixbera.Base.Async;
-using Ixbera.Base.Environment;
 
 using Ixbera.Main.Binding;
 using Ixbera.Main.Data;
 using Ixbera.Main.Cascade;
 using Ixbera.Main.Modeling;
-using Ixbera.Main.Cascade.Geometry;
 
 namespace Ixbera.Main.Modeling.Primitives
 {

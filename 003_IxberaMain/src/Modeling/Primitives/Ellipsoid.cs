@@ -7,7 +7,6 @@ using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
 using Ixbera.Main.Binding;
-using Ixbera.Main.Modeling.Data;
 using MathNet.Numerics;
 
 namespace Ixbera.Main.Modeling.Primitives

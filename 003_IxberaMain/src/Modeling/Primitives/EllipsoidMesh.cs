@@ -66,8 +66,8 @@ namespace Ixbera.Main.Modeling.Primitives
                     v = 8 * 4;
                     break;
             }
-            var du = 2 * Function.PI / u;
-            var dv = Function.PI / v;
+            var du = 2 * Constant.Pi / u;
+            var dv = Constant.Pi / v;
             var a1 = angle.X1 * Function.DegToRadFactor; var a2 = angle.X2 * Function.DegToRadFactor;
             // Inverting swaps the wedge ends, so the complementary arc is kept instead of the
             // given one.
@@ -104,7 +104,7 @@ namespace Ixbera.Main.Modeling.Primitives
                     var arr = i * du; arcs.Add(arr);
                     // Meridian wire lines are taken every u/4 steps (every 90 degrees) and only if
                     // at least 45 degrees inside both wedge edges.
-                    const ulong lineStep = 4; if (i % (long)(u / lineStep) == 0 && a1 + Function.PI/4 < arr && a2 - Function.PI/4 > arr) { lines.Add((ulong)arcs.Count - 1); };
+                    const ulong lineStep = 4; if (i % (long)(u / lineStep) == 0 && a1 + Constant.Pi/4 < arr && a2 - Constant.Pi/4 > arr) { lines.Add((ulong)arcs.Count - 1); };
                 }
                 arcs.Add(a2);
             }
@@ -115,7 +115,7 @@ namespace Ixbera.Main.Modeling.Primitives
                     var arc = i * du; arcs.Add(arc);
                     // Closed rings store exactly u arcs and never repeat the start angle; the wrap
                     // back to arc 0 is done with modulo uLength when indexing.
-                    const ulong lineStep = 4; if (i % (u / lineStep) == 0 && (closed || a1 + Function.PI/4 < arc && a2 - Function.PI/4 > arc)) { lines.Add((ulong)arcs.Count - 1); };
+                    const ulong lineStep = 4; if (i % (u / lineStep) == 0 && (closed || a1 + Constant.Pi/4 < arc && a2 - Constant.Pi/4 > arc)) { lines.Add((ulong)arcs.Count - 1); };
                 }
             }
             minI = (long)Function.Ceiling(minV / dv);
@@ -132,7 +132,7 @@ namespace Ixbera.Main.Modeling.Primitives
                 // Only the stripe at latitude zero can qualify as the equator line, and only if it
                 // lies 45 degrees inside both latitude limits. Index 0 doubles as "none", which
                 // the later check relies on.
-                const ulong lineStep = 2; if (i % (long)(v / lineStep) == 0 && minV + Function.PI/4 < stripe && maxV - Function.PI/4 > stripe) { equatorLine = (ulong)(stripes.Count - 1); };
+                const ulong lineStep = 2; if (i % (long)(v / lineStep) == 0 && minV + Constant.Pi/4 < stripe && maxV - Constant.Pi/4 > stripe) { equatorLine = (ulong)(stripes.Count - 1); };
             }
             stripes.Add(-maxV);
             uLength = (ulong)arcs.Count; 

@@ -35,10 +35,10 @@ namespace Ixbera.Main.Modeling.Primitives
         {
             // Radius holds circumradii of the bottom and top polygons; edge length is
             // 2r*sin(pi/n). For n = 4 and r = 10 the edge is about 14.14.
-            Real2 radiusOuter = 2 * Radius * Function.Sin(Function.PI / Sides);
+            Real2 radiusOuter = 2 * Radius * Function.Sin(Constant.Pi / Sides);
             // Polygon area n*s^2/(4*tan(pi/n)); for the square above, 4*200/4 = 200. Volume is the
             // frustum formula h/3*(A1 + A2 + sqrt(A1*A2)).
-            Real2 areaD = (0.25 * Sides * radiusOuter * radiusOuter / Function.Tan(Function.PI / Sides));
+            Real2 areaD = (0.25 * Sides * radiusOuter * radiusOuter / Function.Tan(Constant.Pi / Sides));
             double volume = (1.0 / 3.0) * Height * (areaD.X1 + areaD.X2 
                 + Function.Sqrt(areaD.X1 * areaD.X2));
             return volume;
@@ -46,15 +46,15 @@ namespace Ixbera.Main.Modeling.Primitives
 
         public override Double FindSurfaceArea()
         {
-            Real2 radiusOuter = 2 * Radius * Function.Sin(Function.PI / Sides);
+            Real2 radiusOuter = 2 * Radius * Function.Sin(Constant.Pi / Sides);
             // Apothems (inradii) s/(2*tan(pi/n)); their difference and the height give the slant
             // height of each trapezoidal face.
-            Real2 radiusInner = radiusOuter / (2 * Function.Tan(Function.PI / Sides));
+            Real2 radiusInner = radiusOuter / (2 * Function.Tan(Constant.Pi / Sides));
             double slantHeight = Function.Sqrt(Function.Pow(radiusInner.X1-radiusInner.X2,2) 
                 + Function.Pow(Height,2));
             // n faces, each with area (s1 + s2)/2 * slant.
             double lateralArea = 0.5 * Sides * (radiusOuter.X1 + radiusOuter.X2) * slantHeight;
-            Real2 baseArea = (0.25*Sides * radiusOuter * radiusOuter / Function.Tan(Function.PI / Sides));
+            Real2 baseArea = (0.25*Sides * radiusOuter * radiusOuter / Function.Tan(Constant.Pi / Sides));
             double surfaceArea = lateralArea + baseArea.X1 + baseArea.X2;
             return surfaceArea;
         }

@@ -3,7 +3,6 @@ using Ixbera.Base.Async;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;
-using Ixbera.Base.Graphics;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
 using Ixbera.Main.Binding;

@@ -91,7 +91,7 @@ namespace Ixbera.Main.Modeling.Primitives
         {
             // Tan(Pi / 4) is one, so d holds the squares of the two base side lengths; for Width
             // (30, 15) that gives (900, 225).
-            var d = (1 * Width * Width) / Function.Tan(Function.Pi / 4);
+            var d = (1 * Width * Width) / Function.Tan(Constant.Pi / 4);
             // This is the frustum volume h/3 * (A1 + A2 + sqrt(A1*A2)); for Width (30, 15) and
             // Height 30 it is 10 * (900 + 225 + 450) = 15750. A zero component reduces it to the
             // pyramid formula h/3 * A.
@@ -110,12 +110,12 @@ namespace Ixbera.Main.Modeling.Primitives
         {
             // e holds the two half side lengths, because Tan(Pi / 4) is one; for Width (30, 15)
             // that is (15, 7.5).
-            var e = Width / (2.0 * Function.Tan(Function.Pi / 4.0));
+            var e = Width / (2.0 * Function.Tan(Constant.Pi / 4.0));
             // f is the slant height of a lateral face, the hypotenuse over the half-width
             // difference and the height: sqrt(7.5^2 + 30^2), about 30.92 for the default shape.
             var f = Function.Sqrt(Function.Pow(e.X1 - e.X2, 2) + Function.Pow(Height, 2));
 
-            var d = (1 * Width * Width) / Function.Tan(Function.Pi / 4);
+            var d = (1 * Width * Width) / Function.Tan(Constant.Pi / 4);
             // Four trapezoid faces of area (a + b) / 2 * f add up to 2 * (a + b) * f; the two
             // square caps d.X1 + d.X2 are added to that.
             return 2 * (Width.X1 + Width.X2) * f + d.X1 + d.X2;

@@ -1,8 +1,5 @@
 using Ixbera.Base;
-using Ixbera.Base.Collections;
 using Ixbera.Base.Math;
-using Ixbera.Base.Parallel;
-using Ixbera.Base.Utility;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Data;
 
@@ -106,12 +103,12 @@ namespace Ixbera.Main.Modeling.Primitives
             // This is the outward normal of the +X face, slanted by the width difference against
             // the height; rotating it about Z yields the other three sides.
             var normal = Function.ProductCross(Real3.PositiveX2, new Real3(corner.X2 - corner.X1, 0.0, height));
-            var normalX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Function.Pi) * normal;
+            var normalX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Constant.Pi) * normal;
             // This vertex order must match the order of the normals block: -X, +X, -Y, +Y, bottom,
             // top.
             var normalY3 = Quaternion.FromAxisAngle(Real3.PositiveX3, 0) * normal;
-            var normalZX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Function.Pi + Function.Pi / 2) * normal;
-            var normalYX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Function.Pi / 2) * normal;
+            var normalZX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Constant.Pi + Constant.Pi / 2) * normal;
+            var normalYX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Constant.Pi / 2) * normal;
             var normalNegativeX3 = Real3.NegativeX3;
             var normalPositiveX3 = Real3.PositiveX3;
 
@@ -173,10 +170,10 @@ namespace Ixbera.Main.Modeling.Primitives
 
             // corner.X2 is zero here, so the slant comes from -corner.X1 against the height.
             var normal = Function.ProductCross(Real3.PositiveX2, new Real3(corner.X2 - corner.X1, 0.0, height));
-            var normalX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Function.Pi) * normal;
+            var normalX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Constant.Pi) * normal;
             var normalY3 = Quaternion.FromAxisAngle(Real3.PositiveX3, 0) * normal;
-            var normalZX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Function.Pi + Function.Pi / 2) * normal;
-            var normalYX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Function.Pi / 2) * normal;
+            var normalZX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Constant.Pi + Constant.Pi / 2) * normal;
+            var normalYX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Constant.Pi / 2) * normal;
             var normalNegativeX3 = Real3.NegativeX3;
 
             var normals = new[]
@@ -234,10 +231,10 @@ namespace Ixbera.Main.Modeling.Primitives
 
             // The same slanted normal is used as in CreateFull, but here corner.X1 is zero.
             var normal = Function.ProductCross(Real3.PositiveX2, new Real3(corner.X2 - corner.X1, 0.0, height));
-            var normalX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Function.Pi) * normal;
+            var normalX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Constant.Pi) * normal;
             var normalY3 = Quaternion.FromAxisAngle(Real3.PositiveX3, 0) * normal;
-            var normalZX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Function.Pi + Function.Pi / 2) * normal;
-            var normalYX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Function.Pi / 2) * normal;
+            var normalZX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Constant.Pi + Constant.Pi / 2) * normal;
+            var normalYX3 = Quaternion.FromAxisAngle(Real3.PositiveX3, Constant.Pi / 2) * normal;
             // The name is reused, but the cap here faces +Z because it is the top face.
             var normalNegativeX3 = Real3.PositiveX3;
 

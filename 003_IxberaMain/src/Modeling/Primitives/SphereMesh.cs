@@ -92,12 +92,12 @@ namespace Ixbera.Main.Modeling.Primitives
                 // Elevation runs from just below +90 degrees down to just above -90 degrees, so
                 // ring 0 is the one nearest the positive pole.
                 var position1 = Quaternion.FromAxisAngle(Real3.PositiveX2,
-                    Math.Pi / 2 - Math.Pi * n / latitudeTesselations) * Real3.PositiveX1;
+                    Constant.Pi / 2 - Constant.Pi * n / latitudeTesselations) * Real3.PositiveX1;
 
                 for (ulong m = 0; m < longitudeTesselations; m++)
                 {
                     var position2 = Quaternion.FromAxisAngle(Real3.PositiveX3,
-                        Math.TwoPi * m / longitudeTesselations) * position1;
+                        Constant.TwoPi * m / longitudeTesselations) * position1;
                     // The unit position doubles as the outward normal, so the normal is stored
                     // before scaling.
                     var position3 = position2 * radius;

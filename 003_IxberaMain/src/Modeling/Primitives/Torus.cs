@@ -5,9 +5,7 @@ using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data;
 using Ixbera.Base.Data.Persistence;
-using Ixbera.Base.Globalization;
 using Ixbera.Base.Math;
-using Ixbera.Base.Meta;
 using Ixbera.Base.Text;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Cascade;
@@ -295,7 +293,7 @@ namespace Ixbera.Main.Modeling.Primitives
 
             // Full torus volume is 2 pi squared R r squared; R = 15 and r = 5 give about 7402.2,
             // times the arc fraction.
-            return multiplier * 2 * Function.Pow(Math.Pi, 2) * Radius * Function.Pow(Thickness, 2);
+            return multiplier * 2 * Function.Pow(Constant.Pi, 2) * Radius * Function.Pow(Thickness, 2);
         }
 
         public override double FindSurfaceArea()
@@ -321,12 +319,12 @@ namespace Ixbera.Main.Modeling.Primitives
 
                 // An open arc adds two circular end faces of pi r squared each, 2 pi r squared in
                 // total.
-                area += Math.TwoPi * Function.Pow(Thickness, 2);
+                area += Constant.TwoPi * Function.Pow(Thickness, 2);
             }
 
             // Lateral area is 4 pi squared R r scaled by the arc fraction; R = 15 and r = 5 give
             // about 2960.9 for a full torus.
-            area += multiplier * 4 * Function.Pow(Math.Pi, 2) * Radius * Thickness;
+            area += multiplier * 4 * Function.Pow(Constant.Pi, 2) * Radius * Thickness;
 
             return area;
         }

@@ -8,6 +8,7 @@ namespace Ixbera.Main.Protection.Frontend
     using Ixbera.Base.Binding;
     using Ixbera.Base.Text;
     using Ixbera.Main.Binding;
+    using Application = Ixbera.Main.Application;
 
     public sealed class DialogLicenseProviders : Dialog
     {
@@ -285,7 +286,7 @@ namespace Ixbera.Main.Protection.Frontend
         /// </summary>
         private void HandleProviderSelectionChanged(object sender, ValueChangedArgs<Logical> e, ILicenseProviderInfo provider)
         {
-            if (e.CurrentValue == true)
+            if (e.CurrentValue == Logical.True)
             {
                 EnforceSingleSelection(provider);
             }

@@ -5,8 +5,6 @@ namespace Ixbera.Main.Protection.Frontend
     using Ixbera.Base;
     using Ixbera.Base.Async;
     using Ixbera.Base.Binding;
-    using Ixbera.Base.DataModel;
-    using Ixbera.Base.Table;
     using Ixbera.Base.Text;
     using Ixbera.Main.Binding;
 

@@ -1,0 +1,1 @@
+// Dithering of the glass effect: the pass-through effects use none.

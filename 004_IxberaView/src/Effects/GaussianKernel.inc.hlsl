@@ -1,0 +1,1 @@
+// Blur kernel of the glass effect: the pass-through effects use none.

@@ -1,0 +1,23 @@
+/*
+ * Stand-in for Ixbera.Analysis.dll (built as libIxbera.Analysis.so): the material database
+ * entities (root, groups, casting and molding materials, exothermic compounds) with their
+ * features and temperature curves. No computation is rebuilt.
+ */
+#include "runtime.h"
+
+#define P(n) Ixbera_Analysis_Data_##n
+#define ENTITY(N, d) \
+	X H P(N##_Instantiate_A)(void) { return top(mk(#N)); } \
+	X H P(N##_Instantiate_B)(Uid id) { Obj *o = mk(#N); o->id = id; return top(o); } \
+	X H P(N##_Upcast)(H h) { return up(h, d); }
+#define COPY(N) \
+	X H P(N##_CopyFrom)(H h, H src) { copy_entity(O(h), O(src)); return h; } \
+	X H P(N##_CopyTo)(H h, H dst) { copy_entity(O(dst), O(h)); return h; }
+
+X H P(ArchiveEntity_Upcast)(H h) { return up(h, 4); }
+X H P(Material_Upcast)(H h) { return up(h, 5); }
+ENTITY(MaterialGroup, 5) COPY(MaterialGroup)
+ENTITY(MaterialDatabaseRoot, 6)
+ENTITY(CastingMaterial, 6) COPY(CastingMaterial)
+ENTITY(MoldingMaterial, 6) COPY(MoldingMaterial)
+ENTITY(ExothermicCompound, 6) COPY(ExothermicCompound)
