@@ -508,6 +508,12 @@ namespace Ixbera.Main
             double distanceThreshold);
 
         /// <summary>
+        /// Creates a projected area evaluation for the local engineering engine.
+        /// </summary>
+        /// <returns>Returns a projected area evaluation analysis component</returns>
+        IProjectedAreaEvaluation CreateProjectedAreaEvaluation();
+
+        /// <summary>
         /// Creates a domain implementation for the local engineering engine.
         /// </summary>
         /// <param name="data">project data</param>

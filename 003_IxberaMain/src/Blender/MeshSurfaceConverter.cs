@@ -449,7 +449,7 @@ namespace Ixbera.Main.Blender
             Real3 scale = default, pos = default;
             Quaternion rot = default;
             // The decomposed values are written into the three locals passed by ref.
-            Transform.DecomposeTransformation(ref scale, ref rot, ref pos); 
+            Transform.DecomposeTransformation(out scale, out rot, out pos); 
 
             // Convert quaternion to eulers
             Real3 euls = Quaternion.ToEulerAngles(rot);

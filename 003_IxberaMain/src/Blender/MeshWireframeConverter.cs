@@ -193,7 +193,7 @@ namespace Ixbera.Main.Blender
             // First, decompose transform
             Real3 scale = default, pos = default;
             Quaternion rot = default;
-            Transform.DecomposeTransformation(ref scale, ref rot, ref pos); 
+            Transform.DecomposeTransformation(out scale, out rot, out pos); 
 
             // Convert quaternion to eulers
             Real3 euls = Quaternion.ToEulerAngles(rot);

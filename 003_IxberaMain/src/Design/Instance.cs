@@ -136,7 +136,7 @@ namespace Ixbera.Main.Design
       if (Origin != null)
       {
         var matrix = Function.ProductMatrix(Origin.Transform.Matrix, Real4x4.AffineTransformation(data.Scale, data.Rotation, data.Translation));
-        matrix.DecomposeTransformation(ref scale, ref rotation, ref position);
+        matrix.DecomposeTransformation(out scale, out rotation, out position);
         Sketch.Transform.GlobalScale = scale;
         Sketch.Transform.GlobalRotation = rotation;
         Sketch.Transform.GlobalPosition = position;

@@ -6,6 +6,7 @@ using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Text;
 using Ixbera.Main.Binding;
+using Ixbera.Main.Cascade;
 using Ixbera.Main.Design.Instances;
 
 namespace Ixbera.Main.Design

@@ -37,7 +37,7 @@ namespace Ixbera.Main.Modeling
 
         private void UpdatePosition()
         {
-            if (this.Mode == EditorTranslationMode.Absolute)
+            if (this.Mode == EditorTranslationMode.Global)
             {
                 // Example: original (1, 2, 0) with offset (0, 0, 5) gives (1, 2, 5).
                 this.PositionProperty.Value = this.OriginalPosition + this.Offset;
@@ -75,7 +75,7 @@ namespace Ixbera.Main.Modeling
             {
                 Caption = Format.Caption("Mode"),
                 Type = typeof(EditorTranslationMode),
-                Value = (ulong)EditorTranslationMode.Absolute,
+                Value = (ulong)EditorTranslationMode.Global,
             };
             this.AddFeature(modeProperty, -1);
             this.ModeProperty = modeProperty;

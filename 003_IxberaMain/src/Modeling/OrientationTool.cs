@@ -4,6 +4,7 @@ using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
+using Ixbera.Main.Binding;
 using Ixbera.Main.Cascade;
 using Ixbera.Main.Design;
 
@@ -106,7 +107,7 @@ namespace Ixbera.Main.Modeling
             Quaternion r = default;
             Real3 t = default;
             // Writes the combined matrix back as separate scale, rotation and translation.
-            transformation5.DecomposeTransformation(ref s, ref r, ref t);
+            transformation5.DecomposeTransformation(out s, out r, out t);
             data.Scale = s;
             data.Rotation = r;
             data.Translation = t;

@@ -359,30 +359,30 @@ namespace Ixbera.Main.Modeling
       
       switch(LateralAlignment)
       {
-        case AlignmentLateral.West:
+        case AlignmentLateral.Left:
         x = bounds.Min.X;
         break;
 
-        case AlignmentLateral.CenterLateral:
+        case AlignmentLateral.Center:
         x = bounds.Center.X;
         break;
 
-        case AlignmentLateral.East:
+        case AlignmentLateral.Right:
         x = bounds.Max.X;
         break;
       }
 
       switch(HorizontalAlignment)
       {
-        case AlignmentHorizontal.South:
+        case AlignmentHorizontal.Back:
         y = bounds.Min.Y;
         break;
 
-        case AlignmentHorizontal.CenterHorizontal:
+        case AlignmentHorizontal.Center:
         y = bounds.Center.Y;
         break;
 
-        case AlignmentHorizontal.North:
+        case AlignmentHorizontal.Front:
         y = bounds.Max.Y;
         break;
       }
@@ -393,7 +393,7 @@ namespace Ixbera.Main.Modeling
         z = bounds.Min.Z;
         break;
 
-        case AlignmentVertical.CenterVertical:
+        case AlignmentVertical.Center:
         z = bounds.Center.Z;
         break;
 		

@@ -368,17 +368,17 @@ namespace Ixbera.Main.Sculpting
                                                    Unit = "cells",
                                                    Increment = (n => n + 10),
                                                    Decrement = (n => n - 10),
-                                                   Coercion = (n => n.Clamp(10UL, 50000000UL))
+                                                   Coercion = (n => Function.Clamp(n, 10UL, 50000000UL))
                                                });
 
             base.AddFeature(CellSpacingProperty = new PropertyReal
                                                   {
-                                                      Caption = nameof(CellSpacing), Precision = 2, Unit = "mm", Coercion = (x => x.Clamp(0.01, 1000.0)), Value = 1.0
+                                                      Caption = nameof(CellSpacing), Precision = 2, Unit = "mm", Coercion = (x => Function.Clamp(x, 0.01, 1000.0)), Value = 1.0
                                                   });
 
             // Both block sizes are kept between 2 and 64 voxels.
-            base.AddFeature(ModulusBlockSizeProperty = new PropertyNatural { Caption = nameof(ModulusBlockSize), Unit = "voxel", Value = 8, Coercion = (n => n.Clamp(2UL, 64UL)) });
-            base.AddFeature(SculptingBlockSizeProperty = new PropertyNatural { Caption = nameof(SculptingBlockSize), Unit = "voxel", Value = 24, Coercion = (n => n.Clamp(2UL, 64UL)) });
+            base.AddFeature(ModulusBlockSizeProperty = new PropertyNatural { Caption = nameof(ModulusBlockSize), Unit = "voxel", Value = 8, Coercion = (n => Function.Clamp(n, 2UL, 64UL)) });
+            base.AddFeature(SculptingBlockSizeProperty = new PropertyNatural { Caption = nameof(SculptingBlockSize), Unit = "voxel", Value = 24, Coercion = (n => Function.Clamp(n, 2UL, 64UL)) });
 
             base.AddFeature(IgnoreSuperimposingFacesProperty = new PropertyLogical { Caption = Format.Caption(nameof(IgnoreSuperimposingFaces)), Value = Logical.True });
             // Negative entries become their absolute value; zero passes the coercion.

@@ -168,9 +168,9 @@ namespace Ixbera.Main.Sculpting
 
         public event EventHandler Modified;
 
-        public override string Caption => "Sculpting";
+        public string Caption => "Sculpting";
 
-        public override string Description => "Control panel for the sculpting toolkit.";
+        public string Description => "Control panel for the sculpting toolkit.";
 
         public SculptingTools Tools { get; }
 

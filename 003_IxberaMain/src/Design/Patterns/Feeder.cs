@@ -415,22 +415,22 @@ namespace Ixbera.Main.Design.Patterns
 			this.AddFeature((property as IFeature));
 
 			// Init parting height property.
-			property = new PropertyReal() { Caption = "PartingRatio", Coercion = x => x.Clamp(0, 100), Decrement = x => x - 1.0, Increment = x => x + 1.0, Precision = 0, Value = 50, Unit = "%" };
+			property = new PropertyReal() { Caption = "PartingRatio", Coercion = x => Function.Clamp(x, 0, 100), Decrement = x => x - 1.0, Increment = x => x + 1.0, Precision = 0, Value = 50, Unit = "%" };
 			this.PartingRatioProperty = property as IPropertyReal;
 			this.AddFeature((property as IFeature));
 
 			// Init height ratio property.
-			property = new PropertyReal() { Caption = "HeightRatio", Coercion = x => x.Clamp(0, 100), Decrement = x => x - 1.0, Increment = x => x + 1.0, Precision = 0, Value = 0, Unit = "%" };
+			property = new PropertyReal() { Caption = "HeightRatio", Coercion = x => Function.Clamp(x, 0, 100), Decrement = x => x - 1.0, Increment = x => x + 1.0, Precision = 0, Value = 0, Unit = "%" };
 			this.HeightRatioProperty = property as IPropertyReal;
 			this.AddFeature((property as IFeature));
 
 			// Init vertical neck projectio ratio property.
-			property = new PropertyReal() { Caption = "VerticalNeckRatio", Coercion = x => x.Clamp(0, 100), Decrement = x => x - 1.0, Increment = x => x + 1.0, Precision = 0, Value = 50, Unit = "%" };
+			property = new PropertyReal() { Caption = "VerticalNeckRatio", Coercion = x => Function.Clamp(x, 0, 100), Decrement = x => x - 1.0, Increment = x => x + 1.0, Precision = 0, Value = 50, Unit = "%" };
 			this.VerticalNeckRatioProperty = property as IPropertyReal;
 			this.AddFeature((property as IFeature));
 
 			// Init feeding efficiency property.
-			property = new PropertyReal() { Caption = "FeedingEfficiency".Caption(), Precision = 0, Unit = "%", Decrement = x => x - 1.0, Increment = x => x + 1.0, Coercion = x => x.Clamp(0, 100), Value = 18 };
+			property = new PropertyReal() { Caption = "FeedingEfficiency".Caption(), Precision = 0, Unit = "%", Decrement = x => x - 1.0, Increment = x => x + 1.0, Coercion = x => Function.Clamp(x, 0, 100), Value = 18 };
 			this.FeedingEfficiencyProperty = property as IPropertyReal;
 			this.AddFeature((property as IFeature));
 

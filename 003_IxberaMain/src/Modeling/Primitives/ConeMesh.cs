@@ -69,7 +69,7 @@ namespace Ixbera.Main.Modeling.Primitives
             // Select tesselation number per tesselation detail.
             switch (tesselationDetail)
             {
-                case MeshTesselationDetail.VeryLow:
+                case MeshTesselationDetail.Lowest:
 
                     numSegments = 16;
                     numLayers = 8;
@@ -93,7 +93,7 @@ namespace Ixbera.Main.Modeling.Primitives
                     numLayers = 64;
                     break;
 
-                case MeshTesselationDetail.VeryHigh:
+                case MeshTesselationDetail.Highest:
 
                     numSegments = 256;
                     numLayers = 128;

@@ -133,7 +133,7 @@ namespace Ixbera.Main.Modeling.Primitives
             };
 
             // The counts come from the array lengths, so resizing an array keeps them consistent.
-            mesh.SetData((Natural)denormalizedPoints.Length, (Natural)wireframeIndices.Length, (Natural)surfaceIndices.Length, denormalizedPoints, normalVectors, wireframeIndices, surfaceIndices);
+            mesh.SetData((ulong)denormalizedPoints.Length, (ulong)wireframeIndices.Length, (ulong)surfaceIndices.Length, denormalizedPoints, normalVectors, wireframeIndices, surfaceIndices);
         }
     }
 }

@@ -138,7 +138,7 @@ namespace Ixbera.Main.Modeling.Primitives
             };
 
             // Counts are taken from the arrays so they cannot drift from the data passed in.
-            mesh.SetData((Natural)denormalizedPoints.Length, (Natural)wireframeIndices.Length, (Natural)surfaceIndices.Length, denormalizedPoints, normalVectors, wireframeIndices, surfaceIndices);
+            mesh.SetData((ulong)denormalizedPoints.Length, (ulong)wireframeIndices.Length, (ulong)surfaceIndices.Length, denormalizedPoints, normalVectors, wireframeIndices, surfaceIndices);
         }
     }
 }

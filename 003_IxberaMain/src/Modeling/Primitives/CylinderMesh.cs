@@ -40,8 +40,8 @@ namespace Ixbera.Main.Modeling.Primitives
 
             // A zero or negative size, or an open arc of zero width, produces an empty mesh and no
             // geometry.
-            if ( height < 0 || height.IsApproxZero( ) || 
-                 radius < 0 || radius.IsApproxZero( ) || ( !closed && internalAngle1.IsApproxEqual( internalAngle2 ) ) )
+            if ( height < 0 || Function.IsApproxZero( height ) || 
+                 radius < 0 || Function.IsApproxZero( radius ) || ( !closed && Function.IsApproxEqual( internalAngle1, internalAngle2 ) ) )
             {
                 mesh.Clear( );
                 return;
@@ -54,11 +54,11 @@ namespace Ixbera.Main.Modeling.Primitives
 
             switch ( tesselationDetail )
             {
-                case MeshTesselationDetail.Gross: factor = 16u; break;
-                case MeshTesselationDetail.Coarse: factor = 32u; break;
+                case MeshTesselationDetail.Lowest: factor = 16u; break;
+                case MeshTesselationDetail.Low: factor = 32u; break;
                 case MeshTesselationDetail.Medium: factor = 64u; break;
-                case MeshTesselationDetail.Fine: factor = 128u; break;
-                case MeshTesselationDetail.Extreme: factor = 256u; break;
+                case MeshTesselationDetail.High: factor = 128u; break;
+                case MeshTesselationDetail.Highest: factor = 256u; break;
 
                 default: factor = 64u; break;
             }
@@ -78,14 +78,14 @@ namespace Ixbera.Main.Modeling.Primitives
                 // falls on an end is skipped, because the exact end angle is added separately.
                 var iterateFromA = (Int64)Function.Ceiling( internalAngle1 / scale );
 
-                if ( ( iterateFromA * scale ).IsApproxEqual( internalAngle1 ) )
+                if ( Function.IsApproxEqual( iterateFromA * scale, internalAngle1 ) )
                 {
                     ++iterateFromA;
                 }
 
                 var iterateUntilB = (Int64)Function.Floor( internalAngle2 / scale );
 
-                if ( ( iterateUntilB * scale ).IsApproxEqual( internalAngle2 ) )
+                if ( Function.IsApproxEqual( iterateUntilB * scale, internalAngle2 ) )
                 {
                     --iterateUntilB;
                 }
@@ -143,7 +143,7 @@ namespace Ixbera.Main.Modeling.Primitives
 
             var shellVertex = new List<Real3>( (Int32)multiplier * radiusVectors.Count );
             var shellNormal = new List<Real3>( (Int32)multiplier * radiusVectors.Count );
-            var shellPolyline = new List<Natural2>( ( wireframeDetail == MeshWireframeDetail.Unset ) ? 0 : 2 * radiusVectors.Count + 7 );
+            var shellPolyline = new List<Natural2>( ( wireframeDetail == MeshWireframeDetail.None ) ? 0 : 2 * radiusVectors.Count + 7 );
             var shellTriangle = new List<Natural3>( 2 * ( (Int32)multiplier + 1 ) * radiusVectors.Count + 4 );
 
             var inferiorPosition = (UInt64)shellVertex.Count;
@@ -220,7 +220,7 @@ namespace Ixbera.Main.Modeling.Primitives
                 var normalTemporary = Real3.Zero;
 
                 // This branch is unreachable, because a zero radius already returned above.
-                if ( radius.IsApproxZero( ) )
+                if ( Function.IsApproxZero( radius ) )
                 {
                     normalTemporary = Function.ProductCross( inferiorTemporaryX - superiorTemporaryY, inferiorTemporaryX - superiorTemporaryX ).Normalized;
                 }
@@ -246,7 +246,7 @@ namespace Ixbera.Main.Modeling.Primitives
                 shellTriangle.Add( new Natural3( absoluteIndex, absoluteIndex + 1u, absoluteIndex + 2u ) );
                 shellTriangle.Add( new Natural3( absoluteIndex, absoluteIndex + 2u, absoluteIndex + 3u ) );
 
-                /* If MeshWireframeDetail is not MeshWireframeDetail.Unset */
+                /* If MeshWireframeDetail is not MeshWireframeDetail.None */
                 if ( wireframeDetail != 0 )
                 {
                     shellPolyline.Add( new Natural2( absoluteIndex    , absoluteIndex + 1u ) );
@@ -260,7 +260,7 @@ namespace Ixbera.Main.Modeling.Primitives
                 superiorTemporaryY = shellVertex[(Int32)superiorCenterIndex];
                 inferiorTemporaryY = shellVertex[(Int32)superiorCenter];
 
-                if ( radius.IsApproxZero( ) )
+                if ( Function.IsApproxZero( radius ) )
                 {
                     normalTemporary = Function.ProductCross( inferiorTemporaryX - superiorTemporaryX, inferiorTemporaryX - superiorTemporaryY ).Normalized;
                 }
@@ -288,7 +288,7 @@ namespace Ixbera.Main.Modeling.Primitives
                 shellTriangle.Add( new Natural3( absoluteIndex, absoluteIndex + 2u, absoluteIndex + 1u ) );
                 shellTriangle.Add( new Natural3( absoluteIndex, absoluteIndex + 3u, absoluteIndex + 2u ) );
 
-                /* If MeshWireframeDetail is not MeshWireframeDetail.Unset */
+                /* If MeshWireframeDetail is not MeshWireframeDetail.None */
                 if ( wireframeDetail != 0 )
                 {
                     shellPolyline.Add( new Natural2( absoluteIndex,     absoluteIndex + 1u ) );
@@ -329,7 +329,7 @@ namespace Ixbera.Main.Modeling.Primitives
                     }
                 }
 
-                /* If MeshWireframeDetail is not MeshWireframeDetail.Unset */
+                /* If MeshWireframeDetail is not MeshWireframeDetail.None */
                 if ( wireframeDetail != 0 )
                 {
                     for ( var iterator = 0u; iterator < (UInt64)outlineCount; ++iterator )
@@ -377,7 +377,7 @@ namespace Ixbera.Main.Modeling.Primitives
                     }
                 }
 
-                /* If MeshWireframeDetail is not MeshWireframeDetail.Unset */
+                /* If MeshWireframeDetail is not MeshWireframeDetail.None */
                 if ( wireframeDetail != 0 )
                 {
                     for ( var iterator = 0ul; iterator < (UInt64)outlineCount; ++iterator )

@@ -41,7 +41,7 @@ namespace Ixbera.Main.Modeling.Primitives
             // by 32.
             switch (tesselationDetail)
             {
-                case MeshTesselationDetail.Coarse:
+                case MeshTesselationDetail.Lowest:
                     u = 8 * 2;
                     v = 4 * 2;
                     break;
@@ -57,7 +57,7 @@ namespace Ixbera.Main.Modeling.Primitives
                     u = 16 * 8;
                     v = 8 * 8;
                     break;
-                case MeshTesselationDetail.Fine:
+                case MeshTesselationDetail.Highest:
                     u = 16 * 16;
                     v = 8 * 16;
                     break;
@@ -68,13 +68,13 @@ namespace Ixbera.Main.Modeling.Primitives
             }
             var du = 2 * Constant.Pi / u;
             var dv = Constant.Pi / v;
-            var a1 = angle.X1 * Function.DegToRadFactor; var a2 = angle.X2 * Function.DegToRadFactor;
+            var a1 = angle.X1 * Constant.DegToRad; var a2 = angle.X2 * Constant.DegToRad;
             // Inverting swaps the wedge ends, so the complementary arc is kept instead of the
             // given one.
             if (inverted) { var swap = a1; a1 = a2; a2 = swap; }
             // Start angle is shifted down one turn so the sweep from a1 to a2 is always
             // increasing; e.g. 300 to 60 degrees becomes -60 to 60.
-            if (a2 < a1) { a1 -= Function.TAU; }
+            if (a2 < a1) { a1 -= Constant.TwoPi; }
             var delta = semidiameter.X3 - cap;
             // A cap of zero leaves delta equal to the semidiameter, so a pole is flattened only
             // for a positive cap.
@@ -82,8 +82,8 @@ namespace Ixbera.Main.Modeling.Primitives
             // Without caps the first and last rings sit one dv away from the poles, which get
             // single apex vertices instead. With a cap, the ring sits at the latitude whose sine
             // is delta/X3.
-            var minV = dv - Function.HalfPI; if (flatBottom) { minV = -Function.Arcsin(delta.X2 / semidiameter.X3); }
-            var maxV = (v - 1) * dv - Function.HalfPI; if (flatTop) { maxV = Function.Arcsin(delta.X1 / semidiameter.X3); }
+            var minV = dv - Constant.PiOverTwo; if (flatBottom) { minV = -Function.Arcsin(delta.X2 / semidiameter.X3); }
+            var maxV = (v - 1) * dv - Constant.PiOverTwo; if (flatTop) { maxV = Function.Arcsin(delta.X1 / semidiameter.X3); }
             var arcs = new List<double>(); var stripes = new List<double>();
             var lines = new List<ulong>(4); var equatorLine = (ulong)0;
             long minI, maxI;
@@ -148,7 +148,7 @@ namespace Ixbera.Main.Modeling.Primitives
                 if (flatBottom) { vertexCount += uLength; }
                 if (flatTop) { vertexCount += uLength; }
                 lineCount += 2 * (vLength - 1) * (uLength - 1) + vLength + 1 + vLength + 1;
-                if (wireframeDetail != MeshWireframeDetail.NoLines)
+                if (wireframeDetail != MeshWireframeDetail.None)
                 {
                     surfaceCount += 1 + 2 * (vLength + 1) + (uLength - 1) + (ulong)lines.Count * (vLength + 1);
                     if (flatBottom) { surfaceCount += (uLength - 1 - (ulong)lines.Count); }
@@ -160,7 +160,7 @@ namespace Ixbera.Main.Modeling.Primitives
                 if (flatBottom) { vertexCount += uLength; }
                 if (flatTop) { vertexCount += uLength; }
                 lineCount += 2 * ((vLength - 1) * uLength + 1);
-                if (wireframeDetail != MeshWireframeDetail.NoLines)
+                if (wireframeDetail != MeshWireframeDetail.None)
                 {
                     surfaceCount += 1 + (uLength - 1) + (ulong)lines.Count * (vLength + 1);
                     if (flatBottom) { surfaceCount += (uLength - (ulong)lines.Count); }
@@ -346,7 +346,7 @@ namespace Ixbera.Main.Modeling.Primitives
                     // out of the opposite side of the wedge.
                     surfaces.Add(new Natural3(n14, n13, n15));
                 }
-                if (wireframeDetail != MeshWireframeDetail.NoLines)
+                if (wireframeDetail != MeshWireframeDetail.None)
                 {
                     curves.Add(new Natural2(topVertex, bottomVertex));
                     for (var i = 0UL; i < vLength + 1; ++i)
@@ -361,7 +361,7 @@ namespace Ixbera.Main.Modeling.Primitives
                     }
                 }
             }
-            if (wireframeDetail != MeshWireframeDetail.NoLines)
+            if (wireframeDetail != MeshWireframeDetail.None)
             {
                 if (flatBottom)
                 {

@@ -40,12 +40,12 @@ namespace Ixbera.Main.Modeling.Primitives
             // back to the medium values.
             switch (tesselationDetail)
             {
-                case MeshTesselationDetail.Ultralow:
+                case MeshTesselationDetail.Lowest:
                     longitudeTesselations = 16;
                     latitudeTesselations = 8;
                     break;
 
-                case MeshTesselationDetail.Intermediate:
+                case MeshTesselationDetail.Low:
                     longitudeTesselations = 32;
                     latitudeTesselations = 16;
                     break;
@@ -60,7 +60,7 @@ namespace Ixbera.Main.Modeling.Primitives
                     latitudeTesselations = 64;
                     break;
 
-                case MeshTesselationDetail.Ultrahigh:
+                case MeshTesselationDetail.Highest:
                     longitudeTesselations = 256;
                     latitudeTesselations = 128;
                     break;

@@ -44,11 +44,11 @@ namespace Ixbera.Main.Modeling.Primitives
             
             switch (tesselationDetail)
             {
-                case MeshTesselationDetail.Crude: circleVertexCount = 12; break;
+                case MeshTesselationDetail.Lowest: circleVertexCount = 12; break;
                 case MeshTesselationDetail.Low: circleVertexCount = 24; break;
                 case MeshTesselationDetail.Medium: circleVertexCount = 36; break;
                 case MeshTesselationDetail.High: circleVertexCount = 48; break;
-                case MeshTesselationDetail.Extreme: circleVertexCount = 64; break;
+                case MeshTesselationDetail.Highest: circleVertexCount = 64; break;
             }
 
             // The sweep is split into twice as many steps as the tube ring has vertices, so Medium
