@@ -430,7 +430,7 @@ namespace Ixbera.Main
             var commandNote = new CommandToggle()
             {
                 Caption = Base.Text.Format.Caption("Note"),
-                Glyph = GlyphType.InformationSign,
+                Glyph = GlyphType.DialogReport,
                 Action = Note,
             };
             var cno = commandNote;
@@ -440,7 +440,7 @@ namespace Ixbera.Main
             var commandWarning = new CommandToggle()
             {
                 Caption = Base.Text.Format.Caption("Warning"),
-                Glyph = GlyphType.Hand,
+                Glyph = GlyphType.DialogWarning,
                 Action = Warning,
             };
             var cwa = commandWarning;
@@ -450,7 +450,7 @@ namespace Ixbera.Main
             var commandProblem = new CommandToggle()
             {
                 Caption = Base.Text.Format.Caption("Problem"),
-                Glyph = GlyphType.Flash,
+                Glyph = GlyphType.DialogFailure,
                 Action = Problem,
             };
             var cpr = commandProblem;
@@ -460,7 +460,7 @@ namespace Ixbera.Main
             var commandApproval = new CommandToggle()
             {
                 Caption = Base.Text.Format.Caption("Approval"),
-                Glyph = GlyphType.Copyright,
+                Glyph = GlyphType.DialogAccept,
                 Action = Approval,
             };
             var cap = commandApproval;
@@ -470,7 +470,7 @@ namespace Ixbera.Main
             var commandSolution = new CommandToggle()
             {
                 Caption = Base.Text.Format.Caption("Solution"),
-                Glyph = GlyphType.BookmarkEmpty,
+                Glyph = GlyphType.ItemApply,
                 Action = Solution,
             };
             var csl = commandSolution;

@@ -196,8 +196,8 @@ namespace Ixbera.Main
             MarkedProperty = propertyLogical = new PropertyLogical
             {
                 Caption = Format.Caption(nameof(Marked)),
-                GlyphFalse = GlyphType.CheckboxFalse,
-                GlyphTrue = GlyphType.CheckboxTrue,
+                GlyphFalse = GlyphType.ItemMarkedFalse,
+                GlyphTrue = GlyphType.ItemMarkedTrue,
                 Boolean = false,
                 Visible = false
             };
@@ -205,8 +205,8 @@ namespace Ixbera.Main
             VisibleProperty = propertyLogical = new PropertyLogical
             {
                 Caption = Format.Caption(nameof(Visible)),
-                GlyphFalse = GlyphType.HideFalse,
-                GlyphTrue = GlyphType.HideTrue,
+                GlyphFalse = GlyphType.VisibilityFalse,
+                GlyphTrue = GlyphType.VisibilityTrue,
                 Boolean = true,
                 Visible = false
             };

@@ -427,11 +427,11 @@ namespace Ixbera.Main
             ThumbnailProperty = thumbnailProperty;
             AddFeature(ThumbnailProperty);
 
-            var importImageCommand = new Command() { Caption = "ImportImage".Caption(), Glyph = GlyphType.Image, Action = ImportImage };
+            var importImageCommand = new Command() { Caption = "ImportImage".Caption(), Glyph = GlyphType.EditorImport, Action = ImportImage };
             ImportImageCommand = importImageCommand;
             AddFeature(ImportImageCommand);
 
-            var captureImageCommand = new Command() { Caption = "CaptureImage".Caption(), Glyph = GlyphType.Camera, Action = CaptureImage };
+            var captureImageCommand = new Command() { Caption = "CaptureImage".Caption(), Glyph = GlyphType.ViewScreenshot, Action = CaptureImage };
             CaptureImageCommand = captureImageCommand;
             AddFeature(CaptureImageCommand);
 

@@ -115,7 +115,7 @@ namespace Ixbera.Main
                     new Command
                     {
                         Caption = Format.Caption(nameof(ViewLocator)),
-                        Glyph = GlyphType.View,
+                        Glyph = GlyphType.WorkspaceLocator,
                         Action = ViewLocator
                     };
 
@@ -127,7 +127,7 @@ namespace Ixbera.Main
                     new Command
                     {
                         Caption = Format.Caption(nameof(ViewLeft)),
-                        Glyph = GlyphType.ViewDXNeg,
+                        Glyph = GlyphType.CameraViewLeft,
                         Action = ViewLeft
                     };
 
@@ -139,7 +139,7 @@ namespace Ixbera.Main
                     new Command
                     {
                         Caption = Format.Caption(nameof(ViewRight)),
-                        Glyph = GlyphType.ViewDXPos,
+                        Glyph = GlyphType.CameraViewRight,
                         Action = ViewRight
                     };
 
@@ -151,7 +151,7 @@ namespace Ixbera.Main
                     new Command
                     {
                         Caption = Format.Caption(nameof(ViewBottom)),
-                        Glyph = GlyphType.ViewDYNeg,
+                        Glyph = GlyphType.CameraViewBottom,
                         Action = ViewBottom
                     };
 
@@ -163,7 +163,7 @@ namespace Ixbera.Main
                     new Command
                     {
                         Caption = Format.Caption(nameof(ViewTop)),
-                        Glyph = GlyphType.ViewDYPos,
+                        Glyph = GlyphType.CameraViewTop,
                         Action = ViewTop
                     };
 
@@ -175,7 +175,7 @@ namespace Ixbera.Main
                     new Command
                     {
                         Caption = Format.Caption(nameof(ViewBack)),
-                        Glyph = GlyphType.ViewDZNeg,
+                        Glyph = GlyphType.CameraViewBack,
                         Action = ViewBack
                     };
 
@@ -187,7 +187,7 @@ namespace Ixbera.Main
                     new Command
                     {
                         Caption = Format.Caption(nameof(ViewFront)),
-                        Glyph = GlyphType.ViewDZPos,
+                        Glyph = GlyphType.CameraViewFront,
                         Action = ViewFront
                     };
 
@@ -199,7 +199,7 @@ namespace Ixbera.Main
                     new Command
                     {
                         Caption = Format.Caption(nameof(ViewOblique)),
-                        Glyph = GlyphType.View3DBack,
+                        Glyph = GlyphType.CameraViewOblique,
                         Action = ViewOblique
                     };
 
@@ -211,7 +211,7 @@ namespace Ixbera.Main
                     new Command
                     {
                         Caption = Format.Caption(nameof(PerspectiveProjection)),
-                        Glyph = GlyphType.ViewPerspective,
+                        Glyph = GlyphType.CameraProjectionPerspective,
                         Action = PerspectiveProjection
                     };
 
@@ -223,7 +223,7 @@ namespace Ixbera.Main
                     new Command
                     {
                         Caption = Format.Caption(nameof(OrthographicProjection)),
-                        Glyph = GlyphType.ViewOrthoGraphic,
+                        Glyph = GlyphType.CameraProjectionOrthographic,
                         Action = OrthographicProjection
                     };
                 

@@ -66,7 +66,7 @@ namespace Ixbera.Main
             {
                 Caption = Caption,
                 Description = Description,
-                Glyph = GlyphType.Console_ToggleButton,
+                Glyph = GlyphType.EditorConsole,
                 Hotkey = new Hotkey("F2"),
                 Action = () => { Instance.UserInterface.ShowMenuDialog(this); },
                 Requirements = 128ul
@@ -74,25 +74,25 @@ namespace Ixbera.Main
             AddFeature(ClearCommand = new Command()
             {
                 Caption = Format.Caption("Clear"),
-                Glyph = GlyphType.Console_Clear,
+                Glyph = GlyphType.ConsoleClear,
                 Action = Clear
             });
             AddFeature(ExecuteCommand = new Command()
             {
                 Caption = Format.Caption("Execute"),
-                Glyph = GlyphType.Console_Execute,
+                Glyph = GlyphType.ConsoleExecute,
                 Action = Execute
             });
             AddFeature(TimestampsToggle = new CommandToggle()
             {
                 Caption = Format.Caption("Timestamps"),
-                Glyph = GlyphType.Console_Timestamps,
+                Glyph = GlyphType.ConsoleTimestamps,
                 State = false
             });
             AddFeature(ScriptingToggle = new CommandToggle()
             {
                 Caption = Format.Caption("Scripting"),
-                Glyph = GlyphType.Console_Scripting,
+                Glyph = GlyphType.ConsoleScripting,
                 State = false
             });
         }

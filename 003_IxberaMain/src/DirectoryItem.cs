@@ -64,8 +64,8 @@ namespace Ixbera.Main
             {
                 Caption = "Recursive",
                 Value = Logical.False,
-                GlyphFalse = GlyphType.Objects_File,
-                GlyphTrue = GlyphType.Objects_Folder
+                GlyphFalse = GlyphType.DirectoryRecursiveFalse,
+                GlyphTrue = GlyphType.DirectoryRecursiveTrue
             });
             AddFeature(PathProperty = new PropertyString()
             {

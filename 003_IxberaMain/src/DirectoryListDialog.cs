@@ -74,7 +74,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("Add"),
                 Description = "Adds a new directory to the list.",
-                Glyph = GlyphType.DirectoryList_Add,
+                Glyph = GlyphType.ItemAdd,
                 Hotkey = new Hotkey("A"),
                 Action = Add
             });
@@ -82,7 +82,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("Remove"),
                 Description = "Removes the selected directories from the list.",
-                Glyph = GlyphType.DirectoryList_Remove,
+                Glyph = GlyphType.ItemRemove,
                 Hotkey = new Hotkey("Delete"),
                 Action = Remove
             });
@@ -90,7 +90,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("Clear"),
                 Description = "Clears the list of all directories.",
-                Glyph = GlyphType.DirectoryList_Clear,
+                Glyph = GlyphType.ItemClear,
                 Hotkey = new Hotkey("Control + Backspace"),
                 Action = Clear
             });
@@ -98,7 +98,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("Ok"),
                 Description = "Closes the dialog.",
-                Glyph = GlyphType.Dialog_Ok,
+                Glyph = GlyphType.DialogAccept,
                 Hotkey = new Hotkey("Enter"),
                 Action = Ok
             });

@@ -425,7 +425,7 @@ namespace Ixbera.Main
             Command command1 = new Command();
             command1.Caption = Format.Caption(nameof(ShowExtractedSurfaces));
             command1.Description = "TBD";
-            command1.Glyph = GlyphType.ViewExtraction;
+            command1.Glyph = GlyphType.AnalysisIsosurface;
             command1.Action = ShowExtractedSurfaces;
             AddFeature(command1);
             ShowExtractedSurfacesCommand = command1;
@@ -433,7 +433,7 @@ namespace Ixbera.Main
             Command command2 = new Command();
             command2.Caption = Format.Caption(nameof(ShowDomainField));
             command2.Description = "TBD";
-            command2.Glyph = GlyphType.ViewPolarIsometric;
+            command2.Glyph = GlyphType.AnalysisDataDomain;
             command2.Action = ShowDomainField;
             AddFeature(command2);
             ShowDomainFieldCommand = command2;
@@ -441,7 +441,7 @@ namespace Ixbera.Main
             Command command3 = new Command();
             command3.Caption = Format.Caption(nameof(ShowSubdomainField));
             command3.Description = "TBD";
-            command3.Glyph = GlyphType.FileAO;
+            command3.Glyph = GlyphType.FeedingZonesAssignSubdomain;
             command3.Action = ShowSubdomainField;
             AddFeature(command3);
             ShowSubdomainFieldCommand = command3;
@@ -449,7 +449,7 @@ namespace Ixbera.Main
             Command command4 = new Command();
             command4.Caption = Format.Caption(nameof(ShowDisplacementField));
             command4.Description = "TBD";
-            command4.Glyph = GlyphType.ViewMotion;
+            command4.Glyph = GlyphType.DesignMove;
             command4.Action = ShowDisplacementField;
             AddFeature(command4);
             ShowDisplacementFieldCommand = command4;
@@ -457,7 +457,7 @@ namespace Ixbera.Main
             Command command5 = new Command();
             command5.Caption = Format.Caption(nameof(ShowInterfaceField));
             command5.Description = "TBD";
-            command5.Glyph = GlyphType.FileAttachment;
+            command5.Glyph = GlyphType.AnalysisBoundaryCondition;
             command5.Action = ShowInterfaceField;
             AddFeature(command5);
             ShowInterfaceFieldCommand = command5;
@@ -465,7 +465,7 @@ namespace Ixbera.Main
             Command command6 = new Command();
             command6.Caption = Format.Caption(nameof(ShowVolumeField));
             command6.Description = "TBD";
-            command6.Glyph = GlyphType.ViewPhotography;
+            command6.Glyph = GlyphType.AnalysisProjection;
             command6.Action = ShowVolumeField;
             AddFeature(command6);
             ShowVolumeFieldCommand = command6;

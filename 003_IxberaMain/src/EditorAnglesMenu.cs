@@ -87,7 +87,7 @@ namespace Ixbera.Main
             var createCommand = new Command
             {
                 Caption = Format.Caption("Create"),
-                Glyph = GlyphType.Edit_Page,
+                Glyph = GlyphType.ItemCreate,
                 Action = this.Create
             };
             CreateCommand = createCommand;
@@ -96,7 +96,7 @@ namespace Ixbera.Main
             var applyCommand = new Command
             {
                 Caption = Format.Caption("Apply"),
-                Glyph = GlyphType.Action_Redo,
+                Glyph = GlyphType.ItemApply,
                 Action = this.Apply
             };
             ApplyCommand = applyCommand;
@@ -105,7 +105,7 @@ namespace Ixbera.Main
             var removeCommand = new Command
             {
                 Caption = Format.Caption("Remove"),
-                Glyph = GlyphType.Edit_Cut,
+                Glyph = GlyphType.ItemRemove,
                 Action = this.Remove
             };
             RemoveCommand = removeCommand;
@@ -114,7 +114,7 @@ namespace Ixbera.Main
             var clearCommand = new Command
             {
                 Caption = Format.Caption("Clear"),
-                Glyph = GlyphType.Edit_Delete_Rows,
+                Glyph = GlyphType.ItemClear,
                 Action = this.Clear
             };
             ClearCommand = clearCommand;

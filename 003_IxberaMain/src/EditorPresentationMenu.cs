@@ -20,7 +20,7 @@ namespace Ixbera.Main
             var showSingleViewportCommand = new Command
             {
                 Caption = "Single Viewport",
-                Glyph = GlyphType.View_Frame
+                Glyph = GlyphType.EditorViewportSingle
             };
             ShowSingleViewportCommand = showSingleViewportCommand;
             this.AddCommand(showSingleViewportCommand);
@@ -28,7 +28,7 @@ namespace Ixbera.Main
             var showDoubleViewportCommand = new Command
             {
                 Caption = "Double Viewport",
-                Glyph = GlyphType.View_Columns_Main
+                Glyph = GlyphType.EditorViewportDouble
             };
             ShowDoubleViewportCommand = showDoubleViewportCommand;
             this.AddCommand(showDoubleViewportCommand);
@@ -36,7 +36,7 @@ namespace Ixbera.Main
             var showTripleViewportCommand = new Command
             {
                 Caption = "Triple Viewport",
-                Glyph = GlyphType.View_Columns_Right
+                Glyph = GlyphType.EditorViewportTriple
             };
             ShowTripleViewportCommand = showTripleViewportCommand;
             this.AddCommand(showTripleViewportCommand);

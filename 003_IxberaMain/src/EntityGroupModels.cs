@@ -366,7 +366,7 @@ namespace Ixbera.Main
             {
                 Caption = "Import",
                 Action = this.Import,
-                Glyph = GlyphType.Edit_Page
+                Glyph = GlyphType.EditorImport
             };
             ImportCommand = importCommand;
             this.AddFeature(importCommand);
@@ -374,7 +374,7 @@ namespace Ixbera.Main
             var exportCommand = new Command
             {
                 Caption = "Export",
-                Glyph = GlyphType.File_Export,
+                Glyph = GlyphType.DesignEditorExport,
                 Action = this.Export
             };
             ExportCommand = exportCommand;
@@ -383,7 +383,7 @@ namespace Ixbera.Main
             var removeCommand = new Command
             {
                 Caption = "Remove",
-                Glyph = GlyphType.Edit_Cut,
+                Glyph = GlyphType.ItemRemove,
                 Action = this.Remove
             };
             RemoveCommand = removeCommand;
@@ -392,7 +392,7 @@ namespace Ixbera.Main
             var clearCommand = new Command
             {
                 Caption = "Clear",
-                Glyph = GlyphType.Edit_Delete_Rows,
+                Glyph = GlyphType.ItemClear,
                 Action = this.Clear
             };
             ClearCommand = clearCommand;

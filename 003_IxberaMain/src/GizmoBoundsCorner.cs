@@ -133,15 +133,15 @@ namespace Ixbera.Main
             var modelConfig = GetSurfaceConfig(ViewMode.Design);
 
             modelConfig.Tint = Color.Clear;
-            modelConfig.Graticule = false;
-            modelConfig.Pointer = false;
-            modelConfig.Clipped = false;
+            modelConfig.Graticule = Logical.False;
+            modelConfig.Pointer = Logical.False;
+            modelConfig.Clipped = Logical.False;
             modelConfig.Bounding = BoundingMode.None;
             // The surface is hidden in both modes; only the wireframe shows.
-            modelConfig.Visible = false;
+            modelConfig.Visible = Logical.False;
             modelConfig.Mapping = MappingMode.None;
-            modelConfig.Rescaling = true;
-            modelConfig.Billboard = false;
+            modelConfig.Rescaling = Logical.True;
+            modelConfig.Billboard = Logical.False;
             modelConfig.Filling = FillingMode.Faces;
             modelConfig.Culling = CullingMode.None;
             modelConfig.Blending = BlendingMode.Opaque;
@@ -152,14 +152,14 @@ namespace Ixbera.Main
             var designConfig = GetSurfaceConfig(ViewMode.Model);
 
             designConfig.Tint = Color.Clear;
-            designConfig.Graticule = false;
-            designConfig.Pointer = false;
-            designConfig.Clipped = false;
+            designConfig.Graticule = Logical.False;
+            designConfig.Pointer = Logical.False;
+            designConfig.Clipped = Logical.False;
             designConfig.Bounding = BoundingMode.None;
-            designConfig.Visible = false;
+            designConfig.Visible = Logical.False;
             designConfig.Mapping = MappingMode.None;
-            designConfig.Rescaling = true;
-            designConfig.Billboard = false;
+            designConfig.Rescaling = Logical.True;
+            designConfig.Billboard = Logical.False;
             designConfig.Filling = FillingMode.Faces;
             designConfig.Culling = CullingMode.None;
             designConfig.Blending = BlendingMode.Opaque;
@@ -173,10 +173,10 @@ namespace Ixbera.Main
             // The wireframe is opaque white at unit thickness and matches in both modes.
             designConfig.Tint = new Color(1.0, 1.0, 1.0, 1.0);
             designConfig.Thickness = 1.0;
-            designConfig.Clipped = false;
+            designConfig.Clipped = Logical.False;
             designConfig.Bounding = BoundingMode.None;
-            designConfig.Visible = true;
-            designConfig.Billboard = false;
+            designConfig.Visible = Logical.True;
+            designConfig.Billboard = Logical.False;
             designConfig.Blending = BlendingMode.Translucent;
             designConfig.RenderLayer = 100;
 
@@ -184,10 +184,10 @@ namespace Ixbera.Main
 
             modelConfig.Tint = new Color(1.0, 1.0, 1.0, 1.0);
             modelConfig.Thickness = 1.0;
-            modelConfig.Clipped = false;
+            modelConfig.Clipped = Logical.False;
             modelConfig.Bounding = BoundingMode.None;
-            modelConfig.Visible = true;
-            modelConfig.Billboard = false;
+            modelConfig.Visible = Logical.True;
+            modelConfig.Billboard = Logical.False;
             modelConfig.Blending = BlendingMode.Translucent;
             modelConfig.RenderLayer = 100;
         }

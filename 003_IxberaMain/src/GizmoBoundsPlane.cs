@@ -255,14 +255,14 @@ namespace Ixbera.Main
             // Faces are translucent dark grey at layer 0, so corners on layer 100 are in a higher
             // layer than them.
             modelConfig.Tint = new Color(0.2, 0.2, 0.2, 0.5);
-            modelConfig.Graticule = false;
-            modelConfig.Pointer = false;
-            modelConfig.Clipped = false;
+            modelConfig.Graticule = Logical.False;
+            modelConfig.Pointer = Logical.False;
+            modelConfig.Clipped = Logical.False;
             modelConfig.Bounding = BoundingMode.None;
-            modelConfig.Visible = true;
+            modelConfig.Visible = Logical.True;
             modelConfig.Mapping = MappingMode.None;
-            modelConfig.Rescaling = false;
-            modelConfig.Billboard = false;
+            modelConfig.Rescaling = Logical.False;
+            modelConfig.Billboard = Logical.False;
             modelConfig.Filling = FillingMode.Faces;
             modelConfig.Culling = CullingMode.None;
             modelConfig.Blending = BlendingMode.Translucent;
@@ -272,14 +272,14 @@ namespace Ixbera.Main
             var designConfig = GetSurfaceConfig(ViewMode.Design);
 
             designConfig.Tint = new Color(0.2, 0.2, 0.2, 0.5);
-            designConfig.Graticule = false;
-            designConfig.Pointer = false;
-            designConfig.Clipped = false;
+            designConfig.Graticule = Logical.False;
+            designConfig.Pointer = Logical.False;
+            designConfig.Clipped = Logical.False;
             designConfig.Bounding = BoundingMode.None;
-            designConfig.Visible = true;
+            designConfig.Visible = Logical.True;
             designConfig.Mapping = MappingMode.None;
-            designConfig.Rescaling = false;
-            designConfig.Billboard = false;
+            designConfig.Rescaling = Logical.False;
+            designConfig.Billboard = Logical.False;
             designConfig.Filling = FillingMode.Faces;
             designConfig.Culling = CullingMode.None;
             designConfig.Blending = BlendingMode.Translucent;
@@ -292,10 +292,10 @@ namespace Ixbera.Main
 
             modelConfig.Tint = new Color(0.5, 0.5, 0.5, 0.5);
             modelConfig.Thickness = 1.0;
-            modelConfig.Clipped = false;
+            modelConfig.Clipped = Logical.False;
             modelConfig.Bounding = BoundingMode.None;
-            modelConfig.Visible = true;
-            modelConfig.Billboard = false;
+            modelConfig.Visible = Logical.True;
+            modelConfig.Billboard = Logical.False;
             modelConfig.Blending = BlendingMode.Translucent;
             modelConfig.RenderLayer = 0;
 
@@ -303,10 +303,10 @@ namespace Ixbera.Main
 
             designConfig.Tint = new Color(0.5, 0.5, 0.5, 0.5);
             designConfig.Thickness = 1.0;
-            designConfig.Clipped = false;
+            designConfig.Clipped = Logical.False;
             designConfig.Bounding = BoundingMode.None;
-            designConfig.Visible = true;
-            designConfig.Billboard = false;
+            designConfig.Visible = Logical.True;
+            designConfig.Billboard = Logical.False;
             designConfig.Blending = BlendingMode.Translucent;
             designConfig.RenderLayer = 0;
         }

@@ -84,14 +84,14 @@ namespace Ixbera.Main
 		private void CreateDefaultSurfaceConfig(Sf config)
 		{
 			config.Tint = Tint;
-			config.Graticule = false;
-			config.Pointer = false;
-			config.Clipped = false;
+			config.Graticule = Logical.False;
+			config.Pointer = Logical.False;
+			config.Clipped = Logical.False;
 			config.Bounding = BoundingMode.None;
-			config.Visible = false;
+			config.Visible = Logical.False;
 			config.Mapping = MappingMode.None;
-			config.Rescaling = true;
-			config.Billboard = true;
+			config.Rescaling = Logical.True;
+			config.Billboard = Logical.True;
 			config.Filling = FillingMode.Faces;
 			config.Culling = CullingMode.None;
 			config.Blending = BlendingMode.Opaque;
@@ -99,16 +99,16 @@ namespace Ixbera.Main
 			// Both configs share render layer 103, drawn apart from the orientation triad's layer
 			// 100.
 			config.RenderLayer = 103ul;
-			config.PlaneProjection = false;
+			config.PlaneProjection = Logical.False;
 		}
 		private void CreateDefaultWireframeConfig(Wf config)
 		{
 			config.Tint = Tint;
 			config.Thickness = 1.0;
-			config.Clipped = false;
+			config.Clipped = Logical.False;
 			config.Bounding = BoundingMode.None;
-			config.Visible = true;
-			config.Billboard = true;
+			config.Visible = Logical.True;
+			config.Billboard = Logical.True;
 			config.Blending = BlendingMode.Opaque;
 			config.RenderLayer = 103ul;
 		}

@@ -88,13 +88,13 @@ namespace Ixbera.Main
 		private void SetSurfaceConfig(Sf config)
 		{
 			config.Tint = Tint;
-			config.Graticule = false;
-			config.Pointer = false;
-			config.Clipped = false;
+			config.Graticule = Logical.False;
+			config.Pointer = Logical.False;
+			config.Clipped = Logical.False;
 			config.Bounding = BoundingMode.None;
-			config.Visible = true;
+			config.Visible = Logical.True;
 			config.Mapping = MappingMode.None;
-			config.Rescaling = false;
+			config.Rescaling = Logical.False;
 			config.Filling = FillingMode.Faces;
 			// Back faces are culled, so the axis models must be closed and outward-facing.
 			config.Culling = CullingMode.BackFaces;
@@ -102,15 +102,15 @@ namespace Ixbera.Main
 			config.Lighting = LightingMode.Unlit;
 			// Layer 100 separates the triad from the scene and from the locator's layer 103.
 			config.RenderLayer = 100ul;
-			config.PlaneProjection = false;
+			config.PlaneProjection = Logical.False;
 		}
 		private void SetWireframeConfig(Wf config)
 		{
 			config.Tint = Tint;
 			config.Thickness = 1.0;
-			config.Clipped = false;
+			config.Clipped = Logical.False;
 			config.Bounding = BoundingMode.None;
-			config.Visible = true;
+			config.Visible = Logical.True;
 			config.Blending = BlendingMode.Opaque;
 			config.RenderLayer = 100ul;
 		}

@@ -1472,8 +1472,8 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("SourceResolutionLocked"),
                 Source = SourceFrame.ResolutionFixedProperty,
-                GlyphTrue = GlyphType.Checkbox1,
-                GlyphFalse = GlyphType.Checkbox0,
+                GlyphTrue = GlyphType.InputLocked,
+                GlyphFalse = GlyphType.InputUnlocked,
                 Editable = true,
                 Boolean = true
             };
@@ -1497,8 +1497,8 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("SourceAspectRatioLocked"),
                 Source = SourceFrame.AspectRatioFixedProperty,
-                GlyphTrue = GlyphType.Checkbox1,
-                GlyphFalse = GlyphType.Checkbox0,
+                GlyphTrue = GlyphType.InputLocked,
+                GlyphFalse = GlyphType.InputUnlocked,
                 Editable = true,
                 Boolean = true,
             };
@@ -1530,8 +1530,8 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("TargetResolutionLocked"),
                 Source = TargetFrame.ResolutionFixedProperty,
-                GlyphTrue = GlyphType.Checkbox1,
-                GlyphFalse = GlyphType.Checkbox0,
+                GlyphTrue = GlyphType.InputLocked,
+                GlyphFalse = GlyphType.InputUnlocked,
                 Editable = true,
                 Boolean = false // at first, target is full source area
             };
@@ -1555,8 +1555,8 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("TargetAspectRatioLocked"),
                 Source = TargetFrame.AspectRatioFixedProperty,
-                GlyphTrue = GlyphType.Checkbox1,
-                GlyphFalse = GlyphType.Checkbox0,
+                GlyphTrue = GlyphType.InputLocked,
+                GlyphFalse = GlyphType.InputUnlocked,
                 Editable = true,
                 Boolean = false // at first, target is full source area
             };
@@ -1579,7 +1579,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("CropTarget"),
                 Description = "Restricts the target frame to the bounds of the source image.",
-                Glyph = GlyphType.Picture4,
+                Glyph = GlyphType.ImageCropTarget,
                 Hotkey = new Ixbera.Base.Input.Hotkey("Control + C"),
                 Action = CropTarget
             };
@@ -1588,7 +1588,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("ResetSource"),
                 Description = "Resets the dimensions and offset of the source frame to the original values of the source image.",
-                Glyph = GlyphType.Picture5,
+                Glyph = GlyphType.ImageResetSource,
                 Hotkey = new Ixbera.Base.Input.Hotkey("Control + R"),
                 Action = ResetSource
             };
@@ -1597,7 +1597,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("SnapToSource"),
                 Description = "Aligns the target frame with the current source frame.",
-                Glyph = GlyphType.Picture6,
+                Glyph = GlyphType.ImageSnapToSource,
                 Hotkey = new Ixbera.Base.Input.Hotkey("Control + S"),
                 Action = SnapToSource
             };
@@ -1606,7 +1606,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("SnapToTarget"),
                 Description = "Aligns the source frame with the current target frame.",
-                Glyph = GlyphType.Picture7,
+                Glyph = GlyphType.ImageSnapToTarget,
                 Hotkey = new Ixbera.Base.Input.Hotkey("Control + T"),
                 Action = SnapToTarget
             };
@@ -1615,7 +1615,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("CenterView"),
                 Description = "Adjusts the view to fit the source frame.",
-                Glyph = GlyphType.Picture3,
+                Glyph = GlyphType.ImageCenterView,
                 Hotkey = new Ixbera.Base.Input.Hotkey("Control + V"),
                 Action = CenterView
             };
@@ -1640,8 +1640,8 @@ namespace Ixbera.Main
             View.Workspace = Workspace;
             View.Camera = Camera;
             View.Mode = ViewMode.Plot;
-            View.Background.Enabled = false;
-            View.Mapping.Enabled = true;
+            View.Background.Enabled = Logical.False;
+            View.Mapping.Enabled = Logical.True;
             // Orthographic projection keeps the image undistorted, so CenterView can work with
             // plain coordinate ranges.
             Camera.ProjectionMode = CameraProjectionMode.Orthographic;

@@ -15,13 +15,13 @@ namespace Ixbera.Main
             // by GetSurfaceConfig.
             var modeModel = GetSurfaceConfig(ViewMode.Model);
             modeModel.Tint = Color.Clear;
-            modeModel.Graticule = false;
-            modeModel.Pointer = false;
-            modeModel.Clipped = false;
+            modeModel.Graticule = Logical.False;
+            modeModel.Pointer = Logical.False;
+            modeModel.Clipped = Logical.False;
             modeModel.Bounding = BoundingMode.None;
-            modeModel.Visible = false;
+            modeModel.Visible = Logical.False;
             modeModel.Mapping = MappingMode.None;
-            modeModel.Rescaling = false;
+            modeModel.Rescaling = Logical.False;
             modeModel.Filling = FillingMode.Faces;
             modeModel.Culling = CullingMode.BackFaces;
             modeModel.Blending = BlendingMode.Opaque;
@@ -30,13 +30,13 @@ namespace Ixbera.Main
 
             var modeDesign = GetSurfaceConfig(ViewMode.Design);
             modeDesign.Tint = Color.Clear;
-            modeDesign.Graticule = false;
-            modeDesign.Pointer = false;
-            modeDesign.Clipped = false;
+            modeDesign.Graticule = Logical.False;
+            modeDesign.Pointer = Logical.False;
+            modeDesign.Clipped = Logical.False;
             modeDesign.Bounding = BoundingMode.None;
-            modeDesign.Visible = false;
+            modeDesign.Visible = Logical.False;
             modeDesign.Mapping = MappingMode.None;
-            modeDesign.Rescaling = false;
+            modeDesign.Rescaling = Logical.False;
             modeDesign.Filling = FillingMode.Faces;
             modeDesign.Culling = CullingMode.BackFaces;
             modeDesign.Blending = BlendingMode.Opaque;
@@ -45,13 +45,13 @@ namespace Ixbera.Main
 
             var modeSculpting = GetSurfaceConfig(ViewMode.Sculpting);
             modeSculpting.Tint = Color.Clear;
-            modeSculpting.Graticule = false;
-            modeSculpting.Pointer = false;
-            modeSculpting.Clipped = false;
+            modeSculpting.Graticule = Logical.False;
+            modeSculpting.Pointer = Logical.False;
+            modeSculpting.Clipped = Logical.False;
             modeSculpting.Bounding = BoundingMode.None;
-            modeSculpting.Visible = false;
+            modeSculpting.Visible = Logical.False;
             modeSculpting.Mapping = MappingMode.None;
-            modeSculpting.Rescaling = false;
+            modeSculpting.Rescaling = Logical.False;
             modeSculpting.Filling = FillingMode.Faces;
             modeSculpting.Culling = CullingMode.BackFaces;
             modeSculpting.Blending = BlendingMode.Opaque;
@@ -61,13 +61,13 @@ namespace Ixbera.Main
             // Despite the variable name, this configures the Projection view mode.
             var modeVolume = GetSurfaceConfig(ViewMode.Projection);
             modeVolume.Tint = Color.Clear;
-            modeVolume.Graticule = false;
-            modeVolume.Pointer = false;
-            modeVolume.Clipped = false;
+            modeVolume.Graticule = Logical.False;
+            modeVolume.Pointer = Logical.False;
+            modeVolume.Clipped = Logical.False;
             modeVolume.Bounding = BoundingMode.None;
-            modeVolume.Visible = false;
+            modeVolume.Visible = Logical.False;
             modeVolume.Mapping = MappingMode.None;
-            modeVolume.Rescaling = false;
+            modeVolume.Rescaling = Logical.False;
             modeVolume.Filling = FillingMode.Faces;
             modeVolume.Culling = CullingMode.BackFaces;
             modeVolume.Blending = BlendingMode.Opaque;
@@ -78,13 +78,13 @@ namespace Ixbera.Main
             // lighting, unlike the hidden modes, which use BlinnPhong.
             var modeIsosurface = GetSurfaceConfig(ViewMode.Isosurface);
             modeIsosurface.Tint = Color.White;
-            modeIsosurface.Graticule = true;
-            modeIsosurface.Pointer = false;
-            modeIsosurface.Clipped = true;
+            modeIsosurface.Graticule = Logical.True;
+            modeIsosurface.Pointer = Logical.False;
+            modeIsosurface.Clipped = Logical.True;
             modeIsosurface.Bounding = BoundingMode.None;
-            modeIsosurface.Visible = true;
+            modeIsosurface.Visible = Logical.True;
             modeIsosurface.Mapping = MappingMode.Volume;
-            modeIsosurface.Rescaling = false;
+            modeIsosurface.Rescaling = Logical.False;
             modeIsosurface.Filling = FillingMode.Faces;
             modeIsosurface.Culling = CullingMode.BackFaces;
             modeIsosurface.Blending = BlendingMode.Opaque;
@@ -93,13 +93,13 @@ namespace Ixbera.Main
 
             var modeCustom = GetSurfaceConfig(ViewMode.Custom);
             modeCustom.Tint = Color.Clear;
-            modeCustom.Graticule = false;
-            modeCustom.Pointer = false;
-            modeCustom.Clipped = false;
+            modeCustom.Graticule = Logical.False;
+            modeCustom.Pointer = Logical.False;
+            modeCustom.Clipped = Logical.False;
             modeCustom.Bounding = BoundingMode.None;
-            modeCustom.Visible = false;
+            modeCustom.Visible = Logical.False;
             modeCustom.Mapping = MappingMode.None;
-            modeCustom.Rescaling = false;
+            modeCustom.Rescaling = Logical.False;
             modeCustom.Filling = FillingMode.Faces;
             modeCustom.Culling = CullingMode.BackFaces;
             modeCustom.Blending = BlendingMode.Opaque;
@@ -115,54 +115,54 @@ namespace Ixbera.Main
             var modeModel = GetWireframeConfig(ViewMode.Model);
             modeModel.Tint = Color.Clear;
             modeModel.Thickness = 1.0;
-            modeModel.Clipped = false;
+            modeModel.Clipped = Logical.False;
             modeModel.Bounding = BoundingMode.None;
-            modeModel.Visible = false;
+            modeModel.Visible = Logical.False;
             modeModel.Blending = BlendingMode.Opaque;
             modeModel.RenderLayer = 0;
 
             var modeDesign = GetWireframeConfig(ViewMode.Design);
             modeDesign.Tint = Color.Clear;
             modeDesign.Thickness = 1.0;
-            modeDesign.Clipped = false;
+            modeDesign.Clipped = Logical.False;
             modeDesign.Bounding = BoundingMode.None;
-            modeDesign.Visible = false;
+            modeDesign.Visible = Logical.False;
             modeDesign.Blending = BlendingMode.Opaque;
             modeDesign.RenderLayer = 0;
 
             var modeSculpting = GetWireframeConfig(ViewMode.Sculpting);
             modeSculpting.Tint = Color.Clear;
             modeSculpting.Thickness = 1.0;
-            modeSculpting.Clipped = false;
+            modeSculpting.Clipped = Logical.False;
             modeSculpting.Bounding = BoundingMode.None;
-            modeSculpting.Visible = false;
+            modeSculpting.Visible = Logical.False;
             modeSculpting.Blending = BlendingMode.Opaque;
             modeSculpting.RenderLayer = 0;
 
             var modeProjection = GetWireframeConfig(ViewMode.Projection);
             modeProjection.Tint = Color.Clear;
             modeProjection.Thickness = 1.0;
-            modeProjection.Clipped = false;
+            modeProjection.Clipped = Logical.False;
             modeProjection.Bounding = BoundingMode.None;
-            modeProjection.Visible = false;
+            modeProjection.Visible = Logical.False;
             modeProjection.Blending = BlendingMode.Opaque;
             modeProjection.RenderLayer = 0;
 
             var modeIsosurface = GetWireframeConfig(ViewMode.Isosurface);
             modeIsosurface.Tint = Color.Clear;
             modeIsosurface.Thickness = 1;
-            modeIsosurface.Clipped = false;
+            modeIsosurface.Clipped = Logical.False;
             modeIsosurface.Bounding = BoundingMode.None;
-            modeIsosurface.Visible = false;
+            modeIsosurface.Visible = Logical.False;
             modeIsosurface.Blending = BlendingMode.Opaque;
             modeIsosurface.RenderLayer = 0;
 
             var modeCustom = GetWireframeConfig(ViewMode.Custom);
             modeCustom.Tint = Color.Clear;
             modeCustom.Thickness = 1.0;
-            modeCustom.Clipped = false;
+            modeCustom.Clipped = Logical.False;
             modeCustom.Bounding = BoundingMode.None;
-            modeCustom.Visible = false;
+            modeCustom.Visible = Logical.False;
             modeCustom.Blending = BlendingMode.Opaque;
             modeCustom.RenderLayer = 0;
         }

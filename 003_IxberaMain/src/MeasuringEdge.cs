@@ -69,9 +69,9 @@ namespace Ixbera.Main
             {
                 var surfaceConfig = GetSurfaceConfig(mode);
 
-                surfaceConfig.Visible = false;
-                surfaceConfig.Billboard = false;
-                surfaceConfig.Rescaling = false;
+                surfaceConfig.Visible = Logical.False;
+                surfaceConfig.Billboard = Logical.False;
+                surfaceConfig.Rescaling = Logical.False;
             }
         }
 
@@ -85,10 +85,10 @@ namespace Ixbera.Main
                 // wireframe only through HandleTintValueChanged.
                 wireframeConfig.Tint = Tint;
                 wireframeConfig.Thickness = 1.0;
-                wireframeConfig.Clipped = false;
+                wireframeConfig.Clipped = Logical.False;
                 wireframeConfig.Bounding = BoundingMode.None;
-                wireframeConfig.Visible = true;
-                wireframeConfig.Billboard = false;
+                wireframeConfig.Visible = Logical.True;
+                wireframeConfig.Billboard = Logical.False;
                 wireframeConfig.Blending = BlendingMode.Opaque;
                 // Layer 100 against 0 used by the isosurface entity; the line is set apart from
                 // the surface layer.

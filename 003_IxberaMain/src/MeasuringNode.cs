@@ -54,9 +54,9 @@ namespace Ixbera.Main
 			foreach (var key in Enum.GetValues(typeof(ViewMode)))
 			{
 				var config = GetSurfaceConfig((ViewMode)key);
-				config.Visible = false;
-				config.Billboard = true;
-				config.Rescaling = true;
+				config.Visible = Logical.False;
+				config.Billboard = Logical.True;
+				config.Rescaling = Logical.True;
 			}
 		}
 
@@ -67,10 +67,10 @@ namespace Ixbera.Main
 				var config = GetWireframeConfig((ViewMode)key);
 				config.Tint = Tint;
 				config.Thickness = 2;
-				config.Clipped = false;
+				config.Clipped = Logical.False;
 				config.Bounding = BoundingMode.None;
-				config.Visible = true;
-				config.Billboard = true;
+				config.Visible = Logical.True;
+				config.Billboard = Logical.True;
 				config.Blending = BlendingMode.Opaque;
 				config.RenderLayer = 100;
 			}

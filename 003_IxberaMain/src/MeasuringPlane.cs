@@ -36,14 +36,14 @@ namespace Ixbera.Main
 			{
 				var config = GetSurfaceConfig(key);
 				config.Tint = new Color(0, 1, 0, 0.2);
-				config.Graticule = true;
-				config.Pointer = false;
-				config.Clipped = false;
-				config.PlaneProjection = true;
+				config.Graticule = Logical.True;
+				config.Pointer = Logical.False;
+				config.Clipped = Logical.False;
+				config.PlaneProjection = Logical.True;
 				config.Bounding = BoundingMode.Global;
-				config.Visible = true;
+				config.Visible = Logical.True;
 				config.Mapping = MappingMode.None;
-				config.Rescaling = false;
+				config.Rescaling = Logical.False;
 				config.Filling = FillingMode.Faces;
 				config.Culling = CullingMode.None;
 				config.Blending = BlendingMode.Translucent;
@@ -59,9 +59,9 @@ namespace Ixbera.Main
 				var config = GetWireframeConfig(key);
 				config.Tint = Color.Clear;
 				config.Thickness = 1;
-				config.Clipped = false;
+				config.Clipped = Logical.False;
 				config.Bounding = BoundingMode.Global;
-				config.Visible = false;
+				config.Visible = Logical.False;
 				config.Blending = BlendingMode.Opaque;
 				config.RenderLayer = 0;
 			}

@@ -37,19 +37,19 @@ namespace Ixbera.Main
 				var config = GetSurfaceConfig(key);
 				// Keeps the tint's color channels but replaces its alpha with a fixed value.
 				config.Tint = new Color(Tint.R, Tint.G, Tint.B, 32);
-				config.Graticule = true;
-				config.Pointer = false;
-				config.Clipped = false;
-				config.PlaneProjection = true;
+				config.Graticule = Logical.True;
+				config.Pointer = Logical.False;
+				config.Clipped = Logical.False;
+				config.PlaneProjection = Logical.True;
 				config.Bounding = BoundingMode.Global;
-				config.Visible = true;
+				config.Visible = Logical.True;
 				config.Mapping = MappingMode.None;
-				config.Rescaling = false;
+				config.Rescaling = Logical.False;
 				config.Filling = FillingMode.Faces;
 				config.Culling = CullingMode.None;
 				config.Blending = BlendingMode.Translucent;
 				config.Lighting = LightingMode.BlinnPhong;
-				config.Hatched = true;
+				config.Hatched = Logical.True;
 				config.RenderLayer = 0;
 			}
 		}
@@ -61,9 +61,9 @@ namespace Ixbera.Main
 				var config = GetWireframeConfig(key);
 				config.Tint = Color.Clear;
 				config.Thickness = 1;
-				config.Clipped = false;
+				config.Clipped = Logical.False;
 				config.Bounding = BoundingMode.Global;
-				config.Visible = false;
+				config.Visible = Logical.False;
 				config.Blending = BlendingMode.Translucent;
 				config.RenderLayer = 0;
 			}

@@ -106,7 +106,7 @@ namespace Ixbera.Main
             AddFeature(ClearCommand = new Command
             {
                 Caption = Format.Caption("Clear"),
-                Glyph = GlyphType.Refresh,
+                Glyph = GlyphType.ItemClear,
                 Action = Clear
             });
 

@@ -22,55 +22,55 @@ namespace Ixbera.Main
             {
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this),
                 Caption = this.Caption, Description = this.Description,
-                Glyph = GlyphType.Annotation
+                Glyph = GlyphType.MenuAnnotations
             });
 
             AddFeature(AddCommand = new Command
             {
                 Caption = Format.Caption("Add"), Description = "Creates a new annonation at the current locator position.",
-                Glyph = GlyphType.Add,
+                Glyph = GlyphType.ItemAdd,
                 Action = Add
             });
             AddFeature(DuplicateCommand = new Command
             {
                 Caption = Format.Caption("Duplicate"), Description = "Duplicates the currently marked annotations.",
-                Glyph = GlyphType.Copy,
+                Glyph = GlyphType.ItemDuplicate,
                 Action = Duplicate
             });
             AddFeature(RemoveCommand = new Command
             {
                 Caption = Format.Caption("Remove"), Description = "Removes the currently marked annotations.",
-                Glyph = GlyphType.Remove,
+                Glyph = GlyphType.ItemRemove,
                 Action = Remove
             });
             AddFeature(ClearCommand = new Command
             {
                 Caption = Format.Caption("Clear"), Description = "Removes all annoations from the project.",
-                Glyph = GlyphType.Refresh,
+                Glyph = GlyphType.ItemClear,
                 Action = Clear
             });
             AddFeature(MarkAllCommand = new Command
             {
                 Caption = Format.Caption("MarkAll"), Description = "Marks all annotations in the project.",
-                Glyph = GlyphType.SelectAll,
+                Glyph = GlyphType.ItemMarkAll,
                 Action = MarkAll
             });
             AddFeature(MarkNoneCommand = new Command
             {
                 Caption = Format.Caption("MarkNone"), Description = "Unmarks all annotations in the project.",
-                Glyph = GlyphType.Deselect,
+                Glyph = GlyphType.ItemMarkNone,
                 Action = MarkNone
             });
             AddFeature(ShowAllCommand = new Command
             {
                 Caption = Format.Caption("ShowAll"), Description = "Makes all annotations visible.",
-                Glyph = GlyphType.ShowAll,
+                Glyph = GlyphType.ItemShowAll,
                 Action = ShowAll
             });
             AddFeature(ShowNoneCommand = new Command
             {
                 Caption = Format.Caption("ShowNone"), Description = "Makes all annotations invisible.",
-                Glyph = GlyphType.HideAll,
+                Glyph = GlyphType.ItemShowNone,
                 Action = ShowNone
             });
         }

@@ -232,7 +232,7 @@ namespace Ixbera.Main
                                   { Caption      = Format.Caption("Cube"),
                                     Description  = "Creates a new cube primitive.",
                                     Icon         = Modeling.Primitives.Cube.Icon,
-                                    Glyph        = GlyphType.Cube,
+                                    Glyph        = GlyphType.ModelingPrimitiveCube,
                                     Action       = Cube,
                                     Requirements = 8ul
                                   } );
@@ -241,7 +241,7 @@ namespace Ixbera.Main
                                   { Caption      = Format.Caption("Cuboid"),
                                     Description  = "Creates a new cuboid primitive.",
                                     Icon         = Modeling.Primitives.Cuboid.Icon,
-                                    Glyph        = GlyphType.Cuboid,
+                                    Glyph        = GlyphType.ModelingPrimitiveCuboid,
                                     Action       = Cuboid,
                                     Requirements = 8ul
                                   } );
@@ -250,7 +250,7 @@ namespace Ixbera.Main
                                   { Caption      = Format.Caption("Sphere"),
                                     Description  = "Creates a new sphere primitive.",
                                     Icon         = Modeling.Primitives.Sphere.Icon,
-                                    Glyph        = GlyphType.Sphere,
+                                    Glyph        = GlyphType.ModelingPrimitiveSphere,
                                     Action       = Sphere,
                                     Requirements = 8ul
                                   } );
@@ -259,7 +259,7 @@ namespace Ixbera.Main
                                   { Caption      = Format.Caption("Ellipsoid"),
                                     Description  = "Creates a new ellipsoid primitive.",
                                     Icon         = Modeling.Primitives.Ellipsoid.Icon,
-                                    Glyph        = GlyphType.Ellipsoid,
+                                    Glyph        = GlyphType.ModelingPrimitiveEllipsoid,
                                     Action       = Ellipsoid,
                                     Requirements = 8ul
                                   } );
@@ -269,7 +269,7 @@ namespace Ixbera.Main
                                    { Caption      = Format.Caption("Cylinder"),
                                      Description  = "Creates a new cylinder primitive.",
                                      Icon         = Modeling.Primitives.Cylinder.Icon,
-                                     Glyph        = GlyphType.Cylinder,
+                                     Glyph        = GlyphType.ModelingPrimitiveCylinder,
                                      Action       = Cylinder,
                                      Requirements = 8ul
                                    } );
@@ -278,7 +278,7 @@ namespace Ixbera.Main
                                    { Caption      = Format.Caption("Cone"),
                                      Description  = "Creates a new cone primitive.",
                                      Icon         = Modeling.Primitives.Cone.Icon,
-                                     Glyph        = GlyphType.Cone,
+                                     Glyph        = GlyphType.ModelingPrimitiveCone,
                                      Action       = Cone,
                                      Requirements = 8ul
                                    } );
@@ -287,7 +287,7 @@ namespace Ixbera.Main
                                     { Caption      = Format.Caption("Pyramid"),
                                       Description  = "Creates a new pyramid primitive.",
                                       Icon         = Modeling.Primitives.Pyramid.Icon,
-                                      Glyph        = GlyphType.Pyramid,
+                                      Glyph        = GlyphType.ModelingPrimitivePyramid,
                                       Action       = Pyramid,
                                       Requirements = 8ul
                                     } );
@@ -296,7 +296,7 @@ namespace Ixbera.Main
                                   { Caption      = Format.Caption("Prism"),
                                     Description  = "Creates a new prism primitive.",
                                     Icon         = Modeling.Primitives.Prism.Icon,
-                                    Glyph        = GlyphType.Prism,
+                                    Glyph        = GlyphType.ModelingPrimitivePrism,
                                     Action       = Prism,
                                     Requirements = 8ul
                                   } );
@@ -306,7 +306,7 @@ namespace Ixbera.Main
                                     { Caption      = Format.Caption("Frustum"),
                                       Description  = "Creates a new frustum primitive.",
                                       Icon         = Modeling.Primitives.Frustum.Icon,
-                                      Glyph        = GlyphType.Frustum,
+                                      Glyph        = GlyphType.ModelingPrimitiveFrustum,
                                       Action       = Frustum,
                                       Requirements = 8ul
                                     } );
@@ -315,7 +315,7 @@ namespace Ixbera.Main
                                   { Caption      = Format.Caption("Torus"),
                                     Description  = "Creates a new torus primitive.",
                                     Icon         = Modeling.Primitives.Torus.Icon,
-                                    Glyph        = GlyphType.Torus,
+                                    Glyph        = GlyphType.ModelingPrimitiveTorus,
                                     Action       = Torus,
                                     Requirements = 8ul
                                   } );
@@ -327,7 +327,7 @@ namespace Ixbera.Main
                                   { Caption      = Format.Caption("Union"),
                                     Description  = "Creates a new union operation.",
                                     Icon         = Modeling.Operations.Union.Icon,
-                                    Glyph        = GlyphType.Union,
+                                    Glyph        = GlyphType.ModelingOperationUnion,
                                     Action       = Union,
                                     Requirements = 8ul
                                   } );
@@ -336,7 +336,7 @@ namespace Ixbera.Main
                                          { Caption      = Format.Caption("Intersection"),
                                            Description  = "Creates a new intersection operation.",
                                            Icon         = Modeling.Operations.Intersection.Icon,
-                                           Glyph        = GlyphType.Intersection,
+                                           Glyph        = GlyphType.ModelingOperationIntersection,
                                            Action       = Intersection,
                                            Requirements = 8ul
                                          } );
@@ -345,7 +345,7 @@ namespace Ixbera.Main
                                         { Caption      = Format.Caption("Subtraction"),
                                           Description  = "Creates a new subtraction operation.",
                                           Icon         = Modeling.Operations.Subtraction.Icon,
-                                          Glyph        = GlyphType.Subtraction,
+                                          Glyph        = GlyphType.ModelingOperationSubtraction,
                                           Action       = Subtraction,
                                           Requirements = 8ul
                                         } );
@@ -354,7 +354,7 @@ namespace Ixbera.Main
                                        { Caption      = Format.Caption("Difference"),
                                          Description  = "Creates a new difference operation.",
                                          Icon         = Modeling.Operations.Difference.Icon,
-                                         Glyph        = GlyphType.Difference,
+                                         Glyph        = GlyphType.ModelingOperationDifference,
                                          Action       = Difference,
                                          Requirements = 8ul
                                        } );
@@ -363,7 +363,7 @@ namespace Ixbera.Main
                                           { Caption      = Format.Caption("Decomposition"),
                                             Description  = "Creates a new decomposition operation.",
                                             Icon         = Modeling.Operations.Decomposition.Icon,
-                                            Glyph        = GlyphType.Decomposition,
+                                            Glyph        = GlyphType.ModelingOperationDecomposition,
                                             Action       = Decomposition,
                                             Requirements = 8ul
                                           } );

@@ -86,7 +86,7 @@ namespace Ixbera.Main
       AddFeature(MenuToggle = new CommandToggle()
                                { Caption      = Caption,
                                  Description  = Description,
-                                 Glyph        = GlyphType.Plugin,
+                                 Glyph        = GlyphType.FeaturePluginsAndScripting,
                                  Hotkey       = new Hotkey("F3"),
                                  Action       = () => Application.Instance.UserInterface.ShowMenuDialog(this), 
                                  Requirements = 128ul,

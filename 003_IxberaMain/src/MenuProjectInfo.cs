@@ -45,7 +45,7 @@ namespace Ixbera.Main
       AddFeature(MenuToggle = new CommandToggle()
                                { Caption      = Caption,
                                  Description  = Description,
-                                 Glyph        = GlyphType.Info,
+                                 Glyph        = GlyphType.PanelProject,
                                  Action       = () => Application.Instance.UserInterface.ShowMenuDialog(this)
                                } );
     }

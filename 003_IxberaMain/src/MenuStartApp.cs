@@ -33,14 +33,14 @@ namespace Ixbera.Main
 
     public void  About()
     {
-      var  popup = new DialogMessage("About", Application.About, TextAlignment.Center, GlyphType.Ixbera);
+      var  popup = new DialogMessage("About", Application.About, TextAlignment.Center, GlyphType.ApplicationAbout);
 
       popup.Open();
     }
 
     public void  Support()
     {
-      var  popup = new DialogMessage("Support", Application.Support, TextAlignment.Center, GlyphType.Warning);
+      var  popup = new DialogMessage("Support", Application.Support, TextAlignment.Center, GlyphType.ApplicationSupport);
 
       popup.Open();
     }
@@ -107,44 +107,44 @@ namespace Ixbera.Main
 
       AddCommand(AboutCommand = new Command()
                                   { Caption    = Format.Caption("About"),
-                                    Glyph      = GlyphType.Ixbera,
+                                    Glyph      = GlyphType.ApplicationAbout,
                                     Action     = About
                                   } );
 
       AddCommand(SupportCommand = new Command()
                                     { Caption    = Format.Caption("Support"),
-                                      Glyph      = GlyphType.Warning,
+                                      Glyph      = GlyphType.ApplicationSupport,
                                       Action     = Support
                                     } );
 
       AddCommand(LicenseCommand = new Command()
                                     { Caption    = Format.Caption("License"),
-                                      Glyph      = GlyphType.Lock,
+                                      Glyph      = GlyphType.ApplicationLicense,
                                       Action     = License
                                     } );
 
       AddCommand(OptionsCommand = new Command()
                                     { Caption    = Format.Caption("Options"),
-                                      Glyph      = GlyphType.Config,
+                                      Glyph      = GlyphType.ApplicationOptions,
                                       Action     = Options
                                     } );
 
       AddCommand(ManualCommand = new Command()
                                    { Caption      = Format.Caption("Manual"),
-                                     Glyph        = GlyphType.Support,
+                                     Glyph        = GlyphType.ApplicationManual,
                                      Action       = Manual
                                    } );
 
       AddCommand(WebsiteCommand = new Command()
                                     { Caption      = Format.Caption("Website"),
-                                      Glyph        = GlyphType.Link,
+                                      Glyph        = GlyphType.ApplicationWebsite,
                                       Action       = Website
                                     } );
 
 
       AddCommand(ExitCommand = new Command()
                                  { Caption      = Format.Caption("Exit"),
-                                   Glyph        = GlyphType.Exit,
+                                   Glyph        = GlyphType.ApplicationExit,
                                    Action       = Exit
                                  } );
     }

@@ -63,31 +63,31 @@ namespace Ixbera.Main
 
       AddCommand(NewCommand = new Command()
                                   { Caption      = Format.Caption("New"),
-                                    Glyph        = GlyphType.New,
+                                    Glyph        = GlyphType.ProjectNew,
                                     Action       = New
                                   } );
 
       AddCommand(OpenCommand = new Command()
                                  { Caption      = Format.Caption("Open"),
-                                   Glyph        = GlyphType.Open,
+                                   Glyph        = GlyphType.ProjectOpen,
                                    Action       = Open
                                  } );
 
       AddCommand(BrowseCommand = new Command()
                                    { Caption      = Format.Caption("Browse"),
-                                     Glyph        = GlyphType.Folder,
+                                     Glyph        = GlyphType.ProjectOpen,
                                      Action       = Browse
                                    } );
 
       AddCommand(RefreshCommand = new Command()
                                     { Caption      = Format.Caption("Refresh"),
-                                      Glyph        = GlyphType.Refresh,
+                                      Glyph        = GlyphType.ItemUpdate,
                                       Action       = Refresh
                                     } );
 
       AddCommand(BatchCommand = new Command()
                                   { Caption      = Format.Caption("Batch"),
-                                    Glyph        = GlyphType.Batch,
+                                    Glyph        = GlyphType.BatchProcessing,
                                     Action       = Batch
                                   } );
     }

@@ -80,7 +80,7 @@ namespace Ixbera.Main
       AddFeature(MenuToggle = new CommandToggle()
                                { Caption      = Caption,
                                  Description  = Description,
-                                 Glyph        = GlyphType.View,
+                                 Glyph        = GlyphType.EditorPresentation,
                                  Action       = () => Application.Instance.UserInterface.ShowMenuDialog(this)
                                }, -1);
     }

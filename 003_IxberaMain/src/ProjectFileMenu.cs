@@ -94,7 +94,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("New"),
                 Description = "Creates a new project.",
-                Glyph = GlyphType.FileAdd,
+                Glyph = GlyphType.ProjectNew,
                 Hotkey = new Hotkey("Control + N"),
                 Action = New
             };
@@ -109,7 +109,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("Open"),
                 Description = "Opens an existing project file.",
-                Glyph = GlyphType.FolderOpen,
+                Glyph = GlyphType.ProjectOpen,
                 Hotkey = new Hotkey("Control + O"),
                 Action = Open
             };
@@ -122,7 +122,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("Save"),
                 Description = "Saves the current project.",
-                Glyph = GlyphType.Save,
+                Glyph = GlyphType.ProjectSave,
                 Hotkey = new Hotkey("Control + S"),
                 Action = Save
             };
@@ -135,7 +135,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("SaveAsCopy"),
                 Description = "Saves the current project to a new file.",
-                Glyph = GlyphType.SaveAs,
+                Glyph = GlyphType.ProjectSaveAsCopy,
                 Hotkey = new Hotkey("Control + Alt + S"),
                 Action = SaveAsCopy
             };
@@ -148,7 +148,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("SaveAsTemplate"),
                 Description = "Saves the current project as a template.",
-                Glyph = GlyphType.ModelAdd,
+                Glyph = GlyphType.ProjectSaveAsTemplate,
                 Hotkey = new Hotkey("Control + Alt + T"),
                 Action = SaveAsTemplate
             };
@@ -163,7 +163,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("ExportToJson"),
                 Description = "Exports the current project to JSON format.",
-                Glyph = GlyphType.FileConfiguration,
+                Glyph = GlyphType.ProjectExportToJson,
                 Action = ExportToJson
             };
 
@@ -175,7 +175,7 @@ namespace Ixbera.Main
             {
                 Caption = Format.Caption("Close"),
                 Description = "Closes the current project.",
-                Glyph = GlyphType.DocFile,
+                Glyph = GlyphType.ProjectClose,
                 Action = Close
             };
 

@@ -484,7 +484,7 @@ namespace Ixbera.Main
             var importImageCommand = new Command()
             {
                 Caption = Format.Caption("ImportImage"),
-                Glyph = GlyphType.ImageAdd,
+                Glyph = GlyphType.EditorImport,
                 Action = ImportImage
             };
 
@@ -495,7 +495,7 @@ namespace Ixbera.Main
             var captureImageCommand = new Command()
             {
                 Caption = Format.Caption("CaptureImage"),
-                Glyph = GlyphType.Camera,
+                Glyph = GlyphType.ViewScreenshot,
                 Action = CaptureImage
             };
 

@@ -32,7 +32,7 @@ namespace Ixbera.Main
 			PresetMenu.AddCommand(new Command()
 			{
 				Caption = "X",
-				Glyph = GlyphType.AxisX,
+				Glyph = GlyphType.RotationAxisX,
 				Action = () =>
 				{
 					Axis = Real3.PositiveX1;
@@ -42,7 +42,7 @@ namespace Ixbera.Main
 			PresetMenu.AddCommand(new Command()
 			{
 				Caption = "Y",
-				Glyph = GlyphType.AxisY,
+				Glyph = GlyphType.RotationAxisY,
 				Action = () =>
 				{
 					Axis = Real3.PositiveX2;
@@ -52,7 +52,7 @@ namespace Ixbera.Main
 			PresetMenu.AddCommand(new Command()
 			{
 				Caption = "Z",
-				Glyph = GlyphType.AxisZ,
+				Glyph = GlyphType.RotationAxisZ,
 				Action = () =>
 				{
 					Axis = Real3.PositiveX3;
@@ -62,7 +62,7 @@ namespace Ixbera.Main
 			PresetMenu.AddCommand(new Command()
 			{
 				Caption = "90°",
-				Glyph = GlyphType.Rotate90Deg,
+				Glyph = GlyphType.RotationAngle90,
 				Action = () =>
 				{
 					Angle = 90;
@@ -72,7 +72,7 @@ namespace Ixbera.Main
 			PresetMenu.AddCommand(new Command()
 			{
 				Caption = "180°",
-				Glyph = GlyphType.Rotate180Deg,
+				Glyph = GlyphType.RotationAngle180,
 				Action = () =>
 				{
 					Angle = 180;
@@ -82,7 +82,7 @@ namespace Ixbera.Main
 			PresetMenu.AddCommand(new Command()
 			{
 				Caption = "270°",
-				Glyph = GlyphType.Rotate270Deg,
+				Glyph = GlyphType.RotationAngle270,
 				Action = () =>
 				{
 					Angle = 270;
@@ -92,7 +92,7 @@ namespace Ixbera.Main
 
 			base.AddFeature(AxisProperty = new PropertyReal3() { Caption = Text.Format.Caption("Axis"), Precision = 2, Value = OriginalRotation.RotationAxis });
 
-			base.AddFeature(CopyLocatorNormalCommand = new Command() { Caption = Text.Format.Caption("CopyLocatorNormal"), Glyph = GlyphType.RowInsert, Action = CopyLocatorNormal });
+			base.AddFeature(CopyLocatorNormalCommand = new Command() { Caption = Text.Format.Caption("CopyLocatorNormal"), Glyph = GlyphType.WorkspaceLocator, Action = CopyLocatorNormal });
 
 			base.AddFeature(AngleProperty = new PropertyReal()
 			{
@@ -106,8 +106,8 @@ namespace Ixbera.Main
 			});
 
 			// Enabled is read once here. Later mode changes update it in HandleModeChanged.
-			base.AddFeature(ApplyCommand = new Command() { Caption = Text.Format.Caption("Apply"), Glyph = GlyphType.Edit, Enabled = (Mode == QuaternionEditorMode.Compose), Action = Apply });
-			base.AddFeature(ResetCommand = new Command() { Caption = Text.Format.Caption("Reset"), Glyph = GlyphType.Reset, Action = Reset });
+			base.AddFeature(ApplyCommand = new Command() { Caption = Text.Format.Caption("Apply"), Glyph = GlyphType.ItemApply, Enabled = (Mode == QuaternionEditorMode.Compose), Action = Apply });
+			base.AddFeature(ResetCommand = new Command() { Caption = Text.Format.Caption("Reset"), Glyph = GlyphType.CurveReset, Action = Reset });
 
 			ModeProperty.ValueChanged += HandleModeChanged;
 			AxisProperty.ValueChanged += HandleAxisAngleChanged;

@@ -396,10 +396,10 @@ public sealed class ReferenceFrameEntityGroup : EntityGroup
     var surfaceConfig = ImageGizmo.GetSurfaceConfig(ViewMode.Plot);
 
     surfaceConfig.Tint = TintImage;
-    surfaceConfig.Clipped = false;
+    surfaceConfig.Clipped = Logical.False;
     surfaceConfig.Bounding = Engine.BoundingMode.None;
-    surfaceConfig.Visible = true;
-    surfaceConfig.Billboard = false;
+    surfaceConfig.Visible = Logical.True;
+    surfaceConfig.Billboard = Logical.False;
     surfaceConfig.Blending = Engine.BlendingMode.Opaque;
     surfaceConfig.RenderLayer = ImageLayer;
     surfaceConfig.Culling = Engine.CullingMode.None;

@@ -183,7 +183,7 @@ namespace Ixbera.Main
             ExecuteCommand = new Command
             {
                 Caption = Format.Caption("Execute"),
-                Glyph = GlyphType.Console,
+                Glyph = GlyphType.ConsoleExecute,
                 Action = Execute
             };
             AddFeature(ExecuteCommand);

@@ -54,8 +54,8 @@ namespace Ixbera.Main
         {
             var visibleProperty = new PropertyLogical();
             visibleProperty.Caption = Format.Caption("Visible");
-            visibleProperty.GlyphFalse = Base.Binding.GlyphType.EyeCrossedOut;
-            visibleProperty.GlyphTrue = Base.Binding.GlyphType.Eye;
+            visibleProperty.GlyphFalse = Base.Binding.GlyphType.VisibilityFalse;
+            visibleProperty.GlyphTrue = Base.Binding.GlyphType.VisibilityTrue;
             // Set before the handler is subscribed, so the initial value is not pushed to any
             // children.
             visibleProperty.Boolean = true;

@@ -49,7 +49,7 @@ public sealed class WorkspaceMenu : CommandMenu
       {
          Caption = "Locator",
          Description = "Shows the inspector panel for the 3D locator gizmo.",
-         Glyph = GlyphType.Locator,
+         Glyph = GlyphType.WorkspaceLocator,
          Hotkey = new Hotkey("Shift + L"),
          Action = () =>
          {
@@ -67,7 +67,7 @@ public sealed class WorkspaceMenu : CommandMenu
       {
          Caption = "Graticule",
          Description = "Shows the inspector panel for the graticule projection.",
-         Glyph = GlyphType.Graticule,
+         Glyph = GlyphType.WorkspaceGraticule,
          Hotkey = new Hotkey("Shift + G"),
          Action = () =>
          {
@@ -82,7 +82,7 @@ public sealed class WorkspaceMenu : CommandMenu
       {
          Caption = "Tapeline",
          Description = "Shows the inspector panel for the tapeline measuring tool.",
-         Glyph = GlyphType.Tapeline,
+         Glyph = GlyphType.WorkspaceTapeline,
          Hotkey = new Hotkey("Shift + T"),
          Action = () =>
          {
@@ -99,7 +99,7 @@ public sealed class WorkspaceMenu : CommandMenu
       {
          Caption = "Basis",
          Description = "Shows the inspector panel for the vector space basis.",
-         Glyph = GlyphType.Basis,
+         Glyph = GlyphType.WorkspaceBasis,
          Hotkey = new Hotkey("Shift + B"),
          Action = () =>
          {

@@ -523,7 +523,7 @@ namespace Ixbera.Main
             AddFeature(TakeScreenshotCommand = new Command
             {
                 Caption = Format.Caption(nameof(TakeScreenshot)),
-                Glyph = GlyphType.CameraIris,
+                Glyph = GlyphType.ViewScreenshot,
                 Action = () => TakeScreenshot()
             });
 

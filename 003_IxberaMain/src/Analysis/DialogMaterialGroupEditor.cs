@@ -101,7 +101,7 @@ namespace Ixbera.Main.Analysis
 
 
         public DialogMaterialGroupEditor(string message, QuestionPhrasingType phrasing = QuestionPhrasingType.AcceptReject) :
-            base("Material Group Editor", GlyphType.Yes)
+            base("Material Group Editor", GlyphType.AnalysisDataMaterialGroup)
         {
             MessageProperty = new PropertyStaticText()
             {
@@ -143,14 +143,14 @@ namespace Ixbera.Main.Analysis
             // The left button always rejects and the right button always accepts; only their
             // captions change with the phrasing.
             ButtonBar.LeftButtonCommand.Visible = true;
-            ButtonBar.LeftButtonCommand.Glyph = GlyphType.Arrow;
+            ButtonBar.LeftButtonCommand.Glyph = GlyphType.DialogReject;
 
             ButtonBar.LeftButtonCommand.Action = Reject;
 
 
 
             ButtonBar.RightButtonCommand.Visible = true;
-            ButtonBar.RightButtonCommand.Glyph = GlyphType.Yes;
+            ButtonBar.RightButtonCommand.Glyph = GlyphType.DialogAccept;
 
             ButtonBar.RightButtonCommand.Action = Accept;
 

@@ -336,7 +336,7 @@ namespace Ixbera.Main.Analysis
             {
                 Caption = nameof(Update).Caption(),
 
-                Glyph = GlyphType.Refresh,
+                Glyph = GlyphType.ItemUpdate,
 
                 Action = Update
             };

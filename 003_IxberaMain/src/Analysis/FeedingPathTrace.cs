@@ -30,8 +30,8 @@ namespace Ixbera.Main.Analysis
             // We initialize the spline
             this.Spline = Application.Instance.DataProvider.CreateSplineReal3();
             // Knot and interpolation settings belong to the base ISpline view of the same object.
-            ISpline baseSpline = this.Spline;
-            baseSpline.Interpolation = SplineInterpolation.Hermite;
+            Data.ISpline baseSpline = this.Spline;
+            baseSpline.Interpolation = Data.SplineInterpolation.Hermite;
 
             // We add the spline knot for the starting position
             this.Mesh = Application.Instance.DataProvider.CreateRenderMesh();

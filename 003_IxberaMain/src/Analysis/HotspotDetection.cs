@@ -153,36 +153,36 @@ namespace Ixbera.Main.Analysis
             this.Project = project;
             PropertyNatural kernelRadiusProperty = new PropertyNatural()
             {
-                Caption = Ixbera.Base.Text.Caption.KernelRadius,
+                Caption = Format.Caption(nameof(KernelRadius)),
                 Unit = "Elements",
                 Coercion = (ulong n) => { return Function.Clamp(n, 1, 16); },
                 Value = 5
             };
             this.KernelRadiusProperty = kernelRadiusProperty;
-            this.TryAddFeature(kernelRadiusProperty);
+            this.AddFeature(kernelRadiusProperty);
 
             PropertyNatural maximumResultsProperty = new PropertyNatural()
             {
-                Caption = Ixbera.Base.Text.Caption.MaximumResults,
+                Caption = Format.Caption(nameof(MaximumResults)),
                 Coercion = (ulong n) => { return Function.Clamp(n, 1, 128); },
                 Value = 32
             };
             this.MaximumResultsProperty = maximumResultsProperty;
-            this.TryAddFeature(maximumResultsProperty);
+            this.AddFeature(maximumResultsProperty);
 
             PropertyReal valueThresholdProperty = new PropertyReal()
             {
-                Caption = Ixbera.Base.Text.Caption.ValueThreshold,
+                Caption = Format.Caption(nameof(ValueThreshold)),
                 Unit = "cm",
                 Coercion = (double x) => { return Function.Clamp(x, 0d, 1000d); },
                 Value = 0
             };
             this.ValueThresholdProperty = valueThresholdProperty;
-            this.TryAddFeature(valueThresholdProperty);
+            this.AddFeature(valueThresholdProperty);
 
             PropertyReal proximityThresholdProperty = new PropertyReal()
             {
-                Caption = Ixbera.Base.Text.Caption.ProximityThreshold,
+                Caption = Format.Caption(nameof(ProximityThreshold)),
                 Unit = "%",
                 Precision = 0,
                 Coercion = (double x) => { return Function.Clamp(x, 0d, 500d); },
@@ -191,16 +191,16 @@ namespace Ixbera.Main.Analysis
                 Value = 150
             };
             this.ProximityThresholdProperty = proximityThresholdProperty;
-            this.TryAddFeature(proximityThresholdProperty);
+            this.AddFeature(proximityThresholdProperty);
 
             Ixbera.Base.Binding.Command executeCommand = new Ixbera.Base.Binding.Command()
             {
-                Caption = Ixbera.Base.Text.Caption.Execute,
-                Glyph = GlyphType.ExecuteTool,
+                Caption = Format.Caption(nameof(Execute)),
+                Glyph = GlyphType.TaskExecute,
                 Action = Execute
             };
             this.ExecuteCommand = executeCommand;
-            this.TryAddFeature(executeCommand);
+            this.AddFeature(executeCommand);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Ixbera.Main.Analysis
         public override System.Collections.IEnumerator SelectionRoutine(Ixbera.Base.Async.ICoroutineExecution execution)
         {
             Application app = Application.Instance;
-            IIxberaData data = app.ProjectManager.CurrentData;
+            Project data = app.ProjectManager.CurrentData;
 
             DialogQuestion question = new DialogQuestion("Do you want to import a new thumbnail?", QuestionPhrasingType.YesNo);
             yield return question.Begin(null);
@@ -50,14 +50,14 @@ namespace Ixbera.Main.Analysis
             {
                 DialogFailure failure = new DialogFailure("A valid filepath must be specified.");
                 yield return failure.Begin(null);
-                execution.Result = TaskResult.Canceled;
+                execution.Result = TaskResult.Failure;
                 yield break;
             }
             else if(!File.Exists(filepath))
             {
                 DialogFailure failure = new DialogFailure("The specified file does not exist.");
                 yield return failure.Begin(null);
-                execution.Result = TaskResult.Canceled;
+                execution.Result = TaskResult.Failure;
                 yield break;
             }
 
@@ -93,7 +93,7 @@ namespace Ixbera.Main.Analysis
             if (dialog.Cancelled == true)
             {
                 this.Selection = null;
-                execution.Result = TaskResult.Canceled;
+                execution.Result = TaskResult.Failure;
                 yield break;
             }
 

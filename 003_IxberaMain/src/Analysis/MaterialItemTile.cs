@@ -130,7 +130,7 @@ namespace Ixbera.Main.Analysis
             this.ContextMenu.AddCommand(this.ContextMenuNavigateCommand = new Command()
             {
                 Caption = Format.Caption("Navigate"),
-                Glyph = GlyphType.Vertex,
+                Glyph = GlyphType.ItemStepIn,
                 Description = "Inspects the logical children of this item.",
                 Action = this.Navigate,
                 Visible = item is IMaterialGroup,
@@ -139,7 +139,7 @@ namespace Ixbera.Main.Analysis
             this.ContextMenu.AddCommand(this.ContextMenuEditCommand = new Command()
             {
                 Caption = Format.Caption("Edit"),
-                Glyph = GlyphType.Edit,
+                Glyph = GlyphType.ItemEdit,
                 Description = "Opens the inspector panel for the given item.",
                 Action = this.Edit,
             });
@@ -149,7 +149,7 @@ namespace Ixbera.Main.Analysis
             this.ContextMenu.AddCommand(this.ContextMenuMarkCommand = new Command()
             {
                 Caption = Format.Caption("Mark"),
-                Glyph = GlyphType.Select,
+                Glyph = GlyphType.ItemMarkedTrue,
                 Description = "Marks this item for subsequent operations.",
                 Enabled = true,
                 Visible = true,
@@ -159,7 +159,7 @@ namespace Ixbera.Main.Analysis
             this.ContextMenu.AddCommand(this.ContextMenuUnmarkCommand = new Command()
             {
                 Caption = Format.Caption("Unmark"),
-                Glyph = GlyphType.Cross,
+                Glyph = GlyphType.ItemMarkedFalse,
                 Description = "Unmarks this item for subsequent operations.",
                 Enabled = false,
                 Visible = false,

@@ -98,7 +98,7 @@ namespace Ixbera.Main.Analysis
             {
                 Caption = this.Caption,
                 Description = this.Description,
-                Glyph = GlyphType.Domain,
+                Glyph = GlyphType.AnalysisDataDomain,
                 Action = () => { Application.Instance.UserInterface.ShowMenuDialog(this);  },
             });
 
@@ -106,7 +106,7 @@ namespace Ixbera.Main.Analysis
             this.AddFeature(this.CreateCommand = new Command()
             {
                 Caption = Format.Caption("Create"),
-                Glyph = GlyphType.Plus,
+                Glyph = GlyphType.ItemCreate,
                 Description = "Creates a new domain.",
                 Action = this.Create,
             });
@@ -115,7 +115,7 @@ namespace Ixbera.Main.Analysis
             this.AddFeature(this.RemoveCommand = new Command()
             {
                 Caption = Format.Caption("Remove"),
-                Glyph = GlyphType.Trash,
+                Glyph = GlyphType.ItemRemove,
                 Description = "Removes the selected domains.",
                 Action = this.Remove,
             });
@@ -124,7 +124,7 @@ namespace Ixbera.Main.Analysis
             this.AddFeature(this.ClearCommand = new Command()
             {
                 Caption = Format.Caption("Clear"),
-                Glyph = GlyphType.Reset,
+                Glyph = GlyphType.ItemClear,
                 Description = "Clears the list of domains.",
                 Action = this.Clear,
             });

@@ -379,7 +379,7 @@ namespace Ixbera.Main.Analysis
             {
                 Caption = Caption,
                 Description = Description,
-                Glyph = GlyphType.WarpViewAlt,
+                Glyph = GlyphType.EditorAnalysis,
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this)
             };
             AddFeature(MenuToggle);
@@ -389,11 +389,11 @@ namespace Ixbera.Main.Analysis
             AddFeature(DisplayModeProperty);
 
             // Commands
-            ShowDiscretizationCommand = new Command { Caption = Format.Caption("ShowDiscretization"), Glyph = GlyphType.SensePlane, Action = ShowDiscretization };
+            ShowDiscretizationCommand = new Command { Caption = Format.Caption("ShowDiscretization"), Glyph = GlyphType.EditorDiscretization, Action = ShowDiscretization };
             AddFeature(ShowDiscretizationCommand);
-            ShowProjectionCommand = new Command { Caption = Format.Caption("ShowProjection"), Glyph = GlyphType.Hexahedron, Action = ShowProjection };
+            ShowProjectionCommand = new Command { Caption = Format.Caption("ShowProjection"), Glyph = GlyphType.AnalysisProjection, Action = ShowProjection };
             AddFeature(ShowProjectionCommand);
-            ShowIsosurfaceCommand = new Command { Caption = Format.Caption("ShowIsosurface"), Glyph = GlyphType.WarpAltView, Action = ShowIsosurface };
+            ShowIsosurfaceCommand = new Command { Caption = Format.Caption("ShowIsosurface"), Glyph = GlyphType.AnalysisIsosurface, Action = ShowIsosurface };
             AddFeature(ShowIsosurfaceCommand);
             ShowHotspotsCommand = new Command { Caption = Format.Caption("ShowHotspots"), Action = ShowHotspots };
             AddFeature(ShowHotspotsCommand);

@@ -338,8 +338,8 @@ namespace Ixbera.Main.Analysis
         {
           Caption = Format.Caption("Visible"),
           Boolean = true,
-          GlyphTrue = GlyphType.PooledScope,
-          GlyphFalse = GlyphType.PooledScopeDisabled,
+          GlyphTrue = GlyphType.VisibilityTrue,
+          GlyphFalse = GlyphType.VisibilityFalse,
           Visible = false,
         });
 
@@ -351,7 +351,7 @@ namespace Ixbera.Main.Analysis
       this.AddFeature(this.NormalProperty = new PropertyReal3()
         {
           Caption = Format.Caption("Normal"),
-          Coercion = v => v.IsApproxZero() ? Real3.PositiveX3 : v.Normalization(),
+          Coercion = v => v.IsApproxZero ? Real3.PositiveX3 : v.Normalization(),
           Value = Real3.PositiveX3,
           Editable = false,
         });

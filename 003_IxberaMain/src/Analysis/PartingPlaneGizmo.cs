@@ -55,7 +55,7 @@ namespace Ixbera.Main.Analysis
       this.AddFeature(this.NormalProperty = new PropertyReal3()
       {
         Caption = Format.Caption("Normal"),
-        Coercion = v => v.IsApproxZero() ? Real3.PositiveX1 : v.Normalization(),
+        Coercion = v => v.IsApproxZero ? Real3.PositiveX1 : v.Normalization(),
         Value = Real3.PositiveX1,
       });
 

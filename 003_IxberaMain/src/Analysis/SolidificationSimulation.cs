@@ -1,6 +1,7 @@
 namespace Ixbera.Main.Analysis
 {
 	using Base;
+	using Application = Ixbera.Main.Application;
 	using Base.Async;
 	using Base.Binding;
 	using Base.Math;

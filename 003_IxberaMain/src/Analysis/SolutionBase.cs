@@ -147,7 +147,7 @@ namespace Ixbera.Main.Analysis
 			var update = new Command
 			{
 				Caption = Format.Caption("Update"),
-				Glyph = GlyphType.ArrowCirclePattern,
+				Glyph = GlyphType.SolutionUpdateSmall,
 				Action = () => Update(false)
 			};
 			this.UpdateCommand = update;
@@ -156,7 +156,7 @@ namespace Ixbera.Main.Analysis
 			var show = new Command
 			{
 				Caption = Format.Caption("Show"),
-				Glyph = GlyphType.Bullseye,
+				Glyph = GlyphType.SolutionShowSmall,
 				Action = this.Show
 			};
 			this.ShowCommand = show;
@@ -168,13 +168,13 @@ namespace Ixbera.Main.Analysis
 			// Other states leave the previous tint unchanged.
 			switch(State)
 			{
-				case SolutionState.OutOfRange:
+				case SolutionState.Uninitialized:
 					this.Tint = new Color(208, 56, 48, 255);
 					break;
-				case SolutionState.InsideCasting:
+				case SolutionState.Outdated:
 					this.Tint = new Color(240, 184, 104, 255);
 					break;
-				case SolutionState.InsideSolidified:
+				case SolutionState.Ready:
 					this.Tint = new Color(80, 176, 128, 255);
 					break;
 			}
@@ -202,13 +202,13 @@ namespace Ixbera.Main.Analysis
 						var config = clipping.GetSurfaceConfig(ViewMode.Projection);
 						config.Blending = BlendingMode.Opaque;
 						config.Mapping = MappingMode.Volume;
-						config.Graticule = 1.0;
+						config.Graticule = Logical.True;
 					}
 				}
 			}
 			else
 			{
-				this.Project.Solution.ModelSurface.GetSurfaceConfig(ViewMode.Projection).Visible = 1.0;
+				this.Project.Solution.ModelSurface.GetSurfaceConfig(ViewMode.Projection).Visible = Logical.True;
 
 				if(this.View.Clipping.VolumeEntity != null)
 				{

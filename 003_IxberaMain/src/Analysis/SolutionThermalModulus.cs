@@ -8,6 +8,7 @@ using Ixbera.Base.Math;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Data;
 using Ixbera.Main.Plotting;
+using Text = Ixbera.Base.Text;
 
 namespace Ixbera.Main.Analysis
 {
@@ -454,7 +455,7 @@ namespace Ixbera.Main.Analysis
 
             ITask calibrationTask = calibratonComputation.Execute();
             calibrationTask.Execute();
-            while (calibrationTask.Status != TaskStatus.Completed)
+            while (calibrationTask.Status != TaskStatus.Terminated)
             {
                 // The solver covers the remaining 0.7 of progress after the 0.3 already used by
                 // preparation.
@@ -523,7 +524,7 @@ namespace Ixbera.Main.Analysis
             // solution must be ready first; it is brought up to date here if needed.
             if (Project.Solution.DesignThickness.State != SolutionState.Ready)
             {
-                var thicknessTask = Project.Solution.DesignThickness.Update();
+                var thicknessTask = Project.Solution.DesignThickness.Update(false);
                 yield return thicknessTask;
                 if ((thicknessTask.Result != TaskResult.Success) ||
                     (Project.Solution.DesignThickness.State != SolutionState.Ready))
@@ -606,7 +607,7 @@ namespace Ixbera.Main.Analysis
 
             if (quiet)
             {
-                while (task.Status != TaskStatus.Completed)
+                while (task.Status != TaskStatus.Terminated)
                 {
                     execution.Progress = task.Progress;
                     yield return null;
@@ -670,30 +671,30 @@ namespace Ixbera.Main.Analysis
 
         public SolutionThermalModulus(Project project, WorkspaceView view) : base(project, view)
         {
-            AddFeature(UseGraphicsDeviceProperty                = new PropertyLogical() { Caption = Text.Format.Caption("UseGraphicsDevice"), Boolean = true }, tag: -1);
-            AddFeature(ImportInitialTemperaturesProperty        = new PropertyLogical() { Caption = Text.Format.Caption("ImportInitialTemperatures"), Boolean = false }, tag: -1);
-            AddFeature(TemporalDiscretizationProperty           = new PropertyEnumeration()   { Caption = Text.Format.Caption("TemporalDiscretization"), Type = typeof(TemporalDiscretizationType), Value = 0 }, tag: -1);
-            AddFeature(PhaseTransitionProperty                  = new PropertyEnumeration()   { Caption = Text.Format.Caption("PhaseTransition"), Type = typeof(PhaseTransitionType), Value = 0 }, tag: -1);
-            AddFeature(TerminationCriterionProperty             = new PropertyEnumeration()   { Caption = Text.Format.Caption("TerminationCriterion"), Type = typeof(TerminationCriterionCode), Value = 0 }, tag: -1);
-            AddFeature(TerminationTimeProperty                  = new PropertyReal()          { Caption = Text.Format.Caption("TerminationTime"), Unit = "s", Precision = 0, Coercion = x => Function.Clamp(x, 1.0, Double.MaxValue), Increment = x => x + 10.0, Decrement = x => x - 10.0, Value = Double.MaxValue }, tag: -1);
-            AddFeature(SolverIterationsLimitProperty            = new PropertyNatural()       { Caption = Text.Format.Caption("SolverIterationsLimit"), Coercion = n => Function.Clamp(n, 1, 100_000), Increment = n => n + 10, Decrement = n => n - 10, Value = 100 }, tag: -1);
-            AddFeature(SolverIterationsTargetProperty           = new PropertyNatural()       { Caption = Text.Format.Caption("SolverIterationsTarget"), Coercion = n => Function.Clamp(n, 1, 100_000), Increment = n => n + 10, Decrement = n => n - 10, Value = 50 }, tag: -1);
-            AddFeature(SolverAbsoluteToleranceProperty          = new PropertyReal()          { Caption = Text.Format.Caption("SolverAbsoluteTolerance"), Format = NumericFormat.Exponential, Precision = 1, Coercion = x => Function.Clamp(x, 1.0E-10, 1.0E-01), Increment = x => x * 10, Decrement = x => x / 10, Value = 1.0E-05 }, tag: -1);
-            AddFeature(InitialTimeStepProperty                  = new PropertyReal()          { Caption = Text.Format.Caption("InitialTimeStep"), Unit = "s", Precision = 4, Coercion = x => Function.Clamp(x, 1.0E-04, 1.0E+02), Value = 0.05 }, tag: -1);
-            AddFeature(TimeStepLimitProperty                    = new PropertyReal()          { Caption = Text.Format.Caption("TimeStepLimit"), Unit = "s", Precision = 3, Coercion = x => Function.Clamp(x, 1.0E-03, 1.0E+02), Value = 1 }, tag: -1);
+            AddFeature(UseGraphicsDeviceProperty                = new PropertyLogical() { Caption = Text.Format.Caption("UseGraphicsDevice"), Boolean = true }, index: -1);
+            AddFeature(ImportInitialTemperaturesProperty        = new PropertyLogical() { Caption = Text.Format.Caption("ImportInitialTemperatures"), Boolean = false }, index: -1);
+            AddFeature(TemporalDiscretizationProperty           = new PropertyEnumeration()   { Caption = Text.Format.Caption("TemporalDiscretization"), Type = typeof(TemporalDiscretizationType), Value = 0 }, index: -1);
+            AddFeature(PhaseTransitionProperty                  = new PropertyEnumeration()   { Caption = Text.Format.Caption("PhaseTransition"), Type = typeof(PhaseTransitionType), Value = 0 }, index: -1);
+            AddFeature(TerminationCriterionProperty             = new PropertyEnumeration()   { Caption = Text.Format.Caption("TerminationCriterion"), Type = typeof(TerminationCriterionCode), Value = 0 }, index: -1);
+            AddFeature(TerminationTimeProperty                  = new PropertyReal()          { Caption = Text.Format.Caption("TerminationTime"), Unit = "s", Precision = 0, Coercion = x => Function.Clamp(x, 1.0, Double.MaxValue), Increment = x => x + 10.0, Decrement = x => x - 10.0, Value = Double.MaxValue }, index: -1);
+            AddFeature(SolverIterationsLimitProperty            = new PropertyNatural()       { Caption = Text.Format.Caption("SolverIterationsLimit"), Coercion = n => Function.Clamp(n, 1, 100_000), Increment = n => n + 10, Decrement = n => n - 10, Value = 100 }, index: -1);
+            AddFeature(SolverIterationsTargetProperty           = new PropertyNatural()       { Caption = Text.Format.Caption("SolverIterationsTarget"), Coercion = n => Function.Clamp(n, 1, 100_000), Increment = n => n + 10, Decrement = n => n - 10, Value = 50 }, index: -1);
+            AddFeature(SolverAbsoluteToleranceProperty          = new PropertyReal()          { Caption = Text.Format.Caption("SolverAbsoluteTolerance"), Format = NumericFormat.Scientific, Precision = 1, Coercion = x => Function.Clamp(x, 1.0E-10, 1.0E-01), Increment = x => x * 10, Decrement = x => x / 10, Value = 1.0E-05 }, index: -1);
+            AddFeature(InitialTimeStepProperty                  = new PropertyReal()          { Caption = Text.Format.Caption("InitialTimeStep"), Unit = "s", Precision = 4, Coercion = x => Function.Clamp(x, 1.0E-04, 1.0E+02), Value = 0.05 }, index: -1);
+            AddFeature(TimeStepLimitProperty                    = new PropertyReal()          { Caption = Text.Format.Caption("TimeStepLimit"), Unit = "s", Precision = 3, Coercion = x => Function.Clamp(x, 1.0E-03, 1.0E+02), Value = 1 }, index: -1);
             // Stored as a percentage between 100 and 200 and passed to the computation multiplied
             // by 0.01, so the default 105 becomes a growth factor of 1.05 per step.
-            AddFeature(TimeStepRatioProperty                    = new PropertyReal()          { Caption = Text.Format.Caption("TimeStepRatio"), Unit = "%", Precision = 1, Coercion = x => Function.Clamp(x, 1.0E+02, 2.0E+02), Decrement = x => x - 1, Increment = x => x + 1, Value = 105 }, tag: -1);
-            AddFeature(TimeIntervalTableProperty                = new PropertyEntity()        { Caption = Text.Format.Caption("TimeIntervalTable"), Value = Application.Instance.DataProvider.CreateSplineReal() }, tag: -1);
-            AddFeature(AmbientTemperatureProperty               = new PropertyReal()          { Caption = Text.Format.Caption("AmbientTemperature"), Unit = "°C", Value = 25 }, tag: -1);
-            AddFeature(BoundaryFilmCoefficientProperty          = new PropertyReal()          { Caption = Text.Format.Caption("BoundaryFilmCoefficient"), Unit = "W/(m²·K)", Value = 5 }, tag: -1);
+            AddFeature(TimeStepRatioProperty                    = new PropertyReal()          { Caption = Text.Format.Caption("TimeStepRatio"), Unit = "%", Precision = 1, Coercion = x => Function.Clamp(x, 1.0E+02, 2.0E+02), Decrement = x => x - 1, Increment = x => x + 1, Value = 105 }, index: -1);
+            AddFeature(TimeIntervalTableProperty                = new PropertyEntity()        { Caption = Text.Format.Caption("TimeIntervalTable"), Value = Application.Instance.DataProvider.CreateSplineReal() }, index: -1);
+            AddFeature(AmbientTemperatureProperty               = new PropertyReal()          { Caption = Text.Format.Caption("AmbientTemperature"), Unit = "°C", Value = 25 }, index: -1);
+            AddFeature(BoundaryFilmCoefficientProperty          = new PropertyReal()          { Caption = Text.Format.Caption("BoundaryFilmCoefficient"), Unit = "W/(m²·K)", Value = 5 }, index: -1);
             // Although labelled in percent, the value is clamped to the range 0 to 1.
-            AddFeature(NiyamaEvaluationPointProperty            = new PropertyReal()          { Caption = Text.Format.Caption("NiyamaEvaluationPoint"), Unit = "%", Coercion = x => Function.Clamp(x, 0, 1), Value = 0.9 }, tag: -1);
+            AddFeature(NiyamaEvaluationPointProperty            = new PropertyReal()          { Caption = Text.Format.Caption("NiyamaEvaluationPoint"), Unit = "%", Coercion = x => Function.Clamp(x, 0, 1), Value = 0.9 }, index: -1);
             // Double.MaxValue is the default, which in effect writes no intermediate snapshots.
-            AddFeature(SnapshotIntervalProperty                 = new PropertyReal()          { Caption = Text.Format.Caption("SnapshotInterval"), Unit = "s", Coercion = x => Function.Clamp(x, 0.0, Double.MaxValue), Value = Double.MaxValue }, tag: -1);
-            AddFeature(CalibrateModulusProperty                 = new PropertyLogical() { Caption = Text.Format.Caption("CalibrateModulus"), Boolean = true }, tag: -1);
-            AddFeature(CalibrationBoundsMarginProperty          = new PropertyReal() { Caption = Text.Format.Caption("CalibrationBoundsMargin"), Unit = "%", Value = 10 }, tag: -1);
-            AddFeature(EditPredefinedTimeIntervalsCommand       = new Command() { Caption = Text.Format.Caption("EditPredefinedTimeIntervals"), Action = EditPredefinedTimeIntervals }, tag: -1);
+            AddFeature(SnapshotIntervalProperty                 = new PropertyReal()          { Caption = Text.Format.Caption("SnapshotInterval"), Unit = "s", Coercion = x => Function.Clamp(x, 0.0, Double.MaxValue), Value = Double.MaxValue }, index: -1);
+            AddFeature(CalibrateModulusProperty                 = new PropertyLogical() { Caption = Text.Format.Caption("CalibrateModulus"), Boolean = true }, index: -1);
+            AddFeature(CalibrationBoundsMarginProperty          = new PropertyReal() { Caption = Text.Format.Caption("CalibrationBoundsMargin"), Unit = "%", Value = 10 }, index: -1);
+            AddFeature(EditPredefinedTimeIntervalsCommand       = new Command() { Caption = Text.Format.Caption("EditPredefinedTimeIntervals"), Action = EditPredefinedTimeIntervals }, index: -1);
 
             UpdateTint();
             CreateProtocolCurves();

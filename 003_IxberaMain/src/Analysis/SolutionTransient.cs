@@ -10,6 +10,7 @@ using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Main.Data;
+using Text = Ixbera.Base.Text;
 
 namespace Ixbera.Main.Analysis
 {
@@ -214,7 +215,7 @@ namespace Ixbera.Main.Analysis
                         timestepInf.Field as IDenseScalarField<double>, 
                         timestepSup.Field as IDenseScalarField<double>,
                         alpha,
-                        parallel: true
+                        clamp: true
                     );
                     return;
                 }

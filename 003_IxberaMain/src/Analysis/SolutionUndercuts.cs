@@ -6,6 +6,7 @@ using Ixbera.Base.Math;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Data;
 using Ixbera.Main.Protection;
+using Text = Ixbera.Base.Text;
 
 namespace Ixbera.Main.Analysis
 {

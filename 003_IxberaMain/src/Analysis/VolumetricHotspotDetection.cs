@@ -5,6 +5,7 @@ using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Main.Binding;
+using Text = Ixbera.Base.Text;
 
 namespace Ixbera.Main.Analysis
 {
@@ -97,7 +98,7 @@ namespace Ixbera.Main.Analysis
             ExecuteCommand = new Command
             {
                 Caption = Text.Format.Caption(nameof(Execute)),
-                Glyph = GlyphType.Execute,
+                Glyph = GlyphType.TaskExecute,
                 Action = Execute
             };
             AddFeature(ExecuteCommand);
@@ -150,14 +151,14 @@ namespace Ixbera.Main.Analysis
             hotspotDetection.AddDomainId(Project.Data.DefaultCastingDomain.Id); // Exclusively: this is only relevant to the casting domain.
             var task = hotspotDetection.StartComputation();
 
-            while (task.Status == TaskStatus.Running)
+            while (task.Status == TaskStatus.Executing)
             {
                 // The computation accounts for the first half of the progress bar.
                 execution.Progress = task.Progress * 0.5;
                 yield return null;
             }
 
-            if (task.Result != TaskResult.Succeeded)
+            if (task.Result != TaskResult.Success)
             {
                 if (!string.IsNullOrEmpty(hotspotDetection.LastError))
                 {
@@ -222,7 +223,7 @@ namespace Ixbera.Main.Analysis
             }
 
             execution.Progress = 1.0;
-            execution.Result = TaskResult.Succeeded;
+            execution.Result = TaskResult.Success;
         }
     }
 }

@@ -353,8 +353,8 @@ namespace Ixbera.Main.Analysis
                 Caption = Format.Caption("SaveWithProject"), 
                 Editable = true,
                 Boolean = false,
-                GlyphTrue =  GlyphType.Database, 
-                GlyphFalse = GlyphType.DatabaseX
+                GlyphTrue =  GlyphType.ProjectSave, 
+                GlyphFalse = GlyphType.ProjectSavingDisabled
             };
             this.SaveWithProjectProperty = saveWithProjectCheckbox;
             base.AddFeature(saveWithProjectCheckbox);

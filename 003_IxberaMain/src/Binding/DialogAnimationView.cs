@@ -62,7 +62,7 @@ namespace Ixbera.Main.Binding
 
         public DialogAnimationView(ITexture2d texture, Natural2 frameResolution, UInt64 frameCount, UInt64 frameRate, double scale)
 
-        : base("AnimationView", GlyphType.IxbeRa)
+        : base("AnimationView", GlyphType.DialogReport)
 
         {
 
@@ -111,7 +111,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.CenterButtonCommand.Caption = "Ok";
 
-            ButtonBar.CenterButtonCommand.Glyph = GlyphType.Ok;
+            ButtonBar.CenterButtonCommand.Glyph = GlyphType.DialogAccept;
 
             ButtonBar.CenterButtonCommand.Action = Close;
 

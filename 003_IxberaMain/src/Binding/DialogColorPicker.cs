@@ -146,7 +146,7 @@ namespace Ixbera.Main.Binding
 
             Name = "Color Picker";
 
-            Glyph = GlyphType.HueWheel;
+            Glyph = GlyphType.DialogColor;
 
 
 
@@ -164,7 +164,7 @@ namespace Ixbera.Main.Binding
 
                 Caption = "Ok",
 
-                Glyph = GlyphType.Ok,
+                Glyph = GlyphType.DialogAccept,
 
                 Action = Ok,
 
@@ -176,7 +176,7 @@ namespace Ixbera.Main.Binding
 
                 Caption = "Cancel",
 
-                Glyph = GlyphType.Cancel,
+                Glyph = GlyphType.DialogReject,
 
                 Action = Cancel,
 

@@ -96,7 +96,7 @@ namespace Ixbera.Main.Binding
 
         {
 
-            Glyph = GlyphType.ID;
+            Glyph = GlyphType.DialogInput;
 
             Name = "Unique Identifier";
 
@@ -112,7 +112,7 @@ namespace Ixbera.Main.Binding
 
                 Caption = "Ok",
 
-                Glyph = GlyphType.Ok,
+                Glyph = GlyphType.DialogAccept,
 
                 Action = Ok
 

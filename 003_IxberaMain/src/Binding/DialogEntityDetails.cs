@@ -181,7 +181,7 @@ namespace Ixbera.Main.Binding
 
 
 
-        public DialogEntityDetails(IEntity instance) : base("Entity Details", GlyphType.Data)
+        public DialogEntityDetails(IEntity instance) : base("Entity Details", GlyphType.HeaderDetails)
 
         {
 
@@ -277,7 +277,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.LeftButtonCommand.Caption = "Ok";
 
-            ButtonBar.LeftButtonCommand.Glyph = GlyphType.Ok;
+            ButtonBar.LeftButtonCommand.Glyph = GlyphType.DialogAccept;
 
             ButtonBar.LeftButtonCommand.Action = Ok;
 
@@ -287,7 +287,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.CenterButtonCommand.Caption = "Capture";
 
-            ButtonBar.CenterButtonCommand.Glyph = GlyphType.Capture;
+            ButtonBar.CenterButtonCommand.Glyph = GlyphType.ViewScreenshot;
 
             ButtonBar.CenterButtonCommand.Action = Capture;
 
@@ -297,7 +297,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.RightButtonCommand.Caption = "Cancel";
 
-            ButtonBar.RightButtonCommand.Glyph = GlyphType.Cancel;
+            ButtonBar.RightButtonCommand.Glyph = GlyphType.DialogReject;
 
             ButtonBar.RightButtonCommand.Action = Cancel;
 

@@ -20,7 +20,7 @@ namespace Ixbera.Main.Binding
 
 
 
-        public DialogFailure(string message) : base("Failure", GlyphType.Alert)
+        public DialogFailure(string message) : base("Failure", GlyphType.DialogFailure)
 
         {
 
@@ -34,7 +34,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.CenterButtonCommand.Caption = "Ok";
 
-            ButtonBar.CenterButtonCommand.Glyph = GlyphType.Ok;
+            ButtonBar.CenterButtonCommand.Glyph = GlyphType.DialogAccept;
 
             ButtonBar.CenterButtonCommand.Action = Close;
 

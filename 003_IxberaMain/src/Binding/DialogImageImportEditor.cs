@@ -116,7 +116,7 @@ namespace Ixbera.Main.Binding
 
                 Caption = "Ok",
 
-                Glyph = GlyphType.Ok,
+                Glyph = GlyphType.DialogAccept,
 
                 Action = Ok,
 
@@ -130,7 +130,7 @@ namespace Ixbera.Main.Binding
 
                 Caption = "Cancel",
 
-                Glyph = GlyphType.Cancel,
+                Glyph = GlyphType.DialogReject,
 
                 Action = Cancel,
 

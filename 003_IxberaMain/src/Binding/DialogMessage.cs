@@ -45,7 +45,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.CenterButtonCommand.Caption = "Ok";
 
-            ButtonBar.CenterButtonCommand.Glyph = GlyphType.Ok;
+            ButtonBar.CenterButtonCommand.Glyph = GlyphType.DialogAccept;
 
             ButtonBar.CenterButtonCommand.Action = Close;
 

@@ -101,7 +101,7 @@ namespace Ixbera.Main.Binding
 
 
 
-        public DialogPassword(string title, string message) : base(title, GlyphType.Key)
+        public DialogPassword(string title, string message) : base(title, GlyphType.SecurityEnterCode)
 
         {
 
@@ -115,7 +115,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.LeftButtonCommand.Caption = Format.Caption("Ok");
 
-            ButtonBar.LeftButtonCommand.Glyph = GlyphType.Ok;
+            ButtonBar.LeftButtonCommand.Glyph = GlyphType.DialogAccept;
 
             ButtonBar.LeftButtonCommand.Action = Ok;
 
@@ -125,7 +125,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.RightButtonCommand.Caption = Format.Caption("Cancel");
 
-            ButtonBar.RightButtonCommand.Glyph = GlyphType.Cancel;
+            ButtonBar.RightButtonCommand.Glyph = GlyphType.DialogReject;
 
             ButtonBar.RightButtonCommand.Action = Cancel;
 

@@ -118,7 +118,7 @@ namespace Ixbera.Main.Binding
 
 
 
-        public DialogQuestion(string message, QuestionPhrasingType phrasing = QuestionPhrasingType.AcceptReject) : base("Question", GlyphType.Help)
+        public DialogQuestion(string message, QuestionPhrasingType phrasing = QuestionPhrasingType.AcceptReject) : base("Question", GlyphType.DialogQuestion)
 
         {
 
@@ -132,7 +132,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.RightButtonCommand.Visible = true;
 
-            ButtonBar.RightButtonCommand.Glyph = GlyphType.Cancel;
+            ButtonBar.RightButtonCommand.Glyph = GlyphType.DialogReject;
 
             ButtonBar.RightButtonCommand.Action = Reject;
 
@@ -140,7 +140,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.LeftButtonCommand.Visible = true;
 
-            ButtonBar.LeftButtonCommand.Glyph = GlyphType.Ok;
+            ButtonBar.LeftButtonCommand.Glyph = GlyphType.DialogAccept;
 
             ButtonBar.LeftButtonCommand.Action = Accept;
 

@@ -20,7 +20,7 @@ namespace Ixbera.Main.Binding
 
 
 
-        public DialogReport(string message) : base("Report", GlyphType.IxbeRa)
+        public DialogReport(string message) : base("Report", GlyphType.DialogReport)
 
         {
 
@@ -34,7 +34,7 @@ namespace Ixbera.Main.Binding
 
             ButtonBar.CenterButtonCommand.Caption = "Ok";
 
-            ButtonBar.CenterButtonCommand.Glyph = GlyphType.Ok;
+            ButtonBar.CenterButtonCommand.Glyph = GlyphType.DialogAccept;
 
             ButtonBar.CenterButtonCommand.Action = Close;
 

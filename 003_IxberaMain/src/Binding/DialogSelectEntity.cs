@@ -135,7 +135,7 @@ namespace Ixbera.Main.Binding
 
                 Caption = "Ok",
 
-                Glyph = GlyphType.Ok,
+                Glyph = GlyphType.DialogAccept,
 
                 Action = Ok
 
@@ -149,7 +149,7 @@ namespace Ixbera.Main.Binding
 
                 Caption = "Cancel",
 
-                Glyph = GlyphType.Cancel,
+                Glyph = GlyphType.DialogReject,
 
                 Action = Cancel
 

@@ -121,7 +121,7 @@ namespace Ixbera.Main.Binding
 
                 Caption = "Ok",
 
-                Glyph = GlyphType.Ok,
+                Glyph = GlyphType.DialogAccept,
 
                 Action = Ok
 
@@ -135,7 +135,7 @@ namespace Ixbera.Main.Binding
 
                 Caption = "Cancel",
 
-                Glyph = GlyphType.Cancel,
+                Glyph = GlyphType.DialogReject,
 
                 Action = Cancel
 

@@ -24,7 +24,7 @@ namespace Ixbera.Main.Binding
 			get;
 		}
 
-		public DialogStatus() : base("Status", GlyphType.Comment)
+		public DialogStatus() : base("Status", GlyphType.DialogReport)
 		{
 			AddFeature(this.MessageProperty = new PropertyStaticText());
 		}

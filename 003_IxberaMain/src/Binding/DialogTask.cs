@@ -82,13 +82,13 @@ namespace Ixbera.Main.Binding
 			AddFeature(sts = new PropertyEnumeration() { Caption = "Status", Type = typeof(TaskStatus), Value = 0UL, Editable = false });
 			StatusProperty = sts;
 			Command tsk;
-			AddFeature(tsk = new Command() { Caption = "Execute", Action = Execute, Glyph = GlyphType.Play });
+			AddFeature(tsk = new Command() { Caption = "Execute", Action = Execute, Glyph = GlyphType.TaskExecute });
 			ExecuteCommand = tsk;
-			AddFeature(tsk = new Command() { Caption = "Suspend", Action = Suspend, Glyph = GlyphType.Pause });
+			AddFeature(tsk = new Command() { Caption = "Suspend", Action = Suspend, Glyph = GlyphType.TaskSuspend });
 			SuspendCommand = tsk;
-			AddFeature(tsk = new Command() { Caption = "Resume", Action = Resume, Glyph = GlyphType.Redo });
+			AddFeature(tsk = new Command() { Caption = "Resume", Action = Resume, Glyph = GlyphType.TaskResume });
 			ResumeCommand = tsk;
-			AddFeature(tsk = new Command() { Caption = "Cancel", Action = Cancel, Glyph = GlyphType.Stop });
+			AddFeature(tsk = new Command() { Caption = "Cancel", Action = Cancel, Glyph = GlyphType.TaskCancel });
 			CancelCommand = tsk;
 		}
 

@@ -12,13 +12,13 @@ namespace Ixbera.Main.Binding
 			get;
 		}
 
-		public DialogWarning(string message) : base("Warning", GlyphType.Exclamation)
+		public DialogWarning(string message) : base("Warning", GlyphType.DialogWarning)
 		{
 			AddFeature(this.MessageProperty = new PropertyStaticText() { Value = message } );
 			// The centre button is the only one configured here, and its action is Close.
 			ButtonBar.CenterButtonCommand.Visible = true;
 			ButtonBar.CenterButtonCommand.Caption = "Ok";
-			ButtonBar.CenterButtonCommand.Glyph = GlyphType.Ok;
+			ButtonBar.CenterButtonCommand.Glyph = GlyphType.DialogAccept;
 			ButtonBar.CenterButtonCommand.Action = Close;
 		}
 	}

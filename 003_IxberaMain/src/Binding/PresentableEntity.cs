@@ -10,7 +10,7 @@ namespace Ixbera.Main.Binding
 	/// </summary>
 	public abstract class PresentableEntity : Entity
     {
-		public GlyphType Glyph { get; protected set; } = GlyphType.Table;
+		public GlyphType Glyph { get; protected set; } = GlyphType.EntityView;
 
         public Command ShowContextPanelCommand { get; }
 
@@ -36,7 +36,7 @@ namespace Ixbera.Main.Binding
             {
                 Caption = base.Name.Caption(),
 
-				Glyph = GlyphType.Contents,
+				Glyph = GlyphType.HeaderDetails,
 
                 Visible = false,
 

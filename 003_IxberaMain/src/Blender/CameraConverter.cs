@@ -48,15 +48,15 @@ namespace Ixbera.Main.Blender
       var cam = new Types.Camera(Label);
 
       // Ensure that sensor is inline with Blender
-      cam.SensorFit = (CameraSensorFit)SensorFit.Horizontal;
+      cam.SensorFit = 1; // horizontal
 
       if(Camera.ProjectionMode == CameraProjectionMode.Perspective)
       {
-        cam.Type = CameraType.Perspective;
+        cam.Type = 0; // perspective
       }
       else
       {
-        cam.Type = CameraType.Orthographic;
+        cam.Type = 1; // orthographic
       }
 
       // Computes focal width

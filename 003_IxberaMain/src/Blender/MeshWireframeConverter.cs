@@ -207,7 +207,7 @@ namespace Ixbera.Main.Blender
                 DScale    = { [0] = (float)scale.X, [1] = (float)scale.Y, [2] = (float)scale.Z },
                 Location  = new float[3] { (float)pos.X,   (float)pos.Y,   (float)pos.Z },
                 Rotation  = new float[3] { (float)euls.X,  (float)euls.Y,  (float)euls.Z },
-                Boundtype = 1,
+                BoundType = 1,
                 DrawType  = 1
             };
 

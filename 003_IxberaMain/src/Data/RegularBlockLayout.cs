@@ -266,10 +266,10 @@ namespace Ixbera.Main.Data
 			// the guide lines line up with full block edges after a lower edge block.
 			Natural3 lastBlockIndex = Function.Min(GridBlockResolution - Natural3.One, Natural3.One);
 
-			view.Graticule.EnableProjection = true;
-			view.Graticule.EnableBackground = true;
-			view.Graticule.ColorizePlanes = true;
-			view.Graticule.FadeoutMargin = false;
+			view.Graticule.EnableProjection = Logical.True;
+			view.Graticule.EnableBackground = Logical.True;
+			view.Graticule.ColorizePlanes = Logical.True;
+			view.Graticule.FadeoutMargin = Logical.False;
 			view.Graticule.Bounds = GridBounds;
 			// Only the first axis is used for subdivisions and base size, so the guide grid
 			// assumes blocks that are equal on all axes.

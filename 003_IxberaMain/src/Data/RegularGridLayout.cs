@@ -105,10 +105,10 @@ namespace Ixbera.Main.Data
     /// </summary>
     public void ShowGraticule(WorkspaceView view)
     {
-      view.Graticule.EnableProjection = true;
-      view.Graticule.EnableBackground = true;
-      view.Graticule.ColorizePlanes   = false;
-      view.Graticule.FadeoutMargin    = false;
+      view.Graticule.EnableProjection = Logical.True;
+      view.Graticule.EnableBackground = Logical.True;
+      view.Graticule.ColorizePlanes   = Logical.False;
+      view.Graticule.FadeoutMargin    = Logical.False;
 
       // The graticule lines are anchored at the grid's lower corner so they fall on cell
       // boundaries.

@@ -122,7 +122,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Inspect"),
 				Description = "Toggles a mode where mouse interaction with entities opens their inspector dialog.",
-				Glyph = GlyphType.Inspect,
+				Glyph = GlyphType.DesignModeInteraction,
 				Hotkey = new Hotkey("I"),
 				Action = new CommandAction(() =>
 				{
@@ -136,7 +136,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Select"),
 				Description = "Toggles a mode where mouse interaction with entities changes their selection state.",
-				Glyph = GlyphType.Select,
+				Glyph = GlyphType.DesignModeSelection,
 				Hotkey = new Hotkey("C"),
 				Action = new CommandAction(() =>
 				{
@@ -149,7 +149,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Translate"),
 				Description = "Toggles a mode where mouse interaction with entities is used for movement.",
-				Glyph = GlyphType.Translate,
+				Glyph = GlyphType.DesignModeTranslation,
 				Hotkey = new Hotkey("T"),
 				Action = new CommandAction(() =>
 				{
@@ -162,7 +162,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Rotate"),
 				Description = "Toggles a mode where mouse interaction with entities is used for rotation.",
-				Glyph = GlyphType.Rotate,
+				Glyph = GlyphType.DesignModeRotation,
 				Hotkey = new Hotkey("R"),
 				Action = new CommandAction(() =>
 				{
@@ -175,7 +175,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Scale"),
 				Description = "Toggles a mode where mouse interaction with entities is used for scaling.",
-				Glyph = GlyphType.Scale,
+				Glyph = GlyphType.DesignModeScaling,
 				Hotkey = new Hotkey("S"),
 				Action = new CommandAction(() =>
 				{

@@ -402,11 +402,11 @@ namespace Ixbera.Main.Design
         /// </summary>
         public Constraint(UniqueId id) : base(id)
         {
-            VisibleProperty = this.AddLogical(property =>
+            VisibleProperty = AddFeature<PropertyLogical>(-1, property =>
             {
                 property.Caption = Format.Caption("Visible");
-                property.GlyphFalse = GlyphType.Invisible;
-                property.GlyphTrue = GlyphType.Visible;
+                property.GlyphFalse = GlyphType.VisibilityFalse;
+                property.GlyphTrue = GlyphType.VisibilityTrue;
                 property.Boolean = true;
             });
         }

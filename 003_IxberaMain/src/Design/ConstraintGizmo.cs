@@ -56,7 +56,7 @@ namespace Ixbera.Main.Design
         /// </summary>
         public ConstraintGizmo(Constraint constraint)
         {
-            ConstraintProperty = this.AddEntity(property =>
+            ConstraintProperty = AddFeature<PropertyEntity>(-1, property =>
             {
                 property.Caption = Format.Caption("Constraint");
                 property.Type = typeof(Constraint);

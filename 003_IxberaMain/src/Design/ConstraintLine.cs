@@ -56,7 +56,7 @@ namespace Ixbera.Main.Design
         /// </summary>
         public override bool TryFindProjection(WorldRay ray, out Real3 projection)
         {
-            if (Algorithm.FindShortestLineSegment(
+            if (Base.Physics.Algorithm.FindShortestLineSegment(
                 Support, Support + Direction,
                 ray.Origin, ray.Origin + ray.Direction,
                 out var distance, out _))
@@ -189,13 +189,13 @@ namespace Ixbera.Main.Design
 
         public ConstraintLine(UniqueId id) : base(id)
         {
-            Glyph = GlyphType.Line;
-            IProperty<Real3> supportProperty = SupportProperty = this.AddReal3(property =>
+            Glyph = GlyphType.DesignConstraintLine;
+            IProperty<Real3> supportProperty = SupportProperty = AddFeature<PropertyReal3>(-1, property =>
             {
                 property.Caption = Format.Caption("Support");
                 property.Value = Real3.Zero;
             });
-            IProperty<Real3> directionProperty = DirectionProperty = this.AddReal3(property =>
+            IProperty<Real3> directionProperty = DirectionProperty = AddFeature<PropertyReal3>(-1, property =>
             {
                 property.Caption = Format.Caption("Direction");
                 // Vectors of near-zero length, under 1e-06, become +X, since they have no

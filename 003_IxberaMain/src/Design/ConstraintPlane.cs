@@ -118,7 +118,7 @@ namespace Ixbera.Main.Design
 
 	public override bool TryFindProjection(WorldRay ray, out Ixbera.Base.Math.Real3 projection)
 	{
-		return Algorithm.FindLinePlaneIntersection(this.Support, this.Normal, ray.Origin, ray.Direction, out projection);
+		return Base.Physics.Algorithm.FindLinePlaneIntersection(this.Support, this.Normal, ray.Origin, ray.Direction, out projection);
 	}
 	#endregion
 
@@ -308,7 +308,7 @@ namespace Ixbera.Main.Design
 
 	public ConstraintPlane(UniqueId id) : base(id)
 	{
-		this.Glyph = GlyphType.PlaneConstraint;
+		this.Glyph = GlyphType.DesignConstraintPlane;
 		{
 			IPropertyReal3 feature = this.NormalProperty = new PropertyReal3 {
 				Caption = Format.Caption(nameof(Normal)),

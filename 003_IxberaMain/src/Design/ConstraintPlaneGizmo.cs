@@ -1,6 +1,7 @@
 namespace Ixbera.Main.Design
 {
 	using Ixbera.Base;
+	using Ixbera.Base.Binding;
 	using Ixbera.Base.Math;
 	using Ixbera.Base.Physics;
 	using Ixbera.Main.Data;

@@ -68,7 +68,7 @@ namespace Ixbera.Main.Design
         {
             //  Assign features:
 
-            Glyph = GlyphType.PointMarker;
+            Glyph = GlyphType.DesignConstraintPoint;
 
             // A new point starts at the origin until a position is assigned or deserialized.
             var propertyPosition = new PropertyReal3()

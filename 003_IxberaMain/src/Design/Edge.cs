@@ -2,6 +2,7 @@ namespace Ixbera.Main.Design {
     using System;
     using System.Linq;
     using Ixbera.Base;
+    using Application = Ixbera.Main.Application;
     using Ixbera.Base.Binding;
     using Ixbera.Base.Data.Persistence;
     using Ixbera.Base.Math;

@@ -1,6 +1,7 @@
 namespace Ixbera.Main.Design {
     using System;
     using Ixbera.Base;
+    using Application = Ixbera.Main.Application;
     using Ixbera.Base.Binding;
     using Ixbera.Base.Math;
     using Ixbera.Base.Physics;

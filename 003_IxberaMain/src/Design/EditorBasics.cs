@@ -176,7 +176,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = this.Caption,
 				Description = this.Description,
-				Glyph = GlyphType.AppMenu2,
+				Glyph = GlyphType.DesignEditorBasics,
 				Action = this.ShowMenuWindow
 			};
 			AddFeature( this.MenuToggle = menuToggle );
@@ -201,7 +201,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = "UpdateDimensions".Caption(),
 				Action = this.UpdateDimensions,
-				Glyph = GlyphType.PanelMid
+				Glyph = GlyphType.BoundsAdjust
 			};
 			AddFeature( this.UpdateDimensionsCommand = command );
 		}

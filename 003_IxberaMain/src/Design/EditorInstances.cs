@@ -192,7 +192,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = this.Caption,
 				Description = this.Description,
-				Glyph = GlyphType.Drawer2,
+				Glyph = GlyphType.DesignComponents,
 				Action = this.ShowMenuWindow
 			};
 			AddFeature( this.MenuToggle = menuToggle );
@@ -201,7 +201,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.Create ).Caption(),
 				Description = "Creates a new model instance for this discretization.",
-				Glyph = GlyphType.TagsPlus,
+				Glyph = GlyphType.ItemCreate,
 				Action = this.Create
 			};
 			AddFeature( this.CreateCommand = create );
@@ -210,7 +210,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.Replace ).Caption(),
 				Description = "Replaces the model of all marked instances with another model.",
-				Glyph = GlyphType.ArrowsRight2,
+				Glyph = GlyphType.ItemUpdate,
 				Action = this.Replace
 			};
 			AddFeature( this.ReplaceCommand = replace );
@@ -219,7 +219,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.Duplicate ).Caption(),
 				Description = "Duplicates the currently marked instances.",
-				Glyph = GlyphType.Duplicate,
+				Glyph = GlyphType.ItemDuplicate,
 				Action = this.Duplicate
 			};
 			AddFeature( this.DuplicateCommand = duplicate );
@@ -228,7 +228,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.Remove ).Caption(),
 				Description = "Removes the currently marked instances.",
-				Glyph = GlyphType.Scissors,
+				Glyph = GlyphType.ItemRemove,
 				Action = this.Remove
 			};
 			AddFeature( this.RemoveCommand = remove );
@@ -237,7 +237,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.Clear ).Caption(),
 				Description = "Clears all model instances from this discretization.",
-				Glyph = GlyphType.Tags,
+				Glyph = GlyphType.ItemClear,
 				Action = this.Clear
 			};
 			AddFeature( this.ClearCommand = clear );
@@ -248,7 +248,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.AssignDomain ).Caption(),
 				Description = "Assigns a new domain to all marked instances.",
-				Glyph = GlyphType.Beaker,
+				Glyph = GlyphType.AnalysisDataDomain,
 				Action = this.AssignDomain
 			};
 			AddFeature( this.AssignDomainCommand = assignDomain );
@@ -257,7 +257,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.ShowAll ).Caption(),
 				Description = "Makes all instances visible.",
-				Glyph = GlyphType.Eye,
+				Glyph = GlyphType.ItemShowAll,
 				Action = this.ShowAll
 			};
 			AddFeature( this.ShowAllCommand = showAll );
@@ -266,7 +266,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.ShowNone ).Caption(),
 				Description = "Makes all instances invisible.",
-				Glyph = GlyphType.EyeWithLine,
+				Glyph = GlyphType.ItemShowNone,
 				Action = this.ShowNone
 			};
 			AddFeature( this.ShowNoneCommand = showNone );
@@ -275,7 +275,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.MarkAll ).Caption(),
 				Description = "Selects all instances in the project.",
-				Glyph = GlyphType.AppMenu,
+				Glyph = GlyphType.ItemMarkAll,
 				Action = this.MarkAll
 			};
 			AddFeature( this.MarkAllCommand = markAll );
@@ -284,7 +284,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.MarkNone ).Caption(),
 				Description = "Deselects all instances in the project.",
-				Glyph = GlyphType.CheckmarkBoldish,
+				Glyph = GlyphType.ItemMarkNone,
 				Action = this.MarkNone
 			};
 			AddFeature( this.MarkNoneCommand = markNone );
@@ -293,7 +293,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.SortAscending ).Caption(),
 				Description = "Sorts all instances by their name in ascending order.",
-				Glyph = GlyphType.SortAsc,
+				Glyph = GlyphType.ItemSortAscending,
 				Action = this.SortAscending
 			};
 			AddFeature( this.SortAscendingCommand = sortAscending );
@@ -302,7 +302,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = nameof( this.SortDescending ).Caption(),
 				Description = "Sorts all instances by their name in descending order.",
-				Glyph = GlyphType.SortDesc,
+				Glyph = GlyphType.ItemSortDescending,
 				Action = this.SortDescending
 			};
 			AddFeature( this.SortDescendingCommand = sortDescending );

@@ -1510,7 +1510,7 @@ namespace Ixbera.Main.Design
             // exporter dialog has been prepared.
             yield return Coroutine.Run(x => ExportModelDataRoutine(x, origins, patterns, filepath), "ExportModelDataRoutine");
 
-            execution.Result = TaskResult.Successful;
+            execution.Result = TaskResult.Success;
         }
         /// <summary>
         /// Updates all outdated patterns referenced by the selection asynchronously.
@@ -1636,7 +1636,7 @@ namespace Ixbera.Main.Design
 
             (Project.ViewMenu as ViewMenu)?.ShowModels();
 
-            execution.Result = TaskResult.Successful;
+            execution.Result = TaskResult.Success;
         }
         #endregion
 
@@ -1824,7 +1824,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = this.Caption,
                 Description = this.Description,
-                Glyph = GlyphType.Menu_Layout,
+                Glyph = GlyphType.DesignEditorLayout,
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this),
             };
 
@@ -1840,7 +1840,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("ShowAll"),
                 Description = "Makes all layout elements visible.",
-                Glyph = GlyphType.Visible,
+                Glyph = GlyphType.ItemShowAll,
                 Action = this.ShowAll,
             };
 
@@ -1853,7 +1853,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("ShowNone"),
                 Description = "Makes all layout elements invisible.",
-                Glyph = GlyphType.Invisible,
+                Glyph = GlyphType.ItemShowNone,
                 Action = this.ShowNone,
             };
 
@@ -1866,7 +1866,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("MarkAll"),
                 Description = "Marks all layout elements in the project.",
-                Glyph = GlyphType.Selected,
+                Glyph = GlyphType.ItemMarkAll,
                 Action = this.MarkAll,
             };
 
@@ -1879,7 +1879,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("MarkNone"),
                 Description = "Unmarks all layout elements in the project.",
-                Glyph = GlyphType.Unselected,
+                Glyph = GlyphType.ItemMarkNone,
                 Action = this.MarkNone,
             };
 
@@ -1892,7 +1892,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("ExportSelection"),
                 Description = "Exports marked layout elements.",
-                Glyph = GlyphType.Assembly,
+                Glyph = GlyphType.DesignEditorExport,
                 Action = this.ExportSelection,
             };
 
@@ -1906,7 +1906,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("BuildPatterns"),
                 Description = "Builds the CAD models for all patterns in the layout.",
-                Glyph = GlyphType.Object_3D,
+                Glyph = GlyphType.GeometryBuild,
                 Action = this.BuildPatterns,
                 Requirements = 2,
             };

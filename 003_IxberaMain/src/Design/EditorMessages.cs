@@ -112,7 +112,7 @@ namespace Ixbera.Main.Design
             }
 
             // add messages of profiles
-            foreach (var profile in this.Project.Data.Profiles)
+            foreach (Profile profile in this.Project.Data.Profiles)
             {
                 if (profile.Builder.Message is IMessage message)
                 {
@@ -269,7 +269,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = this.Caption,
                 Description = this.Description,
-                Glyph = GlyphType.Messages,
+                Glyph = GlyphType.DialogReport,
                 Action = new CommandAction(() => { ShowMenu(); })
             };
             // The toggle is created before Items so that the menu feature is registered at
@@ -285,7 +285,7 @@ namespace Ixbera.Main.Design
             var c = new Command()
             {
                 Caption = Format.Caption("RestartUpdateTask"),
-                Glyph = GlyphType.Pipeline,
+                Glyph = GlyphType.ButtonRepeat,
                 Action = new CommandAction(this.Project.Updater.RestartUpdateTask)
             };
             RestartUpdateTaskCommand = c; AddFeature(c);

@@ -62,63 +62,63 @@ namespace Ixbera.Main.Design
 
 		public EditorModels(Project project) : base(project)
 		{
-			CommandToggle cm01 = new CommandToggle { Caption = this.Caption, Description = this.Description, Glyph = GlyphType.MountainSea, Action = () => Application.Instance.UserInterface.ShowMenuDialog(this) };
+			CommandToggle cm01 = new CommandToggle { Caption = this.Caption, Description = this.Description, Glyph = GlyphType.EntityModel, Action = () => Application.Instance.UserInterface.ShowMenuDialog(this) };
 			this.MenuToggle = cm01;
 			this.AddFeature(cm01);
 
-			Command c01 = new Command { Caption = Format.Caption("Import"), Description = "Imports an new CAD model into the project.", Glyph = GlyphType.KnotSmall, Action = this.Import };
+			Command c01 = new Command { Caption = Format.Caption("Import"), Description = "Imports an new CAD model into the project.", Glyph = GlyphType.EditorImport, Action = this.Import };
 			this.ImportCommand = c01;
 			this.AddFeature(c01);
 
-			Command c02 = new Command { Caption = Format.Caption("Export"), Description = "Exports the selected models into a CAD file.", Glyph = GlyphType.ObjectToPath, Action = this.Export };
+			Command c02 = new Command { Caption = Format.Caption("Export"), Description = "Exports the selected models into a CAD file.", Glyph = GlyphType.DesignEditorExport, Action = this.Export };
 			this.ExportCommand = c02;
 			this.AddFeature(c02);
 
-			Command c03 = new Command { Caption = Format.Caption("Clone"), Description = "Duplicates the selected models.", Glyph = GlyphType.KnotMedium, Action = () => this.Clone() };
+			Command c03 = new Command { Caption = Format.Caption("Clone"), Description = "Duplicates the selected models.", Glyph = GlyphType.ItemDuplicate, Action = () => this.Clone() };
 			this.CloneCommand = c03;
 			this.AddFeature(c03);
 
-			Command c04 = new Command { Caption = Format.Caption("Bake"), Description = "Creates import models with the same shape and mesh as the selected originals.", Glyph = GlyphType.PathToObject, Action = () => this.Bake() };
+			Command c04 = new Command { Caption = Format.Caption("Bake"), Description = "Creates import models with the same shape and mesh as the selected originals.", Glyph = GlyphType.ModelConverter, Action = () => this.Bake() };
 			this.BakeCommand = c04;
 			this.AddFeature(c04);
 
-			Command c05 = new Command { Caption = Format.Caption("Instantiate"), Description = "Instantiates the selected models.", Glyph = GlyphType.KnotLarge, Action = () => this.Instantiate() };
+			Command c05 = new Command { Caption = Format.Caption("Instantiate"), Description = "Instantiates the selected models.", Glyph = GlyphType.DesignCreateOrigin, Action = () => this.Instantiate() };
 			this.InstantiateCommand = c05;
 			this.AddFeature(c05);
 
-			Command c06 = new Command { Caption = Format.Caption("Remove"), Description = "Removes the selected models from the project.", Glyph = GlyphType.ObjectsSizeRemove, Action = () => this.Remove() };
+			Command c06 = new Command { Caption = Format.Caption("Remove"), Description = "Removes the selected models from the project.", Glyph = GlyphType.ItemRemove, Action = () => this.Remove() };
 			this.RemoveCommand = c06;
 			this.AddFeature(c06);
 
-			Command c07 = new Command { Caption = Format.Caption("Clear"), Description = "Clears the project of all models.", Glyph = GlyphType.KnotXXLarge, Action = this.Clear };
+			Command c07 = new Command { Caption = Format.Caption("Clear"), Description = "Clears the project of all models.", Glyph = GlyphType.ItemClear, Action = this.Clear };
 			this.ClearCommand = c07;
 			this.AddFeature(c07);
 
-			Command c08 = new Command { Caption = Format.Caption("ShowAll"), Description = "Makes all models visible.", Glyph = GlyphType.WeatherDayClear, Action = this.ShowAll };
+			Command c08 = new Command { Caption = Format.Caption("ShowAll"), Description = "Makes all models visible.", Glyph = GlyphType.ItemShowAll, Action = this.ShowAll };
 			this.ShowAllCommand = c08;
 			this.AddFeature(c08);
 
-			Command c09 = new Command { Caption = Format.Caption("ShowNone"), Description = "Makes all models invisible.", Glyph = GlyphType.WeatherDayOvercast, Action = this.ShowNone };
+			Command c09 = new Command { Caption = Format.Caption("ShowNone"), Description = "Makes all models invisible.", Glyph = GlyphType.ItemShowNone, Action = this.ShowNone };
 			this.ShowNoneCommand = c09;
 			this.AddFeature(c09);
 
-			Command c10 = new Command { Caption = Format.Caption("MarkAll"), Description = "Selects all models in the project.", Glyph = GlyphType.NavigationDaylightSavingsOn, Action = this.MarkAll };
+			Command c10 = new Command { Caption = Format.Caption("MarkAll"), Description = "Selects all models in the project.", Glyph = GlyphType.ItemMarkAll, Action = this.MarkAll };
 			this.MarkAllCommand = c10;
 			this.AddFeature(c10);
 
-			Command c11 = new Command { Caption = Format.Caption("MarkNone"), Description = "Deselects all models in the project.", Glyph = GlyphType.NavigationDaylightSavingsOff, Action = this.MarkNone };
+			Command c11 = new Command { Caption = Format.Caption("MarkNone"), Description = "Deselects all models in the project.", Glyph = GlyphType.ItemMarkNone, Action = this.MarkNone };
 			this.MarkNoneCommand = c11;
 			this.AddFeature(c11);
 
-			Command c12 = new Command { Caption = Format.Caption("SortAscending"), Description = "Sorts all models by their name in ascending order.", Glyph = GlyphType.ArrowAZDownwardOnly, Action = this.SortAscending };
+			Command c12 = new Command { Caption = Format.Caption("SortAscending"), Description = "Sorts all models by their name in ascending order.", Glyph = GlyphType.ItemSortAscending, Action = this.SortAscending };
 			this.SortAscendingCommand = c12;
 			this.AddFeature(c12);
 
-			Command c13 = new Command { Caption = Format.Caption("SortDescending"), Description = "Sorts all models by their name in descending order.", Glyph = GlyphType.ArrowZADownwardOnly, Action = this.SortDescending };
+			Command c13 = new Command { Caption = Format.Caption("SortDescending"), Description = "Sorts all models by their name in descending order.", Glyph = GlyphType.ItemSortDescending, Action = this.SortDescending };
 			this.SortDescendingCommand = c13;
 			this.AddFeature(c13);
 
-			Command c14 = new Command { Caption = Format.Caption("UpdateModels"), Description = "Builds all primitives and operations.", Glyph = GlyphType.KitchenDishwasherSmall1, Action = this.UpdateModels };
+			Command c14 = new Command { Caption = Format.Caption("UpdateModels"), Description = "Builds all primitives and operations.", Glyph = GlyphType.GeometryBuild, Action = this.UpdateModels };
 			this.UpdateModelsCommand = c14;
 			this.AddFeature(c14);
 		}
@@ -349,7 +349,7 @@ namespace Ixbera.Main.Design
 			{
 				foreach (Model model in Project.Data.Models)
 				{
-					model.Preview.Release();
+					model.Preview.Release(false);
 				}
 			}
 		}
@@ -373,7 +373,7 @@ namespace Ixbera.Main.Design
 		{
 			foreach (IEntity item in Project.Data.Models)
 			{
-				if (item is Operation op)
+				if (item is Modeling.Operation op)
 				{
 					op.RemoveOperand(model);
 				}
@@ -677,15 +677,15 @@ namespace Ixbera.Main.Design
 			// With any other path the format stays at the exporter default.
 			if (path.EndsWith(".stp") || path.EndsWith(".STP") || path.EndsWith(".step") || path.EndsWith(".STEP"))
 			{
-				exporter.Format = ModelFileFormat.STEP;
+				exporter.Format = Cascade.ModelFileFormat.STEP;
 			}
 			else if (path.EndsWith(".igs") || path.EndsWith(".IGS") || path.EndsWith(".iges") || path.EndsWith(".IGES"))
 			{
-				exporter.Format = ModelFileFormat.IGES;
+				exporter.Format = Cascade.ModelFileFormat.IGES;
 			}
 			else if (path.EndsWith(".stl") || path.EndsWith(".STL"))
 			{
-				exporter.Format = ModelFileFormat.STL;
+				exporter.Format = Cascade.ModelFileFormat.STL;
 			}
 
 			foreach (Model model in Project.Data.Models)
@@ -732,7 +732,7 @@ namespace Ixbera.Main.Design
 					case Primitive primitive:
 						yield return Coroutine.Branch(execution, primitive.BuildCoroutine, "BuildCoroutine",0.0, false);
 						break;
-					case Operation operation:
+					case Modeling.Operation operation:
 						yield return Coroutine.Branch(execution, operation.UpdateCoroutine, "UpdateCoroutine", 0.0, false);
 						break;
 				}
@@ -759,7 +759,7 @@ namespace Ixbera.Main.Design
 					case Primitive primitive:
 						yield return Coroutine.Branch(execution, primitive.BuildCoroutine, "BuildCoroutine", 0.0, false);
 						break;
-					case Operation operation:
+					case Modeling.Operation operation:
 						yield return Coroutine.Branch(execution, operation.UpdateCoroutine, "UpdateCoroutine", 0.0, false);
 						break;
 				}
@@ -948,7 +948,7 @@ namespace Ixbera.Main.Design
 		private IEnumerator UpdateModelsRoutine(ICoroutineExecution execution)
 		{
 			IEnumerable<Primitive> primitives = Project.Data.Models.OfType<Primitive>();
-			IEnumerable<Operation> operations = Project.Data.Models.OfType<Operation>();
+			IEnumerable<Modeling.Operation> operations = Project.Data.Models.OfType<Modeling.Operation>();
 			// Each primitive and operation gets an equal progress share, for example 1.0 / 5 = 0.2
 			// with five of them. UpdateModels returns early when the project has no models. A
 			// project with models but none of these two kinds never enters either loop.
@@ -961,7 +961,7 @@ namespace Ixbera.Main.Design
 				yield return Coroutine.Branch(execution, item.BuildCoroutine, "BuildCoroutine", 1.0 / count, false);
 			}
 
-			foreach (Operation item in operations)
+			foreach (Modeling.Operation item in operations)
 			{
 				yield return Coroutine.Branch(execution, item.UpdateCoroutine, "UpdateCoroutine", 1.0 / count, false);
 			}

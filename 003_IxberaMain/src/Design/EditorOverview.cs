@@ -142,7 +142,7 @@ protected override string GetCaption() => "Overview";
 			{
 				Caption = Caption,
 				Description = Description,
-				Glyph = GlyphType.LockCube,
+				Glyph = GlyphType.DesignEditorOverview,
 				Action = () => Application.Instance.UserInterface.ShowMenuDialog(this)
 				
 			});

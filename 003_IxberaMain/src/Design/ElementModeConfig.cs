@@ -5,7 +5,6 @@ using Ixbera.Main.Binding;
 using System;
 using System.Reflection.Emit;
 using System.Runtime;
-using System.Xml;
 namespace Ixbera.Main.Design
 {
 	/// <summary>

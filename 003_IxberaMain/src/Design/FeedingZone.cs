@@ -289,8 +289,8 @@ namespace Ixbera.Main.Design
             AddFeature(MarkedProperty = new PropertyLogical()
             {
                 Caption = Format.Caption(nameof(Marked)),
-                GlyphFalse = GlyphType.FlagWhiteCheckered,
-                GlyphTrue = GlyphType.FlagBlackCheckered,
+                GlyphFalse = GlyphType.ItemMarkedFalse,
+                GlyphTrue = GlyphType.ItemMarkedTrue,
                 Boolean = false,
                 Visible = false,
             });

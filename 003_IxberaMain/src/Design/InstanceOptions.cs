@@ -191,7 +191,7 @@ namespace Ixbera.Main.Design
       {
         Caption = Format.Caption("CastPart"),
         Description = "Creates a cast part instance for all selected origins.",
-        Glyph = GlyphType.View255,
+        Glyph = GlyphType.InstanceCastPart,
         Action = CreateCastPart
       });
 
@@ -199,7 +199,7 @@ namespace Ixbera.Main.Design
       {
         Caption = Format.Caption("ChillInsert"),
         Description = "Creates a chill insert instance for all selected origins.",
-        Glyph = GlyphType.View256,
+        Glyph = GlyphType.InstanceChillInsert,
         Action = CreateChillInsert
       });
 
@@ -207,7 +207,7 @@ namespace Ixbera.Main.Design
       {
         Caption = Format.Caption("FeederSleeve"),
         Description = "Creates a feeder sleeve instance for all selected origins.",
-        Glyph = GlyphType.View257,
+        Glyph = GlyphType.InstanceFeederSleeve,
         Action = CreateFeederSleeve
       });
 
@@ -215,7 +215,7 @@ namespace Ixbera.Main.Design
       {
         Caption = Format.Caption("FeederVolume"),
         Description = "Creates a feeder volume instance for all selected origins.",
-        Glyph = GlyphType.View258,
+        Glyph = GlyphType.InstanceFeederVolume,
         Action = CreateFeederVolume
       });
 
@@ -223,7 +223,7 @@ namespace Ixbera.Main.Design
       {
         Caption = Format.Caption("GatingSystem"),
         Description = "Creates a gating system instance for all selected origins.",
-        Glyph = GlyphType.View259,
+        Glyph = GlyphType.InstanceGatingSystem,
         Action = CreateGatingSystem
       });
 
@@ -231,7 +231,7 @@ namespace Ixbera.Main.Design
       {
         Caption = Format.Caption("MoldSection"),
         Description = "Creates a mold section instance for all selected origins.",
-        Glyph = GlyphType.View260,
+        Glyph = GlyphType.InstanceMoldSection,
         Action = CreateMoldSection
       });
 
@@ -239,7 +239,7 @@ namespace Ixbera.Main.Design
       {
         Caption = Format.Caption("SandCore"),
         Description = "Creates a sand core instance for all selected origins.",
-        Glyph = GlyphType.View261,
+        Glyph = GlyphType.InstanceSandCore,
         Action = CreateSandCore
       });
     }

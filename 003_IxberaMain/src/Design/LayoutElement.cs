@@ -71,7 +71,7 @@ namespace Ixbera.Main.Design
         /// </summary>
         public void Remove()
         {
-            Application.Instance.ProjectManager.CurrentData.Layout.RemoveElements(this);
+            Application.Instance.ProjectManager.CurrentData.Layout.RemoveElements(new[] { this });
         }
 
         //
@@ -179,14 +179,14 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("MoveToLocator"),
                 Description = "Translates this element to the current locator position.",
-                Glyph = GlyphType.LayoutMoveToLocator,
+                Glyph = GlyphType.WorkspaceLocator,
                 Action = new CommandAction(MoveToLocator)
             });
             ContextMenu.AddCommand(RemoveCommand = new Command()
             {
                 Caption = Format.Caption("Remove"),
                 Description = "Removes this element from the project.",
-                Glyph = GlyphType.ContentRemove,
+                Glyph = GlyphType.DesignRemoveObject,
                 Action = new CommandAction(Remove)
             });
             // Keeps the context menu's name in step with this element's name.

@@ -51,8 +51,8 @@ namespace Ixbera.Main.Design
             AddCommand(GroupCommand = new Ixbera.Base.Binding.Command()
             {
                 Caption = Base.Text.Format.Caption("Compound"),
-                Description = Base.Text.Strings.LAYOUT_GROUP,
-                Glyph = Base.Binding.GlyphType.LayoutGroup,
+                Description = "Groups the selected elements into a compound.",
+                Glyph = Base.Binding.GlyphType.DesignGroup,
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.Compound)
             });
 
@@ -60,8 +60,8 @@ namespace Ixbera.Main.Design
             AddCommand(UngroupCommand = new Ixbera.Base.Binding.Command()
             {
                 Caption = Base.Text.Format.Caption("Decompound"),
-                Description = Base.Text.Strings.LAYOUT_UNGROUP,
-                Glyph = Base.Binding.GlyphType.LayoutUngroup,
+                Description = "Dissolves the selected compounds into their elements.",
+                Glyph = Base.Binding.GlyphType.DesignUngroup,
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.Decompound)
             });
 
@@ -69,8 +69,8 @@ namespace Ixbera.Main.Design
             AddCommand(MoveIntoCompoundCommand = new Ixbera.Base.Binding.Command()
             {
                 Caption = Base.Text.Format.Caption("MoveIntoCompound"),
-                Description = Base.Text.Strings.LAYOUT_MOVEINTOCOMPOUND,
-                Glyph = Base.Binding.GlyphType.LayoutMoveIntoCompound,
+                Description = "Moves the selected elements into the selected compound.",
+                Glyph = Base.Binding.GlyphType.DesignMergeIntoActive,
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.MoveIntoCompound)
             });
 
@@ -79,7 +79,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("CreatePlane"),
                 Description = "Creates a planar constraint.",
-                Glyph = Base.Binding.GlyphType.ToolConstraintPlane,
+                Glyph = Base.Binding.GlyphType.DesignConstraintPlane,
                 Icon = new Binding.RenderIcon("DesignConstraintPlane"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.CreatePlane),
                 Requirements = 2
@@ -90,7 +90,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("CreateLine"),
                 Description = "Creates a linear constraint.",
-                Glyph = Base.Binding.GlyphType.ToolConstraintLine,
+                Glyph = Base.Binding.GlyphType.DesignConstraintLine,
                 Icon = new Binding.RenderIcon("DesignConstraintLine"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.CreateLine),
                 Requirements = 2
@@ -101,7 +101,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("CreatePoint"),
                 Description = "Creates a fixed point constraint.",
-                Glyph = Base.Binding.GlyphType.ToolConstraintPoint,
+                Glyph = Base.Binding.GlyphType.DesignConstraintPoint,
                 Icon = new Binding.RenderIcon("DesignConstraintPoint"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.CreatePoint),
                 Requirements = 2
@@ -112,7 +112,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("CreateOrigin"),
                 Description = "Adds a new origin to the layout.",
-                Glyph = Base.Binding.GlyphType.LayoutCreateMarker,
+                Glyph = Base.Binding.GlyphType.DesignCreateOrigin,
                 Icon = new Binding.RenderIcon("DesignCreateVertex"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.CreateOrigin)
             });
@@ -122,7 +122,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("CreateVertex"),
                 Description = "Adds a new vertex to the layout.",
-                Glyph = Base.Binding.GlyphType.LayoutCreateVertex,
+                Glyph = Base.Binding.GlyphType.DesignCreateVertex,
                 Icon = new Binding.RenderIcon("DesignCreateVertex"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.CreateVertex),
                 Requirements = 2
@@ -133,7 +133,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("CreateEdge"),
                 Description = "Connects the selected vertices with an edge.",
-                Glyph = Base.Binding.GlyphType.LayoutCreateEdge,
+                Glyph = Base.Binding.GlyphType.DesignCreateEdge,
                 Icon = new Binding.RenderIcon("DesignCreateEdge"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.CreateEdge),
                 Requirements = 2
@@ -144,7 +144,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("ExtendGraph"),
                 Description = "Extends the graph by adding a new vertex and connecting it to the selected vertex with an edge.",
-                Glyph = Base.Binding.GlyphType.LayoutExtendGraph,
+                Glyph = Base.Binding.GlyphType.DesignExtendGraph,
                 Icon = new Binding.RenderIcon("DesignExtendGraph"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.ExtendGraph),
                 Requirements = 2
@@ -155,7 +155,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("SplitEdge"),
                 Description = "Inserts a new vertex in the center of the selected edge.",
-                Glyph = Base.Binding.GlyphType.LayoutSplitEdge,
+                Glyph = Base.Binding.GlyphType.DesignSplitEdge,
                 Icon = new Binding.RenderIcon("DesignSplitEdge"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.SplitEdge),
                 Requirements = 2
@@ -166,7 +166,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("BindConstraints"),
                 Description = "Binds all selected vertices to the selected constraints.",
-                Glyph = Base.Binding.GlyphType.ToolConstraintBind,
+                Glyph = Base.Binding.GlyphType.DesignBindConstraints,
                 Icon = new Binding.RenderIcon("DesignBindConstraints"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.BindConstraints),
                 Requirements = 2
@@ -177,7 +177,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("UnbindConstraints"),
                 Description = "Unbinds all selected vertices from the selected constraints.",
-                Glyph = Base.Binding.GlyphType.ToolConstraintUnbind,
+                Glyph = Base.Binding.GlyphType.DesignUnbindConstraints,
                 Icon = new Binding.RenderIcon("DesignUnbindConstraints"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.UnbindConstraints),
                 Requirements = 2
@@ -188,7 +188,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("Duplicate"),
                 Description = "Shows the duplication panel for the selected graph.",
-                Glyph = Base.Binding.GlyphType.StandardDuplicate,
+                Glyph = Base.Binding.GlyphType.ItemDuplicate,
                 Icon = new Binding.RenderIcon("DesignDuplicate"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.Duplicate)
             });
@@ -198,7 +198,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("GroupEdit"),
                 Description = "Shows the group editor panel for the selected entities.",
-                Glyph = Base.Binding.GlyphType.LayoutGroupEdit,
+                Glyph = Base.Binding.GlyphType.DesignGroupEdit,
                 Icon = new Binding.RenderIcon("DesignGroupEdit"),
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.GroupEdit)
             });
@@ -208,7 +208,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Base.Text.Format.Caption("RemoveElements"),
                 Description = "Removes the selected entities from the layout.",
-                Glyph = Base.Binding.GlyphType.CoreRemove,
+                Glyph = Base.Binding.GlyphType.DesignRemoveObject,
                 Icon = new Binding.RenderIcon("DesignRemoveObject"),
                 Action = () => project.Layout.RemoveElements(null)
             });

@@ -418,11 +418,11 @@ namespace Ixbera.Main.Design
 		{
 			// Only Added and Removed are handled; other list actions leave constraint hooks
 			// unchanged.
-			if (e.Action == ListItemsChangedAction.Added && e.Item is Constraint add)
+			if (e.Action == ListItemsChangedAction.Insert && e.Item is Constraint add)
 			{
 				add.ParameterChanged += HandleConstraintParameterChanged;
 			}
-			else if (e.Action == ListItemsChangedAction.Removed && e.Item is Constraint rem)
+			else if (e.Action == ListItemsChangedAction.Remove && e.Item is Constraint rem)
 			{
 				rem.ParameterChanged -= HandleConstraintParameterChanged;
 			}
@@ -530,7 +530,7 @@ namespace Ixbera.Main.Design
 			base.AddFeature(domainentity);
 			this.DomainProperty = domainentity;
 			// Select command
-			var command = new Command { Caption = Format.Caption(nameof(SelectDomain)), Glyph = GlyphType.SelectCursor, Action = SelectDomain };
+			var command = new Command { Caption = Format.Caption(nameof(SelectDomain)), Glyph = GlyphType.ItemSelect, Action = SelectDomain };
 			base.AddFeature(command);
 			this.SelectDomainCommand = command;
 			// Demolding direction
@@ -550,7 +550,7 @@ namespace Ixbera.Main.Design
 			base.AddFeature(mod);
 			this.ModelProperty = mod;
 			// Visibility
-			var vis = new PropertyLogical { Caption = Format.Caption(nameof(Visible)), GlyphFalse = GlyphType.CastNegative, GlyphTrue = GlyphType.CastPositive, Boolean = true };
+			var vis = new PropertyLogical { Caption = Format.Caption(nameof(Visible)), GlyphFalse = GlyphType.VisibilityFalse, GlyphTrue = GlyphType.VisibilityTrue, Boolean = true };
 			base.AddFeature(vis);
 			this.VisibleProperty = vis;
 			// Position

@@ -96,18 +96,18 @@ namespace Ixbera.Main.Design
 			
 			// Report is the fallback for any category other than Warning or Failure. The command's
 			// glyph and icon are chosen together so they always match.
-			GlyphType glpyh = GlyphType.Report;
+			GlyphType glpyh = GlyphType.DialogReport;
 			InteractiveIcon icon = IconReport;
 
 			// data must not be null here; it is dereferenced after already being stored.
 			if(data.Category == MessageCategory.Warning)
 			{
-				glpyh = GlyphType.Warning;
+				glpyh = GlyphType.DialogWarning;
 				icon = IconWarning;
 			}
 			else if(data.Category == MessageCategory.Failure)
 			{
-				glpyh = GlyphType.Failure;
+				glpyh = GlyphType.DialogFailure;
 				icon = IconFailure;
 			}
 

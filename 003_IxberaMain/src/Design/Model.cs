@@ -268,7 +268,7 @@ namespace Ixbera.Main.Design
 			ContextMenu.AddCommand(AdjustCameraCommand = new Command
 			{
 				Caption = Format.Caption("AdjustCamera"),
-				Glyph = GlyphType.Camera,
+				Glyph = GlyphType.CameraAdjust,
 				Description = "Adjusts the workspace camera to this model.",
 				Action = new CommandAction(AdjustCamera)
 			});
@@ -276,7 +276,7 @@ namespace Ixbera.Main.Design
 			ContextMenu.AddCommand(AdjustOrientationCommand = new Command
 			{
 				Caption = Format.Caption("AdjustOrientation"),
-				Glyph = GlyphType.AdjustOrientation,
+				Glyph = GlyphType.ModelingOrientation,
 				Description = "Opens the orientation tool for this model.",
 				Action = new CommandAction(AdjustOrientation)
 			});
@@ -284,7 +284,7 @@ namespace Ixbera.Main.Design
 			ContextMenu.AddCommand(TranslateCommand = new Command
 			{
 				Caption = Format.Caption("Translate"),
-				Glyph = GlyphType.Translate,
+				Glyph = GlyphType.DesignModeTranslation,
 				Description = "Opens the translation tool for this model.",
 				Action = new CommandAction(Translate)
 			});
@@ -292,7 +292,7 @@ namespace Ixbera.Main.Design
 			ContextMenu.AddCommand(MoveToLocatorCommand = new Command
 			{
 				Caption = Format.Caption("MoveToLocator"),
-				Glyph = GlyphType.SympatheticLocator,
+				Glyph = GlyphType.WorkspaceLocator,
 				Description = "Translates this model to the current locator position.",
 				Action = new CommandAction(MoveToLocator)
 			});
@@ -301,7 +301,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Clone"),
 				Description = "Duplicates this model.",
-				Glyph = GlyphType.ModelClone,
+				Glyph = GlyphType.ItemDuplicate,
 				Action = new CommandAction(Clone)
 			});
 
@@ -309,7 +309,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Bake"),
 				Description = "Creates an import model with the same shape and mesh as this model.",
-				Glyph = GlyphType.ModelBake,
+				Glyph = GlyphType.ModelConverter,
 				Action = new CommandAction(Bake)
 			});
 
@@ -317,7 +317,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Instantiate"),
 				Description = "Instantiates this model on a new origin in the layout.",
-				Glyph = GlyphType.ModelInstance,
+				Glyph = GlyphType.DesignCreateOrigin,
 				Action = new CommandAction(Instantiate)
 			});
 
@@ -325,7 +325,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Remove"),
 				Description = "Removes this model from the project.",
-				Glyph = GlyphType.Remove,
+				Glyph = GlyphType.ItemRemove,
 				Action = new CommandAction(Remove)
 			});
 		}

@@ -161,7 +161,7 @@ namespace Ixbera.Main.Design
             // A locator normal of near zero length (within 1e-6) falls back to +X and gives the
             // identity rotation rather than an undefined direction.
             Rotation = Quaternion.FromDirections(Real3.PositiveX3, Function.IsApproxZero(zAxis, 1e-6) ?
-                Real3.PositiveX3 : zAxis, tolerance: 1e-6);
+                Real3.PositiveX3 : zAxis, epsilon: 1e-6);
         }
 
         /// <summary>
@@ -500,7 +500,7 @@ namespace Ixbera.Main.Design
                 var command = new Command()
                 {
                     Caption = Format.Caption("MoveToLocator"),
-                    Glyph = GlyphType.PositionPoiInto,
+                    Glyph = GlyphType.WorkspaceLocator,
                     Action = MoveToLocator,
                 };
 
@@ -511,7 +511,7 @@ namespace Ixbera.Main.Design
                 var command = new Command()
                 {
                     Caption = Format.Caption("RotateToLocator"),
-                    Glyph = GlyphType.RotationInto,
+                    Glyph = GlyphType.ModelingOrientation,
                     Action = RotateToLocator,
                 };
 
@@ -523,8 +523,8 @@ namespace Ixbera.Main.Design
                 {
                     Caption = Format.Caption("Visible"),
 
-                    GlyphFalse = GlyphType.VisibleOff,
-                    GlyphTrue = GlyphType.VisibleOn,
+                    GlyphFalse = GlyphType.VisibilityFalse,
+                    GlyphTrue = GlyphType.VisibilityTrue,
 
                     Boolean = true,
                 };

@@ -3,6 +3,7 @@ namespace Ixbera.Main.Design
     using System;
     using System.Collections.Generic;
     using Ixbera.Base;
+    using Application = Ixbera.Main.Application;
     using Ixbera.Base.Binding;
     using Ixbera.Base.Data;
     using Ixbera.Base.Data.Persistence;

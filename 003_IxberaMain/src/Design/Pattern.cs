@@ -2,6 +2,7 @@ namespace Ixbera.Main.Design
 {
     using System.Collections.Generic;
     using Ixbera.Base;
+    using Application = Ixbera.Main.Application;
     using Ixbera.Base.Async;
     using Ixbera.Base.Binding;
     using Ixbera.Base.Data.Persistence;

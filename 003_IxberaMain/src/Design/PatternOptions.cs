@@ -242,7 +242,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Straight"),
 				Description = "Sets the selected edges to have a Straight component.",
-				Glyph = GlyphType.Straight,
+				Glyph = GlyphType.DesignPathStraight,
                 Icon = Design.Patterns.Straight.Icon,
 				Action = SetStraight,
 				Requirements = 2,
@@ -254,7 +254,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Curve"),
 				Description = "Sets the selected edges to have a Curve component.",
-				Glyph = GlyphType.Arc,
+				Glyph = GlyphType.DesignPathCurve,
                 Icon = Design.Patterns.Curve.Icon,
 				Action = SetCurve,
 				Requirements = 2,
@@ -264,7 +264,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Filter"),
 				Description = "Sets the selected edges to have a Filter component.",
-				Glyph = GlyphType.TriangleShapes,
+				Glyph = GlyphType.DesignPathFilter,
                 Icon = Design.Patterns.Filter.Icon,
 				Action = SetFilter,
 				Requirements = 2,
@@ -274,7 +274,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Downsprue"),
 				Description = "Sets the selected edges to have a Downsprue component.",
-				Glyph = GlyphType.BackgroundShape,
+				Glyph = GlyphType.DesignPathDownsprue,
                 Icon = Design.Patterns.Downsprue.Icon,
 				Action = SetDownsprue,
 				Requirements = 2,
@@ -286,7 +286,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("End"),
 				Description = "Sets the selected vertices to have an End component.",
-				Glyph = GlyphType.Finish,
+				Glyph = GlyphType.DesignLinkEnd,
                 Icon = Design.Patterns.End.Icon,
 				Action = SetEnd,
 				Requirements = 2,
@@ -296,7 +296,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Joint"),
 				Description = "Sets the selected vertices to have a Joint component.",
-				Glyph = GlyphType.FlowBranch,
+				Glyph = GlyphType.DesignLinkJoint,
                 Icon = Design.Patterns.Joint.Icon,
 				Action = SetJoint,
 				Requirements = 2,
@@ -306,7 +306,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Slope"),
 				Description = "Sets the selected vertices to have a Slope component.",
-				Glyph = GlyphType.TriangleArrowNorth,
+				Glyph = GlyphType.DesignLinkSlope,
                 Icon = Design.Patterns.Slope.Icon,
 				Action = SetSlope,
 				Requirements = 2,
@@ -316,7 +316,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("Funnel"),
 				Description = "Sets the selected vertices to have a Funnel component.",
-				Glyph = GlyphType.Funnel,
+				Glyph = GlyphType.DesignLinkFunnel,
                 Icon = Design.Patterns.Funnel.Icon,
 				Action = SetFunnel,
 				Requirements = 2,
@@ -326,7 +326,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("FeederCone"),
 				Description = "Sets the selected vertices to have a Cone Feeder component.",
-				Glyph = GlyphType.ArrowSolid,
+				Glyph = GlyphType.DesignFeederCone,
                 Icon = Design.Patterns.FeederCone.Icon,
 				Action = SetFeederCone,
 				Requirements = 2,
@@ -336,7 +336,7 @@ namespace Ixbera.Main.Design
 			{
 				Caption = Format.Caption("FeederVertical"),
 				Description = "Sets the selected vertices to have a Vertical Feeder component.",
-				Glyph = GlyphType.ArrowDown,
+				Glyph = GlyphType.DesignFeederSideTrapezoid,
                 Icon = Design.Patterns.FeederVertical.Icon,
 				Action = SetFeederVertical,
 				Requirements = 2,

@@ -243,7 +243,7 @@ namespace Ixbera.Main.Design
 
         private void HandleModifiedChanged(object sender, ValueChangedArgs<Logical> e)
         {
-            if (e.CurrentValue == true) Gizmo.Modified = true;
+            if (e.CurrentValue == Logical.True) Gizmo.Modified = true;
         }
         /// <summary>
         /// A data edit marks this profile, its link and its path. It also marks every other

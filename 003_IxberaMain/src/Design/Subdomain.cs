@@ -274,7 +274,7 @@ namespace Ixbera.Main.Design
         {
             // Only a change to true is passed down; clearing the flag leaves the children's flags
             // as they are.
-            if (e.CurrentValue == true)
+            if (e.CurrentValue == Logical.True)
             {
                 Sketch.Modified = true;
                 Model.Modified = true;

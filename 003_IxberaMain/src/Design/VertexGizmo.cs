@@ -367,14 +367,14 @@ namespace Ixbera.Main.Design
         {
             // Parameter handlers are kept in step with the list, so removed constraints stop
             // triggering updates.
-            if (e.Action == ListItemsChangedAction.Inserted)
+            if (e.Action == ListItemsChangedAction.Insert)
             {
                 if (e.Item is Constraint constraint)
                 {
                     constraint.ParameterChanged += HandleConstraintParameterChanged;
                 }
             }
-            else if (e.Action == ListItemsChangedAction.Removed)
+            else if (e.Action == ListItemsChangedAction.Remove)
             {
                 if (e.Item is Constraint constraint)
                 {

@@ -195,7 +195,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("Bounds"),
                 Description = "Adjusts the view settings so that the bounding box can be edited.",
-                Glyph = Glyphs.BoundingBox,
+                Glyph = GlyphType.EditorBounds,
                 Hotkey = new Hotkey("B"),
                 Action = new CommandAction(ShowBounds)
             };
@@ -206,7 +206,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("Alignment"),
                 Description = "Adjusts the view settings so that constraints and vertices can be edited.",
-                Glyph = Glyphs.Control,
+                Glyph = GlyphType.DesignEditorConstraints,
                 Hotkey = new Hotkey("A"),
                 Action = new CommandAction(ShowAlignment)
             };
@@ -217,7 +217,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("Layout"),
                 Description = "Adjusts the view settings so that the layout can be edited.",
-                Glyph = Glyphs.Composite,
+                Glyph = GlyphType.DesignEditorLayout,
                 Hotkey = new Hotkey("L"),
                 Action = new CommandAction(ShowLayout)
             };
@@ -228,7 +228,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("Properties"),
                 Description = "Adjusts the view settings so that components and profiles can be edited.",
-                Glyph = Glyphs.Edit,
+                Glyph = GlyphType.DesignEditorProperties,
                 Hotkey = new Hotkey("P"),
                 Action = new CommandAction(ShowProperties)
             };
@@ -239,7 +239,7 @@ namespace Ixbera.Main.Design
             {
                 Caption = Format.Caption("Models"),
                 Description = "Adjusts the view settings so that the final 3D models are visible.",
-                Glyph = Glyphs.Doc2D3D,
+                Glyph = GlyphType.EntityModel,
                 Hotkey = new Hotkey("M"),
                 Action = new CommandAction(ShowModels)
             };

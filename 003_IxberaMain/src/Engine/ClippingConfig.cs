@@ -402,7 +402,7 @@ namespace Ixbera.Main.Engine
             {
                 Caption = Format.Caption(nameof(this.EncloseModels)),
                 Action = this.EncloseModels,
-                Glyph = GlyphType.MoveNearestParent
+                Glyph = GlyphType.BoundsAdjust
             };
             this.AddFeature(command, -1);
             this.EncloseModelsCommand = command;
@@ -411,7 +411,7 @@ namespace Ixbera.Main.Engine
             {
                 Caption = Format.Caption(nameof(this.EncloseLayout)),
                 Action = this.EncloseLayout,
-                Glyph = GlyphType.MoveNearestParent
+                Glyph = GlyphType.BoundsAdjust
             };
             this.AddFeature(command, -1);
             this.EncloseLayoutCommand = command;
@@ -420,7 +420,7 @@ namespace Ixbera.Main.Engine
             {
                 Caption = Format.Caption(nameof(this.Box)),
                 Action =this.Box,
-                Glyph = GlyphType.Insert_3DBox
+                Glyph = GlyphType.EditorBounds
             };
             this.AddFeature(command, -1);
             this.BoxCommand = command;
@@ -429,7 +429,7 @@ namespace Ixbera.Main.Engine
             {
                 Caption = Format.Caption(nameof(this.Cylinder)),
                 Action = this.Cylinder,
-                Glyph = GlyphType.Insert_3DShapes
+                Glyph = GlyphType.ModelingPrimitiveCylinder
             };
             this.AddFeature(command, -1);
             this.CylinderCommand = command;

@@ -246,7 +246,7 @@ namespace Ixbera.Main.Modeling
             var updateCommand = new Command()
             {
                 Caption = Format.Caption("Update"),
-                Glyph = GlyphType.Part,
+                Glyph = GlyphType.ItemUpdate,
                 Action = this.Update,
             };
             this.UpdateCommand = updateCommand;

@@ -146,7 +146,7 @@ namespace Ixbera.Main.Modeling
                 var startFromLocator = new Command()
                 {
                     Caption = Format.Caption("CopyStartFromLocator"),
-                    Glyph = GlyphType.Locator,
+                    Glyph = GlyphType.WorkspaceLocator,
                     Action = this.CopyStartFromLocator,
                 };
                 this.AddFeature(startFromLocator, -1);
@@ -172,7 +172,7 @@ namespace Ixbera.Main.Modeling
                 var targetFromLocator = new Command()
                 {
                     Caption = Format.Caption("CopyTargetFromLocator"),
-                    Glyph = GlyphType.Locator,
+                    Glyph = GlyphType.WorkspaceLocator,
                     Action = this.CopyTargetFromLocator,
                 };
                 this.AddFeature(targetFromLocator, -1);
@@ -192,7 +192,7 @@ namespace Ixbera.Main.Modeling
                 var applyTransform = new Command()
                 {
                     Caption = Format.Caption("ApplyTransform"),
-                    Glyph = GlyphType.Action,
+                    Glyph = GlyphType.ItemApply,
                     Action = this.ApplyTransform,
                 };
                 this.AddFeature(applyTransform, -1);
@@ -202,7 +202,7 @@ namespace Ixbera.Main.Modeling
                 var revertTransform = new Command()
                 {
                     Caption = Format.Caption("RevertTransform"),
-                    Glyph = GlyphType.Reset,
+                    Glyph = GlyphType.ButtonUndo,
                     Action = this.RevertTransform,
                 };
                 this.AddFeature(revertTransform, -1);
@@ -212,7 +212,7 @@ namespace Ixbera.Main.Modeling
                 var adjustRotation = new Command()
                 {
                     Caption = Format.Caption("AdjustRotation"),
-                    Glyph = GlyphType.Action2,
+                    Glyph = GlyphType.ModelingOrientation,
                     Action = this.AdjustRotation,
                 };
                 this.AddFeature(adjustRotation, -1);

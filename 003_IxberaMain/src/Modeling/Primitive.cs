@@ -103,7 +103,7 @@ namespace Ixbera.Main.Modeling
       ICommand buildCommand = BuildCommand = new Command
       {
         Caption = Format.Caption("Build"),
-        Glyph = GlyphType.Drill,
+        Glyph = GlyphType.GeometryBuild,
         Action = Build
       };
 

@@ -129,7 +129,7 @@ namespace Ixbera.Main.Plotting
 			{
 				Caption = Format.Caption(nameof(this.CenterView)),
 				Description = "Adjusts the view to fit the entire plot.",
-				Glyph = GlyphType.Expand,
+				Glyph = GlyphType.CurveCenter,
 				Hotkey = new Hotkey("C"),
 				Action = this.CenterView,
 			});
@@ -137,8 +137,8 @@ namespace Ixbera.Main.Plotting
 			this.AddFeature(this.BackgroundProperty = new PropertyLogical()
 			{
 				Caption = Format.Caption(nameof(this.View.Background)),
-				GlyphTrue = GlyphType.Checked,
-				GlyphFalse = GlyphType.Unchecked,
+				GlyphTrue = GlyphType.LogicalTrue,
+				GlyphFalse = GlyphType.LogicalFalse,
 			});
 			this.BackgroundProperty.ToggleCommand.Caption = Format.Caption(nameof(this.View.Background));
 			this.BackgroundProperty.ToggleCommand.Description = "Toggles the visibility of the background.";
@@ -146,8 +146,8 @@ namespace Ixbera.Main.Plotting
 			this.AddFeature(this.GraticuleProperty = new PropertyLogical()
 			{
 				Caption = Format.Caption(nameof(this.Graticule)),
-				GlyphTrue = GlyphType.Graph,
-				GlyphFalse = GlyphType.GraphAlt,
+				GlyphTrue = GlyphType.GraticuleVisibleTrue,
+				GlyphFalse = GlyphType.GraticuleVisibleFalse,
 			});
 			this.GraticuleProperty.ToggleCommand.Caption = Format.Caption(nameof(this.Graticule));
 			this.GraticuleProperty.ToggleCommand.Description = "Toggles the visibility of the graticule.";
@@ -155,8 +155,8 @@ namespace Ixbera.Main.Plotting
 			this.AddFeature(this.SnappingProperty = new PropertyLogical()
 			{
 				Caption = "Snapping",
-				GlyphTrue = GlyphType.SuckTop,
-				GlyphFalse = GlyphType.SuckTopAlt,
+				GlyphTrue = GlyphType.GraticuleSnappingTrue,
+				GlyphFalse = GlyphType.GraticuleSnappingFalse,
 			});
 			this.SnappingProperty.ToggleCommand.Caption = "Snapping";
 			this.SnappingProperty.ToggleCommand.Description = "Toggles the graticule snapping feature.";

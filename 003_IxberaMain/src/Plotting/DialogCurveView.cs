@@ -111,7 +111,7 @@ namespace Ixbera.Main.Plotting {
             // Create close command.
             AddFeature(CloseCommand = new Command() {
                 Caption = "Close",
-                Glyph = GlyphType.X,
+                Glyph = GlyphType.HeaderClose,
                 Action = Close,
             });
         }

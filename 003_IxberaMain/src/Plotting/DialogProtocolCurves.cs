@@ -188,21 +188,21 @@ namespace Ixbera.Main.Plotting {
             // Create export table command.
             AddFeature(ExportTableCommand = new Command() {
                 Caption = "ExportTable",
-                Glyph = GlyphType.Fill,
+                Glyph = GlyphType.CurveExport,
                 Action = ExportTable,
             });
 
             // Create export plot command.
             AddFeature(CreateImageCommand = new Command() {
                 Caption = "CreateImage",
-                Glyph = GlyphType.Image,
+                Glyph = GlyphType.ViewScreenshot,
                 Action = CreateImage,
             });
 
             // Create close command.
             AddFeature(CloseCommand = new Command() {
                 Caption = "Close",
-                Glyph = GlyphType.X,
+                Glyph = GlyphType.HeaderClose,
                 Action = Close,
             });
         }

@@ -94,7 +94,7 @@ namespace Ixbera.Main.Plotting {
             // Create close command.
             AddFeature(CloseCommand = new Command() {
                 Caption = "Close",
-                Glyph = GlyphType.X,
+                Glyph = GlyphType.HeaderClose,
                 Action = Close,
             });
         }

@@ -57,8 +57,8 @@ namespace Ixbera.Main.Plotting
             var visible = new PropertyLogical
             {
                 Caption = Format.Caption(nameof(Visible)),
-                GlyphTrue = GlyphType.CheckboxTrue,
-                GlyphFalse = GlyphType.CheckboxFalse,
+                GlyphTrue = GlyphType.GraticuleVisibleTrue,
+                GlyphFalse = GlyphType.GraticuleVisibleFalse,
                 Boolean = true
             };
             {
@@ -72,8 +72,8 @@ namespace Ixbera.Main.Plotting
             var snapping = new PropertyLogical
             {
                 Caption = Format.Caption(nameof(Snapping)),
-                GlyphTrue = GlyphType.ToggleButtonTrue,
-                GlyphFalse = GlyphType.ToggleButtonFalse,
+                GlyphTrue = GlyphType.GraticuleSnappingTrue,
+                GlyphFalse = GlyphType.GraticuleSnappingFalse,
                 Boolean = false
             };
             {

@@ -198,27 +198,27 @@ namespace Ixbera.Main.Plotting
             PlotProperty = mainFeature;
             AddFeature(mainFeature);
 
-            var insertKnotCommand = new Command { Caption = Format.Caption("InsertKnot"), Glyph = GlyphType.FormPlus, Action = new CommandAction(InsertKnot) };
+            var insertKnotCommand = new Command { Caption = Format.Caption("InsertKnot"), Glyph = GlyphType.ItemAdd, Action = new CommandAction(InsertKnot) };
             InsertKnotCommand = insertKnotCommand;
             AddFeature(insertKnotCommand);
 
-            var removeKnotsCommand = new Command { Caption = Format.Caption("RemoveKnots"), Glyph = GlyphType.Cross, Action = new CommandAction(RemoveKnots) };
+            var removeKnotsCommand = new Command { Caption = Format.Caption("RemoveKnots"), Glyph = GlyphType.ItemRemove, Action = new CommandAction(RemoveKnots) };
             RemoveKnotsCommand = removeKnotsCommand;
             AddFeature(removeKnotsCommand);
 
-            var sortKnotsAscendingCommand = new Command { Caption = Format.Caption("SortKnotsAscending"), Glyph = GlyphType.NumericIndexAscending, Action = new CommandAction(SortKnotsAscending) };
+            var sortKnotsAscendingCommand = new Command { Caption = Format.Caption("SortKnotsAscending"), Glyph = GlyphType.ItemSortAscending, Action = new CommandAction(SortKnotsAscending) };
             SortKnotsAscendingCommand = sortKnotsAscendingCommand;
             AddFeature(sortKnotsAscendingCommand);
 
-            var sortKnotsDescendingCommand = new Command { Caption = Format.Caption("SortKnotsDescending"), Glyph = GlyphType.NumericIndexDescending, Action = new CommandAction(SortKnotsDescending) };
+            var sortKnotsDescendingCommand = new Command { Caption = Format.Caption("SortKnotsDescending"), Glyph = GlyphType.ItemSortDescending, Action = new CommandAction(SortKnotsDescending) };
             SortKnotsDescendingCommand = sortKnotsDescendingCommand;
             AddFeature(sortKnotsDescendingCommand);
 
-            var markAllKnotsCommand = new Command { Caption = Format.Caption("MarkAllKnots"), Glyph = GlyphType.Plain, Action = new CommandAction(MarkAllKnots) };
+            var markAllKnotsCommand = new Command { Caption = Format.Caption("MarkAllKnots"), Glyph = GlyphType.ItemMarkAll, Action = new CommandAction(MarkAllKnots) };
             MarkAllKnotsCommand = markAllKnotsCommand;
             AddFeature(markAllKnotsCommand);
 
-            var unmarkAllKnotsCommand = new Command { Caption = Format.Caption("UnmarkAllKnots"), Glyph = GlyphType.QuestionMarkOutline, Action = new CommandAction(UnmarkAllKnots) };
+            var unmarkAllKnotsCommand = new Command { Caption = Format.Caption("UnmarkAllKnots"), Glyph = GlyphType.ItemMarkNone, Action = new CommandAction(UnmarkAllKnots) };
             UnmarkAllKnotsCommand = unmarkAllKnotsCommand;
             AddFeature(unmarkAllKnotsCommand);
         }

@@ -134,8 +134,8 @@ namespace Ixbera.Main.Plotting
             {
                 case BasicVisualState.IdleBase:
                     config.Tint = new Color(72, 72, 72, 255);
-                    config.Visible = true;
-                    config.Graticule = true;
+                    config.Visible = Logical.True;
+                    config.Graticule = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     // The surface sits on layer 102 and the outline on layer 103. This keeps the
                     // two layers in a fixed order relative to each other.
@@ -143,64 +143,64 @@ namespace Ixbera.Main.Plotting
                     break;
                 case BasicVisualState.IdleHovered:
                     config.Tint = new Color(128, 128, 128, 255);
-                    config.Visible = true;
-                    config.Graticule = true;
+                    config.Visible = Logical.True;
+                    config.Graticule = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.IdlePushed:
                     config.Tint = new Color(16, 16, 16, 255);
-                    config.Visible = true;
-                    config.Graticule = true;
+                    config.Visible = Logical.True;
+                    config.Graticule = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.SelectedBase:
                     config.Tint = Color.FromHSL(0.14, 1, 0.5);
-                    config.Visible = true;
-                    config.Graticule = false;
+                    config.Visible = Logical.True;
+                    config.Graticule = Logical.False;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.SelectedHovered:
                     config.Tint = Color.FromHSL(0.14, 1, 0.8);
-                    config.Visible = true;
-                    config.Graticule = false;
+                    config.Visible = Logical.True;
+                    config.Graticule = Logical.False;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.SelectedPushed:
                     config.Tint = Color.FromHSL(0.14, 1, 0.2);
-                    config.Visible = true;
-                    config.Graticule = false;
+                    config.Visible = Logical.True;
+                    config.Graticule = Logical.False;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.ActiveBase:
                     config.Tint = Color.FromHSL(0.07, 1, 0.5);
-                    config.Visible = true;
-                    config.Graticule = false;
+                    config.Visible = Logical.True;
+                    config.Graticule = Logical.False;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.ActiveHovered:
                     config.Tint = Color.FromHSL(0.07, 1, 0.8);
-                    config.Visible = true;
-                    config.Graticule = false;
+                    config.Visible = Logical.True;
+                    config.Graticule = Logical.False;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.ActivePushed:
                     config.Tint = Color.FromHSL(0.07, 1, 0.2);
-                    config.Visible = true;
-                    config.Graticule = false;
+                    config.Visible = Logical.True;
+                    config.Graticule = Logical.False;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.GeneralFaint:
                     throw new NotSupportedException();
                 case BasicVisualState.GeneralHidden:
-                    config.Visible = false;
+                    config.Visible = Logical.False;
                     break;
                 case BasicVisualState.ShadowCopy:
                     throw new NotSupportedException();
@@ -210,12 +210,12 @@ namespace Ixbera.Main.Plotting
 
             // These settings apply in every supported state. Billboard and Rescaling keep the
             // marker facing the view.
-            config.Pointer = false;
-            config.Clipped = false;
+            config.Pointer = Logical.False;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.None;
             config.Mapping = MappingMode.None;
-            config.Rescaling = true;
-            config.Billboard = true;
+            config.Rescaling = Logical.True;
+            config.Billboard = Logical.True;
             config.Filling = FillingMode.Faces;
             config.Culling = CullingMode.BackFaces;
             config.Lighting = LightingMode.Unlit;
@@ -233,70 +233,70 @@ namespace Ixbera.Main.Plotting
                 case BasicVisualState.IdleBase:
                     config.Tint = Tint;
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
                 case BasicVisualState.IdleHovered:
                     config.Tint = Tint.MakeLightest;
                     config.Thickness = 3;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
                 case BasicVisualState.IdlePushed:
                     config.Tint = Tint.MakeDarkest;
                     config.Thickness = 3;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
                 case BasicVisualState.SelectedBase:
                     config.Tint = Tint;
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
                 case BasicVisualState.SelectedHovered:
                     config.Tint = Tint.MakeLightest;
                     config.Thickness = 3;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
                 case BasicVisualState.SelectedPushed:
                     config.Tint = Tint.MakeDarkest;
                     config.Thickness = 3;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
                 case BasicVisualState.ActiveBase:
                     config.Tint = Tint;
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
                 case BasicVisualState.ActiveHovered:
                     config.Tint = Tint.MakeLightest;
                     config.Thickness = 3;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
                 case BasicVisualState.ActivePushed:
                     config.Tint = Tint.MakeDarkest;
                     config.Thickness = 3;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 103;
                     break;
                 case BasicVisualState.GeneralFaint:
                     throw new NotSupportedException();
                 case BasicVisualState.GeneralHidden:
-                    config.Visible = false;
+                    config.Visible = Logical.False;
                     break;
                 case BasicVisualState.ShadowCopy:
                     throw new NotSupportedException();
@@ -304,9 +304,9 @@ namespace Ixbera.Main.Plotting
                     throw new ArgumentOutOfRangeException(nameof(state));
             }
 
-            config.Clipped = false;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.None;
-            config.Billboard = true;
+            config.Billboard = Logical.True;
         }
 
         /// <summary>

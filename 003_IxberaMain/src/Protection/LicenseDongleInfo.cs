@@ -166,7 +166,7 @@ namespace Ixbera.Main.Protection
 			AddFeature(selectedProperty_);
 
 			// Shown as a read-only checkbox because it reflects detected state, not a user choice.
-			var availableProperty = new PropertyLogical() { Caption = Caption("Available"), GlyphTrue = Glyphs.CheckboxOn, GlyphFalse = Glyphs.CheckboxOff, Editable = false };
+			var availableProperty = new PropertyLogical() { Caption = Caption("Available"), GlyphTrue = GlyphType.ProtectionDongleAvailable, GlyphFalse = GlyphType.ProtectionDongleUnavailable, Editable = false };
 			var availableProperty_ = (IFeature)availableProperty;
 			AvailableProperty = availableProperty;
 			AddFeature(availableProperty_);

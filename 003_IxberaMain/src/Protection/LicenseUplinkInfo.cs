@@ -159,7 +159,7 @@ namespace Ixbera.Main.Protection
 			AddFeature(selectedProperty_);
 
 			// Shown as a read-only connection glyph since it reports state, not a setting.
-			var availableProperty = new PropertyLogical() { Caption = Caption("Available"), GlyphTrue = Glyphs.ConnectionOn, GlyphFalse = Glyphs.ConnectionOff, Editable = false };
+			var availableProperty = new PropertyLogical() { Caption = Caption("Available"), GlyphTrue = GlyphType.ProtectionUplinkAvailable, GlyphFalse = GlyphType.ProtectionUplinkUnavailable, Editable = false };
 			var availableProperty_ = (IFeature)availableProperty;
 			AvailableProperty = availableProperty;
 			AddFeature(availableProperty_);

@@ -31,7 +31,7 @@ namespace Ixbera.Main.Sculpting {
       Close();
     }
 
-    public DialogOffset () : base("Apply Offset", GlyphType.Walk) {
+    public DialogOffset () : base("Apply Offset", GlyphType.SculptingApplyOffset) {
       PropertyStaticText message = MessageProperty = new PropertyStaticText () {
         Value = "Please enter an offset to be applied to the surface. Keep in mind that the resulting model must still fit into the bounds of the discretization.",
         Alignment = TextAlignment.Center
@@ -49,12 +49,12 @@ namespace Ixbera.Main.Sculpting {
 
       ButtonBar.LeftButtonCommand.Visible = true;
       ButtonBar.LeftButtonCommand.Caption = Format.Caption("Ok");
-      ButtonBar.LeftButtonCommand.Glyph = GlyphType.Apply;
+      ButtonBar.LeftButtonCommand.Glyph = GlyphType.DialogAccept;
       ButtonBar.LeftButtonCommand.Action = Ok;
 
       ButtonBar.RightButtonCommand.Visible = true;
       ButtonBar.RightButtonCommand.Caption = Format.Caption("Cancel");
-      ButtonBar.RightButtonCommand.Glyph = GlyphType.Cancel;
+      ButtonBar.RightButtonCommand.Glyph = GlyphType.DialogReject;
       ButtonBar.RightButtonCommand.Action = Cancel;
     }
   }

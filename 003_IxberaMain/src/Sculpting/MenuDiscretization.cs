@@ -162,7 +162,7 @@ namespace Ixbera.Main.Sculpting
                                                                                                                          SampleGeometries(info, 0.4);
                                                                                                                          Project.Sculpting.InitializeProcedure(info, 0.5);
                                                                                                                          info.Progress = 1.0;
-                                                                                                                         info.Result = TaskResult.Completed;
+                                                                                                                         info.Result = TaskResult.Success;
                                                                                                                      }
                                                                                                                      finally
                                                                                                                      {
@@ -355,7 +355,7 @@ namespace Ixbera.Main.Sculpting
             var toggle = new CommandToggle()
                          {
                              Caption = Caption,
-                             Glyph = GlyphType.Tablet,
+                             Glyph = GlyphType.EditorDiscretization,
                              Action = (CommandAction)(() => { Application.Instance.UserInterface.ShowMenuDialog(this); })
                          };
             MenuToggle = toggle;
@@ -382,10 +382,10 @@ namespace Ixbera.Main.Sculpting
 
             base.AddFeature(IgnoreSuperimposingFacesProperty = new PropertyLogical { Caption = Format.Caption(nameof(IgnoreSuperimposingFaces)), Value = Logical.True });
             // Negative entries become their absolute value; zero passes the coercion.
-            base.AddFeature(ThinnestWallProperty = new PropertyReal { Caption = nameof(ThinnestWall), Unit = "Units", Coercion = (x => x.Abs()) });
-            base.AddFeature(ThickestWallProperty = new PropertyReal { Caption = nameof(ThickestWall), Unit = "Units", Coercion = (x => x.Abs()) });
+            base.AddFeature(ThinnestWallProperty = new PropertyReal { Caption = nameof(ThinnestWall), Unit = "Units", Coercion = (x => Function.Abs(x)) });
+            base.AddFeature(ThickestWallProperty = new PropertyReal { Caption = nameof(ThickestWall), Unit = "Units", Coercion = (x => Function.Abs(x)) });
 
-            base.AddFeature(UpdateCommand = new Command { Caption = "Update", Action = Update, Glyph = GlyphType.Checkmark });
+            base.AddFeature(UpdateCommand = new Command { Caption = "Update", Action = Update, Glyph = GlyphType.ItemUpdate });
         }
 
         #endregion Methods

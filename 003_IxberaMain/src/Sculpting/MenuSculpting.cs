@@ -35,7 +35,7 @@ namespace Ixbera.Main.Sculpting
             {
                 Caption = Caption,
                 Description = Description,
-                Glyph = GlyphType.Hand,
+                Glyph = GlyphType.EditorSculpting,
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this),
                 Requirements = 4
             };
@@ -116,7 +116,7 @@ namespace Ixbera.Main.Sculpting
             var stack = new Command()
             {
                 Caption = Format.Caption(nameof(ShowMultiView)),
-                Glyph = GlyphType.FlaskLines,
+                Glyph = GlyphType.EditorMultiScreen,
                 Action = ShowMultiView
             };
             AddFeature(ShowMultiViewCommand = stack);
@@ -125,7 +125,7 @@ namespace Ixbera.Main.Sculpting
             var exFile = new Command()
             {
                 Caption = Format.Caption(nameof(ExportToFile)),
-                Glyph = GlyphType.Download,
+                Glyph = GlyphType.DesignEditorExport,
                 Action = ExportToFile
             };
             AddFeature(ExportToFileCommand = exFile);
@@ -134,7 +134,7 @@ namespace Ixbera.Main.Sculpting
             var exModel = new Command()
             {
                 Caption = Format.Caption(nameof(ExportToModel)),
-                Glyph = GlyphType.Download,
+                Glyph = GlyphType.DesignEditorExport,
                 Action = ExportToModel
             };
             AddFeature(ExportToModelCommand = exModel);
@@ -184,7 +184,7 @@ namespace Ixbera.Main.Sculpting
         /// The maximum radius is ten grid cells, falling back to 1.0 before the fields exist. With
         /// a cell size of 0.2 the maximum is 2.0, and each increment step is 2.0 / 25 = 0.08.
         /// </summary>
-        public double MaxToolRadius => this.IncrementalProximity is IRegularField field ? 10.0 * field.CellSize.X1 : 1.0;
+        public double MaxToolRadius => this.IncrementalProximity is IRegularField regular ? 10.0 * regular.CellSize.X1 : 1.0;
 
         public double ToolStrength { get => ((IProperty<double>)this.ToolStrengthProperty).Value; set => ((IProperty<double>)this.ToolStrengthProperty).Value = value; }
 
@@ -198,7 +198,7 @@ namespace Ixbera.Main.Sculpting
         /// The maximum strength is half a grid cell, with the same fallback. A cell size of 0.2
         /// gives 0.1, and steps of 0.004.
         /// </summary>
-        public double MaxToolStrength => this.IncrementalProximity is IRegularField field ? 0.5 * field.CellSize.X1 : 1.0;
+        public double MaxToolStrength => this.IncrementalProximity is IRegularField regular ? 0.5 * regular.CellSize.X1 : 1.0;
 
         private ISculptingToolbox Toolbox { get; set; }
 

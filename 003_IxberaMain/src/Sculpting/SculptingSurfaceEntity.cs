@@ -86,7 +86,7 @@ namespace Ixbera.Main.Sculpting
 			// Every view with its pointer enabled follows the cursor, not just the hovered one.
 			foreach (WorkspaceView view in Application.Instance.UserInterface.Views)
 			{
-				if (view.Pointer.Enabled == true)
+				if (view.Pointer.Enabled == Logical.True)
 				{
 					if (e.ScreenFragment.Id != UniqueId.Nil)
 					{

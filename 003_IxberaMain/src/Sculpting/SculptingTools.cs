@@ -230,23 +230,23 @@ namespace Ixbera.Main.Sculpting
 			SmoothenBrush = new BrushSmoothen(Sculpting);
 
 			Command noneCommand = new Command { Caption = Format.Caption("None"), Description = $"Deselects the current brush or stencil.",
-				Glyph = GlyphType.DataBack, Action = None, Requirements = 4 };
+				Glyph = GlyphType.SculptingBrushNone, Action = None, Requirements = 4 };
 			AddCommand(NoneCommand = noneCommand);
 
 			Command inflateCommand = new Command { Caption = Format.Caption("Inflate"), Description = $"Selects the inflate brush.",
-				Icon = InflateBrush.Icon, Glyph = GlyphType.OperationInflate, Action = Inflate, Requirements = 4 };
+				Icon = InflateBrush.Icon, Glyph = GlyphType.SculptingBrushInflate, Action = Inflate, Requirements = 4 };
 			AddCommand(InflateCommand = inflateCommand);
 			
 			Command deflateCommand = new Command { Caption = Format.Caption("Deflate"), Description = $"Selects the deflate brush.",
-				Icon = DeflateBrush.Icon, Glyph = GlyphType.OperationDeflate, Action = Deflate, Requirements = 4 };
+				Icon = DeflateBrush.Icon, Glyph = GlyphType.SculptingBrushDeflate, Action = Deflate, Requirements = 4 };
 			AddCommand(DeflateCommand = deflateCommand);
 			
 			Command flattenCommand = new Command { Caption = Format.Caption("Flatten"), Description = $"Selects the flatten brush.",
-				Icon = FlattenBrush.Icon, Glyph = GlyphType.OperationFlatten, Action = Flatten, Requirements = 4 };
+				Icon = FlattenBrush.Icon, Glyph = GlyphType.SculptingBrushFlatten, Action = Flatten, Requirements = 4 };
 			AddCommand(FlattenCommand = flattenCommand);
 			
 			Command smoothenCommand = new Command { Caption = Format.Caption("Smoothen"), Description = $"Selects the smoothen brush.",
-				Icon = SmoothenBrush.Icon, Glyph = GlyphType.OperationSmooth, Action = Smoothen, Requirements = 4 };
+				Icon = SmoothenBrush.Icon, Glyph = GlyphType.SculptingBrushSmoothen, Action = Smoothen, Requirements = 4 };
 			AddCommand(SmoothenCommand = smoothenCommand);
 			
 			// Stencils are built before their commands for the same reason, and before
@@ -259,43 +259,43 @@ namespace Ixbera.Main.Sculpting
 			TorusStencil = new StencilTorus(Sculpting);
 
 			Command cuboidCommand = new Command { Caption = Format.Caption("Cuboid"), Description = $"Selects the cuboid stencil.",
-				Icon = CuboidStencil.Icon, Glyph = GlyphType.StencilCuboid, Action = Cuboid, Requirements = 4 };
+				Icon = CuboidStencil.Icon, Glyph = GlyphType.ModelingPrimitiveCuboid, Action = Cuboid, Requirements = 4 };
 			AddCommand(CuboidCommand = cuboidCommand);
 
 			Command sphereCommand = new Command { Caption = Format.Caption("Sphere"), Description = $"Selects the sphere stencil.",
-				Icon = SphereStencil.Icon, Glyph = GlyphType.StencilSphere, Action = Sphere, Requirements = 4 };
+				Icon = SphereStencil.Icon, Glyph = GlyphType.ModelingPrimitiveSphere, Action = Sphere, Requirements = 4 };
 			AddCommand(SphereCommand = sphereCommand);
 
 			Command cylinderCommand = new Command { Caption = Format.Caption("Cylinder"), Description = $"Selects the cylinder stencil.",
-				Icon = CylinderStencil.Icon, Glyph = GlyphType.StencilCylinder, Action = Cylinder, Requirements = 4 };
+				Icon = CylinderStencil.Icon, Glyph = GlyphType.ModelingPrimitiveCylinder, Action = Cylinder, Requirements = 4 };
 			AddCommand(CylinderCommand = cylinderCommand);
 
 			Command coneCommand = new Command { Caption = Format.Caption("Cone"), Description = $"Selects the cone stencil.",
-				Icon = ConeStencil.Icon, Glyph = GlyphType.StencilCone, Action = Cone, Requirements = 4 };
+				Icon = ConeStencil.Icon, Glyph = GlyphType.ModelingPrimitiveCone, Action = Cone, Requirements = 4 };
 			AddCommand(ConeCommand = coneCommand);
 
 			Command pyramidCommand = new Command { Caption = Format.Caption("Pyramid"), Description = $"Selects the pyramid stencil.",
-				Icon = PyramidStencil.Icon, Glyph = GlyphType.StencilPyramid, Action = Pyramid, Requirements = 4 };
+				Icon = PyramidStencil.Icon, Glyph = GlyphType.ModelingPrimitivePyramid, Action = Pyramid, Requirements = 4 };
 			AddCommand(PyramidCommand = pyramidCommand);
 
 			Command torusCommand = new Command { Caption = Format.Caption("Torus"), Description = $"Selects the torus stencil.",
-				Icon = TorusStencil.Icon, Glyph = GlyphType.StencilTorus, Action = Torus, Requirements = 4 };
+				Icon = TorusStencil.Icon, Glyph = GlyphType.ModelingPrimitiveTorus, Action = Torus, Requirements = 4 };
 			AddCommand(TorusCommand = torusCommand);
 			
 			Command offsetCommand = new Command { Caption = Format.Caption("Offset"), Description = $"Applies an offset to the entire surface of the sculpt.",
-				Glyph = GlyphType.OperationOffset, Action = Offset, Requirements = 4 };
+				Glyph = GlyphType.SculptingApplyOffset, Action = Offset, Requirements = 4 };
 			AddCommand(OffsetCommand = offsetCommand);
 
 			Command undoCommand = new Command { Caption = Format.Caption("Undo"), Description = $"Removes the latest operation from the undo stack and reverts its execution.",
 				Icon = new RenderIcon("SculptingOperationUndo"),
-				Glyph = GlyphType.ToolUndoLeft, Hotkey = new Hotkey("Control + Z"), Action = Undo, Requirements = 4 };
+				Glyph = GlyphType.SculptingUndo, Hotkey = new Hotkey("Control + Z"), Action = Undo, Requirements = 4 };
 			AddCommand(UndoCommand = undoCommand);
 			
 			// The redo hotkey is Control+Shift+Z, while the surface entity handles Control+Y
 			// directly, so both key paths lead to redo.
 			Command redoCommand = new Command { Caption = Format.Caption("Redo"), Description = $"Removes the latest operation from the redo stack and executes it again.",
 				Icon = new RenderIcon("SculptingOperationRedo"),
-				Glyph = GlyphType.ToolRedoRight, Hotkey = new Hotkey("Control + Shift + Z"), Action = Redo, Requirements = 4 };
+				Glyph = GlyphType.SculptingRedo, Hotkey = new Hotkey("Control + Shift + Z"), Action = Redo, Requirements = 4 };
 			AddCommand(RedoCommand = redoCommand);
 		}
 	}

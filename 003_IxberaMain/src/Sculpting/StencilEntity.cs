@@ -85,7 +85,7 @@ namespace Ixbera.Main.Sculpting
 			var moveToLocatorCommand = new Command
 			{
 				Caption = Format.Caption("MoveToLocator"),
-				Glyph = GlyphType.Locator,
+				Glyph = GlyphType.WorkspaceLocator,
 				Action = MoveToLocator
 			};
 			MoveToLocatorCommand = moveToLocatorCommand;
@@ -94,7 +94,7 @@ namespace Ixbera.Main.Sculpting
 			var mergeCommand = new Command
 			{
 				Caption = Format.Caption("Merge"),
-				Glyph = GlyphType.Merge,
+				Glyph = GlyphType.SculptingOperationMerge,
 				Action = Merge
 			};
 			MergeCommand = mergeCommand;
@@ -103,7 +103,7 @@ namespace Ixbera.Main.Sculpting
 			var subtractCommand = new Command
 			{
 				Caption = Format.Caption("Subtract"),
-				Glyph = GlyphType.Subtract,
+				Glyph = GlyphType.SculptingOperationSubtract,
 				Action = Subtract
 			};
 			SubtractCommand = subtractCommand;

@@ -7,6 +7,7 @@ using Ixbera.Main.Binding;
 using Ixbera.Main.Data;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Design;
+using Text = Ixbera.Base.Text;
 
 namespace Ixbera.Main.Sculpting
 {
@@ -162,7 +163,7 @@ namespace Ixbera.Main.Sculpting
 			this.BaseLayout = RegularGridLayout.Create(bounds, spacing);
 			// The sculpt layout spans the same resolution, cell size and center as the base grid,
 			// grouped into blocks of 24 cells per axis.
-			this.SculptLayout = new RegularBlockLayout(this.BaseLayout.Resolution, new Natural3(24), this.BaseLayout.CellSize,
+			this.SculptLayout = new RegularBlockLayout(this.BaseLayout.Resolution, new Natural3(24, 24, 24), this.BaseLayout.CellSize,
 				this.BaseLayout.Bounds.Center, true);
 
 			this.Subdomains = Application.Instance.DataProvider.CreateDenseDataFieldUniqueId(
@@ -410,8 +411,8 @@ namespace Ixbera.Main.Sculpting
 			PropertyLogical propertySaveWithProject = new PropertyLogical()
 			{
 				Caption = Text.Format.Caption("SaveWithProject"),
-				GlyphFalse = GlyphType.GeometryAnalysis,
-				GlyphTrue = GlyphType.MaterialAssignment
+				GlyphFalse = GlyphType.ProjectSavingDisabled,
+				GlyphTrue = GlyphType.ProjectSave
 			};
 
 			propertySaveWithProject.Editable = true;
@@ -482,7 +483,7 @@ namespace Ixbera.Main.Sculpting
 
 			propertyThicknessState.Editable = false;
 			propertyThicknessState.Visible = false;
-			propertyThicknessState.Value = (UInt64)SolutionState.Undefined;
+			propertyThicknessState.Value = (UInt64)SolutionState.Uninitialized;
 
 			property = propertyThicknessState;
 			this.ThicknessStateProperty = property as IPropertyEnumeration;
@@ -496,7 +497,7 @@ namespace Ixbera.Main.Sculpting
 
 			propertyModulusState.Editable = false;
 			propertyModulusState.Visible = false;
-			propertyModulusState.Value = (UInt64)SolutionState.Undefined;
+			propertyModulusState.Value = (UInt64)SolutionState.Uninitialized;
 
 			property = propertyModulusState;
 			this.ModulusStateProperty = property as IPropertyEnumeration;
@@ -510,7 +511,7 @@ namespace Ixbera.Main.Sculpting
 
 			propertyUndercutsState.Editable = false;
 			propertyUndercutsState.Visible = false;
-			propertyUndercutsState.Value = (UInt64)SolutionState.Undefined;
+			propertyUndercutsState.Value = (UInt64)SolutionState.Uninitialized;
 
 			property = propertyUndercutsState;
 			this.UndercutsStateProperty = property as IPropertyEnumeration;

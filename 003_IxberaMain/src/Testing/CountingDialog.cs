@@ -36,7 +36,7 @@ namespace Ixbera.Main.Testing {
       }
     }
 
-    public CountingDialog () : base(Format.Caption(nameof(CountingDialog)), GlyphType.Datasheet) {
+    public CountingDialog () : base(Format.Caption(nameof(CountingDialog)), GlyphType.DialogReport) {
       Count = 0;
 
       // The text property is not added as a feature here, so the dialog does not show it by
@@ -46,7 +46,7 @@ namespace Ixbera.Main.Testing {
       
       ButtonBar.CenterButtonCommand.Visible = true;
       ButtonBar.CenterButtonCommand.Caption = "Close";
-      ButtonBar.CenterButtonCommand.Glyph = GlyphType.Apply;
+      ButtonBar.CenterButtonCommand.Glyph = GlyphType.DialogAccept;
       ButtonBar.CenterButtonCommand.Action = Close;
     }
   }

@@ -29,7 +29,7 @@ namespace Ixbera.Main.Testing {
     /// <summary>
     /// The count is only shown in the text; zero marks the first dialog of a stack.
     /// </summary>
-    public StackingDialog (int count = 0) : base(Format.Caption(nameof(StackingDialog)), GlyphType.Datasheet) {
+    public StackingDialog (int count = 0) : base(Format.Caption(nameof(StackingDialog)), GlyphType.DialogReport) {
       Count = count;
 
       TextProperty = new PropertyString() {
@@ -39,17 +39,17 @@ namespace Ixbera.Main.Testing {
       
       ButtonBar.LeftButtonCommand.Visible = true;
       ButtonBar.LeftButtonCommand.Caption = "Close";
-      ButtonBar.LeftButtonCommand.Glyph = GlyphType.LeftArrow;
+      ButtonBar.LeftButtonCommand.Glyph = GlyphType.ButtonArrowLeft;
       ButtonBar.LeftButtonCommand.Action = Close;
 
       ButtonBar.CenterButtonCommand.Visible = true;
       ButtonBar.CenterButtonCommand.Caption = "Throw";
-      ButtonBar.CenterButtonCommand.Glyph = GlyphType.LightningHigh;
+      ButtonBar.CenterButtonCommand.Glyph = GlyphType.DialogFailure;
       ButtonBar.CenterButtonCommand.Action = Throw;
       
       ButtonBar.RightButtonCommand.Visible = true;
       ButtonBar.RightButtonCommand.Caption = "Proceed";
-      ButtonBar.RightButtonCommand.Glyph = GlyphType.RightArrow;
+      ButtonBar.RightButtonCommand.Glyph = GlyphType.ButtonArrowRight;
       ButtonBar.RightButtonCommand.Action = Proceed;
     }
   }

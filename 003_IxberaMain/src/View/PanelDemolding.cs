@@ -398,7 +398,7 @@ namespace Ixbera.Main.View
             {
                 Caption = this.Caption,
                 Description = this.Description,
-                Glyph = GlyphType.GearsLarge,
+                Glyph = GlyphType.MenuMold,
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this),
                 Requirements = 64ul
             });
@@ -408,7 +408,7 @@ namespace Ixbera.Main.View
             {
                 Caption = "Overview Mode",
                 Description = "Activates the Overview Mode.",
-                Glyph = GlyphType.PartingPlane,
+                Glyph = GlyphType.DemoldingPlaneOverview,
                 Action = () => ModePlaneOverviewToggle.State = true,
                 State = true
             });
@@ -416,14 +416,14 @@ namespace Ixbera.Main.View
             {
                 Caption = "Direction Angle Mode",
                 Description = "Activates the Direction Angle Mode.",
-                Glyph = GlyphType.ModelWireframe,
+                Glyph = GlyphType.DemoldingDirectionAngle,
                 Action = () => ModeDirectionAngleToggle.State = true
             });
             this.AddFeature(ModePlaneAngleToggle = new CommandToggle()
             {
                 Caption = "Plane Angle Mode",
                 Description = "Activates the Plane Angle Mode.",
-                Glyph = GlyphType.ModelColorful,
+                Glyph = GlyphType.DemoldingPlaneAngle,
                 Action = () => ModePlaneAngleToggle.State = true
             });
 
@@ -431,63 +431,63 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(AddPartingPlane)),
                 Description = "Adds a parting plane.",
-                Glyph = GlyphType.Add,
+                Glyph = GlyphType.ItemAdd,
                 Action = AddPartingPlane
             });
             this.AddFeature(RemoveCommand = new Command()
             {
                 Caption = Format.Caption(nameof(Remove)),
                 Description = "Removes the selected items.",
-                Glyph = GlyphType.Remove,
+                Glyph = GlyphType.ItemRemove,
                 Action = Remove
             });
             this.AddFeature(ClearCommand = new Command()
             {
                 Caption = Format.Caption(nameof(Clear)),
                 Description = "Clears the entire list.",
-                Glyph = GlyphType.Clear,
+                Glyph = GlyphType.ItemClear,
                 Action = Clear
             });
             this.AddFeature(ShowAllCommand = new Command()
             {
                 Caption = Format.Caption(nameof(ShowAll)),
                 Description = "Makes all parting planes visible.",
-                Glyph = GlyphType.VisibilityOn,
+                Glyph = GlyphType.ItemShowAll,
                 Action = ShowAll
             });
             this.AddFeature(ShowNoneCommand = new Command()
             {
                 Caption = Format.Caption(nameof(ShowNone)),
                 Description = "Makes all parting planes invisible.",
-                Glyph = GlyphType.VisibilityOff,
+                Glyph = GlyphType.ItemShowNone,
                 Action = ShowNone
             });
             this.AddFeature(MarkAllCommand = new Command()
             {
                 Caption = Format.Caption(nameof(MarkAll)),
                 Description = "Selects all parting planes in the project.",
-                Glyph = GlyphType.Marking,
+                Glyph = GlyphType.ItemMarkAll,
                 Action = MarkAll
             });
             this.AddFeature(MarkNoneCommand = new Command()
             {
                 Caption = Format.Caption(nameof(MarkNone)),
                 Description = "Deselects all parting planes in the project.",
-                Glyph = GlyphType.Unmarking,
+                Glyph = GlyphType.ItemMarkNone,
                 Action = MarkNone
             });
             this.AddFeature(SortAscendingCommand = new Command()
             {
                 Caption = Format.Caption(nameof(SortAscending)),
                 Description = "Sorts all parting planes by their name in ascending order.",
-                Glyph = GlyphType.SortUp,
+                Glyph = GlyphType.ItemSortAscending,
                 Action = SortAscending
             });
             this.AddFeature(SortDescendingCommand = new Command()
             {
                 Caption = Format.Caption(nameof(SortDescending)),
                 Description = "Sorts all parting planes by their name in descending order.",
-                Glyph = GlyphType.SortDown,
+                Glyph = GlyphType.ItemSortDescending,
                 Action = SortDescending
             });
             // Subscribed after all three toggles exist, because the handler reads every toggle and

@@ -38,7 +38,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Caption,
                 Description = Description,
-                Glyph = GlyphType.Discretization,
+                Glyph = GlyphType.EditorDiscretization,
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this)
             }, -1);
 
@@ -46,49 +46,49 @@ namespace Ixbera.Main.View
             {
                 Caption = "ResolutionMin".Caption(),
                 Action = ResolutionMin,
-                Glyph = GlyphType.ResolutionMin
+                Glyph = GlyphType.DiscretizationResolutionMin
             }, -1);
 
             AddFeature(ResolutionVeryLowCommand = new Command
             {
                 Caption = "ResolutionVeryLow".Caption(),
                 Action = ResolutionVeryLow,
-                Glyph = GlyphType.ResolutionVeryLow
+                Glyph = GlyphType.DiscretizationResolutionVeryLow
             }, -1);
 
             AddFeature(ResolutionLowCommand = new Command
             {
                 Caption = "ResolutionLow".Caption(),
                 Action = ResolutionLow,
-                Glyph = GlyphType.ResolutionLow
+                Glyph = GlyphType.DiscretizationResolutionLow
             }, -1);
 
             AddFeature(ResolutionMediumCommand = new Command
             {
                 Caption = "ResolutionMedium".Caption(),
                 Action = ResolutionMedium,
-                Glyph = GlyphType.ResolutionMedium
+                Glyph = GlyphType.DiscretizationResolutionMedium
             }, -1);
 
             AddFeature(ResolutionHighCommand = new Command
             {
                 Caption = "ResolutionHigh".Caption(),
                 Action = ResolutionHigh,
-                Glyph = GlyphType.ResolutionHigh
+                Glyph = GlyphType.DiscretizationResolutionHigh
             }, -1);
 
             AddFeature(ResolutionVeryHighCommand = new Command
             {
                 Caption = "ResolutionVeryHigh".Caption(),
                 Action = ResolutionVeryHigh,
-                Glyph = GlyphType.ResolutionVeryHigh
+                Glyph = GlyphType.DiscretizationResolutionVeryHigh
             }, -1);
 
             AddFeature(ResolutionMaxCommand = new Command
             {
                 Caption = "ResolutionMax".Caption(),
                 Action = ResolutionMax,
-                Glyph = GlyphType.ResolutionMax
+                Glyph = GlyphType.DiscretizationResolutionMax
             }, -1);
 
             // Coercion only removes negative values. The upper limit is enforced by the sanity
@@ -115,21 +115,21 @@ namespace Ixbera.Main.View
             AddFeature(IgnoreSuperimposingFacesProperty = new PropertyLogical()
             {
                 Caption = "IgnoreSuperimposingFaces".Caption(),
-                Value = true
+                Value = Logical.True
             }, -1);
 
             AddFeature(UpdateCommand = new Command
             {
                 Caption = "Update",
                 Action = () => Update(false),
-                Glyph = GlyphType.Update
+                Glyph = GlyphType.ItemUpdate
             }, -1);
 
             AddFeature(SculptingUpdateCommand = new Command
             {
                 Caption = "Sculpting Update",
                 Action = () => SculptingUpdate(false),
-                Glyph = GlyphType.Update,
+                Glyph = GlyphType.ItemUpdate,
                 Requirements = 4ul
             }, -1);
 
@@ -635,7 +635,7 @@ namespace Ixbera.Main.View
                 gizmo.Name = domain.Name;
                 // The index map is shared by all domains, so it is reset before each extraction.
                 indexMap.Clear();
-                Application.Instance.ComputationModule.GeoSurfaceExtraction(fieldDisplacement, fieldDomain, indexMap, newRange, domain.Id, true, true, true, fieldSurfaceArea, fieldCellVolume, gizmo.Mesh);
+                Application.Instance.ComputationModule.GeoSurfaceExtraction(fieldDisplacement, fieldDomain, indexMap, newRange, domain.Id, Logical.True, Logical.True, Logical.True, fieldSurfaceArea, fieldCellVolume, gizmo.Mesh);
                 gizmo.Parent = Project.Workspace.Root;
                 Project.Solution.DomainSurfaceView.DomainSurfaceList.Add(gizmo);
 
@@ -743,7 +743,7 @@ namespace Ixbera.Main.View
                 info.CheckStatus();
                 // Extraction runs for each domain over the unpadded base range, so that the
                 // interface conditions can be built from the combined result.
-                Application.Instance.ComputationModule.GeoSurfaceExtraction(Project.Data.Analysis.Displacement, Project.Data.Analysis.Domains, Project.Data.Analysis.Indices, Project.Data.Analysis.BaseLayout.Range, child.Id, false, true, true, Project.Data.Analysis.TempScalars, null, null);
+                Application.Instance.ComputationModule.GeoSurfaceExtraction(Project.Data.Analysis.Displacement, Project.Data.Analysis.Domains, Project.Data.Analysis.Indices, Project.Data.Analysis.BaseLayout.Range, child.Id, Logical.False, Logical.True, Logical.True, Project.Data.Analysis.TempScalars, null, null);
                 info.Progress += progress;
             }
             ITask task1 = Application.Instance.ComputationModule.CreateInterfaceComputation(Project.Data.Analysis.Domains, Project.Data.Analysis.TempScalars, Project.Data.Analysis.Interfaces).Execute();
@@ -806,8 +806,8 @@ namespace Ixbera.Main.View
         private void DisableGraticule()
         {
             WorkspaceView view = Application.Instance.UserInterface.PrimaryView;
-            view.Graticule.EnableProjection = false;
-            view.Graticule.EnableBackground = false;
+            view.Graticule.EnableProjection = Logical.False;
+            view.Graticule.EnableBackground = Logical.False;
         }
 
         private Double FindSpacing(AlignedBox requestedBounds, UInt64 requestedCellCount)

@@ -181,7 +181,7 @@ namespace Ixbera.Main.View
             {
                 Caption = this.Caption,
                 Description = this.Description,
-                Glyph = GlyphType.Wall,
+                Glyph = GlyphType.EditorFeedingZones,
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this),
                 Requirements = 2ul
             });
@@ -263,7 +263,7 @@ namespace Ixbera.Main.View
             AddFeature(CreateCommand = new Command()
             {
                 Caption = Format.Caption("Create"),
-                Glyph = GlyphType.Plus,
+                Glyph = GlyphType.ItemCreate,
                 Description = "Creates a new feeding zone.",
                 Action = Create
             });
@@ -271,7 +271,7 @@ namespace Ixbera.Main.View
             AddFeature(RemoveCommand = new Command()
             {
                 Caption = Format.Caption("Remove"),
-                Glyph = GlyphType.Cross,
+                Glyph = GlyphType.ItemRemove,
                 Description = "Removes the marked feeding zones.",
                 Action = Remove
             });
@@ -279,7 +279,7 @@ namespace Ixbera.Main.View
             AddFeature(ClearCommand = new Command()
             {
                 Caption = Format.Caption("Clear"),
-                Glyph = GlyphType.Minus,
+                Glyph = GlyphType.ItemClear,
                 Description = "Clears the list of all feeding zones.",
                 Action = Clear
             });
@@ -287,7 +287,7 @@ namespace Ixbera.Main.View
             AddFeature(CreateFromHotspotsCommand = new Command()
             {
                 Caption = Format.Caption("CreateFromHotspots"),
-                Glyph = GlyphType.Snow,
+                Glyph = GlyphType.FeedingZonesCreateFromHotspots,
                 Description = "Creates a new list of feeding zones from the current list of modulus hotspots.",
                 Action = CreateFromHotspots
             });
@@ -295,7 +295,7 @@ namespace Ixbera.Main.View
             AddFeature(FetchModulusCommand = new Command()
             {
                 Caption = Format.Caption("FetchModulus"),
-                Glyph = GlyphType.Fire,
+                Glyph = GlyphType.FeedingZonesUpdateModulus,
                 Description = "Updates the modulus value for all feeding zones from the currently active modulus field.",
                 Action = FetchModulus
             });
@@ -303,7 +303,7 @@ namespace Ixbera.Main.View
             AddFeature(AutoAssignFeedersCommand = new Command()
             {
                 Caption = Format.Caption("AutoAssignFeeders"),
-                Glyph = GlyphType.Water,
+                Glyph = GlyphType.FeedingZonesAssignSubdomain,
                 Description = "Assigns the nearest feeder to each feeding zone.",
                 Action = AutoAssignFeeders
             });
@@ -311,7 +311,7 @@ namespace Ixbera.Main.View
             AddFeature(AdjustFeederModulusCommand = new Command()
             {
                 Caption = Format.Caption("AdjustFeederModulus"),
-                Glyph = GlyphType.Freeze,
+                Glyph = GlyphType.FeedingZonesAdjustFeeder,
                 Description = "Adjusts the feeder modulus based on the associated feeding zones.",
                 Action = AdjustFeederModulus
             });
@@ -320,7 +320,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption("MarkAll"),
                 Description = "Marks all feeding zones in the project.",
-                Glyph = GlyphType.Toggle,
+                Glyph = GlyphType.ItemMarkAll,
                 Action = MarkAll
             });
 
@@ -328,7 +328,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption("MarkNone"),
                 Description = "Unmarks all feeding zones in the project.",
-                Glyph = GlyphType.Pane,
+                Glyph = GlyphType.ItemMarkNone,
                 Action = MarkNone
             });
 
@@ -336,7 +336,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption("ShowAll"),
                 Description = "Makes all feeding zones visible.",
-                Glyph = GlyphType.Show,
+                Glyph = GlyphType.ItemShowAll,
                 Action = ShowAll
             });
 
@@ -344,7 +344,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption("ShowNone"),
                 Description = "Makes all feeding zones invisible.",
-                Glyph = GlyphType.Hide,
+                Glyph = GlyphType.ItemShowNone,
                 Action = ShowNone
             });
 
@@ -352,7 +352,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption("SortAscending"),
                 Description = "Sorts all feeding zones by their name in ascending order.",
-                Glyph = GlyphType.ZoomPlus,
+                Glyph = GlyphType.ItemSortAscending,
                 Action = SortAscending
             });
 
@@ -360,7 +360,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption("SortDescending"),
                 Description = "Sorts all feeding zones by their name in descending order.",
-                Glyph = GlyphType.ZoomMinus,
+                Glyph = GlyphType.ItemSortDescending,
                 Action = SortDescending
             });
 

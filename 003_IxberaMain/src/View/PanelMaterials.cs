@@ -38,7 +38,7 @@ namespace Ixbera.Main.View
             {
                 Caption = "Materials",
                 Description = "Management panel for the material database.",
-                Glyph = GlyphType.House,
+                Glyph = GlyphType.AnalysisDataMaterialArchive,
                 Hotkey = new Hotkey("F9"),
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this),
                 Requirements = 32ul
@@ -68,7 +68,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(NavigateUp)),
                 Description = "Navigates upwards in the hierarchy of the database.",
-                Glyph = GlyphType.Return,
+                Glyph = GlyphType.NavigateBack,
                 Action = NavigateUp
             };
             NavigateUpCommand = navigateUpCommand;
@@ -78,7 +78,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(SortAscending)),
                 Description = "Sorts the visible items by their name in ascending order.",
-                Glyph = GlyphType.SortAZ,
+                Glyph = GlyphType.ItemSortAscending,
                 Action = SortAscending
             };
             SortAscendingCommand = sortAscendingCommand;
@@ -88,7 +88,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(SortDescending)),
                 Description = "Sorts the visible items by their name in descending order.",
-                Glyph = GlyphType.SortZA,
+                Glyph = GlyphType.ItemSortDescending,
                 Action = SortDescending
             };
             SortDescendingCommand = sortDescendingCommand;
@@ -98,7 +98,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(MarkAll)),
                 Description = "Marks all visible items for subsequent operation.",
-                Glyph = GlyphType.FilesCheck,
+                Glyph = GlyphType.ItemMarkAll,
                 Action = MarkAll
             };
             MarkAllCommand = markAllCommand;
@@ -108,7 +108,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(UnmarkAll)),
                 Description = "Unmarks all items for subsequent operation.",
-                Glyph = GlyphType.FilesRemove,
+                Glyph = GlyphType.ItemMarkNone,
                 Action = UnmarkAll
             };
             UnmarkAllCommand = unmarkAllCommand;
@@ -118,7 +118,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(CreateMaterial)),
                 Description = "Adds a suitable material to the currently visible group.",
-                Glyph = GlyphType.FileAdd,
+                Glyph = GlyphType.ItemCreate,
                 Action = CreateMaterial
             };
             CreateMaterialCommand = createMaterialCommand;
@@ -128,7 +128,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(CreateGroup)),
                 Description = "Creates a subgroup within the currently visible group.",
-                Glyph = GlyphType.Folder,
+                Glyph = GlyphType.ItemGroup,
                 Action = CreateGroup
             };
             CreateGroupCommand = createGroupCommand;
@@ -138,7 +138,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(Clone)),
                 Description = "Duplicates all marked items within their respective group.",
-                Glyph = GlyphType.FilesClone,
+                Glyph = GlyphType.ItemDuplicate,
                 Enabled = false,
                 Action = Clone
             };
@@ -149,7 +149,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(Move)),
                 Description = "Moves all marked items into the currently visible group.",
-                Glyph = GlyphType.FilesMove,
+                Glyph = GlyphType.ItemMove,
                 Enabled = false,
                 Action = Move
             };
@@ -160,7 +160,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(Remove)),
                 Description = "Removes all currently marked items from the database.",
-                Glyph = GlyphType.FileRemove,
+                Glyph = GlyphType.ItemRemove,
                 Enabled = false,
                 Action = Remove
             };
@@ -171,7 +171,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(Save)),
                 Description = "Saves the current state of the database to the selected filepath.",
-                Glyph = GlyphType.Save,
+                Glyph = GlyphType.ProjectSave,
                 Action = Save
             };
             SaveCommand = saveCommand;
@@ -181,7 +181,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(SaveAs)),
                 Description = "Saves a copy of the current database to a specified location.",
-                Glyph = GlyphType.SaveAs,
+                Glyph = GlyphType.ProjectSaveAsCopy,
                 Action = SaveAs
             };
             SaveAsCommand = saveAsCommand;
@@ -191,7 +191,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(Open)),
                 Description = "Opens an existing database file.",
-                Glyph = GlyphType.Open,
+                Glyph = GlyphType.AssetLoad,
                 Action = Open
             };
             OpenCommand = openCommand;
@@ -201,7 +201,7 @@ namespace Ixbera.Main.View
             {
                 Caption = Format.Caption(nameof(Restore)),
                 Description = "Resets the current state of the database to factory defaults.",
-                Glyph = GlyphType.Recycle,
+                Glyph = GlyphType.ItemUpdate,
                 Action = Restore
             };
             RestoreCommand = restoreCommand;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using Ixbera.Base;
 using Ixbera.Interop.Common;
+using Ixbera.Interop.Common.Protection;
 
 using Xunit;
 
@@ -22,7 +23,7 @@ namespace Ixbera.Tests.Interop
 			LogHelper.InstallPipes();
 
 			// The licence stand-in reports through the warning pipe that it opened no session.
-			new DataProvider().CreateLicenseUplink().BeginSession();
+			new LicenseUplink().BeginSession();
 
 			LogHelper.UninstallPipes();
 			Log.UnregisterWriter(records);

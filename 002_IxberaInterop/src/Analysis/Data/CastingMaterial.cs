@@ -249,7 +249,7 @@ namespace Ixbera.Interop.Analysis.Data
             ShowFractionSolidCommand = new Command
             {
                 Caption = Format.Caption(nameof(FractionSolid)),
-                Glyph = GlyphType.Pages,
+                Glyph = GlyphType.MaterialFractionSolid,
                 Action = ShowFractionSolid_Execute,
                 Requirements = CommandRequirements.Selection,
             };

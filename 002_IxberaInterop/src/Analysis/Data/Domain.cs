@@ -518,7 +518,7 @@ namespace Ixbera.Interop.Analysis.Data
             ShowSpecificReactionHeatCommand = new Command
             {
                 Caption = Format.Caption(nameof(SpecificReactionHeat)),
-                Glyph = GlyphType.Graph,
+                Glyph = GlyphType.MaterialSpecificReactionHeat,
                 Action = ShowSpecificReactionHeat_Execute,
                 Requirements = CommandRequirements.Selection,
             };

@@ -145,7 +145,7 @@ namespace Ixbera.Interop.Analysis.Data
       ShowThermalConductivityCommand = new Command()
       {
         Caption = Format.Caption("ThermalConductivity"),
-        Glyph = GlyphType.ArrowGraphRight,
+        Glyph = GlyphType.MaterialThermalConductivity,
         Action = ShowThermalConductivity,
         Requirements = CommandRequirement.ObjectSelection,
       };
@@ -153,7 +153,7 @@ namespace Ixbera.Interop.Analysis.Data
       ShowVolumetricMassDensityCommand = new Command()
       {
         Caption = Format.Caption("VolumetricMassDensity"),
-        Glyph = GlyphType.ArrowGraphUp,
+        Glyph = GlyphType.MaterialVolumetricMassDensity,
         Action = ShowVolumetricMassDensity,
         Requirements = CommandRequirement.ObjectSelection,
       };
@@ -161,7 +161,7 @@ namespace Ixbera.Interop.Analysis.Data
       ShowSpecificHeatCapacityCommand = new Command()
       {
         Caption = Format.Caption("SpecificHeatCapacity"),
-        Glyph = GlyphType.ArrowGraphDown,
+        Glyph = GlyphType.MaterialSpecificHeatCapacity,
         Action = ShowSpecificHeatCapacity,
         Requirements = CommandRequirement.ObjectSelection,
       };

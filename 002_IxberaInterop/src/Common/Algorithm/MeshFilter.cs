@@ -297,7 +297,7 @@ namespace Ixbera.Interop.Common.Algorithm
             var commandApply = new Command();
             // The Apply command is built here rather than looked up, unlike the properties above.
             commandApply.Caption = Format.Caption("Apply");
-            commandApply.Glyph = GlyphType.Approve;
+            commandApply.Glyph = GlyphType.ItemApply;
             // The button runs Apply_WORKAROUND, which executes synchronously and then shows a
             // dialog.
             commandApply.Action = this.Apply_WORKAROUND;

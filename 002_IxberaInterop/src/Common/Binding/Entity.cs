@@ -206,7 +206,7 @@ namespace Ixbera.Interop.Common.Binding {
 
 			ShowContextPanelCommand = new Command() {
 				Caption = this.Name,
-				Glyph = GlyphType.EntityForm,
+				Glyph = GlyphType.HeaderDetails,
 				Visible = false,
 				Action = this.ShowContextPanel
 			};

@@ -310,7 +310,7 @@ namespace Ixbera.Interop.Common.Binding
             {
                 Caption = Format.Caption("Create"),
                 Description = "Creates a new entity to be referenced.",
-                Glyph = GlyphType.Create,
+                Glyph = GlyphType.EntityCreate,
                 Action = Create
             };
 
@@ -318,7 +318,7 @@ namespace Ixbera.Interop.Common.Binding
             {
                 Caption = Format.Caption("Select"),
                 Description = "Selects an existing entity to be referenced.",
-                Glyph = GlyphType.Search,
+                Glyph = GlyphType.EntitySelect,
                 Action = Select
             };
 
@@ -326,7 +326,7 @@ namespace Ixbera.Interop.Common.Binding
             {
                 Caption = Format.Caption("Unlink"),
                 Description = "Unlinks the currently referenced entity.",
-                Glyph = GlyphType.Trash,
+                Glyph = GlyphType.EntityClear,
                 Action = Unlink
             };
 

@@ -128,7 +128,7 @@ namespace Ixbera.Interop.Common.Binding
             ShowEditorCommand = new Command() 
             {
                 Caption = "Show Editor",
-                Glyph = GlyphType.Brush
+                Glyph = GlyphType.ItemEdit
             };
             // Components 0 to 3 each wrap a native real property of this quaternion, so Components
             // always has four entries in this order.

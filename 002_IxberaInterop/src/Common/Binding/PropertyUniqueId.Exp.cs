@@ -166,7 +166,7 @@ namespace Ixbera.Interop.Common.Binding
             {
                 Caption = "Edit",
                 Description = "Opens an input dialog for editing this id.",
-                Glyph = GlyphType.Edit,
+                Glyph = GlyphType.ItemEdit,
                 Visible = Editable,
             };
             // The copy command runs CopyToClipboard, so it always copies the value current at the
@@ -175,7 +175,7 @@ namespace Ixbera.Interop.Common.Binding
             {
                 Caption = "Copy To Clipboard",
                 Description = "Copies the value of this id to the system clipboard.",
-                Glyph = GlyphType.Copy,
+                Glyph = GlyphType.ItemDuplicate,
                 Action = CopyToClipboard,
             };
             // The handler is attached only after both commands exist, because it casts

@@ -233,7 +233,7 @@ namespace Ixbera.Interop.Geometry.Cascade
       this.ApplyCommand = new Ixbera.Base.Binding.Command
       {
         Caption = Ixbera.Base.Text.Format.Caption("Apply"),
-        Glyph = Ixbera.Base.Binding.GlyphType.Apply,
+        Glyph = Ixbera.Base.Binding.GlyphType.ItemApply,
         Action = Apply,
       };
 

@@ -106,7 +106,7 @@ namespace Ixbera.Interop.Geometry.Cascade
       this.StartCommand = new Ixbera.Base.Binding.Command
       {
         Caption = Ixbera.Base.Text.Format.Caption("Start"),
-        Glyph = Ixbera.Base.Binding.GlyphType.Play,
+        Glyph = Ixbera.Base.Binding.GlyphType.TaskExecute,
         Action = Start
       };
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;

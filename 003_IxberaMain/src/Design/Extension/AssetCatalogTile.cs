@@ -154,7 +154,7 @@ namespace Ixbera.Main.Design.Extension
             Command edit = new Command
             {
                 Caption = Format.Caption("Edit"),
-                Glyph = GlyphType.Edit,
+                Glyph = GlyphType.ItemEdit,
                 Description = "Opens the inspector panel for the given asset.",
                 Hotkey = new Hotkey("Control + F"),
                 Action = Edit,
@@ -165,7 +165,7 @@ namespace Ixbera.Main.Design.Extension
             Command file = new Command
             {
                 Caption = Format.Caption("File"),
-                Glyph = GlyphType.File,
+                Glyph = GlyphType.EntityView,
                 Description = "Opens the inspector panel for the given asset.",
                 Hotkey = new Hotkey("Control + F"),
                 Action = File,
@@ -176,7 +176,7 @@ namespace Ixbera.Main.Design.Extension
             Command mark = new Command
             {
                 Caption = Format.Caption("Mark"),
-                Glyph = GlyphType.Mark,
+                Glyph = GlyphType.ItemMarkedTrue,
                 Description = "Marks this item for subsequent operations.",
                 Enabled = true,
                 Visible = true,
@@ -190,7 +190,7 @@ namespace Ixbera.Main.Design.Extension
             Command unmark = new Command
             {
                 Caption = Format.Caption("Unmark"),
-                Glyph = GlyphType.Unmark,
+                Glyph = GlyphType.ItemMarkedFalse,
                 Description = "Unmarks this item for subsequent operations.",
                 Enabled = false,
                 Visible = false,

@@ -440,7 +440,7 @@ namespace Ixbera.Main.Design.Extension
             using (IArchiveReader archive = Archive.Read())
             {
                 archive.ProbeFile(operation.Filepath);
-                ArchiveManifest probed = archive.Manifest;
+                IArchiveManifest probed = archive.Manifest;
                 ArchiveFileInfo info = new ArchiveFileInfo(archive.Manifest, operation.Filepath, operation.Password);
                 info.Initialize(new EntityList());
                 operation.Metadata = info;

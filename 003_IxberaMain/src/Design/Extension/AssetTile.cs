@@ -2,6 +2,7 @@ namespace Ixbera.Main.Design.Extension
 {
     using System;
     using Ixbera.Base;
+    using Application = Ixbera.Main.Application;
     using Ixbera.Base.Async;
     using Ixbera.Base.Binding;
     using Ixbera.Base.Data.Persistence;
@@ -176,7 +177,7 @@ namespace Ixbera.Main.Design.Extension
             ContextMenu.AddCommand(ContextMenuEditCommand = new Command()
             {
                 Caption = "Edit".Caption(),
-                Glyph = GlyphType.Wrench,
+                Glyph = GlyphType.ItemEdit,
                 Description = "Opens the inspector panel for the given asset.",
                 Hotkey = new Hotkey("Control + F"),
                 Action = Edit,
@@ -186,7 +187,7 @@ namespace Ixbera.Main.Design.Extension
             ContextMenu.AddCommand(ContextMenuMarkCommand = new Command()
             {
                 Caption = "Mark".Caption(),
-                Glyph = GlyphType.CheckedCheckbox,
+                Glyph = GlyphType.ItemMarkedTrue,
                 Description = "Marks this item for subsequent operations.",
                 Enabled = true,
                 Visible = true,
@@ -195,7 +196,7 @@ namespace Ixbera.Main.Design.Extension
             ContextMenu.AddCommand(ContextMenuUnmarkCommand = new Command()
             {
                 Caption = "Unmark".Caption(),
-                Glyph = GlyphType.Checkbox,
+                Glyph = GlyphType.ItemMarkedFalse,
                 Description = "Unmarks this item for subsequent operations.",
                 Enabled = false,
                 Visible = false,

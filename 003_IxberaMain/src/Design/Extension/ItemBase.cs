@@ -4,6 +4,7 @@ namespace Ixbera.Main.Design.Extension
     using System.Collections;
     using System.IO;
     using Ixbera.Base;
+    using Application = Ixbera.Main.Application;
     using Ixbera.Base.Async;
     using Ixbera.Base.Binding;
     using Ixbera.Base.Data.Persistence;
@@ -313,7 +314,7 @@ namespace Ixbera.Main.Design.Extension
             var setThumbnailCommand = new Command()
             {
                 Caption = "ImportThumbnail".Caption(),
-                Glyph = GlyphType.Image,
+                Glyph = GlyphType.EditorImport,
                 Action = ImportThumbnail
             };
             ImportImageCommand = setThumbnailCommand;
@@ -323,7 +324,7 @@ namespace Ixbera.Main.Design.Extension
             var captureThumbnailCommand = new Command()
             {
                 Caption = "CaptureThumbnail".Caption(),
-                Glyph = GlyphType.Camera,
+                Glyph = GlyphType.ViewScreenshot,
                 Action = CaptureThumbnail
             };
             CaptureImageCommand = captureThumbnailCommand;

@@ -147,7 +147,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Caption,
                 Description = Description,
-                Glyph = GlyphType.EditImage,
+                Glyph = GlyphType.AssetDatabase,
                 Hotkey = new Hotkey("F9"),
                 Action = () => Application.Instance.UserInterface.ShowMenuDialog(this),
                 Requirements = 2ul,
@@ -165,7 +165,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(NavigateUp)),
                 Description = $"Navigates back to the asset catalog selection.",
-                Glyph = GlyphType.BackNavigation,
+                Glyph = GlyphType.ItemStepOut,
                 Hotkey = new Hotkey("Control + A"),
                 Action = NavigateUp,
             });
@@ -174,7 +174,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(ShowFilter)),
                 Description = $"Shows the current filter settings.",
-                Glyph = GlyphType.Search,
+                Glyph = GlyphType.ItemFilter,
                 Hotkey = new Hotkey("Control + A"),
                 Action = ShowFilter,
             });
@@ -183,7 +183,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(SortAscending)),
                 Description = "Sorts items in ascending order.",
-                Glyph = GlyphType.SortAscending,
+                Glyph = GlyphType.ItemSortAscending,
                 Hotkey = new Hotkey("Control + A"),
                 Action = SortAscending,
             });
@@ -192,7 +192,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(SortDescending)),
                 Description = "Sorts items in descending order.",
-                Glyph = GlyphType.SortDescending,
+                Glyph = GlyphType.ItemSortDescending,
                 Hotkey = new Hotkey("Control + A"),
                 Action = SortDescending,
             });
@@ -201,7 +201,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(MarkAll)),
                 Description = "Marks all items.",
-                Glyph = GlyphType.CheckMultiple,
+                Glyph = GlyphType.ItemMarkAll,
                 Hotkey = new Hotkey("Control + A"),
                 Action = MarkAll,
             });
@@ -210,7 +210,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(UnmarkAll)),
                 Description = "Unmarks all items.",
-                Glyph = GlyphType.CheckMultipleBlankOutline,
+                Glyph = GlyphType.ItemMarkNone,
                 Hotkey = new Hotkey("Control + A"),
                 Action = UnmarkAll,
             });
@@ -219,7 +219,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(NewCatalog)),
                 Description = $"Creates a new asset catalog.",
-                Glyph = GlyphType.FileTree,
+                Glyph = GlyphType.ProjectNew,
                 Hotkey = new Hotkey("Control + A"),
                 Action = NewCatalog,
             });
@@ -228,7 +228,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(OpenCatalog)),
                 Description = $"Opens an asset catalog archive.",
-                Glyph = GlyphType.FolderOpen,
+                Glyph = GlyphType.AssetLoad,
                 Hotkey = new Hotkey("Control + A"),
                 Action = OpenCatalog,
             });
@@ -239,7 +239,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(CloseCatalog)),
                 Description = "Closes the current asset catalog.",
-                Glyph = GlyphType.FolderClose,
+                Glyph = GlyphType.AssetUnload,
                 Hotkey = new Hotkey("Control + A"),
                 Action = CloseCatalog,
                 Enabled = false,
@@ -249,7 +249,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(SaveCatalog)),
                 Description = "Saves the changes made to the current asset catalog.",
-                Glyph = GlyphType.FloppyDiskMultiple,
+                Glyph = GlyphType.ProjectSave,
                 Hotkey = new Hotkey("Control + A"),
                 Action = SaveCatalog,
                 Enabled = false
@@ -259,7 +259,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(SaveCatalogAs)),
                 Description = $"Saves the current catalog as a new asset catalog archive.",
-                Glyph = GlyphType.FloppyDiskShare,
+                Glyph = GlyphType.ProjectSaveAsCopy,
                 Hotkey = new Hotkey("Control + A"),
                 Action = SaveCatalogAs,
                 Enabled = false
@@ -269,7 +269,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(CreateAsset)),
                 Description = "Creates a new asset in the current asset catalog.",
-                Glyph = GlyphType.Add,
+                Glyph = GlyphType.ItemCreate,
                 Hotkey = new Hotkey("Control + A"),
                 Action = CreateAsset,
                 Enabled = false,
@@ -279,7 +279,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(DuplicateAssets)),
                 Description = $"Duplicates the marked assets in the current asset catalog.",
-                Glyph = GlyphType.ContentDuplicate,
+                Glyph = GlyphType.ItemDuplicate,
                 Hotkey = new Hotkey("Control + A"),
                 Action = DuplicateAssets,
                 Enabled = false,
@@ -289,7 +289,7 @@ namespace Ixbera.Main.Design.Extension
             {
                 Caption = Format.Caption(nameof(RemoveAssets)),
                 Description = $"Removes marked assets from the current asset catalog.",
-                Glyph = GlyphType.Remove,
+                Glyph = GlyphType.ItemRemove,
                 Hotkey = new Hotkey("Control + A"),
                 Action = RemoveAssets,
                 Enabled = false,

@@ -132,7 +132,7 @@ namespace Ixbera.Main.Design.Extension
 			var command = new Command()
 			{
 				Caption = Format.Caption("SelectComponent"),
-				Glyph = GlyphType.SelectionCursor,
+				Glyph = GlyphType.ItemSelect,
 				Description = "TODO: add description",
 				Action = this.SelectComponent
 			};

@@ -141,7 +141,7 @@ namespace Ixbera.Main.Design.Instances
             // When the model is null, as on load, the instance falls back to the type caption.
             this.Name = model?.Name ?? Format.Caption("CastPart");
 
-            this.Glyph = GlyphType.Workpiece;
+            this.Glyph = GlyphType.InstanceCastPart;
 
             {
                 var property = new PropertyReal

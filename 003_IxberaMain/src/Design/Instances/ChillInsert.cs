@@ -112,7 +112,7 @@ namespace Ixbera.Main.Design.Instances
             // When the model is null, as on load, the instance falls back to the type caption.
             this.Name = model?.Name ?? Format.Caption("ChillInsert");
 
-            this.Glyph = GlyphType.Nickel;
+            this.Glyph = GlyphType.InstanceChillInsert;
         }
     }
 }

@@ -181,7 +181,7 @@ namespace Ixbera.Main.Design.Instances
 		{
 			// Set other properties.
 			this.Name = model?.Name ?? "FeederVolume".Caption();
-			this.Glyph = GlyphType.ImageryPurpleDelete;
+			this.Glyph = GlyphType.InstanceFeederVolume;
 			// Create properties.
 			this.FeedingEfficiencyProperty = new PropertyReal()
 			{

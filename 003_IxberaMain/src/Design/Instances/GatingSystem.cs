@@ -148,7 +148,7 @@ namespace Ixbera.Main.Design.Instances
 		{
 			// Set other properties.
 			this.Name = model?.Name ?? "GatingSystem".Caption();
-			this.Glyph = GlyphType.ImageryPurpleClear;
+			this.Glyph = GlyphType.InstanceGatingSystem;
 		}
 
 		#endregion

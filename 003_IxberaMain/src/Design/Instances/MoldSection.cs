@@ -193,7 +193,7 @@ namespace Ixbera.Main.Design.Instances
 		{
 			// Set other properties.
 			this.Name = model?.Name ?? "MoldSection".Caption();
-			this.Glyph = GlyphType.ImageryPurpleShape;
+			this.Glyph = GlyphType.InstanceMoldSection;
 			// Create properties.
 			this.DemoldingDirectionProperty = new PropertyReal3()
 			{

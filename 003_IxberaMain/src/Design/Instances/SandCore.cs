@@ -148,7 +148,7 @@ namespace Ixbera.Main.Design.Instances
 		{
 			// Set other properties.
 			this.Name = model?.Name ?? "SandCore".Caption();
-			this.Glyph = GlyphType.ImageryOrangeShape;
+			this.Glyph = GlyphType.InstanceSandCore;
 		}
 
 		#endregion

@@ -147,7 +147,7 @@ namespace Ixbera.Main.Design.Instances
 		{
 			// Set other properties.
 			this.Name = model?.Name ?? "UnknownObject".Caption();
-			this.Glyph = GlyphType.ImageryWhiteShape;
+			this.Glyph = GlyphType.InstanceUnknownObject;
 		}
 
 		#endregion

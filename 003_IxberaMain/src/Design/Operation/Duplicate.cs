@@ -349,7 +349,7 @@ namespace Ixbera.Main.Design.Operation
                 var command = new Command
                 {
                     Caption = Text.Format.Caption("Apply"),
-                    Glyph = GlyphType.Apply,
+                    Glyph = GlyphType.ItemApply,
                     Action = this.Apply
                 };
                 this.ApplyCommand = command;

@@ -96,7 +96,7 @@ namespace Ixbera.Main.Design.Patterns
         {
             // Defaults
 
-            Glyph = Glyphs.Meander;
+            Glyph = GlyphType.DesignPathCurve;
         }
     }
 }

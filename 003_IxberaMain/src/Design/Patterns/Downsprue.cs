@@ -309,14 +309,14 @@ namespace Ixbera.Main.Design.Patterns
         /// <param name="builder">The pattern builder passed.</param>
         private Downsprue(UniqueId id, IPatternBuilder builder) : base(id, builder)
         {
-            Glyph = GlyphType._0xE05C;
+            Glyph = GlyphType.DesignPathDownsprue;
         }
 
         #endregion
 
         #region Static Properties 
 
-        public static InteractiveIcon Icon { get; } = new RenderIcon(fileName: "DesignDownsprue");
+        public static InteractiveIcon Icon { get; } = new RenderIcon("DesignDownsprue");
 
         #endregion
     }

@@ -378,7 +378,7 @@ namespace Ixbera.Main.Design.Patterns
         /// <param name="builder">The pattern builder passed.</param>
         private End(UniqueId id, IPatternBuilder builder) : base(id, builder)
         {
-            Glyph = GlyphType._0xE04D;
+            Glyph = GlyphType.DesignLinkEnd;
 
             // Shape is stored as a ulong enumeration value and defaults to 0, so EndShape must
             // convert to ulong and back.
@@ -390,7 +390,7 @@ namespace Ixbera.Main.Design.Patterns
 
         #region Static Properties 
 
-        public static InteractiveIcon Icon { get; } = new RenderIcon(fileName: "DesignEnd");
+        public static InteractiveIcon Icon { get; } = new RenderIcon("DesignEnd");
 
         #endregion
     }

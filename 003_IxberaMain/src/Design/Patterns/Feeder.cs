@@ -430,7 +430,7 @@ namespace Ixbera.Main.Design.Patterns
 			this.AddFeature((property as IFeature));
 
 			// Init feeding efficiency property.
-			property = new PropertyReal() { Caption = "FeedingEfficiency".Caption(), Precision = 0, Unit = "%", Decrement = x => x - 1.0, Increment = x => x + 1.0, Coercion = x => Function.Clamp(x, 0, 100), Value = 18 };
+			property = new PropertyReal() { Caption = Format.Caption("FeedingEfficiency"), Precision = 0, Unit = "%", Decrement = x => x - 1.0, Increment = x => x + 1.0, Coercion = x => Function.Clamp(x, 0, 100), Value = 18 };
 			this.FeedingEfficiencyProperty = property as IPropertyReal;
 			this.AddFeature((property as IFeature));
 

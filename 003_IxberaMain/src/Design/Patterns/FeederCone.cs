@@ -304,7 +304,7 @@ namespace Ixbera.Main.Design.Patterns
 			// Init feeder type property.
 			IPropertyEnumeration property;
 			// New cones start with the Standard shape, stored as the enum's UInt64 value.
-			property = new PropertyEnumeration() { Caption = "Shape", Type = typeof(FeederConeShape), Value = (UInt64)FeederConeShape.Standard };
+			property = new PropertyEnumeration() { Caption = "Shape", Type = typeof(FeederConeShape), Value = (UInt64)FeederConeShape.Top };
 			this.ShapeProperty = property as IPropertyEnumeration;
 			this.AddFeature((property as IFeature));
 		}

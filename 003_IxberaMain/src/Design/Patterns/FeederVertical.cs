@@ -4,6 +4,7 @@ using Ixbera.Base;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Math;
+using Text = Ixbera.Base.Text;
 
 namespace Ixbera.Main.Design.Patterns
 {
@@ -357,7 +358,7 @@ namespace Ixbera.Main.Design.Patterns
         private FeederVertical(UniqueId id, IPatternBuilder builder) : base(id, builder)
         {
             
-            Glyph = GlyphType.DesignFeederSideRing;
+            Glyph = GlyphType.DesignFeederSideTrapezoid;
             // Height ratio default for this feeder type.
             HeightRatio = 25.0;
             // The head profile is editable but not mutable and is hidden. It is created once per
@@ -376,7 +377,7 @@ namespace Ixbera.Main.Design.Patterns
             {
                 Caption = "Shape",
                 Type = typeof(FeederVerticalShape),
-                Value = (ulong)FeederVerticalShape.Square,
+                Value = (ulong)FeederVerticalShape.Compact,
             };
             AddFeature(ShapeProperty);
             

@@ -388,7 +388,7 @@ namespace Ixbera.Main.Design.Patterns
         private Filter(IPatternBuilder builder) : this(UniqueId.CreateFromPRNG(), builder) { }
         private Filter(UniqueId id, IPatternBuilder builder) : base(id, builder)
         {
-            Glyph = GlyphType.DesignFilter;
+            Glyph = GlyphType.DesignPathFilter;
 
             // Sizes are in millimetres. Negative input is coerced to 0, so a zero dimension is
             // possible and is passed through to the builder.
@@ -437,7 +437,7 @@ namespace Ixbera.Main.Design.Patterns
             {
                 Caption = "Shape",
                 Type = typeof(FilterShape),
-                Value = (ulong)FilterShape.Round,
+                Value = (ulong)FilterShape.Circular,
             };
             AddFeature(ShapeProperty);
         }

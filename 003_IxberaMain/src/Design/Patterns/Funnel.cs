@@ -260,7 +260,7 @@ namespace Ixbera.Main.Design.Patterns
 		private Funnel(UniqueId id, IPatternBuilder builder)
 			: base(id, builder)
 		{
-			Glyph = GlyphType.Funnel;
+			Glyph = GlyphType.DesignLinkFunnel;
 			PropertyReal volumeFlowProperty = new PropertyReal
 			{
 				Caption = "VolumeFlow"

@@ -236,7 +236,7 @@ namespace Ixbera.Main.Design.Patterns
 		private Joint(UniqueId id, IPatternBuilder builder)
 			: base(id, builder)
 		{
-			Glyph = GlyphType.Joint;
+			Glyph = GlyphType.DesignLinkJoint;
 			PropertyEnumeration shapeProperty = new PropertyEnumeration
 			{
 				Caption = "Shape",

@@ -202,7 +202,7 @@ namespace Ixbera.Main.Design.Patterns
 			{
 				Caption = Format.Caption("Vertex"),
 				Type = typeof(Vertex),
-				Presentation = EntityPresenter.Reference
+				Presentation = EntityPresenter.Link
 			};
 			VertexProperty = vertexProperty;
 			AddFeature((IFeature)vertexProperty, -1);

@@ -212,7 +212,7 @@ namespace Ixbera.Main.Design.Patterns
 			{
 				Caption = Format.Caption("Edge"),
 				Type = typeof(Edge),
-				Presentation = EntityPresenter.Reference
+				Presentation = EntityPresenter.Link
 			};
 			EdgeProperty = edgeProperty;
 			AddFeature((IFeature)edgeProperty, -1);

@@ -217,7 +217,7 @@ namespace Ixbera.Main.Design.Patterns
 
 		private Slope(UniqueId id, IPatternBuilder builder) : base(id, builder)
 		{
-			Glyph = GlyphType.Slope;
+			Glyph = GlyphType.DesignLinkSlope;
 
 			// The default shape value is 1, stored as ulong and cast to SlopeShape by the Shape
 			// property.

@@ -231,7 +231,7 @@ namespace Ixbera.Main.Design.Patterns
 
         #region Static Properties
 
-        public static InteractiveIcon Icon { get; } = new RenderIcon(fileName: "DesignStraight");
+        public static InteractiveIcon Icon { get; } = new RenderIcon("DesignStraight");
 
         #endregion
     }

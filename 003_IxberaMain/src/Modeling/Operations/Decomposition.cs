@@ -170,9 +170,9 @@ namespace Ixbera.Main.Modeling.Operations
         {
             base.OnInitialize(dependencies);
 
-            // exclude: false is passed here, while Difference passes exclude: true with its own
+            // multi: false is passed here, while the operand list passes multi: true with its own
             // operands.
-            this.Selector = new ModelSelector(new[] { this }, exclude: false);
+            this.Selector = new ModelSelector(new[] { this }, multi: false);
         }
 
         protected override void OnDestroy()
@@ -367,7 +367,7 @@ namespace Ixbera.Main.Modeling.Operations
 
             // The selector excludes the current operands and this model itself, so an operation
             // cannot take itself or a duplicate as an operand.
-            this.OperandsView.Selector = new ModelSelector(this.OperandsList.OfType<Model>().Concat(new[] { this }), exclude: true);
+            this.OperandsView.Selector = new ModelSelector(this.OperandsList.OfType<Model>().Concat(new[] { this }), multi: true);
         }
 
         protected override void OnDestroy()

@@ -227,11 +227,10 @@ namespace Ixbera.Main.Modeling.Operations
         Intersection(UniqueId id, IntersectionBuilder builder)
             : base(id, builder)
         {
-            IEntityLink hook;
+            IFeature hook;
 
-            // The key "Operands" names the list feature, so renaming it affects how the feature is
-            // identified.
-            AddFeature(hook = OperandsList = new EntityList {Key = "Operands"});
+            // The list is named "Operands"; only its view is added as a feature.
+            OperandsList = new EntityList {Name = "Operands"};
             AddFeature(OperandsView = new EntityListView(OperandsList) { Caption = Format.Caption("Operands") });
         }
 

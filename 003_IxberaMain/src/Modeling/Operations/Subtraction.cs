@@ -270,7 +270,7 @@ namespace Ixbera.Main.Modeling.Operations
         Subtraction(UniqueId id, SubtractionBuilder builder)
             : base(id, builder)
         {
-            IEntityLink hook;
+            IFeature hook;
 
             AddFeature(hook = MinuendProperty = new PropertyEntity {Caption = Format.Caption("Minuend")});
             AddFeature(hook = SubtrahendProperty = new PropertyEntity {Caption = Format.Caption("Subtrahend")});

@@ -206,9 +206,9 @@ namespace Ixbera.Main.Modeling.Operations
         Union(UniqueId id, UnionBuilder builder)
             : base(id, builder)
         {
-            IEntityLink hook;
+            IFeature hook;
 
-            AddFeature(hook = OperandsList = new EntityList {Key = "Operands"});
+            OperandsList = new EntityList {Name = "Operands"};
             AddFeature(OperandsView = new EntityListView(OperandsList) { Caption = Format.Caption("Operands") });
         }
 

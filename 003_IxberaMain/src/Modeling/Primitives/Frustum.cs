@@ -215,15 +215,15 @@ namespace Ixbera.Main.Modeling.Primitives
                 : base(id, builder)
         {
             // Sides are clamped to 3..8; radii and height to non-negative values.
-            SidesProperty = new PropertyNatural() { Caption = Format.Caption("Sides") }.Bind(p => p.Coercion = n => Function.Clamp(n, 3, 8));
+            SidesProperty = new PropertyNatural() { Caption = Format.Caption("Sides"), Coercion = n => Function.Clamp(n, 3, 8) };
             SidesProperty.Value = 3;
             this.AddFeature(SidesProperty);
 
-            RadiusProperty = new PropertyReal2() { Caption = Format.Caption("Radius") }.Bind(p => p.Coercion = x => Function.Clamp(x, 0.0, Double.MaxValue));
+            RadiusProperty = new PropertyReal2() { Caption = Format.Caption("Radius"), Coercion = x => Function.Clamp(x, 0.0, Double.MaxValue) };
             RadiusProperty.Value = new Real2(10.0, 5);
             this.AddFeature(RadiusProperty);
 
-            HeightProperty = new PropertyReal() { Caption = Format.Caption("Height") }.Bind(p => p.Coercion = x => Function.Clamp(x, 0.0, Double.MaxValue));
+            HeightProperty = new PropertyReal() { Caption = Format.Caption("Height"), Coercion = x => Function.Clamp(x, 0.0, Double.MaxValue) };
             HeightProperty.Value = 30.0;
             this.AddFeature(HeightProperty);
 

@@ -182,24 +182,24 @@ namespace Ixbera.Main.Protection.Frontend
 			Update();
 		}
 
-		public DialogDongle(ILicenseDongle dongle) : base("License Dongle", GlyphType.HardwareLockClosed)
+		public DialogDongle(ILicenseDongle dongle) : base("License Dongle", GlyphType.LicensingDongle)
 		{
 			// All dongle access in Update relies on a non-null dongle.
 			Dongle = dongle ?? throw new ArgumentNullException(nameof(dongle));
 
 			ButtonBar.LeftButtonCommand.Caption = Format.Caption("RequestCode");
 			ButtonBar.LeftButtonCommand.Visible = true;
-			ButtonBar.LeftButtonCommand.Glyph = GlyphType.ChatMessage;
+			ButtonBar.LeftButtonCommand.Glyph = GlyphType.LicensingRenewal;
 			ButtonBar.LeftButtonCommand.Action = RequestCode;
 
 			ButtonBar.CenterButtonCommand.Caption = Format.Caption("EnterCode");
 			ButtonBar.CenterButtonCommand.Visible = true;
-			ButtonBar.CenterButtonCommand.Glyph = GlyphType.Unlocked;
+			ButtonBar.CenterButtonCommand.Glyph = GlyphType.SecurityEnterCode;
 			ButtonBar.CenterButtonCommand.Action = EnterCode;
 
 			ButtonBar.RightButtonCommand.Caption = Format.Caption("Continue");
 			ButtonBar.RightButtonCommand.Visible = true;
-			ButtonBar.RightButtonCommand.Glyph = GlyphType.UnitOk;
+			ButtonBar.RightButtonCommand.Glyph = GlyphType.DialogAccept;
 			ButtonBar.RightButtonCommand.Action = Continue;
 
 			var deviceIdProperty = new PropertyUniqueId

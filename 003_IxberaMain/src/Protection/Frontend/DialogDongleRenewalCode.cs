@@ -48,18 +48,18 @@ namespace Ixbera.Main.Protection.Frontend
 			Close();
 		}
 
-		public DialogDongleRenewalCode(ILicenseDongle dongle) : base("Renewal Code", GlyphType.Unlocked)
+		public DialogDongleRenewalCode(ILicenseDongle dongle) : base("Renewal Code", GlyphType.SecurityEnterCode)
 		{
 			Dongle = dongle ?? throw new ArgumentNullException(nameof(dongle));
 
 			ButtonBar.LeftButtonCommand.Caption = Format.Caption("Cancel");
 			ButtonBar.LeftButtonCommand.Visible = true;
-			ButtonBar.LeftButtonCommand.Glyph = GlyphType.ControlPanelC;
+			ButtonBar.LeftButtonCommand.Glyph = GlyphType.DialogReject;
 			ButtonBar.LeftButtonCommand.Action = Cancel;
 
 			ButtonBar.RightButtonCommand.Caption = Format.Caption("Ok");
 			ButtonBar.RightButtonCommand.Visible = true;
-			ButtonBar.RightButtonCommand.Glyph = GlyphType.ControlPanelC;
+			ButtonBar.RightButtonCommand.Glyph = GlyphType.DialogAccept;
 			ButtonBar.RightButtonCommand.Action = Ok;
 
 			var messageProperty = new PropertyStaticText

@@ -38,13 +38,13 @@ namespace Ixbera.Main.Protection.Frontend
 			}
 		}
 
-		public DialogDongleRenewalRequest(ILicenseDongle dongle) : base("Renewal Request", GlyphType.ChatMessageNew)
+		public DialogDongleRenewalRequest(ILicenseDongle dongle) : base("Renewal Request", GlyphType.LicensingRenewal)
 		{
 			Dongle = dongle ?? throw new ArgumentNullException(nameof(dongle));
 
 			ButtonBar.CenterButtonCommand.Caption = Format.Caption("Ok");
 			ButtonBar.CenterButtonCommand.Visible = true;
-			ButtonBar.CenterButtonCommand.Glyph = GlyphType.ControlPanelC;
+			ButtonBar.CenterButtonCommand.Glyph = GlyphType.DialogAccept;
 			ButtonBar.CenterButtonCommand.Action = Ok;
 
 			var messageProperty = new PropertyStaticText

@@ -54,13 +54,13 @@ namespace Ixbera.Main.Protection.Frontend
 		/// Fields start from the current info values, so an Ok without edits writes the same values
 		/// back.
 		/// </summary>
-		public DialogEditDongleInfo(ILicenseDongleInfo info) : base("License Dongle Info", GlyphType.HardwareLockClosed)
+		public DialogEditDongleInfo(ILicenseDongleInfo info) : base("License Dongle Info", GlyphType.LicensingDongle)
 		{
 			Info = info ?? throw new ArgumentNullException(nameof(info));
 
 			ButtonBar.LeftButtonCommand.Caption = Format.Caption("Ok");
 			ButtonBar.LeftButtonCommand.Visible = true;
-			ButtonBar.LeftButtonCommand.Glyph = GlyphType.ControlPanelC;
+			ButtonBar.LeftButtonCommand.Glyph = GlyphType.DialogAccept;
 			ButtonBar.LeftButtonCommand.Action = Ok;
 
 			// Only two actions exist here, so the center slot is hidden.
@@ -68,7 +68,7 @@ namespace Ixbera.Main.Protection.Frontend
 
 			ButtonBar.RightButtonCommand.Caption = Format.Caption("Cancel");
 			ButtonBar.RightButtonCommand.Visible = true;
-			ButtonBar.RightButtonCommand.Glyph = GlyphType.CloseTabNew;
+			ButtonBar.RightButtonCommand.Glyph = GlyphType.DialogReject;
 			ButtonBar.RightButtonCommand.Action = Cancel;
 
 			var descriptionProperty = new PropertyString

@@ -55,13 +55,13 @@ namespace Ixbera.Main.Protection.Frontend
 		/// Each field starts from the stored value, so unchanged fields are written back unchanged
 		/// on Ok.
 		/// </summary>
-		public DialogEditUplinkInfo(ILicenseUplinkInfo info) : base("License Uplink Info", GlyphType.CloudOptions)
+		public DialogEditUplinkInfo(ILicenseUplinkInfo info) : base("License Uplink Info", GlyphType.LicensingUplink)
 		{
 			Info = info ?? throw new ArgumentNullException(nameof(info));
 
 			ButtonBar.LeftButtonCommand.Caption = Format.Caption("Ok");
 			ButtonBar.LeftButtonCommand.Visible = true;
-			ButtonBar.LeftButtonCommand.Glyph = GlyphType.ControlPanelC;
+			ButtonBar.LeftButtonCommand.Glyph = GlyphType.DialogAccept;
 			ButtonBar.LeftButtonCommand.Action = Ok;
 
 			// Only Ok and Cancel are offered, so the center button is hidden.
@@ -69,7 +69,7 @@ namespace Ixbera.Main.Protection.Frontend
 
 			ButtonBar.RightButtonCommand.Caption = Format.Caption("Cancel");
 			ButtonBar.RightButtonCommand.Visible = true;
-			ButtonBar.RightButtonCommand.Glyph = GlyphType.CloseTabNew;
+			ButtonBar.RightButtonCommand.Glyph = GlyphType.DialogReject;
 			ButtonBar.RightButtonCommand.Action = Cancel;
 
 			var descriptionProperty = new PropertyString

@@ -468,19 +468,19 @@ namespace Ixbera.Main.Protection.Frontend
             // Exposed as a bindable feature so the view can display and edit the list.
             AddFeature(registryProperty, -1);
 
-            ICommand addDongle = AddDongleCommand = new Command() { Caption = Format.Caption("AddDongle"), Glyph = GlyphType.Edit, Action = AddDongle };
+            ICommand addDongle = AddDongleCommand = new Command() { Caption = Format.Caption("AddDongle"), Glyph = GlyphType.LicensingDongle, Action = AddDongle };
             AddFeature(addDongle, -1);
-            ICommand addUplink = AddUplinkCommand = new Command() { Caption = Format.Caption("AddUplink"), Glyph = GlyphType.Browse, Action = AddUplink };
+            ICommand addUplink = AddUplinkCommand = new Command() { Caption = Format.Caption("AddUplink"), Glyph = GlyphType.LicensingUplink, Action = AddUplink };
             AddFeature(addUplink, -1);
-            ICommand refresh = RefreshCommand = new Command() { Caption = Format.Caption("Refresh"), Glyph = GlyphType.Refresh, Action = Refresh };
+            ICommand refresh = RefreshCommand = new Command() { Caption = Format.Caption("Refresh"), Glyph = GlyphType.ItemUpdate, Action = Refresh };
             AddFeature(refresh, -1);
-            ICommand edit = EditCommand = new Command() { Caption = Format.Caption("Edit"), Glyph = GlyphType.Property, Action = Edit };
+            ICommand edit = EditCommand = new Command() { Caption = Format.Caption("Edit"), Glyph = GlyphType.ItemEdit, Action = Edit };
             AddFeature(edit, -1);
-            ICommand remove = RemoveCommand = new Command() { Caption = Format.Caption("Remove"), Glyph = GlyphType.Delete, Action = Remove };
+            ICommand remove = RemoveCommand = new Command() { Caption = Format.Caption("Remove"), Glyph = GlyphType.ItemRemove, Action = Remove };
             AddFeature(remove, -1);
-            ICommand clear = ClearCommand = new Command() { Caption = Format.Caption("Clear"), Glyph = GlyphType.Clear, Action = Clear };
+            ICommand clear = ClearCommand = new Command() { Caption = Format.Caption("Clear"), Glyph = GlyphType.ItemClear, Action = Clear };
             AddFeature(clear, -1);
-            ICommand ok = OkCommand = new Command() { Caption = Format.Caption("Ok"), Glyph = GlyphType.Check, Action = Ok };
+            ICommand ok = OkCommand = new Command() { Caption = Format.Caption("Ok"), Glyph = GlyphType.DialogAccept, Action = Ok };
             AddFeature(ok, -1);
 
             HandlerLambdas = new Dictionary<ILicenseProviderInfo, ValueChangedHandler<Logical>>();

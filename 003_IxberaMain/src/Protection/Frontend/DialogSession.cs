@@ -63,8 +63,8 @@ namespace Ixbera.Main.Protection.Frontend
 
             // Commands are added after the properties, which keeps them after the session data in
             // feature order.
-            this.AddFeature(this.ContinueCommand = new Command() { Caption = Format.Caption("Continue"), Glyph = GlyphType.Switch, Action = this.Continue });
-            this.AddFeature(this.StopCommand = new Command() { Caption = Format.Caption("Stop"), Glyph = GlyphType.Throat, Action = this.Stop });
+            this.AddFeature(this.ContinueCommand = new Command() { Caption = Format.Caption("Continue"), Glyph = GlyphType.DialogAccept, Action = this.Continue });
+            this.AddFeature(this.StopCommand = new Command() { Caption = Format.Caption("Stop"), Glyph = GlyphType.DialogReject, Action = this.Stop });
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using Ixbera.Base.Data.Persistence;
 using Ixbera.Base.Text;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Binding;
+using Ixbera.Main.Cascade;
 using Ixbera.Main.Design.Instances;
 
 namespace Ixbera.Main.Design.Extension.Obnevo
@@ -300,7 +301,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
         }
         private void HandleAssetListItemsChanged(object sender, ListItemsChangedArgs e)
         {
-            if (e.Action == ListItemsChangedAction.Add)
+            if (e.Action == ListItemsChangedAction.Insert)
             {
                 if (e.Item is TeleFeeder feeder)
                 {

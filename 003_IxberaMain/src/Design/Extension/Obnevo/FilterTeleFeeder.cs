@@ -299,7 +299,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
             {
                 Caption = Format.Caption("Reset"),
                 Description = "Resets the filter to default values.",
-                Glyph = GlyphType.Sweep,
+                Glyph = GlyphType.ItemClear,
                 Action = Reset
             };
             ResetCommand = reset;

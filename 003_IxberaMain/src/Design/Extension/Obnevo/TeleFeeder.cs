@@ -322,7 +322,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
 			}
 			else                      // Circular.
 			{
-				var z = Max(0, (Double)value.X1); // Non-negative.
+				var z = Function.Max(0, (Double)value.X1); // Non-negative.
 				return new Real2(z, z);
 			}
 		}
@@ -338,7 +338,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
 			}
 			else                      // Circular.
 			{
-				var z = Max(0, (Double)value.X1); // Non-negative.
+				var z = Function.Max(0, (Double)value.X1); // Non-negative.
 				return new Real2(z, z);
 			}
 		}
@@ -441,7 +441,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
 			{
 				Caption        = Caption(nameof(ThermalModulus)),
 				Editable       = this.WriteAccess,
-				Coercion       = (Double x) => Max(0, x), //!< Non-negative.
+				Coercion       = (Double x) => Function.Max(0, x), //!< Non-negative.
 				Increment      = (Double x) => x + 0.1,
 				Decrement      = (Double x) => x - 0.1,
 				Precision      = 1,

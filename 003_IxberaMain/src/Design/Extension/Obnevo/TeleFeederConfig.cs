@@ -4,6 +4,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
 {
     using System;
     using Ixbera.Base;
+    using Application = Ixbera.Main.Application;
     using Ixbera.Base.Binding;
     using Ixbera.Base.Data.Persistence;
     using Ixbera.Base.Math;
@@ -145,7 +146,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
             propertyEntity1.Editable = this.WriteAccess;
             // Each model reference is chosen through its own ModelDataSelector, and Unlinking lets
             // the user clear the reference again.
-            propertyEntity1.Selector = (EntitySelector)new ModelDataSelector((Entity)null, false);
+            propertyEntity1.Selector = (EntitySelector)new ModelDataSelector(null, false);
             propertyEntity1.Unlinking = true;
             IPropertyEntity propertyEntity2 = (IPropertyEntity)propertyEntity1;
             this.FeederCapProperty = (IPropertyEntity)propertyEntity1;
@@ -155,7 +156,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
             propertyEntity3.Type = typeof(IModelData);
             propertyEntity3.Visible = this.WriteAccess;
             propertyEntity3.Editable = this.WriteAccess;
-            propertyEntity3.Selector = (EntitySelector)new ModelDataSelector((Entity)null, false);
+            propertyEntity3.Selector = (EntitySelector)new ModelDataSelector(null, false);
             propertyEntity3.Unlinking = true;
             propertyEntity2 = (IPropertyEntity)propertyEntity3;
             this.FeederBaseProperty = (IPropertyEntity)propertyEntity3;
@@ -165,7 +166,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
             propertyEntity4.Type = typeof(IModelData);
             propertyEntity4.Visible = this.WriteAccess;
             propertyEntity4.Editable = this.WriteAccess;
-            propertyEntity4.Selector = (EntitySelector)new ModelDataSelector((Entity)null, false);
+            propertyEntity4.Selector = (EntitySelector)new ModelDataSelector(null, false);
             propertyEntity4.Unlinking = true;
             propertyEntity2 = (IPropertyEntity)propertyEntity4;
             this.FeederVolumeProperty = (IPropertyEntity)propertyEntity4;
@@ -262,11 +263,11 @@ namespace Ixbera.Main.Design.Extension.Obnevo
             TeleFeederConfig feederConfig = entity as TeleFeederConfig;
             if (feederConfig == null)
                 return;
-            context.Deserialize((IEntity)feederConfig.HeightProperty);
-            context.Deserialize((IEntity)feederConfig.VolumeProperty);
-            context.Deserialize((IEntity)feederConfig.FeederCapProperty);
-            context.Deserialize((IEntity)feederConfig.FeederBaseProperty);
-            context.Deserialize((IEntity)feederConfig.FeederVolumeProperty);
+            context.Deserialize(feederConfig.HeightProperty);
+            context.Deserialize(feederConfig.VolumeProperty);
+            context.Deserialize(feederConfig.FeederCapProperty);
+            context.Deserialize(feederConfig.FeederBaseProperty);
+            context.Deserialize(feederConfig.FeederVolumeProperty);
         }
 
         [EntityInitialization]
@@ -286,11 +287,11 @@ namespace Ixbera.Main.Design.Extension.Obnevo
             TeleFeederConfig feederConfig = entity as TeleFeederConfig;
             if (feederConfig == null)
                 return;
-            context.Serialize((IEntity)feederConfig.HeightProperty);
-            context.Serialize((IEntity)feederConfig.VolumeProperty);
-            context.Serialize((IEntity)feederConfig.FeederCapProperty);
-            context.Serialize((IEntity)feederConfig.FeederBaseProperty);
-            context.Serialize((IEntity)feederConfig.FeederVolumeProperty);
+            context.Serialize(feederConfig.HeightProperty);
+            context.Serialize(feederConfig.VolumeProperty);
+            context.Serialize(feederConfig.FeederCapProperty);
+            context.Serialize(feederConfig.FeederBaseProperty);
+            context.Serialize(feederConfig.FeederVolumeProperty);
         }
     }
 }
