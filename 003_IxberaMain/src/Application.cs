@@ -107,8 +107,9 @@ namespace Ixbera.Main
         {
             get
             {
-                // Null when no provider is current, so callers must handle a null session.
-                var accessor = _licenseProviderAccessor.Current;
+                // Null before Initialize or when no provider is current, so callers must handle a
+                // null session.
+                var accessor = _licenseProviderAccessor?.Current;
                 return accessor?.Session;
             }
         }

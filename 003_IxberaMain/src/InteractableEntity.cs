@@ -177,14 +177,14 @@ namespace Ixbera.Main
             HoveredProperty = AddFeature<PropertyLogical>(0, x =>
             {
                 x.Caption = "Hovered";
-                x.Value = Logical.False;
+                x.Value = Base.Logical.False;
                 x.Editable = false;
             });
 
             PushedProperty = AddFeature<PropertyLogical>(0, x =>
             {
                 x.Caption = "Pushed";
-                x.Value = Logical.False;
+                x.Value = Base.Logical.False;
                 x.Editable = false;
             });
         }

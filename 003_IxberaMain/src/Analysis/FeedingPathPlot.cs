@@ -18,11 +18,11 @@ namespace Ixbera.Main.Analysis
             WireframeConfig config = this.GetWireframeConfig(ViewMode.Custom);
             config.Tint = Color.Green;
             config.Thickness = 2;
-            config.Clipped = true;
+            config.Clipped = Logical.True;
             // With no bounding box shown, only the green path itself is drawn, two units thick and
             // opaque.
             config.Bounding = BoundingMode.None;
-            config.Visible = true;
+            config.Visible = Logical.True;
             config.Blending = BlendingMode.Opaque;
             config.Mapping = MappingMode.Volume;
             config.RenderLayer = 0u;

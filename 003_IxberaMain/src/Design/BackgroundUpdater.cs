@@ -401,12 +401,12 @@ namespace Ixbera.Main.Design
                             // other basis neither area nor height is changed.
                             switch (feeder.Builder.ProfileNeck.CalculationBasis)
                             {
-                                case ProfileCalculationBasis.TotalArea:
+                                case ProfileCalculationBasis.Area:
 
                                     profile.Data.TotalArea = feeder.Builder.ProfileNeck.TotalArea;
                                     break;
 
-                                case ProfileCalculationBasis.TotalHeight:
+                                case ProfileCalculationBasis.Height:
 
                                     profile.Data.TotalHeight = feeder.Builder.ProfileNeck.TotalHeight;
                                     break;

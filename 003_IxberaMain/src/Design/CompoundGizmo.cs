@@ -80,90 +80,90 @@ namespace Ixbera.Main.Design {
     /// </summary>
     private void UpdateSurfaceConfig(SurfaceConfig config, BasicVisualState state) {
       switch (state) {
-        case BasicVisualState.UnselectedIdle:
+        case BasicVisualState.IdleBase:
           config.Tint = Color.FromHSL(0.33, 0.5, 0.6, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Translucent;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.UnselectedHover:
+        case BasicVisualState.IdleHovered:
           config.Tint = Color.FromHSL(0.33, 0.5, 0.8, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Translucent;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.UnselectedDrag:
+        case BasicVisualState.IdlePushed:
           config.Tint = Color.FromHSL(0.33, 0.5, 0.2, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Opaque;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.SelectedIdle:
+        case BasicVisualState.SelectedBase:
           config.Tint = Color.FromHSL(0.14, 1.0, 0.5, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Opaque;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.SelectedHover:
+        case BasicVisualState.SelectedHovered:
           config.Tint = Color.FromHSL(0.14, 1.0, 0.8, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Opaque;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.SelectedDrag:
+        case BasicVisualState.SelectedPushed:
           config.Tint = Color.FromHSL(0.14, 1.0, 0.2, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Opaque;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.HiddenIdle:
+        case BasicVisualState.ActiveBase:
           config.Tint = Color.FromHSL(0.07, 1.0, 0.5, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Opaque;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.HiddenHover:
+        case BasicVisualState.ActiveHovered:
           config.Tint = Color.FromHSL(0.07, 1.0, 0.8, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Opaque;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.HiddenDrag:
+        case BasicVisualState.ActivePushed:
           config.Tint = Color.FromHSL(0.07, 1.0, 0.2, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Opaque;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.Inactive:
+        case BasicVisualState.GeneralFaint:
           config.Tint = Color.FromHSL(0.33, 0.0, 0.7, 0.2);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Translucent;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.Interactive:
+        case BasicVisualState.GeneralHidden:
           config.Tint = Color.Clear;
-          config.Visible = false;
+          config.Visible = Logical.False;
           config.Blending = BlendingMode.Translucent;
           config.RenderLayer = 102;
           break;
         case BasicVisualState.ShadowCopy:
           config.Tint = Color.FromHSL(0 / 360.0, 0.0, 0.6, 0.5);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.Blending = BlendingMode.Translucent;
           config.RenderLayer = 102;
           break;
         default:
           throw new NotImplementedException();
       }
-      config.Graticule = false;
-      config.Pointer = false;
-      config.Clipped = false;
+      config.Graticule = Logical.False;
+      config.Pointer = Logical.False;
+      config.Clipped = Logical.False;
       config.Bounding = BoundingMode.None;
       config.Mapping = MappingMode.None;
-      config.Rescaling = true;
+      config.Rescaling = Logical.True;
       // Billboard together with rescaling keeps the square facing the camera at a steady screen
       // size.
-      config.Billboard = true;
+      config.Billboard = Logical.True;
       config.Filling = FillingMode.Faces;
       config.Culling = CullingMode.None;
       config.Lighting = LightingMode.Unlit;
@@ -175,74 +175,74 @@ namespace Ixbera.Main.Design {
       // ShadowCopy, the alpha is scaled instead.
       double coeff = 0.95;
       switch (state) {
-        case BasicVisualState.UnselectedIdle:
+        case BasicVisualState.IdleBase:
           config.Tint = Color.FromHSL(0.33, 0.5, 0.6 * coeff, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.UnselectedHover:
+        case BasicVisualState.IdleHovered:
           config.Tint = Color.FromHSL(0.33, 0.5, 0.8 * coeff, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.UnselectedDrag:
+        case BasicVisualState.IdlePushed:
           config.Tint = Color.FromHSL(0.33, 0.5, 0.2 * coeff, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.SelectedIdle:
+        case BasicVisualState.SelectedBase:
           config.Tint = Color.FromHSL(0.14, 1.0, 0.5 * coeff, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.SelectedHover:
+        case BasicVisualState.SelectedHovered:
           config.Tint = Color.FromHSL(0.14, 1.0, 0.8 * coeff, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.SelectedDrag:
+        case BasicVisualState.SelectedPushed:
           config.Tint = Color.FromHSL(0.14, 1.0, 0.2 * coeff, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.HiddenIdle:
+        case BasicVisualState.ActiveBase:
           config.Tint = Color.FromHSL(0.07, 1.0, 0.5 * coeff, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.HiddenHover:
+        case BasicVisualState.ActiveHovered:
           config.Tint = Color.FromHSL(0.07, 1.0, 0.8 * coeff, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.HiddenDrag:
+        case BasicVisualState.ActivePushed:
           config.Tint = Color.FromHSL(0.07, 1.0, 0.2 * coeff, 1);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.Inactive:
+        case BasicVisualState.GeneralFaint:
           config.Tint = Color.FromHSL(0.33, 0.0, 0.7, 0.2 * coeff);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
-        case BasicVisualState.Interactive:
+        case BasicVisualState.GeneralHidden:
           config.Tint = Color.Clear;
-          config.Visible = false;
+          config.Visible = Logical.False;
           config.RenderLayer = 102;
           break;
         case BasicVisualState.ShadowCopy:
           config.Tint = Color.FromHSL(0 / 360.0, 0.0, 0.6, 0.5 * coeff);
-          config.Visible = true;
+          config.Visible = Logical.True;
           config.RenderLayer = 102;
           break;
         default:
           throw new NotImplementedException();
       }
-      config.Clipped = false;
+      config.Clipped = Logical.False;
       config.Thickness = 1;
       config.Blending = BlendingMode.Translucent;
       config.Bounding = BoundingMode.None;
-      config.Billboard = true;
+      config.Billboard = Logical.True;
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using Ixbera.Base;
 using Ixbera.Main.Engine;
 
 namespace Ixbera.Main.Design
@@ -11,10 +12,10 @@ namespace Ixbera.Main.Design
             SurfaceConfig config,
             BasicVisualState state)
         {
-            config.Rescaling = false;
-            config.Billboard = false;
+            config.Rescaling = Logical.False;
+            config.Billboard = Logical.False;
 
-            config.Visible = false;
+            config.Visible = Logical.False;
         }
 
         protected override void UpdateWireframeConfig(
@@ -22,8 +23,8 @@ namespace Ixbera.Main.Design
             BasicVisualState state)
         {
             // The wireframe is hidden as well, so this gizmo never renders in design view.
-            config.Visible = false;
-            config.Billboard = false;
+            config.Visible = Logical.False;
+            config.Billboard = Logical.False;
         }
 
         public ConstraintEmptyGizmo(ConstraintEmpty constraint) : base(constraint)

@@ -36,7 +36,7 @@ namespace Ixbera.Main.Design
                             // needs its own case before it can be drawn.
                             throw new System.NotImplementedException();
                         }
-                    case BasicVisualState.Default:
+                    case BasicVisualState.IdleBase:
                         {
                             config.Tint = Color.FromHSL(0.0, 0.5, 0.6, 0.5);
                             config.Thickness = 1.0;
@@ -45,7 +45,7 @@ namespace Ixbera.Main.Design
                             config.RenderLayer = 0;
                             break;
                         }
-                    case BasicVisualState.Focused:
+                    case BasicVisualState.IdleHovered:
                         {
                             config.Tint = Color.FromHSL(0.0, 0.5, 0.8, 0.5);
                             config.Thickness = 2.0;
@@ -54,7 +54,7 @@ namespace Ixbera.Main.Design
                             config.RenderLayer = 0;
                             break;
                         }
-                    case BasicVisualState.Active:
+                    case BasicVisualState.IdlePushed:
                         {
                             config.Tint = Color.FromHSL(0.0, 0.5, 0.2, 0.5);
                             config.Thickness = 2.0;
@@ -63,7 +63,7 @@ namespace Ixbera.Main.Design
                             config.RenderLayer = 0;
                             break;
                         }
-                    case BasicVisualState.Selected:
+                    case BasicVisualState.SelectedBase:
                         {
                             config.Tint = Color.FromHSL(0.14, 0.8, 0.5, 0.5);
                             config.Thickness = 1.0;
@@ -72,7 +72,7 @@ namespace Ixbera.Main.Design
                             config.RenderLayer = 0;
                             break;
                         }
-                    case BasicVisualState.Selected_Focused:
+                    case BasicVisualState.SelectedHovered:
                         {
                             config.Tint = Color.FromHSL(0.14, 0.8, 0.8, 0.5);
                             config.Thickness = 2.0;
@@ -81,7 +81,7 @@ namespace Ixbera.Main.Design
                             config.RenderLayer = 0;
                             break;
                         }
-                    case BasicVisualState.Selected_Active:
+                    case BasicVisualState.SelectedPushed:
                         {
                             // Selected_Active keeps lightness 0.5, the same as Selected, so only
                             // the doubled thickness tells the two apart.
@@ -92,7 +92,7 @@ namespace Ixbera.Main.Design
                             config.RenderLayer = 0;
                             break;
                         }
-                    case BasicVisualState.Highlighted:
+                    case BasicVisualState.ActiveBase:
                         {
                             config.Tint = Color.FromHSL(0.07, 0.8, 0.5, 0.5);
                             config.Thickness = 1.0;
@@ -101,7 +101,7 @@ namespace Ixbera.Main.Design
                             config.RenderLayer = 0;
                             break;
                         }
-                    case BasicVisualState.Highlighted_Focused:
+                    case BasicVisualState.ActiveHovered:
                         {
                             config.Tint = Color.FromHSL(0.07, 0.8, 0.8, 0.5);
                             config.Thickness = 2.0;
@@ -110,7 +110,7 @@ namespace Ixbera.Main.Design
                             config.RenderLayer = 0;
                             break;
                         }
-                    case BasicVisualState.Highlighted_Active:
+                    case BasicVisualState.ActivePushed:
                         {
                             config.Tint = Color.FromHSL(0.07, 0.8, 0.2, 0.5);
                             config.Thickness = 2.0;
@@ -119,7 +119,7 @@ namespace Ixbera.Main.Design
                             config.RenderLayer = 0;
                             break;
                         }
-                    case BasicVisualState.Inactive:
+                    case BasicVisualState.GeneralFaint:
                         {
                             // Inactive keeps the default colour but drops alpha from 0.5 to 0.1,
                             // so the line fades without changing hue.
@@ -130,7 +130,7 @@ namespace Ixbera.Main.Design
                             config.RenderLayer = 0;
                             break;
                         }
-                    case BasicVisualState.Initial:
+                    case BasicVisualState.GeneralHidden:
                         {
                             // Initial is the only hidden, opaque state, so nothing is drawn before
                             // a real state is applied.

@@ -39,7 +39,7 @@ namespace Ixbera.Main.Design
                         // needs an entry.
                         throw new System.NotImplementedException();
                     }
-                case BasicVisualState.Default:
+                case BasicVisualState.IdleBase:
                     {
                         config.Tint = Color.FromHSL(0.0, 0.5, 0.6, 0.3);
                         config.Visible = Logical.True;
@@ -47,7 +47,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.Focused:
+                case BasicVisualState.IdleHovered:
                     {
                         config.Tint = Color.FromHSL(0.0, 0.5, 0.8, 0.3);
                         config.Visible = Logical.True;
@@ -55,7 +55,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.Active:
+                case BasicVisualState.IdlePushed:
                     {
                         config.Tint = Color.FromHSL(0.0, 0.5, 0.2, 0.3);
                         config.Visible = Logical.True;
@@ -63,7 +63,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.Selected:
+                case BasicVisualState.SelectedBase:
                     {
                         config.Tint = Color.FromHSL(0.14, 1.0, 0.5, 0.3);
                         config.Visible = Logical.True;
@@ -71,7 +71,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.Selected_Focused:
+                case BasicVisualState.SelectedHovered:
                     {
                         config.Tint = Color.FromHSL(0.14, 1.0, 0.8, 0.3);
                         config.Visible = Logical.True;
@@ -79,7 +79,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.Selected_Active:
+                case BasicVisualState.SelectedPushed:
                     {
                         config.Tint = Color.FromHSL(0.14, 1.0, 0.2, 0.3);
                         config.Visible = Logical.True;
@@ -87,7 +87,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.Highlighted:
+                case BasicVisualState.ActiveBase:
                     {
                         config.Tint = Color.FromHSL(0.07, 1.0, 0.5, 0.3);
                         config.Visible = Logical.True;
@@ -95,7 +95,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.Highlighted_Focused:
+                case BasicVisualState.ActiveHovered:
                     {
                         config.Tint = Color.FromHSL(0.07, 1.0, 0.8, 0.3);
                         config.Visible = Logical.True;
@@ -103,7 +103,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.Highlighted_Active:
+                case BasicVisualState.ActivePushed:
                     {
                         config.Tint = Color.FromHSL(0.07, 1.0, 0.2, 0.3);
                         config.Visible = Logical.True;
@@ -111,7 +111,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.Inactive:
+                case BasicVisualState.GeneralFaint:
                     {
                         // Inactive drops saturation to zero and alpha to 0.1, giving a faint grey
                         // plane whatever its selection.
@@ -121,7 +121,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.Initial:
+                case BasicVisualState.GeneralHidden:
                     {
                         config.Tint = Color.Clear;
                         config.Visible = Logical.False;

@@ -16,9 +16,9 @@ namespace Ixbera.Main.Design
         /// </summary>
         protected override void UpdateSurfaceConfig(SurfaceConfig config, BasicVisualState state)
         {
-            config.Rescaling = true;
-            config.Billboard = true;
-            config.Visible = false;
+            config.Rescaling = Logical.True;
+            config.Billboard = Logical.True;
+            config.Visible = Logical.False;
         }
 
         protected override void UpdateWireframeConfig(WireframeConfig config, BasicVisualState state)
@@ -31,9 +31,9 @@ namespace Ixbera.Main.Design
 
                     config.Tint = Color.FromHSL(0, 0.5, 0.6, 0.5);
                     config.Thickness = 1;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
@@ -41,9 +41,9 @@ namespace Ixbera.Main.Design
 
                     config.Tint = Color.FromHSL(0, 0.5, 0.8, 0.5);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
@@ -51,9 +51,9 @@ namespace Ixbera.Main.Design
 
                     config.Tint = Color.FromHSL(0, 0.5, 0.2, 0.5);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
@@ -61,9 +61,9 @@ namespace Ixbera.Main.Design
 
                     config.Tint = Color.FromHSL(0.14, 0.8, 0.5, 0.5);
                     config.Thickness = 1;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
@@ -71,9 +71,9 @@ namespace Ixbera.Main.Design
 
                     config.Tint = Color.FromHSL(0.14, 0.8, 0.8, 0.5);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
@@ -83,65 +83,65 @@ namespace Ixbera.Main.Design
                     // so only the thickness shows an active press.
                     config.Tint = Color.FromHSL(0.14, 0.8, 0.5, 0.5);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
-                case BasicVisualState.FaintBase:
+                case BasicVisualState.SelectedBase:
 
                     config.Tint = Color.FromHSL(0.07, 0.8, 0.5, 0.5);
                     config.Thickness = 1;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
-                case BasicVisualState.FaintHovered:
+                case BasicVisualState.SelectedHovered:
 
                     config.Tint = Color.FromHSL(0.07, 0.8, 0.8, 0.5);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
-                case BasicVisualState.FaintPushed:
+                case BasicVisualState.SelectedPushed:
 
                     config.Tint = Color.FromHSL(0.07, 0.8, 0.2, 0.5);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
-                case BasicVisualState.HiddenBase:
+                case BasicVisualState.GeneralFaint:
 
                     // Alpha drops to 0.1, so a hidden point shows as a very faint crosshair.
                     config.Tint = Color.FromHSL(0, 0.5, 0.6, 0.1);
                     config.Thickness = 1;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
-                case BasicVisualState.HiddenHovered:
+                case BasicVisualState.GeneralHidden:
 
                     // A hidden point that is hovered is not drawn at all.
                     config.Tint = Color.Clear;
                     config.Thickness = 1;
-                    config.Visible = false;
+                    config.Visible = Logical.False;
                     config.Blending = BlendingMode.Opaque;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
-                case BasicVisualState.HiddenPushed:
+                case BasicVisualState.ShadowCopy:
 
                     // A hidden point is not expected to be pressed, and that state throws.
                     throw new NotSupportedException();
@@ -152,9 +152,9 @@ namespace Ixbera.Main.Design
             }
 
             // These follow the switch, so they apply to every state that does not throw.
-            config.Clipped = false;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.Global;
-            config.Billboard = true;
+            config.Billboard = Logical.True;
         }
 
         /// <summary>

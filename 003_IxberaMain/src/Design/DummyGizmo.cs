@@ -43,9 +43,9 @@ namespace Ixbera.Main.Design
         /// </summary>
         private void UpdateSurfaceConfig(SurfaceConfig config, BasicVisualState state)
         {
-            config.Visible = false;
-            config.Rescaling = false;
-            config.Billboard = false;
+            config.Visible = Logical.False;
+            config.Rescaling = Logical.False;
+            config.Billboard = Logical.False;
         }
 
         private void UpdateWireframeConfig(WireframeConfig config, BasicVisualState state)
@@ -58,9 +58,9 @@ namespace Ixbera.Main.Design
 
                     config.Tint = Color.FromHSL(0, 0.5, 0.5, 0.8);
                     config.Thickness = 1;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
@@ -68,9 +68,9 @@ namespace Ixbera.Main.Design
 
                     config.Tint = Color.FromHSL(0, 0.5, 0.8, 1);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
@@ -78,9 +78,9 @@ namespace Ixbera.Main.Design
 
                     config.Tint = Color.FromHSL(0, 0.5, 0.2, 1);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
@@ -99,43 +99,43 @@ namespace Ixbera.Main.Design
                     UpdateWireframeConfig(config, BasicVisualState.IdlePushed);
                     break;
 
-                case BasicVisualState.FaintBase:
+                case BasicVisualState.SelectedBase:
 
                     UpdateWireframeConfig(config, BasicVisualState.IdleBase);
                     break;
 
-                case BasicVisualState.FaintHovered:
+                case BasicVisualState.SelectedHovered:
 
                     UpdateWireframeConfig(config, BasicVisualState.IdleHovered);
                     break;
 
-                case BasicVisualState.FaintPushed:
+                case BasicVisualState.SelectedPushed:
 
                     UpdateWireframeConfig(config, BasicVisualState.IdlePushed);
                     break;
 
-                case BasicVisualState.HiddenBase:
+                case BasicVisualState.GeneralFaint:
 
                     // Zero saturation draws a hidden component in grey.
                     config.Tint = Color.FromHSL(0, 0, 0.5, 0.5);
                     config.Thickness = 1;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
-                case BasicVisualState.HiddenHovered:
+                case BasicVisualState.GeneralHidden:
 
                     config.Tint = Color.Clear;
                     config.Thickness = 1;
-                    config.Visible = false;
+                    config.Visible = Logical.False;
                     config.Blending = BlendingMode.Opaque;
-                    config.RenderLayer = (uint)RenderLayer.Primary;
+                    config.RenderLayer = (uint)RenderLayer.Default;
 
                     break;
 
-                case BasicVisualState.HiddenPushed:
+                case BasicVisualState.ShadowCopy:
 
                     // A hidden gizmo is not expected to be pressed, and that state throws.
                     throw new NotSupportedException();
@@ -145,10 +145,10 @@ namespace Ixbera.Main.Design
                     throw new ArgumentOutOfRangeException(nameof(state));
             }
 
-            config.Clipped = false;
+            config.Clipped = Logical.False;
             // No bounding mode, unlike point gizmos which use global bounding.
             config.Bounding = BoundingMode.None;
-            config.Billboard = false;
+            config.Billboard = Logical.False;
         }
 
         //  CONSTRUCTORS

@@ -40,10 +40,10 @@ namespace Ixbera.Main.Design {
         }
         private void UpdateSurfaceConfig(SurfaceConfig config, BasicVisualState state) {
             // The surface is never drawn; the edge is shown only as a wireframe line.
-            config.Rescaling = false;
-            config.Billboard = false;
+            config.Rescaling = Logical.False;
+            config.Billboard = Logical.False;
             // General configuration.
-            config.Visible = false;
+            config.Visible = Logical.False;
         }
         private void UpdateWireframeConfig(WireframeConfig config, BasicVisualState state) {
             // Each state sets every wireframe field, so no setting from the previous state carries
@@ -53,77 +53,77 @@ namespace Ixbera.Main.Design {
             case BasicVisualState.GeneralFaint:
                 config.Tint = Color.FromHSL(0.55, 0.5, 0.6, 1.0);
                 config.Thickness = 1.0;
-                config.Visible = true;
+                config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.GeneralNormal:
+            case BasicVisualState.IdleBase:
                 config.Tint = Color.FromHSL(0.55, 0.5, 0.8, 1.0);
                 config.Thickness = 2.0;
-                config.Visible = true;
+                config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.GeneralActive:
+            case BasicVisualState.IdleHovered:
                 config.Tint = Color.FromHSL(0.55, 0.5, 0.2, 1.0);
                 config.Thickness = 2.0;
-                config.Visible = true;
+                config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.FocusFaint:
+            case BasicVisualState.IdlePushed:
                 config.Tint = Color.FromHSL(0.14, 1.0, 0.5, 1.0);
                 config.Thickness = 1.0;
-                config.Visible = true;
+                config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.FocusNormal:
+            case BasicVisualState.SelectedBase:
                 config.Tint = Color.FromHSL(0.14, 1.0, 0.8, 1.0);
                 config.Thickness = 2.0;
-                config.Visible = true;
+                config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.FocusActive:
+            case BasicVisualState.SelectedHovered:
                 config.Tint = Color.FromHSL(0.14, 1.0, 0.2, 1.0);
                 config.Thickness = 2.0;
-                config.Visible = true;
+                config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.SelectFaint:
+            case BasicVisualState.SelectedPushed:
                 config.Tint = Color.FromHSL(0.07, 1.0, 0.5, 1.0);
                 config.Thickness = 1.0;
-                config.Visible = true;
+                config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.SelectNormal:
+            case BasicVisualState.ActiveBase:
                 config.Tint = Color.FromHSL(0.07, 1.0, 0.8, 1.0);
                 config.Thickness = 2.0;
-                config.Visible = true;
+                config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.SelectActive:
+            case BasicVisualState.ActiveHovered:
                 config.Tint = Color.FromHSL(0.07, 1.0, 0.2, 1.0);
                 config.Thickness = 2.0;
-                config.Visible = true;
+                config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.Disabled:
+            case BasicVisualState.ActivePushed:
                 config.Tint = Color.FromHSL(0.0, 0.0, 0.4, 0.2);
                 config.Thickness = 1.0;
-                config.Visible = true;
+                config.Visible = Logical.True;
                 config.Blending = BlendingMode.Translucent;
                 config.RenderLayer = 101u;
                 break;
             case BasicVisualState.GeneralHidden:
                 config.Tint = Color.Clear;
                 config.Thickness = 1.0;
-                config.Visible = false;
+                config.Visible = Logical.False;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
@@ -133,9 +133,9 @@ namespace Ixbera.Main.Design {
                 throw new ArgumentOutOfRangeException(nameof(state));
             }
             // General configuration.
-            config.Clipped = false;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.None;
-            config.Billboard = false;
+            config.Billboard = Logical.False;
         }
         private void UpdateMesh( ) {
             if (this.Mesh!=null) {

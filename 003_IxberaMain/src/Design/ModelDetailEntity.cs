@@ -174,42 +174,42 @@ namespace Ixbera.Main.Design
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleHoveredAccentuation:
+                case BasicVisualState.IdlePushed:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleHoveredMitigation:
+                case BasicVisualState.SelectedBase:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleSelected:
+                case BasicVisualState.SelectedHovered:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleSelectedHovered:
+                case BasicVisualState.SelectedPushed:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleSelectedHoveredAccentuation:
+                case BasicVisualState.ActiveBase:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleSelectedHoveredMitigation:
+                case BasicVisualState.ActiveHovered:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleSelectedAccentuation:
+                case BasicVisualState.ActivePushed:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.LockedBase:
+                case BasicVisualState.GeneralFaint:
                     {
                         // Hue 0, saturation 0, lightness 0.8, alpha 0.4 gives a light gray that is
                         // mostly see-through, which is why blending is switched to translucent.
@@ -219,7 +219,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.HiddenBase:
+                case BasicVisualState.GeneralHidden:
                     {
                         // Visibility is what hides the part. The clear tint only ensures nothing
                         // is drawn if the flag is ever ignored.
@@ -229,7 +229,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.DisabledBase:
+                case BasicVisualState.ShadowCopy:
                     {
                         throw new NotImplementedException();
                     }
@@ -267,7 +267,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.HiddenBase:
+                case BasicVisualState.GeneralHidden:
                     {
                         config.Tint = Color.Clear;
                         config.Thickness = 1;
@@ -276,7 +276,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.LockedBase:
+                case BasicVisualState.GeneralFaint:
                     {
                         // Darker and more opaque than the locked surface tint at lightness 0.8 and
                         // alpha 0.4, so the edges stay visible over the translucent faces.
@@ -296,7 +296,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.IdleHoveredAccentuation:
+                case BasicVisualState.IdlePushed:
                     {
                         config.Tint = new Color(0.25f, 0.25f, 0.25f, 0.5f);
                         config.Thickness = 1;
@@ -305,7 +305,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.IdleHoveredMitigation:
+                case BasicVisualState.SelectedBase:
                     {
                         config.Tint = new Color(0.25f, 0.25f, 0.25f, 0.5f);
                         config.Thickness = 1;
@@ -314,7 +314,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.IdleSelectedHoveredAccentuation:
+                case BasicVisualState.ActiveBase:
                     {
                         config.Tint = new Color(0.25f, 0.25f, 0.25f, 0.5f);
                         config.Thickness = 1;
@@ -323,7 +323,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.DisabledBase:
+                case BasicVisualState.ShadowCopy:
                     {
                         throw new NotImplementedException();
                     }

@@ -73,42 +73,42 @@ namespace Ixbera.Main.Design
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleHoveredAccentuation:
+                case BasicVisualState.IdlePushed:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleHoveredMitigation:
+                case BasicVisualState.SelectedBase:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleSelected:
+                case BasicVisualState.SelectedHovered:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleSelectedHovered:
+                case BasicVisualState.SelectedPushed:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleSelectedHoveredAccentuation:
+                case BasicVisualState.ActiveBase:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleSelectedHoveredMitigation:
+                case BasicVisualState.ActiveHovered:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.IdleSelectedAccentuation:
+                case BasicVisualState.ActivePushed:
                     {
                         this.UpdateSurfaceConfig(config, BasicVisualState.IdleBase);
                         break;
                     }
-                case BasicVisualState.LockedBase:
+                case BasicVisualState.GeneralFaint:
                     {
                         // A light gray at alpha 0.4, drawn translucent for the locked state.
                         config.Tint = Color.FromHSL(0, 0, 0.8, 0.4);
@@ -117,7 +117,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.HiddenBase:
+                case BasicVisualState.GeneralHidden:
                     {
                         // Hiding depends on Visible being false. The tint is cleared as well.
                         config.Tint = Color.Clear;
@@ -126,7 +126,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.DisabledBase:
+                case BasicVisualState.ShadowCopy:
                     {
                         throw new NotImplementedException();
                     }
@@ -161,7 +161,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.HiddenBase:
+                case BasicVisualState.GeneralHidden:
                     {
                         config.Tint = Color.Clear;
                         config.Thickness = 1.0;
@@ -170,7 +170,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.LockedBase:
+                case BasicVisualState.GeneralFaint:
                     {
                         config.Tint = Color.FromHSL(0, 0, 0.4, 0.6);
                         config.Thickness = 1.0;
@@ -188,7 +188,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.IdleHoveredAccentuation:
+                case BasicVisualState.IdlePushed:
                     {
                         config.Tint = new Color(0.25f, 0.25f, 0.25f, 0.5f);
                         config.Thickness = 1.0;
@@ -197,7 +197,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.IdleHoveredMitigation:
+                case BasicVisualState.SelectedBase:
                     {
                         config.Tint = new Color(0.25f, 0.25f, 0.25f, 0.5f);
                         config.Thickness = 1.0;
@@ -206,7 +206,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.IdleSelectedHoveredAccentuation:
+                case BasicVisualState.ActiveBase:
                     {
                         config.Tint = new Color(0.25f, 0.25f, 0.25f, 0.5f);
                         config.Thickness = 1.0;
@@ -215,7 +215,7 @@ namespace Ixbera.Main.Design
                         config.RenderLayer = 0;
                         break;
                     }
-                case BasicVisualState.DisabledBase:
+                case BasicVisualState.ShadowCopy:
                     {
                         throw new NotImplementedException();
                     }

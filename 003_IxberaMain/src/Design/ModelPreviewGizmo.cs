@@ -76,14 +76,14 @@ namespace Ixbera.Main.Design
                         config.Blending = BlendingMode.Translucent;
                         break;
                     }
-                case BasicVisualState.IdleHoveredAccentuation:
+                case BasicVisualState.IdlePushed:
                     {
                         config.Tint = Color.FromHSL(this.Tint.Hue, 0.6, 0.7, 0.6);
                         config.Visible = Logical.True;
                         config.Blending = BlendingMode.Translucent;
                         break;
                     }
-                case BasicVisualState.IdleHoveredMitigation:
+                case BasicVisualState.SelectedBase:
                     {
                         // From this case on, surfaces are fully opaque with saturation 0.4. Alpha
                         // 1 and opaque blending must be changed together.
@@ -92,52 +92,52 @@ namespace Ixbera.Main.Design
                         config.Blending = BlendingMode.Opaque;
                         break;
                     }
-                case BasicVisualState.IdleSelected:
+                case BasicVisualState.SelectedHovered:
                     {
                         config.Tint = Color.FromHSL(this.Tint.Hue, 0.4, 0.5, 1);
                         config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         break;
                     }
-                case BasicVisualState.IdleSelectedHovered:
+                case BasicVisualState.SelectedPushed:
                     {
                         config.Tint = Color.FromHSL(this.Tint.Hue, 0.4, 0.7, 1);
                         config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         break;
                     }
-                case BasicVisualState.IdleSelectedHoveredAccentuation:
+                case BasicVisualState.ActiveBase:
                     {
                         config.Tint = Color.FromHSL(this.Tint.Hue, 0.4, 0.6, 1);
                         config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         break;
                     }
-                case BasicVisualState.IdleSelectedHoveredMitigation:
+                case BasicVisualState.ActiveHovered:
                     {
                         config.Tint = Color.FromHSL(this.Tint.Hue, 0.4, 0.5, 1);
                         config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         break;
                     }
-                case BasicVisualState.IdleSelectedAccentuation:
+                case BasicVisualState.ActivePushed:
                     {
                         config.Tint = Color.FromHSL(this.Tint.Hue, 0.4, 0.7, 1);
                         config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         break;
                     }
-                case BasicVisualState.LockedBase:
+                case BasicVisualState.GeneralFaint:
                     {
                         // Locked, hidden and disabled have no preview styling, so setting these
                         // states throws from the change handler.
                         throw new NotImplementedException();
                     }
-                case BasicVisualState.HiddenBase:
+                case BasicVisualState.GeneralHidden:
                     {
                         throw new NotImplementedException();
                     }
-                case BasicVisualState.DisabledBase:
+                case BasicVisualState.ShadowCopy:
                     {
                         throw new NotImplementedException();
                     }
@@ -182,7 +182,7 @@ namespace Ixbera.Main.Design
                         config.Blending = BlendingMode.Translucent;
                         break;
                     }
-                case BasicVisualState.IdleHoveredAccentuation:
+                case BasicVisualState.IdlePushed:
                     {
                         config.Tint = Color.FromHSL(0, 0, 0.2, 0.6);
                         config.Thickness = 2.0;
@@ -190,7 +190,7 @@ namespace Ixbera.Main.Design
                         config.Blending = BlendingMode.Translucent;
                         break;
                     }
-                case BasicVisualState.IdleHoveredMitigation:
+                case BasicVisualState.SelectedBase:
                     {
                         config.Tint = Color.FromHSL(0, 0, 0.4, 0.6);
                         config.Thickness = 1.0;
@@ -198,7 +198,7 @@ namespace Ixbera.Main.Design
                         config.Blending = BlendingMode.Translucent;
                         break;
                     }
-                case BasicVisualState.IdleSelected:
+                case BasicVisualState.SelectedHovered:
                     {
                         config.Tint = Color.FromHSL(0, 0, 0.9, 0.6);
                         config.Thickness = 2.0;
@@ -206,7 +206,7 @@ namespace Ixbera.Main.Design
                         config.Blending = BlendingMode.Translucent;
                         break;
                     }
-                case BasicVisualState.IdleSelectedHovered:
+                case BasicVisualState.SelectedPushed:
                     {
                         config.Tint = Color.FromHSL(0, 0, 0.2, 0.6);
                         config.Thickness = 2.0;
@@ -214,7 +214,7 @@ namespace Ixbera.Main.Design
                         config.Blending = BlendingMode.Translucent;
                         break;
                     }
-                case BasicVisualState.IdleSelectedHoveredAccentuation:
+                case BasicVisualState.ActiveBase:
                     {
                         config.Tint = Color.FromHSL(0, 0, 0.4, 0.6);
                         config.Thickness = 1.0;
@@ -222,7 +222,7 @@ namespace Ixbera.Main.Design
                         config.Blending = BlendingMode.Translucent;
                         break;
                     }
-                case BasicVisualState.IdleSelectedHoveredMitigation:
+                case BasicVisualState.ActiveHovered:
                     {
                         config.Tint = Color.FromHSL(0, 0, 0.9, 0.6);
                         config.Thickness = 2.0;
@@ -230,7 +230,7 @@ namespace Ixbera.Main.Design
                         config.Blending = BlendingMode.Translucent;
                         break;
                     }
-                case BasicVisualState.IdleSelectedAccentuation:
+                case BasicVisualState.ActivePushed:
                     {
                         config.Tint = Color.FromHSL(0, 0, 0.2, 0.6);
                         config.Thickness = 2.0;
@@ -238,15 +238,15 @@ namespace Ixbera.Main.Design
                         config.Blending = BlendingMode.Translucent;
                         break;
                     }
-                case BasicVisualState.LockedBase:
+                case BasicVisualState.GeneralFaint:
                     {
                         throw new NotImplementedException();
                     }
-                case BasicVisualState.HiddenBase:
+                case BasicVisualState.GeneralHidden:
                     {
                         throw new NotImplementedException();
                     }
-                case BasicVisualState.DisabledBase:
+                case BasicVisualState.ShadowCopy:
                     {
                         throw new NotImplementedException();
                     }

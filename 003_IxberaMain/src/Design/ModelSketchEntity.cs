@@ -72,9 +72,9 @@ namespace Ixbera.Main.Design
         {
             // Only the wireframe outline is drawn; the surface is always hidden whatever the
             // state.
-            config.Visible = false;
-            config.Rescaling = false;
-            config.Billboard = false;
+            config.Visible = Logical.False;
+            config.Rescaling = Logical.False;
+            config.Billboard = Logical.False;
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Ixbera.Main.Design
         {
             switch (state)
             {
-                case BasicVisualState.Normal:
+                case BasicVisualState.IdleBase:
                 {
                         // Normal is a mid grey, hovered is lighter and selected is darker, all
                         // with saturation 0 so hue has no effect.
@@ -93,125 +93,125 @@ namespace Ixbera.Main.Design
                         // the thickness 1 resting states.
                         config.Thickness = 1.0;
 
-                        config.Visible = true;
+                        config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         config.RenderLayer = 0;
 
                         break;
                     }
-                case BasicVisualState.Hovered:
+                case BasicVisualState.IdleHovered:
                 {
                         config.Tint = Color.FromHSL(0d, 0.0, 0.8);
                         config.Thickness = 2.0;
 
-                        config.Visible = true;
+                        config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         config.RenderLayer = 0;
 
                         break;
                     }
-                case BasicVisualState.Selected:
+                case BasicVisualState.IdlePushed:
                 {
                         config.Tint = Color.FromHSL(0d, 0.0, 0.2);
                         config.Thickness = 2.0;
 
-                        config.Visible = true;
+                        config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         config.RenderLayer = 0;
 
                         break;
                     }
-                case BasicVisualState.Driven:
+                case BasicVisualState.SelectedBase:
                 {
                         // Driven, faint and their hover and selection variants share hue 0.14 at
                         // full saturation, with lightness 0.5, 0.8 and 0.2 as in the grey states.
                         config.Tint = Color.FromHSL(0.14, 1.0, 0.5);
                         config.Thickness = 1.0;
 
-                        config.Visible = true;
+                        config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         config.RenderLayer = 0;
 
                         break;
                     }
-                case BasicVisualState.HoveredDriven:
+                case BasicVisualState.SelectedHovered:
                 {
                         config.Tint = Color.FromHSL(0.14, 1.0, 0.8);
                         config.Thickness = 2.0;
 
-                        config.Visible = true;
+                        config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         config.RenderLayer = 0;
 
                         break;
                     }
-                case BasicVisualState.SelectedDriven:
+                case BasicVisualState.SelectedPushed:
                 {
                         config.Tint = Color.FromHSL(0.14, 1.0, 0.2);
                         config.Thickness = 2.0;
 
-                        config.Visible = true;
+                        config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         config.RenderLayer = 0;
 
                         break;
                     }
-                case BasicVisualState.Faint:
+                case BasicVisualState.ActiveBase:
                 {
                         // Faint reuses the driven colours and thicknesses exactly, so the two
                         // states look the same on screen.
                         config.Tint = Color.FromHSL(0.14, 1.0, 0.5);
                         config.Thickness = 1.0;
 
-                        config.Visible = true;
+                        config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         config.RenderLayer = 0;
 
                         break;
                     }
-                case BasicVisualState.HoveredFaint:
+                case BasicVisualState.ActiveHovered:
                 {
                         config.Tint = Color.FromHSL(0.14, 1.0, 0.8);
                         config.Thickness = 2.0;
 
-                        config.Visible = true;
+                        config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         config.RenderLayer = 0;
 
                         break;
                     }
-                case BasicVisualState.SelectedFaint:
+                case BasicVisualState.ActivePushed:
                 {
                         config.Tint = Color.FromHSL(0.14, 1.0, 0.2);
                         config.Thickness = 2.0;
 
-                        config.Visible = true;
+                        config.Visible = Logical.True;
                         config.Blending = BlendingMode.Opaque;
                         config.RenderLayer = 0;
 
                         break;
                     }
-                case BasicVisualState.FaintDriven:
+                case BasicVisualState.GeneralFaint:
                 {
                         // FaintDriven is the only translucent state: grey at lightness 0.4 with
                         // alpha 0.6, drawn with translucent blending.
                         config.Tint = Color.FromHSL(0.0, 0.0, 0.4, 0.6);
                         config.Thickness = 1.0;
 
-                        config.Visible = true;
+                        config.Visible = Logical.True;
                         config.Blending = BlendingMode.Translucent;
                         config.RenderLayer = 0;
 
                         break;
                     }
-                case BasicVisualState.Hidden:
+                case BasicVisualState.GeneralHidden:
                 {
                         // Hidden both clears the tint and sets Visible to false, so the outline is
                         // not drawn.
                         config.Tint = Color.Clear;
                         config.Thickness = 1.0;
 
-                        config.Visible = false;
+                        config.Visible = Logical.False;
                         config.Blending = BlendingMode.Opaque;
                         config.RenderLayer = 0;
                         break;
@@ -224,9 +224,9 @@ namespace Ixbera.Main.Design
 
             // These three values are applied after every case, so no state can turn on clipping,
             // bounding or billboarding.
-            config.Clipped = false;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.None;
-            config.Billboard = false;
+            config.Billboard = Logical.False;
         }
 
         private void HandleVisualStateChanged(Object sender, EventArgs e)

@@ -109,79 +109,79 @@ namespace Ixbera.Main.Design
         {
             switch (state)
             {
-                case BasicVisualState.GeneralNormal:
+                case BasicVisualState.IdleBase:
                     config.Tint = Color.FromHSL(0, 0.5, 0.6);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     // Every state uses render layer 102, so a change of state never changes the
                     // draw order.
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.GeneralSelected:
+                case BasicVisualState.IdleHovered:
                     config.Tint = Color.FromHSL(0, 0.5, 0.8);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.GeneralFocused:
+                case BasicVisualState.IdlePushed:
                     config.Tint = Color.FromHSL(0, 0.5, 0.2);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ShadowCopyNormal:
+                case BasicVisualState.SelectedBase:
                     config.Tint = Color.FromHSL(0.14, 1, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ShadowCopySelected:
+                case BasicVisualState.SelectedHovered:
                     config.Tint = Color.FromHSL(0.14, 1, 0.8);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ShadowCopyFocused:
+                case BasicVisualState.SelectedPushed:
                     config.Tint = Color.FromHSL(0.14, 1, 0.2);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ReplicaNormal:
+                case BasicVisualState.ActiveBase:
                     config.Tint = Color.FromHSL(0.07, 1, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ReplicaSelected:
+                case BasicVisualState.ActiveHovered:
                     config.Tint = Color.FromHSL(0.07, 1, 0.8);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ReplicaFocused:
+                case BasicVisualState.ActivePushed:
                     config.Tint = Color.FromHSL(0.07, 1, 0.2);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ProvisionalNormal:
+                case BasicVisualState.ShadowCopy:
                     // Saturation is zero here, so the hue has no effect: this is a grey at one
                     // fifth alpha.
                     config.Tint = Color.FromHSL(0.75, 0, 0.7, 0.2);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.GeneralHidden:
                     config.Tint = Color.Clear;
-                    config.Visible = false;
+                    config.Visible = Logical.False;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.GeneralFaint:
                     config.Tint = Color.FromHSL(0, 0, 0.6, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
@@ -191,13 +191,13 @@ namespace Ixbera.Main.Design
 
             // These settings are shared by every state. Billboard and Rescaling keep the diamond
             // facing the camera at a fixed screen size.
-            config.Graticule = false;
-            config.Pointer = false;
-            config.Clipped = false;
+            config.Graticule = Logical.False;
+            config.Pointer = Logical.False;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.None;
             config.Mapping = MappingMode.None;
-            config.Rescaling = true;
-            config.Billboard = true;
+            config.Rescaling = Logical.True;
+            config.Billboard = Logical.True;
             config.Filling = FillingMode.Faces;
             config.Culling = CullingMode.None;
             config.Lighting = LightingMode.Unlit;
@@ -211,77 +211,77 @@ namespace Ixbera.Main.Design
 
             switch (state)
             {
-                case BasicVisualState.GeneralNormal:
+                case BasicVisualState.IdleBase:
                     config.Tint = Color.FromHSL(0, 0.5, 0.6 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.GeneralSelected:
+                case BasicVisualState.IdleHovered:
                     config.Tint = Color.FromHSL(0, 0.5, 0.8 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.GeneralFocused:
+                case BasicVisualState.IdlePushed:
                     config.Tint = Color.FromHSL(0, 0.5, 0.2 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ShadowCopyNormal:
+                case BasicVisualState.SelectedBase:
                     config.Tint = Color.FromHSL(0.14, 1, 0.5 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ShadowCopySelected:
+                case BasicVisualState.SelectedHovered:
                     config.Tint = Color.FromHSL(0.14, 1, 0.8 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ShadowCopyFocused:
+                case BasicVisualState.SelectedPushed:
                     config.Tint = Color.FromHSL(0.14, 1, 0.2 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ReplicaNormal:
+                case BasicVisualState.ActiveBase:
                     config.Tint = Color.FromHSL(0.07, 1, 0.5 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ReplicaSelected:
+                case BasicVisualState.ActiveHovered:
                     config.Tint = Color.FromHSL(0.07, 1, 0.8 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ReplicaFocused:
+                case BasicVisualState.ActivePushed:
                     config.Tint = Color.FromHSL(0.07, 1, 0.2 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ProvisionalNormal:
+                case BasicVisualState.ShadowCopy:
                     // In these two states the factor scales the alpha, not the lightness: 0.2 *
                     // 0.95 = 0.19 and 0.5 * 0.95 = 0.475.
                     config.Tint = Color.FromHSL(0.75, 0, 0.7, 0.2 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.GeneralHidden:
                     config.Tint = Color.Clear;
-                    config.Visible = false;
+                    config.Visible = Logical.False;
                     config.RenderLayer = 102;
                     break;
                 case BasicVisualState.GeneralFaint:
                     config.Tint = Color.FromHSL(0, 0, 0.6, 0.5 * alpha);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(state));
             }
 
-            config.Clipped = false;
+            config.Clipped = Logical.False;
             config.Thickness = 1;
             config.Blending = BlendingMode.Translucent;
             config.Bounding = BoundingMode.None;
-            config.Billboard = true;
+            config.Billboard = Logical.True;
         }
 
         /// <summary>

@@ -8,11 +8,11 @@ using Ixbera.Main.Geometry;
 namespace Ixbera.Main.Design
 {
 	/// <summary>
-	/// Picks which input drives the profile. TotalArea is zero and is the default.
+	/// Picks which input drives the profile. Area is zero and is the default.
 	/// </summary>
 	public enum ProfileCalculationBasis : ulong
 	{
-		TotalArea,
-		TotalHeight
+		Area,
+		Height
 	}
 }

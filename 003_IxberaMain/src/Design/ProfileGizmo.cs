@@ -36,71 +36,71 @@ namespace Ixbera.Main.Design
         {
             switch (state)
             {
-                case BasicVisualState.Normal:
+                case BasicVisualState.IdleBase:
                     config.Tint = Color.FromHSL(0.4, 0.5, 0.6, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 1;
                     break;
-                case BasicVisualState.Tracked:
+                case BasicVisualState.IdleHovered:
                     config.Tint = Color.FromHSL(0.4, 0.5, 0.8, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 1;
                     break;
-                case BasicVisualState.Selected:
+                case BasicVisualState.IdlePushed:
                     config.Tint = Color.FromHSL(0.4, 0.5, 0.2, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 1;
                     break;
-                case BasicVisualState.GrabNormal:
+                case BasicVisualState.SelectedBase:
                     config.Tint = Color.FromHSL(0.14, 0.5, 0.6, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 1;
                     break;
-                case BasicVisualState.GrabTracked:
+                case BasicVisualState.SelectedHovered:
                     config.Tint = Color.FromHSL(0.14, 0.5, 0.8, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 1;
                     break;
-                case BasicVisualState.GrabSelected:
+                case BasicVisualState.SelectedPushed:
                     config.Tint = Color.FromHSL(0.14, 0.5, 0.2, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 1;
                     break;
-                case BasicVisualState.DropNormal:
+                case BasicVisualState.ActiveBase:
                     config.Tint = Color.FromHSL(0.14, 0.5, 0.6, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 1;
                     break;
-                case BasicVisualState.DropTracked:
+                case BasicVisualState.ActiveHovered:
                     config.Tint = Color.FromHSL(0.14, 0.5, 0.8, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 1;
                     break;
-                case BasicVisualState.DropSelected:
+                case BasicVisualState.ActivePushed:
                     config.Tint = Color.FromHSL(0.14, 0.5, 0.2, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 1;
                     break;
                 case BasicVisualState.GeneralFaint:
                     // Faint drops saturation to 0 and alpha to 0.2.
                     config.Tint = Color.FromHSL(0.4, 0.0, 0.6, 0.2);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 1;
                     break;
                 case BasicVisualState.GeneralHidden:
                     // Hidden is the only opaque and invisible state.
                     config.Tint = Color.Clear;
-                    config.Visible = false;
+                    config.Visible = Logical.False;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 1;
                     break;
@@ -111,13 +111,13 @@ namespace Ixbera.Main.Design
             }
 
             // These settings are applied after the switch, so they hold for every state.
-            config.Graticule = false;
-            config.Pointer = false;
-            config.Clipped = false;
+            config.Graticule = Logical.False;
+            config.Pointer = Logical.False;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.None;
             config.Mapping = MappingMode.None;
-            config.Rescaling = false;
-            config.Billboard = false;
+            config.Rescaling = Logical.False;
+            config.Billboard = Logical.False;
             config.Filling = FillingMode.Faces;
             config.Culling = CullingMode.None;
             config.Lighting = LightingMode.MatCap;
@@ -125,10 +125,10 @@ namespace Ixbera.Main.Design
         private void UpdateWireframeConfig(WireframeConfig config, BasicVisualState state)
         {
             // The wireframe is never shown for profiles, whatever the state.
-            config.Visible = false;
-            config.Clipped = false;
+            config.Visible = Logical.False;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.None;
-            config.Billboard = false;
+            config.Billboard = Logical.False;
         }
 
         /// <summary>

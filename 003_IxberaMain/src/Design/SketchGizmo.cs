@@ -70,9 +70,9 @@ namespace Ixbera.Main.Design
         private void UpdateSurfaceConfig(SurfaceConfig config, BasicVisualState state)
         {
             // The surface tier is always hidden, so the sketch only ever shows as an outline.
-            config.Visible = false;
-            config.Rescaling = false;
-            config.Billboard = false;
+            config.Visible = Logical.False;
+            config.Rescaling = Logical.False;
+            config.Billboard = Logical.False;
         }
 
         private void UpdateWireframeConfig(WireframeConfig config, BasicVisualState state)
@@ -81,91 +81,91 @@ namespace Ixbera.Main.Design
             // previous state.
             switch (state)
             {
-                case BasicVisualState.Inert:
+                case BasicVisualState.IdleBase:
                     // Inert is a mid gray at lightness 0.4; Flashing brightens to 0.8 and Active
                     // darkens to 0.2, both at thickness 2.
                     config.Tint = Color.FromHSL(0, 0, 0.4);
                     config.Thickness = 1;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.Flashing:
+                case BasicVisualState.IdleHovered:
                     config.Tint = Color.FromHSL(0, 0, 0.8);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.Active:
+                case BasicVisualState.IdlePushed:
                     config.Tint = Color.FromHSL(0, 0, 0.2);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.WeakHighlighted:
+                case BasicVisualState.SelectedBase:
                     // Hue 0.14 at full saturation gives the highlight yellow; the weak and strong
                     // variants share the same values.
                     config.Tint = Color.FromHSL(0.14, 1, 0.5);
                     config.Thickness = 1;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.WeakHighlightedFlashing:
+                case BasicVisualState.SelectedHovered:
                     config.Tint = Color.FromHSL(0.14, 1, 0.8);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.WeakHighlightedActive:
+                case BasicVisualState.SelectedPushed:
                     config.Tint = Color.FromHSL(0.14, 1, 0.2);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.StrongHighlighted:
+                case BasicVisualState.ActiveBase:
                     config.Tint = Color.FromHSL(0.14, 1, 0.5);
                     config.Thickness = 1;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.StrongHighlightedFlashing:
+                case BasicVisualState.ActiveHovered:
                     config.Tint = Color.FromHSL(0.14, 1, 0.8);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.StrongHighlightedActive:
+                case BasicVisualState.ActivePushed:
                     config.Tint = Color.FromHSL(0.14, 1, 0.2);
                     config.Thickness = 2;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.InertMask:
+                case BasicVisualState.GeneralFaint:
                     // The mask state uses alpha 0.6, so it needs translucent blending, unlike the
                     // other visible states.
                     config.Tint = Color.FromHSL(0, 0, 0.4, 0.6);
                     config.Thickness = 1;
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.Invisible:
+                case BasicVisualState.GeneralHidden:
                     config.Tint = Color.Clear;
                     config.Thickness = 1;
                     // Invisible hides the wire, and the tint is also cleared.
-                    config.Visible = false;
+                    config.Visible = Logical.False;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 0;
                     break;
-                case BasicVisualState.Missing:
+                case BasicVisualState.ShadowCopy:
                     // Missing is not expected here; reaching it throws, and so does any state
                     // outside the enum.
                     throw new NotSupportedException();
@@ -173,9 +173,9 @@ namespace Ixbera.Main.Design
                     throw new ArgumentOutOfRangeException(nameof(state));
             }
             // These three are set the same for every state, after the switch.
-            config.Clipped = false;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.None;
-            config.Billboard = false;
+            config.Billboard = Logical.False;
         }
 
         protected override void OnInteract()

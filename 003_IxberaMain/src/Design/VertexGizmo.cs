@@ -114,65 +114,65 @@ namespace Ixbera.Main.Design
             // visual state must have a case here, or the default branch throws.
             switch (state)
             {
-                case BasicVisualState.GeneralDefault:
+                case BasicVisualState.IdleBase:
                     config.Tint = Color.FromHSL(0.75, 0.5, 0.6);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
 
                 case BasicVisualState.GeneralFaint:
                     config.Tint = Color.FromHSL(0.75, 0.5, 0.8);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.GeneralHover:
+                case BasicVisualState.IdleHovered:
                     config.Tint = Color.FromHSL(0.75, 0.5, 0.2);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectionDefault:
+                case BasicVisualState.IdlePushed:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectionFaint:
+                case BasicVisualState.SelectedBase:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.8);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectionHover:
+                case BasicVisualState.SelectedHovered:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.2);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.WarnigDefault:
+                case BasicVisualState.SelectedPushed:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.WarnigFaint:
+                case BasicVisualState.ActiveBase:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.8);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.WarnigHover:
+                case BasicVisualState.ActiveHovered:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.2);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
@@ -180,22 +180,22 @@ namespace Ixbera.Main.Design
                 case BasicVisualState.GeneralHidden:
                     // The only greyed state that stays visible: saturation 0 with alpha 0.2.
                     config.Tint = Color.FromHSL(0.75, 0.0, 0.7, 0.2);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.Hidden:
+                case BasicVisualState.ActivePushed:
                     // Fully hidden. Visible is false, and the tint is also cleared.
                     config.Tint = Color.Clear;
-                    config.Visible = false;
+                    config.Visible = Logical.False;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
 
                 case BasicVisualState.ShadowCopy:
                     config.Tint = Color.FromHSL(0.75, 0.0, 0.6, 0.5);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
@@ -205,13 +205,13 @@ namespace Ixbera.Main.Design
             }
 
             // These settings are the same for every state, so they are applied after the switch.
-            config.Graticule = false;
-            config.Pointer = false;
-            config.Clipped = false;
+            config.Graticule = Logical.False;
+            config.Pointer = Logical.False;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.None;
             config.Mapping = MappingMode.None;
-            config.Rescaling = true;
-            config.Billboard = true;
+            config.Rescaling = Logical.True;
+            config.Billboard = Logical.True;
             config.Filling = FillingMode.Faces;
             config.Culling = CullingMode.None;
             config.Lighting = LightingMode.Unlit;
@@ -224,72 +224,72 @@ namespace Ixbera.Main.Design
             Double reduction = 0.9;
             switch (state)
             {
-                case BasicVisualState.GeneralDefault:
+                case BasicVisualState.IdleBase:
                     config.Tint = Color.FromHSL(0.75, 0.5, 0.6 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
                 case BasicVisualState.GeneralFaint:
                     config.Tint = Color.FromHSL(0.75, 0.5, 0.8 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.GeneralHover:
+                case BasicVisualState.IdleHovered:
                     config.Tint = Color.FromHSL(0.75, 0.5, 0.2 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectionDefault:
+                case BasicVisualState.IdlePushed:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.5 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectionFaint:
+                case BasicVisualState.SelectedBase:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.8 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectionHover:
+                case BasicVisualState.SelectedHovered:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.2 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.WarnigDefault:
+                case BasicVisualState.SelectedPushed:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.5 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
 
-                case BasicVisualState.WarnigFaint:
+                case BasicVisualState.ActiveBase:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.8 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.WarnigHover:
+                case BasicVisualState.ActiveHovered:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.2 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
                 case BasicVisualState.GeneralHidden:
                     // Here the reduction scales the alpha, not the lightness: 0.2 becomes 0.18.
                     config.Tint = Color.FromHSL(0.75, 0.0, 0.7, 0.2 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
 
-                case BasicVisualState.Hidden:
+                case BasicVisualState.ActivePushed:
                     config.Tint = Color.Clear;
-                    config.Visible = false;
+                    config.Visible = Logical.False;
                     config.RenderLayer = 102;
                     break;
 
@@ -297,7 +297,7 @@ namespace Ixbera.Main.Design
                 case BasicVisualState.ShadowCopy:
                     // Here too the reduction scales the alpha: 0.5 becomes 0.45.
                     config.Tint = Color.FromHSL(0.75, 0.0, 0.6, 0.5 * reduction);
-                    config.Visible = true;
+                    config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
@@ -308,9 +308,9 @@ namespace Ixbera.Main.Design
             // Outlines are always translucent, unlike the surface blending, which depends on the
             // state.
             config.Blending = BlendingMode.Translucent;
-            config.Clipped = false;
+            config.Clipped = Logical.False;
             config.Bounding = BoundingMode.None;
-            config.Billboard = true;
+            config.Billboard = Logical.True;
         }
 
         /// <summary>

@@ -14,31 +14,31 @@ namespace Ixbera.Main.Sculpting
     {
 		private void CreateSurfaceConfig()
 		{
-			GetSurfaceConfig(ViewMode.Model).Visible = false;
-			GetSurfaceConfig(ViewMode.Design).Visible = false;
-			GetSurfaceConfig(ViewMode.Sculpting).Visible = false;
-			GetSurfaceConfig(ViewMode.Projection).Visible = false;
-			GetSurfaceConfig(ViewMode.Isosurface).Visible = false;
-			GetSurfaceConfig(ViewMode.Custom).Visible = false;
+			GetSurfaceConfig(ViewMode.Model).Visible = Logical.False;
+			GetSurfaceConfig(ViewMode.Design).Visible = Logical.False;
+			GetSurfaceConfig(ViewMode.Sculpting).Visible = Logical.False;
+			GetSurfaceConfig(ViewMode.Projection).Visible = Logical.False;
+			GetSurfaceConfig(ViewMode.Isosurface).Visible = Logical.False;
+			GetSurfaceConfig(ViewMode.Custom).Visible = Logical.False;
 			
 			// The composite isosurface view is the only mode left visible, opaque with back faces
 			// culled and volume mapping.
 			SurfaceConfig isoConfig = GetSurfaceConfig(ViewMode.CompositeIsosurface);
 			isoConfig.Tint = Color.Clear;
-			isoConfig.Graticule = false;
-			isoConfig.Pointer = false;
-			isoConfig.Clipped = true;
+			isoConfig.Graticule = Logical.False;
+			isoConfig.Pointer = Logical.False;
+			isoConfig.Clipped = Logical.True;
 			isoConfig.Bounding = BoundingMode.None;
-			isoConfig.Visible = true;
+			isoConfig.Visible = Logical.True;
 			isoConfig.Mapping = MappingMode.Volume;
-			isoConfig.Rescaling = false;
+			isoConfig.Rescaling = Logical.False;
 			isoConfig.Filling = FillingMode.Faces;
 			isoConfig.Culling = CullingMode.BackFaces;
 			isoConfig.Blending = BlendingMode.Opaque;
 			isoConfig.Lighting = LightingMode.MatCap;
 			isoConfig.RenderLayer = 0;
 			
-			GetSurfaceConfig(ViewMode.CompositeProjection).Visible = false;
+			GetSurfaceConfig(ViewMode.CompositeProjection).Visible = Logical.False;
 		}
 
 		/// <summary>
@@ -46,14 +46,14 @@ namespace Ixbera.Main.Sculpting
 		/// </summary>
 		private void CreateWireframeConfig()
 		{
-			GetWireframeConfig(ViewMode.Model).Visible = false;
-			GetWireframeConfig(ViewMode.Design).Visible = false;
-			GetWireframeConfig(ViewMode.Sculpting).Visible = false;
-			GetWireframeConfig(ViewMode.Projection).Visible = false;
-			GetWireframeConfig(ViewMode.Isosurface).Visible = false;
-			GetWireframeConfig(ViewMode.Custom).Visible = false;
-			GetWireframeConfig(ViewMode.CompositeIsosurface).Visible = false;
-			GetWireframeConfig(ViewMode.CompositeProjection).Visible = false;
+			GetWireframeConfig(ViewMode.Model).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.Design).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.Sculpting).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.Projection).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.Isosurface).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.Custom).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.CompositeIsosurface).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.CompositeProjection).Visible = Logical.False;
 		}
 
 		/// <summary>

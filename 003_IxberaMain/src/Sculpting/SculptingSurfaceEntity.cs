@@ -164,37 +164,37 @@ namespace Ixbera.Main.Sculpting
 		/// </summary>
 		private void CreateSurfaceConfig()
 		{
-			GetSurfaceConfig(ViewMode.Model).Visible = false;
-			GetSurfaceConfig(ViewMode.Design).Visible = false;
+			GetSurfaceConfig(ViewMode.Model).Visible = Logical.False;
+			GetSurfaceConfig(ViewMode.Design).Visible = Logical.False;
 
 			SurfaceConfig surfaceConfig = GetSurfaceConfig(ViewMode.Sculpting);
 			surfaceConfig.Tint = new Color(0.75, 0.375, 0.375, 1.00);
-			surfaceConfig.Graticule = true;
-			surfaceConfig.Pointer = true;
-			surfaceConfig.Clipped = true;
+			surfaceConfig.Graticule = Logical.True;
+			surfaceConfig.Pointer = Logical.True;
+			surfaceConfig.Clipped = Logical.True;
 			surfaceConfig.Bounding = BoundingMode.None;
-			surfaceConfig.Visible = true;
+			surfaceConfig.Visible = Logical.True;
 			surfaceConfig.Mapping = MappingMode.None;
-			surfaceConfig.Rescaling = false;
+			surfaceConfig.Rescaling = Logical.False;
 			surfaceConfig.Filling = FillingMode.Faces;
 			surfaceConfig.Culling = CullingMode.BackFaces;
 			surfaceConfig.Blending = BlendingMode.Opaque;
 			surfaceConfig.Lighting = LightingMode.BlinnPhong;
 			surfaceConfig.RenderLayer = 0;
 
-			GetSurfaceConfig(ViewMode.Projection).Visible = false;
-			GetSurfaceConfig(ViewMode.Isosurface).Visible = false;
-			GetSurfaceConfig(ViewMode.Custom).Visible = false;
+			GetSurfaceConfig(ViewMode.Projection).Visible = Logical.False;
+			GetSurfaceConfig(ViewMode.Isosurface).Visible = Logical.False;
+			GetSurfaceConfig(ViewMode.Custom).Visible = Logical.False;
 
 			SurfaceConfig isoConfig = GetSurfaceConfig(ViewMode.CompositeIsosurface);
 			isoConfig.Tint = new Color(0.90, 0.90, 0.90, 0.40);
-			isoConfig.Graticule = false;
-			isoConfig.Pointer = true;
-			isoConfig.Clipped = true;
+			isoConfig.Graticule = Logical.False;
+			isoConfig.Pointer = Logical.True;
+			isoConfig.Clipped = Logical.True;
 			isoConfig.Bounding = BoundingMode.None;
-			isoConfig.Visible = true;
+			isoConfig.Visible = Logical.True;
 			isoConfig.Mapping = MappingMode.None;
-			isoConfig.Rescaling = false;
+			isoConfig.Rescaling = Logical.False;
 			isoConfig.Filling = FillingMode.Faces;
 			isoConfig.Culling = CullingMode.None;
 			isoConfig.Blending = BlendingMode.Translucent;
@@ -203,13 +203,13 @@ namespace Ixbera.Main.Sculpting
 
 			SurfaceConfig projConfig = GetSurfaceConfig(ViewMode.CompositeProjection);
 			projConfig.Tint = Color.Clear;
-			projConfig.Graticule = false;
-			projConfig.Pointer = true;
-			projConfig.Clipped = true;
+			projConfig.Graticule = Logical.False;
+			projConfig.Pointer = Logical.True;
+			projConfig.Clipped = Logical.True;
 			projConfig.Bounding = BoundingMode.None;
-			projConfig.Visible = true;
+			projConfig.Visible = Logical.True;
 			projConfig.Mapping = MappingMode.Volume;
-			projConfig.Rescaling = false;
+			projConfig.Rescaling = Logical.False;
 			projConfig.Filling = FillingMode.Faces;
 			projConfig.Culling = CullingMode.BackFaces;
 			projConfig.Blending = BlendingMode.Opaque;
@@ -219,14 +219,14 @@ namespace Ixbera.Main.Sculpting
 
 		private void CreateWireframeConfig()
 		{
-			GetWireframeConfig(ViewMode.Model).Visible = false;
-			GetWireframeConfig(ViewMode.Design).Visible = false;
-			GetWireframeConfig(ViewMode.Sculpting).Visible = false;
-			GetWireframeConfig(ViewMode.Projection).Visible = false;
-			GetWireframeConfig(ViewMode.Isosurface).Visible = false;
-			GetWireframeConfig(ViewMode.Custom).Visible = false;
-			GetWireframeConfig(ViewMode.CompositeIsosurface).Visible = false;
-			GetWireframeConfig(ViewMode.CompositeProjection).Visible = false;
+			GetWireframeConfig(ViewMode.Model).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.Design).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.Sculpting).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.Projection).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.Isosurface).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.Custom).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.CompositeIsosurface).Visible = Logical.False;
+			GetWireframeConfig(ViewMode.CompositeProjection).Visible = Logical.False;
 		}
 
 		/// <summary>

@@ -844,7 +844,7 @@ namespace Ixbera.Interop.Geometry.Design
     {
       var sut = new ProfileData
       {
-        Shape            = ProfileShape.Rectangle,
+        Shape            = ProfileShape.Rectangular,
         TotalArea        = _rnd.NextDouble(),
         CalculationBasis = ProfileCalculationBasis.Area,
         PartingRatio     = _rnd.Next(101),
@@ -861,7 +861,7 @@ namespace Ixbera.Interop.Geometry.Design
     {
       var sut = new ProfileData
       {
-        Shape            = ProfileShape.Rectangle,
+        Shape            = ProfileShape.Rectangular,
         TotalHeight      = _rnd.NextDouble(),
         CalculationBasis = ProfileCalculationBasis.Height,
         PartingRatio     = _rnd.Next(101),
