@@ -1,5 +1,6 @@
-// Ixbera.Base.Binding has managed classes of the same names; in this assembly these names mean the
-// native-backed wrappers.
+// Ixbera.Base has classes of the same names; in this assembly these names mean the Main application
+// and the native-backed binding wrappers.
+global using Application = Ixbera.Main.Application;
 global using Entity = Ixbera.Interop.Common.Binding.Entity;
 global using EntityList = Ixbera.Interop.Common.Binding.EntityList;
 global using PropertyAlignedBox = Ixbera.Interop.Common.Binding.PropertyAlignedBox;

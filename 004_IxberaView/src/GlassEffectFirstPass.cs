@@ -51,7 +51,7 @@ namespace Ixbera.View
             String sourceCode1 = AssemblyResources.ReadTextFile(@"Ixbera.View.Effects\GaussianKernel.inc.hlsl");
             String sourceCode2 = AssemblyResources.ReadTextFile(@"Ixbera.View.Effects\GlassEffectFirstPass.hlsl");
             
-            shader.CompileFromString(Main.Engine.ShaderType.Pixel, "GlassEffectFirstPass", "Main", sourceCode1 + sourceCode2);
+            shader.CompileFromString(Main.Engine.ShaderType.PixelShader_3_0, "GlassEffectFirstPass", "Main", sourceCode1 + sourceCode2);
 
             Byte[] shaderData = new Byte[shader.DataSize];
 

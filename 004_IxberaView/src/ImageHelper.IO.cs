@@ -26,7 +26,7 @@ namespace Ixbera.View
 
 				// The texture writes straight into the locked back buffer, which must hold width
 				// times height four byte pixels.
-				texture.CopyTo(bitmap.BackBuffer, PixelFormat.Bgra32);
+				texture.CopyTo(bitmap.BackBuffer, PixelFormat.BGRA32);
 
 				// Marking the whole area dirty makes the bitmap publish the new pixels when
 				// unlocked; without it the change may not be shown.

@@ -39,7 +39,7 @@ namespace Ixbera.View
 
                 // Pixels are passed as Bgra32 although the source is premultiplied Pbgra32, so any
                 // alpha premultiplication in the source is carried into the texture unchanged.
-                target.CopyFrom(bitmap.BackBuffer, Ixbera.Main.Data.PixelFormat.Bgra32);
+                target.CopyFrom(bitmap.BackBuffer, Ixbera.Main.Data.PixelFormat.BGRA32);
             }
             finally
             {

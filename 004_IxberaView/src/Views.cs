@@ -46,7 +46,7 @@ namespace Ixbera.View
 
             // The three sources are joined into one compilation unit, so the two include files
             // must come before the effect source that uses their definitions.
-            shader.CompileFromString(Engine.ShaderType.Pixel, "GlassEffectSecondPass", "Main", dithering + gaussianKernel + effect);
+            shader.CompileFromString(Engine.ShaderType.PixelShader_3_0, "GlassEffectSecondPass", "Main", dithering + gaussianKernel + effect);
             byte[] data = new byte[shader.DataSize];
             // The compiled bytecode lives in native memory owned by the shader object; it is
             // copied into a managed array because PixelShader can only load from a stream.

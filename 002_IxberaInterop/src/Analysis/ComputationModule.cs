@@ -26,7 +26,7 @@ namespace Ixbera.Interop.Analysis
     {
         public IVolumetricHotspotDetection CreateVolumetricHotspotDetection()
         {
-            return new VolumetricHotspotDetection();
+            return new Algorithm.VolumetricHotspotDetection();
         }
 
         public IFeedingZoneComputation CreateFeedingZoneComputation()
@@ -179,16 +179,16 @@ namespace Ixbera.Interop.Analysis
                     if (instance.Domain != null && instance.Domain.Material != null)
                     {
                         // The casting test comes first, so a material that implements both
-                        // interfaces is classed as Reservoir, never as Cavity. Swapping the two
+                        // interfaces is classed as Cast, never as Mold. Swapping the two
                         // branches would flip that outcome.
                         if (instance.Domain.Material is ICastingMaterial)
                         {
-                            // A casting material marks the part as Reservoir, and its own
+                            // A casting material marks the part as Cast, and its own
                             // demolding direction is carried over.
                             var info = new DemoldingInfo
                             {
                                 Part = instance.Id,
-                                Category = PartCategory.Reservoir,
+                                Category = PartCategory.Cast,
                                 Direction = instance.DemoldingDirection
                             };
 
@@ -196,12 +196,12 @@ namespace Ixbera.Interop.Analysis
                         }
                         else if (instance.Domain.Material is IMoldingMaterial)
                         {
-                            // A molding material marks the part as Cavity, again with the
+                            // A molding material marks the part as Mold, again with the
                             // instance's demolding direction.
                             var info = new DemoldingInfo
                             {
                                 Part = instance.Id,
-                                Category = PartCategory.Cavity,
+                                Category = PartCategory.Mold,
                                 Direction = instance.DemoldingDirection
                             };
 
@@ -214,7 +214,7 @@ namespace Ixbera.Interop.Analysis
                     var info = new DemoldingInfo
                     {
                         Part = subdomain.Id,
-                        Category = PartCategory.Reservoir,
+                        Category = PartCategory.Cast,
                         Direction = Real3.Zero
                     };
 
@@ -421,7 +421,7 @@ namespace Ixbera.Interop.Analysis
 
         public IHotspotDetection CreateHotspotDetection(IDenseScalarField<double> modulusField, IDenseScalarField<double> distanceField, IDenseScalarField<double> exclusionField, ulong kernelRadius, ulong maximumResults, double valueThreshold, double proximityThreshold)
         {
-            return new HotspotDetection(modulusField, distanceField, exclusionField, kernelRadius, maximumResults, valueThreshold, proximityThreshold);
+            return new Algorithm.HotspotDetection(modulusField, distanceField, exclusionField, kernelRadius, maximumResults, valueThreshold, proximityThreshold);
         }
 
         public IProjectedAreaEvaluation CreateProjectedAreaEvaluation()

@@ -190,7 +190,7 @@ namespace Ixbera.Interop.Common
 
         public Main.Data.IRegularFieldHelper CreateRegularFieldHelper()
         {
-            return new RegularFieldHelper();
+            return new Data.RegularFieldHelper();
         }
 
         public Base.Binding.IEntityList CreateEntityList()

@@ -132,7 +132,7 @@ namespace Ixbera.Interop.Engine
             // when the events are synchronous.
             if (!Ixbera.Main.Application.Instance.DataEvents.Synchronous)
             {
-                Ixbera.Main.Application.Instance.DataEvents.Defer<Object>(HandleSingularMeshDataChanged, sender);
+                Ixbera.Main.Application.Instance.DataEvents.Defer<Object>((s, e) => HandleSingularMeshDataChanged(s), sender, null);
                 return;
             }
 

@@ -350,7 +350,7 @@ internal sealed class ModelEntityObserver : IDisposable
     {
         if (!Application.Instance.DataEvents.Synchronous)
         {
-            Application.Instance.DataEvents.Defer<object>(HandleMeshDataChanged, sender);
+            Application.Instance.DataEvents.Defer<object>((s, e) => HandleMeshDataChanged(s), sender, null);
             return;
         }
         // A deferred data change can run after the mesh was replaced or removed, so both the

@@ -301,12 +301,12 @@ namespace Ixbera.Interop.Engine
 				return;
 			}
 
-			// Only Added and Removed actions are handled. Any other tree action is ignored.
-			if (e.Action == TreeChangedAction.Added)
+			// Only Attach and Detach actions are handled. Any other tree action is ignored.
+			if (e.Action == TreeChangedAction.Attach)
 			{
 				AddEntity(e.Entity);
 			}
-			else if (e.Action == TreeChangedAction.Removed)
+			else if (e.Action == TreeChangedAction.Detach)
 			{
 				RemoveEntity(e.Entity);
 			}

@@ -51,7 +51,7 @@ namespace Ixbera.Main.Design
             AddCommand(GroupCommand = new Ixbera.Base.Binding.Command()
             {
                 Caption = Base.Text.Format.Caption("Compound"),
-                Description = "Groups the selected elements into a compound.",
+                Description = Base.Text.Strings.LAYOUT_GROUP,
                 Glyph = Base.Binding.GlyphType.DesignGroup,
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.Compound)
             });
@@ -60,7 +60,7 @@ namespace Ixbera.Main.Design
             AddCommand(UngroupCommand = new Ixbera.Base.Binding.Command()
             {
                 Caption = Base.Text.Format.Caption("Decompound"),
-                Description = "Dissolves the selected compounds into their elements.",
+                Description = Base.Text.Strings.LAYOUT_UNGROUP,
                 Glyph = Base.Binding.GlyphType.DesignUngroup,
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.Decompound)
             });
@@ -69,7 +69,7 @@ namespace Ixbera.Main.Design
             AddCommand(MoveIntoCompoundCommand = new Ixbera.Base.Binding.Command()
             {
                 Caption = Base.Text.Format.Caption("MoveIntoCompound"),
-                Description = "Moves the selected elements into the selected compound.",
+                Description = Base.Text.Strings.LAYOUT_MOVEINTOCOMPOUND,
                 Glyph = Base.Binding.GlyphType.DesignMergeIntoActive,
                 Action = new Ixbera.Base.Binding.CommandAction(project.Layout.MoveIntoCompound)
             });

@@ -198,42 +198,42 @@ namespace Ixbera.View.Binding
 
         public MouseButtonState GetState(MouseButton button)
         {
-            if (button == MouseButton.LeftMouseButton)
+            if (button == MouseButton.Left)
             {
                 if (WpfMouse.LeftButton == System.Windows.Input.MouseButtonState.Pressed)
                 {
-                    return MouseButtonState.Pressed;
+                    return MouseButtonState.Down;
                 }
                 else
                 {
-                    return MouseButtonState.Released;
+                    return MouseButtonState.Up;
                 }
             }
-            else if (button == MouseButton.MiddleMouseButton)
+            else if (button == MouseButton.Middle)
             {
                 if (WpfMouse.MiddleButton == System.Windows.Input.MouseButtonState.Pressed)
                 {
-                    return MouseButtonState.Pressed;
+                    return MouseButtonState.Down;
                 }
                 else
                 {
-                    return MouseButtonState.Released;
+                    return MouseButtonState.Up;
                 }
             }
-            else if (button == MouseButton.RightMouseButton)
+            else if (button == MouseButton.Right)
             {
                 if (WpfMouse.RightButton == System.Windows.Input.MouseButtonState.Pressed)
                 {
-                    return MouseButtonState.Pressed;
+                    return MouseButtonState.Down;
                 }
                 else
                 {
-                    return MouseButtonState.Released;
+                    return MouseButtonState.Up;
                 }
             }
             else
             {
-                return MouseButtonState.Released;
+                return MouseButtonState.Up;
             }
         }
         #endregion
@@ -402,9 +402,9 @@ namespace Ixbera.View.Binding
         {
             switch (button)
             {
-                case WpfMouseButton.Left: return MouseButton.LeftMouseButton;
-                case WpfMouseButton.Middle: return MouseButton.MiddleMouseButton;
-                case WpfMouseButton.Right: return MouseButton.RightMouseButton;
+                case WpfMouseButton.Left: return MouseButton.Left;
+                case WpfMouseButton.Middle: return MouseButton.Middle;
+                case WpfMouseButton.Right: return MouseButton.Right;
                 // X1, X2 and any other WPF button map to None, which then passes through the
                 // button sets like any other value.
                 default: return MouseButton.None;
@@ -415,9 +415,9 @@ namespace Ixbera.View.Binding
         {
             switch (button)
             {
-                case MouseButton.LeftMouseButton: return WpfMouseButton.Left;
-                case MouseButton.MiddleMouseButton: return WpfMouseButton.Middle;
-                case MouseButton.RightMouseButton: return WpfMouseButton.Right;
+                case MouseButton.Left: return WpfMouseButton.Left;
+                case MouseButton.Middle: return WpfMouseButton.Middle;
+                case MouseButton.Right: return WpfMouseButton.Right;
                 // Every button without its own WPF counterpart, including None, maps to Left.
                 default: return WpfMouseButton.Left;
             }

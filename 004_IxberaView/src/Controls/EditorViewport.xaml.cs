@@ -23,6 +23,8 @@ using Base.Binding;
 
 using Base.Math;
 
+using Application = Ixbera.Main.Application;
+
 /// <summary>
 /// Defines an editor viewport.
 /// </summary>
@@ -278,7 +280,7 @@ UserControl
         // Apply horizontal alignment step
         switch(entity.HorizontalAlignment) {
             case OverlayEntity.HorizontalAlignmentValue.Left: return(position);
-            case OverlayEntity.HorizontalAlignmentValue.Middle: return(position - control.ActualWidth / 2);
+            case OverlayEntity.HorizontalAlignmentValue.Center: return(position - control.ActualWidth / 2);
             case OverlayEntity.HorizontalAlignmentValue.Right: return(position - control.ActualWidth);
         }
 
@@ -295,7 +297,7 @@ UserControl
         // Apply vertical alignment step
         switch(entity.VerticalAlignment) {
             case OverlayEntity.VerticalAlignmentValue.Top: return(position);
-            case OverlayEntity.VerticalAlignmentValue.Middle: return(position - control.ActualHeight / 2);
+            case OverlayEntity.VerticalAlignmentValue.Center: return(position - control.ActualHeight / 2);
             case OverlayEntity.VerticalAlignmentValue.Bottom: return(position - control.ActualHeight);
         }
 
@@ -397,7 +399,7 @@ UserControl
 
     private void HandleTreeChanged(object? sender,TreeChangedEventArgs e)
     {
-        if(e.Action == TreeChangedAction.Add) {
+        if(e.Action == TreeChangedAction.Attach) {
             if(e.Entity is OverlayImage overlayImage) {
                 CreateOverlayImageControl(overlayImage);
             }
@@ -408,7 +410,7 @@ UserControl
             return;
         }
 
-        if(e.Action == TreeChangedAction.Remove) {
+        if(e.Action == TreeChangedAction.Detach) {
             if(e.Entity is OverlayImage overlayImage) {
                 RemoveOverlayControl(overlayImage);
             }

@@ -1,13 +1,54 @@
 using System.Collections.Generic;
+using System.Reflection;
 
+using Ixbera.Base;
+using Ixbera.Base.Input;
+using Ixbera.Base.Math;
+using Ixbera.Base.Physics;
 using Ixbera.Main;
+using Ixbera.Main.Engine;
+using Ixbera.Main.Input;
+using Ixbera.Tests.Interop;
+
+using Application = Ixbera.Main.Application;
+using ModelingKernel = Ixbera.Interop.Geometry.ModelingKernel;
 
 using Xunit;
 
 namespace Ixbera.Tests.Main
 {
-	public class MeasuringToolTests
+	[Collection(nameof(ApplicationTests))]
+	public class MeasuringToolTests : IClassFixture<NativeStandIns>
 	{
+		[Fact]
+		public void LengthBetweenTwoPickedPoints()
+		{
+			var field = typeof(Application).GetField("_modelingKernel", BindingFlags.NonPublic | BindingFlags.Instance);
+			if (field.GetValue(Application.Instance) == null)
+				field.SetValue(Application.Instance, new ModelingKernel());
+
+			var workspace = new ProjectWorkspace();
+			var tool = workspace.MeasuringTool;
+			tool.Enable = true;
+
+			Pick(workspace, MouseButton.Left, new Real3(1, 1, 0));
+			Pick(workspace, MouseButton.Left, new Real3(4, 5, 0));
+			Assert.Equal(5.0, tool.TotalLength, 9);
+
+			Pick(workspace, MouseButton.Left, new Real3(4, 5, 12));
+			Assert.Equal(17.0, tool.TotalLength, 9);
+
+			// A right click takes the newest point back.
+			Pick(workspace, MouseButton.Right, Real3.Zero);
+			Assert.Equal(5.0, tool.TotalLength, 9);
+		}
+
+		private static void Pick(ProjectWorkspace workspace, MouseButton button, Real3 position)
+		{
+			var fragment = new FragmentData(Color.White, position, Real3.PositiveX3, UniqueId.CreateFromPRNG());
+			workspace.Root.ForwardMouseButtonPressedEvent(new MouseButtonEventArgs(null, MouseButtonState.Down, button, Real2.Zero, fragment, default(WorldRay)));
+		}
+
 		[Fact]
 		public void TessellatesConcaveClosedOutlineIntoItsArea()
 		{

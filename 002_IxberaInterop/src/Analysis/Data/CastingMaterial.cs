@@ -251,7 +251,7 @@ namespace Ixbera.Interop.Analysis.Data
                 Caption = Format.Caption(nameof(FractionSolid)),
                 Glyph = GlyphType.MaterialFractionSolid,
                 Action = ShowFractionSolid_Execute,
-                Requirements = CommandRequirements.Selection,
+                Requirements = 32ul,
             };
 
             Features.Add(ShowFractionSolidCommand);
@@ -290,8 +290,8 @@ namespace Ixbera.Interop.Analysis.Data
             var k0 = new GizmoConstant(SolidusTemperature, GizmoConstant.ConstantAxis.Horizontal, Color.FromRGB(0x40, 0xA0, 0xFF));
             var k1 = new GizmoConstant(LiquidusTemperature, GizmoConstant.ConstantAxis.Horizontal, Color.FromRGB(0xFF, 0x40, 0x40));
 
-            // The spline is edited in place. The dialog result is ignored.
-            _ = new DialogSplineEditor(FractionSolid, k0, k1).Open();
+            // The spline is edited in place.
+            new DialogSplineEditor(FractionSolid, new[] { k0, k1 }).Open();
         }
 
         /// <summary>

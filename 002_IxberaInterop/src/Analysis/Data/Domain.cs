@@ -520,7 +520,7 @@ namespace Ixbera.Interop.Analysis.Data
                 Caption = Format.Caption(nameof(SpecificReactionHeat)),
                 Glyph = GlyphType.MaterialSpecificReactionHeat,
                 Action = ShowSpecificReactionHeat_Execute,
-                Requirements = CommandRequirements.Selection,
+                Requirements = 32ul,
             };
 
             Features.Add(ShowSpecificReactionHeatCommand);
@@ -556,11 +556,11 @@ namespace Ixbera.Interop.Analysis.Data
             var k0 = new GizmoConstant(TotalReactionTime, GizmoConstant.ConstantAxis.Horizontal, Color.FromRGB(0x40, 0xA0, 0xFF));
             var k1 = new GizmoConstant(TotalSpecificReactionHeat, GizmoConstant.ConstantAxis.Vertical, Color.FromRGB(0xFF, 0x40, 0x40));
 
-            var dialog = new DialogSplineEditor(SpecificReactionHeat, k0, k1);
+            var dialog = new DialogSplineEditor(SpecificReactionHeat, new[] { k0, k1 });
             // Axis labels are shown without decimals on both axes.
             dialog.Editor.View.LabelConfigHorizontal.DecimalPlaces = 0;
             dialog.Editor.View.LabelConfigVertical.DecimalPlaces = 0;
-            _ = dialog.Open();
+            dialog.Open();
         }
 
         /// <summary>

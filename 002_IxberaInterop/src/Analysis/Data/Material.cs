@@ -140,14 +140,14 @@ namespace Ixbera.Interop.Analysis.Data
       VolumetricMassDensityProperty = FindFeature<PropertyEntity>("VolumetricMassDensity");
       SpecificHeatCapacityProperty = FindFeature<PropertyEntity>("SpecificHeatCapacity");
 
-      // All three commands need an object selection. They are added to Features so the UI can find
-      // them next to the properties.
+      // All three commands need the material database feature. They are added to Features so the
+      // UI can find them next to the properties.
       ShowThermalConductivityCommand = new Command()
       {
         Caption = Format.Caption("ThermalConductivity"),
         Glyph = GlyphType.MaterialThermalConductivity,
         Action = ShowThermalConductivity,
-        Requirements = CommandRequirement.ObjectSelection,
+        Requirements = 32ul,
       };
 
       ShowVolumetricMassDensityCommand = new Command()
@@ -155,7 +155,7 @@ namespace Ixbera.Interop.Analysis.Data
         Caption = Format.Caption("VolumetricMassDensity"),
         Glyph = GlyphType.MaterialVolumetricMassDensity,
         Action = ShowVolumetricMassDensity,
-        Requirements = CommandRequirement.ObjectSelection,
+        Requirements = 32ul,
       };
 
       ShowSpecificHeatCapacityCommand = new Command()
@@ -163,7 +163,7 @@ namespace Ixbera.Interop.Analysis.Data
         Caption = Format.Caption("SpecificHeatCapacity"),
         Glyph = GlyphType.MaterialSpecificHeatCapacity,
         Action = ShowSpecificHeatCapacity,
-        Requirements = CommandRequirement.ObjectSelection,
+        Requirements = 32ul,
       };
 
       Features.Add(ShowThermalConductivityCommand);
@@ -181,8 +181,8 @@ namespace Ixbera.Interop.Analysis.Data
 
       if (material != null)
       {
-        var solidusLine = new GizmoConstant(material.SolidusTemperature, GizmoConstant.ConstantAxis.First, Color.FromRGB(64, 160, 255));
-        var liquidusLine = new GizmoConstant(material.LiquidusTemperature, GizmoConstant.ConstantAxis.First, Color.FromRGB(255, 64, 64));
+        var solidusLine = new GizmoConstant(material.SolidusTemperature, GizmoConstant.ConstantAxis.Horizontal, Color.FromRGB(64, 160, 255));
+        var liquidusLine = new GizmoConstant(material.LiquidusTemperature, GizmoConstant.ConstantAxis.Horizontal, Color.FromRGB(255, 64, 64));
 
         new DialogSplineEditor(ThermalConductivity, new[] {
           solidusLine,
@@ -203,8 +203,8 @@ namespace Ixbera.Interop.Analysis.Data
 
       if (material != null)
       {
-        var solidusLine = new GizmoConstant(material.SolidusTemperature, GizmoConstant.ConstantAxis.First, Color.FromRGB(64, 160, 255));
-        var liquidusLine = new GizmoConstant(material.LiquidusTemperature, GizmoConstant.ConstantAxis.First, Color.FromRGB(255, 64, 64));
+        var solidusLine = new GizmoConstant(material.SolidusTemperature, GizmoConstant.ConstantAxis.Horizontal, Color.FromRGB(64, 160, 255));
+        var liquidusLine = new GizmoConstant(material.LiquidusTemperature, GizmoConstant.ConstantAxis.Horizontal, Color.FromRGB(255, 64, 64));
 
         new DialogSplineEditor(VolumetricMassDensity, new[] {
           solidusLine,
@@ -225,8 +225,8 @@ namespace Ixbera.Interop.Analysis.Data
 
       if (material != null)
       {
-        var solidusLine = new GizmoConstant(material.SolidusTemperature, GizmoConstant.ConstantAxis.First, Color.FromRGB(64, 160, 255));
-        var liquidusLine = new GizmoConstant(material.LiquidusTemperature, GizmoConstant.ConstantAxis.First, Color.FromRGB(255, 64, 64));
+        var solidusLine = new GizmoConstant(material.SolidusTemperature, GizmoConstant.ConstantAxis.Horizontal, Color.FromRGB(64, 160, 255));
+        var liquidusLine = new GizmoConstant(material.LiquidusTemperature, GizmoConstant.ConstantAxis.Horizontal, Color.FromRGB(255, 64, 64));
 
         new DialogSplineEditor(SpecificHeatCapacity, new[] {
           solidusLine,

@@ -9,7 +9,7 @@ namespace Ixbera.Interop.Common.Data;
 
 /// <summary>
 /// Managed wrapper over a native dense field of Integer3 vectors on a regular grid; unlike the
-/// scalar field it has no ApplyDelta.
+/// scalar field it applies deltas natively.
 /// </summary>
 public sealed class DenseVectorFieldInteger3 : RegularField, IDenseVectorField<Integer3>
 {
@@ -68,6 +68,10 @@ public sealed class DenseVectorFieldInteger3 : RegularField, IDenseVectorField<I
     {
         Native.Clear(NativeHandle);
     }
+    public void ApplyDelta(ISparseVectorField<Integer3> source)
+    {
+        Native.ApplyDelta(NativeHandle, source.NativeHandle);
+    }
 
     /// <summary>
     /// Entry points are TypePrefix plus the method name and must match the native exports exactly.
@@ -114,6 +118,8 @@ public sealed class DenseVectorFieldInteger3 : RegularField, IDenseVectorField<I
 
         [DllImport(@"Ixbera.Common.dll", EntryPoint = TypePrefix + "Clear")]
         public static extern void Clear(nint instance);
+        [DllImport(@"Ixbera.Common.dll", EntryPoint = TypePrefix + "ApplyDelta")]
+        public static extern void ApplyDelta(nint instance, nint source);
 
         [DllImport(@"Ixbera.Common.dll", EntryPoint = TypePrefix + "Instantiate_A")]
         public static extern nint Instantiate_A(UniqueId id);

@@ -9,7 +9,7 @@ namespace Ixbera.Interop.Common.Data;
 
 /// <summary>
 /// Managed wrapper over a native dense field of Natural3 vectors on a regular grid; like the
-/// Integer3 field it has no ApplyDelta.
+/// Integer3 field it applies deltas natively.
 /// </summary>
 public sealed class DenseVectorFieldNatural3 : RegularField, IDenseVectorField<Natural3>
 {
@@ -68,6 +68,10 @@ public sealed class DenseVectorFieldNatural3 : RegularField, IDenseVectorField<N
     {
         Native.Clear(NativeHandle);
     }
+    public void ApplyDelta(ISparseVectorField<Natural3> source)
+    {
+        Native.ApplyDelta(NativeHandle, source.NativeHandle);
+    }
 
     /// <summary>
     /// Entry points are TypePrefix plus the method name and must match the native exports exactly.
@@ -114,6 +118,8 @@ public sealed class DenseVectorFieldNatural3 : RegularField, IDenseVectorField<N
 
         [DllImport(@"Ixbera.Common.dll", EntryPoint = TypePrefix + "Clear")]
         public static extern void Clear(nint instance);
+        [DllImport(@"Ixbera.Common.dll", EntryPoint = TypePrefix + "ApplyDelta")]
+        public static extern void ApplyDelta(nint instance, nint source);
 
         [DllImport(@"Ixbera.Common.dll", EntryPoint = TypePrefix + "Instantiate_A")]
         public static extern nint Instantiate_A(UniqueId id);

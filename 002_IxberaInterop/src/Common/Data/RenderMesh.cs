@@ -75,12 +75,12 @@ namespace Ixbera.Interop.Common.Data {
         /// <summary>
         /// Indicates whether this render mesh has wireframe information.
         /// </summary>
-        public Boolean HasWireframe => Native.HasWireframe(NativeHandle) == Logical.On;
+        public Boolean HasWireframe => Native.HasWireframe(NativeHandle) == Logical.True;
 
         /// <summary>
         /// Indicates whether this render mesh has surface information.
         /// </summary>
-        public Boolean HasSurface => Native.HasSurface(NativeHandle) == Logical.On;
+        public Boolean HasSurface => Native.HasSurface(NativeHandle) == Logical.True;
 
         /// <summary>
         /// Gets the number of vertices of this render mesh.

@@ -256,8 +256,8 @@ namespace Ixbera.Interop.Geometry.Cascade
       // The TaskInfo handle is passed to native code so it can report progress and result into the
       // same object the task exposes.
       return new ParallelTask(
-        caption: Ixbera.Base.Text.Format.Caption("ShapeToMesh"),
-        info: info,
+        name: Ixbera.Base.Text.Format.Caption("ShapeToMesh"),
+        execution: info,
         function: execution => Native.ShapeToMesh(NativeHandle, info.NativeHandle));
     }
 
@@ -265,8 +265,8 @@ namespace Ixbera.Interop.Geometry.Cascade
     {
       var info = new TaskInfo();
       return new ParallelTask(
-        caption: Ixbera.Base.Text.Format.Caption("MeshToShape"),
-        info: info,
+        name: Ixbera.Base.Text.Format.Caption("MeshToShape"),
+        execution: info,
         function: execution => Native.MeshToShape(NativeHandle, info.NativeHandle));
     }
 

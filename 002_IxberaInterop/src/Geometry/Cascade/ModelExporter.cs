@@ -131,20 +131,20 @@ namespace Ixbera.Interop.Geometry.Cascade
       // execution it receives must be that TaskInfo.
       var info = new TaskInfo();
       var nativeTask = new ParallelTask(
-        caption: "Start",
-        info: info,
+        name: "Start",
+        execution: info,
         function: delegate(IParallelExecution x) { Native.Start(this.NativeHandle, (x as TaskInfo).NativeHandle); });
 
       // Runs when the coroutine ends by any route, including being cancelled, and stops the native
       // export unless it already finished.
       execution.FinalAction = delegate {
-        if (nativeTask.Status != Ixbera.Base.Async.TaskStatus.Finished)
+        if (nativeTask.Status != Ixbera.Base.Async.TaskStatus.Terminated)
           nativeTask.Cancel();
       };
 
       nativeTask.Execute();
       // Yields once per step while running, mirroring native progress into the queued task.
-      while (nativeTask.Status == Ixbera.Base.Async.TaskStatus.Running)
+      while (nativeTask.Status == Ixbera.Base.Async.TaskStatus.Executing)
       {
         execution.Progress = nativeTask.Progress;
         yield return null;

@@ -882,10 +882,10 @@ namespace Ixbera.Interop.Geometry.Design
     {
       if (value == 0)
       {
-        e.Result = UnitTestResult.Success;
+        e.Result = UnitTestResult.Passed;
         return;
       }
-      e.Result  = UnitTestResult.Failure;
+      e.Result  = UnitTestResult.Failed;
       e.Comment = $"Expected zero {valueName}, got '{value}'";
     }
 
@@ -896,11 +896,11 @@ namespace Ixbera.Interop.Geometry.Design
     {
       if (firstValue == 0 && secondValue == 0)
       {
-        e.Result = UnitTestResult.Success;
+        e.Result = UnitTestResult.Passed;
         return;
       }
 
-      e.Result = UnitTestResult.Failure;
+      e.Result = UnitTestResult.Failed;
       if (firstValue != 0)
       {
         // Plain assignment here and "+=" below. If only the second value is non-zero, the comment
@@ -921,11 +921,11 @@ namespace Ixbera.Interop.Geometry.Design
     {
       if (firstValue > 0 && secondValue > 0)
       {
-        e.Result = UnitTestResult.Success;
+        e.Result = UnitTestResult.Passed;
         return;
       }
 
-      e.Result = UnitTestResult.Failure;
+      e.Result = UnitTestResult.Failed;
       if (firstValue <= 0)
       {
         e.Comment = $"Expected positive {firstValueName}, got '{firstValue}'";
@@ -963,10 +963,10 @@ namespace Ixbera.Interop.Geometry.Design
           && sut.FilletLowerHeight.X2 >= 0
           && sut.Circumference   >= 0)
       {
-        evaluation.Result = UnitTestResult.Success;
+        evaluation.Result = UnitTestResult.Passed;
         return;
       }
-      evaluation.Result  = UnitTestResult.Failure;
+      evaluation.Result  = UnitTestResult.Failed;
       // The header is always written on failure. The lines below add one entry for each negative
       // field.
       evaluation.Comment = "Found negative attribute of generic profile which describes length.\n";
@@ -1064,10 +1064,10 @@ namespace Ixbera.Interop.Geometry.Design
           && sut.Diameter         > sut.FilletOuterWidth.X1
           && sut.Diameter         > sut.FilletOuterWidth.X2)
       {
-        evaluation.Result = UnitTestResult.Success;
+        evaluation.Result = UnitTestResult.Passed;
         return;
       }
-      evaluation.Result  = UnitTestResult.Failure;
+      evaluation.Result  = UnitTestResult.Failed;
       evaluation.Comment = "Diameter is not the largest width.\n";
       if (sut.Width.X1 > sut.Diameter)
       {
@@ -1133,11 +1133,11 @@ namespace Ixbera.Interop.Geometry.Design
       // passes if the two parts add back to exactly 3.0 in binary.
       if (p.TotalHeight == p.Height.X1 + p.Height.X2)
       {
-        e.Result = UnitTestResult.Success;
+        e.Result = UnitTestResult.Passed;
         return;
       }
 
-      e.Result  = UnitTestResult.Failure;
+      e.Result  = UnitTestResult.Failed;
       e.Comment = $"TotalHeight is not equal to the sum of Height 1st" +
                   $"and Height 2nd.\n" +
                   $"{nameof(p.TotalHeight)}: '{p.TotalHeight}'\n" +
@@ -1155,10 +1155,10 @@ namespace Ixbera.Interop.Geometry.Design
 
       if (expectZero1st == 0 && expectZero2nd == 0)
       {
-        e.Result = UnitTestResult.Success;
+        e.Result = UnitTestResult.Passed;
         return;
       }
-      e.Result  = UnitTestResult.Failure;
+      e.Result  = UnitTestResult.Failed;
       e.Comment = $"{nameof(p.FilletRadius)} % {nameof(p.FilletIncrement)} is not zero.\nSpecifically:\n";
       if (expectZero1st != 0)
       {
@@ -1198,10 +1198,10 @@ namespace Ixbera.Interop.Geometry.Design
       var totalAreaValid = Function.IsApproxEqual(expectedTotalArea, totalArea, 1e-6);
       if (diameterValid && circumferencedValid && totalAreaValid)
       {
-        evaluation.Result = UnitTestResult.Success;
+        evaluation.Result = UnitTestResult.Passed;
         return;
       }
-      evaluation.Result = UnitTestResult.Failure;
+      evaluation.Result = UnitTestResult.Failed;
       evaluation.Comment = $"Error in circular profile's attributes";
       if (!diameterValid)
       {
@@ -1237,11 +1237,11 @@ namespace Ixbera.Interop.Geometry.Design
       var circumferenceValid = Function.IsApproxEqual(expectedCircumference, sut.Circumference, 1e-6);
       if (totalAreaValid && circumferenceValid)
       {
-        evaluation.Result = UnitTestResult.Success;
+        evaluation.Result = UnitTestResult.Passed;
         return;
       }
       
-      evaluation.Result = UnitTestResult.Failure;
+      evaluation.Result = UnitTestResult.Failed;
       evaluation.Comment = $"Error in square profile's attributes";
       if (!totalAreaValid)
       {
@@ -1275,10 +1275,10 @@ namespace Ixbera.Interop.Geometry.Design
       var circumferenceValid = Function.IsApproxEqual(expectedCircumference, p.Circumference, 1e-6);
       if (totalAreaValid && circumferenceValid)
       {
-        evaluation.Result = UnitTestResult.Success;
+        evaluation.Result = UnitTestResult.Passed;
         return;
       }
-      evaluation.Result = UnitTestResult.Failure;
+      evaluation.Result = UnitTestResult.Failed;
       evaluation.Comment = $"Error in rectangle profile's attributes";
       if (!totalAreaValid)
       {
