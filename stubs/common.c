@@ -80,19 +80,19 @@ GS_S(P(Binding_PropertyNumeric), Unit, S_UNIT) GS_U(P(Binding_PropertyNumeric), 
 UP(P(Binding_PropertyNumeric), 4) UP(P(Binding_PropertyScalar), 5)
 PROP(PropertyReal, f64) PROP(PropertyInteger, i64) PROP(PropertyNatural, u64) PROP(PropertyUniqueId, Uid)
 PROP(PropertyLogical, u64) PROP(PropertyEnumeration, u64) PROP(PropertyColor, Col) PROP(PropertyEntity, H)
-X H P(Binding_PropertyLogical_GetToggleCommand)(H h) { return top(O(h)->sub[0]); }
-X H P(Binding_PropertyEnumeration_GetIncrementCommand)(H h) { return top(O(h)->sub[0]); }
-X H P(Binding_PropertyEnumeration_GetDecrementCommand)(H h) { return top(O(h)->sub[1]); }
+X H P(Binding_PropertyLogical_GetToggleCommand)(H h) { return part(h, 0); }
+X H P(Binding_PropertyEnumeration_GetIncrementCommand)(H h) { return part(h, 0); }
+X H P(Binding_PropertyEnumeration_GetDecrementCommand)(H h) { return part(h, 1); }
 GS_S(P(Binding_PropertyEnumeration), Legend, S_LEGEND)
 typedef struct { f64 v[3]; } R3;
 PROP(PropertyReal3, R3) PROP(PropertyAlignedBox, Box)
-X H P(Binding_PropertyReal3_GetComponent)(H h, u64 i) { return i < 3 ? top(O(h)->sub[i]) : NULL; }
-#define BOX(N, i) X H P(Binding_PropertyAlignedBox_Get##N##ComponentProperty)(H h) { return top(O(h)->sub[i]); }
+X H P(Binding_PropertyReal3_GetComponent)(H h, u64 i) { return part(h, i < 3 ? (int)i : 3); }
+#define BOX(N, i) X H P(Binding_PropertyAlignedBox_Get##N##ComponentProperty)(H h) { return part(h, i); }
 BOX(Min, 0) BOX(Max, 1) BOX(Center, 2) BOX(Size, 3)
 UP(P(Binding_PropertyComposite), 5) UP(P(Binding_PropertyVector), 6)
 X u64 P(Binding_PropertyComposite_GetComponentCount)(H h) { return O(h)->ti->nsub; }
 GS_U(P(Binding_PropertyVector), Alignment, V_ALIGN)
-#define COMPONENT(N, i) X H P(Binding_PropertyColor_GetComponent##N)(H h) { return top(O(h)->sub[i]); }
+#define COMPONENT(N, i) X H P(Binding_PropertyColor_GetComponent##N)(H h) { return part(h, i); }
 COMPONENT(R, 0) COMPONENT(G, 1) COMPONENT(B, 2) COMPONENT(A, 3)
 MAKE(P(Binding_PropertyString), "PropertyString", 4) EV(P(Binding_PropertyString), ValueChanged, E_CHANGED)
 EV(P(Binding_PropertyString), ValueExpired, E_EXPIRED)

@@ -41,7 +41,7 @@ struct Obj {
 	Facet f[NF]; const Ti *ti; int refs; Uid id; Obj *owner;
 	u64 v[NV]; char *s[NS]; void *cb[NE][NCB];
 	unsigned char val[48];               /* property value */
-	Obj **feat; size_t nfeat; Obj *sub[4];
+	Obj **feat; size_t nfeat;
 	H *item; size_t nitem;               /* entity list items */
 	unsigned char *data; size_t ndata;   /* texture pixels, shape bytes */
 	N2 res; Col def;
@@ -202,10 +202,6 @@ U Obj *mk(const char *type)
 	pthread_mutexattr_init(&a); pthread_mutexattr_settype(&a, PTHREAD_MUTEX_RECURSIVE); pthread_mutex_init(&o->lock, &a);
 	o->ti = t; o->id = newid(); sset(&o->s[S_NAME], t->name);
 	o->v[V_VISIBLE] = o->v[V_EDIT] = o->v[V_MUTABLE] = o->v[V_ENABLED] = 1;
-	for (int i = 0; i < t->nsub; i++) {
-		char n[2] = { (char)('0' + i) };
-		o->sub[i] = mk(t->sub); o->sub[i]->owner = o; o->sub[i]->refs = 1; sset(&o->sub[i]->s[S_CAPTION], n);
-	}
 	for (const char *p = t->feats; p && *p; ) {  /* "Type:Caption" or "Type:Caption=ValueType", space separated */
 		const char *c = strchr(p, ':') + 1, *e = c + strcspn(c, " ="), *n = e;
 		char ty[64], cap[64], vt[64] = ""; Obj *f;
@@ -221,6 +217,20 @@ U Obj *mk(const char *type)
 		}
 	}
 	return o;
+}
+
+/* A component property or command of a value property, made anew on each request (the wrappers
+   register each one they are handed), holding the component's current value. */
+U H part(H h, int i)
+{
+	Obj *o = O(h), *p; f64 *v = (f64 *)o->val, b[3]; char n[2] = { (char)('0' + i) };
+	if (i >= o->ti->nsub) return NULL;
+	p = mk(o->ti->sub); p->owner = o; sset(&p->s[S_CAPTION], n);
+	if (!strcmp(o->ti->name, "PropertyReal3")) memcpy(p->val, v + i, sizeof *v);
+	if (!strcmp(o->ti->name, "PropertyAlignedBox"))
+		for (int k = 0; k < 3; k++) b[k] = i < 2 ? v[3 * i + k] : i == 2 ? (v[k] + v[k + 3]) / 2 : v[k + 3] - v[k];
+	if (!strcmp(o->ti->name, "PropertyAlignedBox")) memcpy(p->val, b, sizeof b);
+	return top(p);
 }
 
 /* Commands of value properties: toggle a logical, step an enumeration up ("0") or down ("1"). */

@@ -95,7 +95,7 @@ namespace Ixbera.View
             BindCommand = new Command
             {
                 Caption = "Bind",
-                Glyph = Base.Binding.GlyphType.Pencil,
+                Glyph = Base.Binding.GlyphType.ItemEdit,
                 Action = Bind
             };
 

@@ -229,7 +229,7 @@ namespace Ixbera.View
             {
                 Caption = "Navigate",
                 Description = "Shows this entity in the inspector panel.",
-                Glyph = GlyphType.NavigateEntity,
+                Glyph = GlyphType.EntityLink,
                 Action = Navigate
             };
         }

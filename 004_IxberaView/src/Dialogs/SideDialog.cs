@@ -266,28 +266,28 @@ namespace Ixbera.View.Dialogs
             BackCommand = new Command
             {
                 Caption = Format.Caption( "Back" ),
-                Glyph = GlyphType.ArrowLeftCircle,
+                Glyph = GlyphType.NavigateBack,
                 Action = Back
             };
 
             ManualCommand = new Command
             {
                 Caption = Format.Caption( "Manual" ),
-                Glyph = GlyphType.InfoCircle,
+                Glyph = GlyphType.HeaderManual,
                 Action = Manual
             };
 
             DetailsCommand = new Command
             {
                 Caption = Format.Caption( "Details" ),
-                Glyph = GlyphType.MoreOutline,
+                Glyph = GlyphType.HeaderDetails,
                 Action = Details
             };
 
             CloseCommand = new Command
             {
                 Caption = Format.Caption( "Close" ),
-                Glyph = GlyphType.CloseCircle,
+                Glyph = GlyphType.HeaderClose,
                 Action = Close
             };
 

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 
 using Ixbera.Base;
 using Ixbera.Base.Input;
@@ -8,39 +11,52 @@ using Ixbera.Base.Physics;
 using Ixbera.Main;
 using Ixbera.Main.Engine;
 using Ixbera.Main.Input;
-using Ixbera.Tests.Interop;
 
 using Application = Ixbera.Main.Application;
-using ModelingKernel = Ixbera.Interop.Geometry.ModelingKernel;
 
 using Xunit;
 
 namespace Ixbera.Tests.Main
 {
 	[Collection(nameof(ApplicationTests))]
-	public class MeasuringToolTests : IClassFixture<NativeStandIns>
+	public class MeasuringToolTests
 	{
 		[Fact]
 		public void LengthBetweenTwoPickedPoints()
 		{
+			// The render meshes of the gizmos come from the modeling kernel; a stand-in that
+			// answers every call with nothing serves here, since the length is measured in Main.
 			var field = typeof(Application).GetField("_modelingKernel", BindingFlags.NonPublic | BindingFlags.Instance);
-			if (field.GetValue(Application.Instance) == null)
-				field.SetValue(Application.Instance, new ModelingKernel());
+			var standIn = field.GetValue(Application.Instance) == null;
+			if (standIn)
+				field.SetValue(Application.Instance, StandIn.Create(field.FieldType));
+			try
+			{
+				var workspace = new ProjectWorkspace();
+				var tool = workspace.MeasuringTool;
+				tool.Enable = true;
 
-			var workspace = new ProjectWorkspace();
-			var tool = workspace.MeasuringTool;
-			tool.Enable = true;
+				Pick(workspace, MouseButton.Left, new Real3(1, 1, 0));
+				Pick(workspace, MouseButton.Left, new Real3(4, 5, 0));
+				Assert.Equal(5.0, tool.TotalLength, 9);
 
-			Pick(workspace, MouseButton.Left, new Real3(1, 1, 0));
-			Pick(workspace, MouseButton.Left, new Real3(4, 5, 0));
-			Assert.Equal(5.0, tool.TotalLength, 9);
+				Pick(workspace, MouseButton.Left, new Real3(4, 5, 12));
+				Assert.Equal(17.0, tool.TotalLength, 9);
 
-			Pick(workspace, MouseButton.Left, new Real3(4, 5, 12));
-			Assert.Equal(17.0, tool.TotalLength, 9);
+				// A right click takes the newest point back.
+				Pick(workspace, MouseButton.Right, Real3.Zero);
+				Assert.Equal(5.0, tool.TotalLength, 9);
 
-			// A right click takes the newest point back.
-			Pick(workspace, MouseButton.Right, Real3.Zero);
-			Assert.Equal(5.0, tool.TotalLength, 9);
+				// While disabled, clicks add nothing.
+				tool.Enable = false;
+				Pick(workspace, MouseButton.Left, new Real3(100, 100, 100));
+				Assert.Equal(5.0, tool.TotalLength, 9);
+			}
+			finally
+			{
+				if (standIn)
+					field.SetValue(Application.Instance, null);
+			}
 		}
 
 		private static void Pick(ProjectWorkspace workspace, MouseButton button, Real3 position)
@@ -73,6 +89,21 @@ namespace Ixbera.Tests.Main
 		{
 			Assert.Empty(MeasuringTesselation.Tessellate(new double[] { 0, 0, 1, 0, 0, 0 }, null));
 			Assert.Empty(MeasuringTesselation.Tessellate(new double[] { 0, 0, 1, 1, 2, 2, 0, 0 }, null));
+		}
+
+		private sealed class StandIn : RealProxy
+		{
+			private StandIn(Type type) : base(type) { }
+
+			public static object Create(Type type) => new StandIn(type).GetTransparentProxy();
+
+			public override IMessage Invoke(IMessage message)
+			{
+				var call = (IMethodCallMessage)message;
+				var type = ((MethodInfo)call.MethodBase).ReturnType;
+				object result = type.IsInterface ? Create(type) : (type.IsValueType && type != typeof(void)) ? Activator.CreateInstance(type) : null;
+				return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+			}
 		}
 	}
 }
