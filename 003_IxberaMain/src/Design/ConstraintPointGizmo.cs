@@ -57,7 +57,7 @@ namespace Ixbera.Main.Design
 
                     break;
 
-                case BasicVisualState.ActiveBase:
+                case BasicVisualState.SelectedBase:
 
                     config.Tint = Color.FromHSL(0.14, 0.8, 0.5, 0.5);
                     config.Thickness = 1;
@@ -67,7 +67,7 @@ namespace Ixbera.Main.Design
 
                     break;
 
-                case BasicVisualState.ActiveHovered:
+                case BasicVisualState.SelectedHovered:
 
                     config.Tint = Color.FromHSL(0.14, 0.8, 0.8, 0.5);
                     config.Thickness = 2;
@@ -77,7 +77,7 @@ namespace Ixbera.Main.Design
 
                     break;
 
-                case BasicVisualState.ActivePushed:
+                case BasicVisualState.SelectedPushed:
 
                     // Lightness matches ActiveBase (0.5), not 0.2 as in the other pushed states,
                     // so only the thickness shows an active press.
@@ -89,7 +89,7 @@ namespace Ixbera.Main.Design
 
                     break;
 
-                case BasicVisualState.SelectedBase:
+                case BasicVisualState.ActiveBase:
 
                     config.Tint = Color.FromHSL(0.07, 0.8, 0.5, 0.5);
                     config.Thickness = 1;
@@ -99,7 +99,7 @@ namespace Ixbera.Main.Design
 
                     break;
 
-                case BasicVisualState.SelectedHovered:
+                case BasicVisualState.ActiveHovered:
 
                     config.Tint = Color.FromHSL(0.07, 0.8, 0.8, 0.5);
                     config.Thickness = 2;
@@ -109,7 +109,7 @@ namespace Ixbera.Main.Design
 
                     break;
 
-                case BasicVisualState.SelectedPushed:
+                case BasicVisualState.ActivePushed:
 
                     config.Tint = Color.FromHSL(0.07, 0.8, 0.2, 0.5);
                     config.Thickness = 2;

@@ -50,70 +50,70 @@ namespace Ixbera.Main.Design {
             // over. Hue marks the role (general, focus or select) and lightness marks the level;
             // Disabled is grey and translucent.
             switch (state) {
-            case BasicVisualState.GeneralFaint:
+            case BasicVisualState.IdleBase:
                 config.Tint = Color.FromHSL(0.55, 0.5, 0.6, 1.0);
                 config.Thickness = 1.0;
                 config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.IdleBase:
+            case BasicVisualState.IdleHovered:
                 config.Tint = Color.FromHSL(0.55, 0.5, 0.8, 1.0);
                 config.Thickness = 2.0;
                 config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.IdleHovered:
+            case BasicVisualState.IdlePushed:
                 config.Tint = Color.FromHSL(0.55, 0.5, 0.2, 1.0);
                 config.Thickness = 2.0;
                 config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.IdlePushed:
+            case BasicVisualState.SelectedBase:
                 config.Tint = Color.FromHSL(0.14, 1.0, 0.5, 1.0);
                 config.Thickness = 1.0;
                 config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.SelectedBase:
+            case BasicVisualState.SelectedHovered:
                 config.Tint = Color.FromHSL(0.14, 1.0, 0.8, 1.0);
                 config.Thickness = 2.0;
                 config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.SelectedHovered:
+            case BasicVisualState.SelectedPushed:
                 config.Tint = Color.FromHSL(0.14, 1.0, 0.2, 1.0);
                 config.Thickness = 2.0;
                 config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.SelectedPushed:
+            case BasicVisualState.ActiveBase:
                 config.Tint = Color.FromHSL(0.07, 1.0, 0.5, 1.0);
                 config.Thickness = 1.0;
                 config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.ActiveBase:
+            case BasicVisualState.ActiveHovered:
                 config.Tint = Color.FromHSL(0.07, 1.0, 0.8, 1.0);
                 config.Thickness = 2.0;
                 config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.ActiveHovered:
+            case BasicVisualState.ActivePushed:
                 config.Tint = Color.FromHSL(0.07, 1.0, 0.2, 1.0);
                 config.Thickness = 2.0;
                 config.Visible = Logical.True;
                 config.Blending = BlendingMode.Opaque;
                 config.RenderLayer = 101u;
                 break;
-            case BasicVisualState.ActivePushed:
+            case BasicVisualState.GeneralFaint:
                 config.Tint = Color.FromHSL(0.0, 0.0, 0.4, 0.2);
                 config.Thickness = 1.0;
                 config.Visible = Logical.True;

@@ -165,7 +165,7 @@ namespace Ixbera.Main.Design
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ShadowCopy:
+                case BasicVisualState.GeneralFaint:
                     // Saturation is zero here, so the hue has no effect: this is a grey at one
                     // fifth alpha.
                     config.Tint = Color.FromHSL(0.75, 0, 0.7, 0.2);
@@ -179,7 +179,7 @@ namespace Ixbera.Main.Design
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.GeneralFaint:
+                case BasicVisualState.ShadowCopy:
                     config.Tint = Color.FromHSL(0, 0, 0.6, 0.5);
                     config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
@@ -256,7 +256,7 @@ namespace Ixbera.Main.Design
                     config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.ShadowCopy:
+                case BasicVisualState.GeneralFaint:
                     // In these two states the factor scales the alpha, not the lightness: 0.2 *
                     // 0.95 = 0.19 and 0.5 * 0.95 = 0.475.
                     config.Tint = Color.FromHSL(0.75, 0, 0.7, 0.2 * alpha);
@@ -268,7 +268,7 @@ namespace Ixbera.Main.Design
                     config.Visible = Logical.False;
                     config.RenderLayer = 102;
                     break;
-                case BasicVisualState.GeneralFaint:
+                case BasicVisualState.ShadowCopy:
                     config.Tint = Color.FromHSL(0, 0, 0.6, 0.5 * alpha);
                     config.Visible = Logical.True;
                     config.RenderLayer = 102;

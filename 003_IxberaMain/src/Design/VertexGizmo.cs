@@ -121,63 +121,63 @@ namespace Ixbera.Main.Design
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.GeneralFaint:
+                case BasicVisualState.IdleHovered:
                     config.Tint = Color.FromHSL(0.75, 0.5, 0.8);
                     config.Visible = Logical.True;
                     config.Blending = BlendingMode.Translucent;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.IdleHovered:
+                case BasicVisualState.IdlePushed:
                     config.Tint = Color.FromHSL(0.75, 0.5, 0.2);
                     config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.IdlePushed:
+                case BasicVisualState.SelectedBase:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.5);
                     config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectedBase:
+                case BasicVisualState.SelectedHovered:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.8);
                     config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectedHovered:
+                case BasicVisualState.SelectedPushed:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.2);
                     config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectedPushed:
+                case BasicVisualState.ActiveBase:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.5);
                     config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.ActiveBase:
+                case BasicVisualState.ActiveHovered:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.8);
                     config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.ActiveHovered:
+                case BasicVisualState.ActivePushed:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.2);
                     config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.GeneralHidden:
+                case BasicVisualState.GeneralFaint:
                     // The only greyed state that stays visible: saturation 0 with alpha 0.2.
                     config.Tint = Color.FromHSL(0.75, 0.0, 0.7, 0.2);
                     config.Visible = Logical.True;
@@ -185,7 +185,7 @@ namespace Ixbera.Main.Design
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.ActivePushed:
+                case BasicVisualState.GeneralHidden:
                     // Fully hidden. Visible is false, and the tint is also cleared.
                     config.Tint = Color.Clear;
                     config.Visible = Logical.False;
@@ -230,56 +230,56 @@ namespace Ixbera.Main.Design
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.GeneralFaint:
+                case BasicVisualState.IdleHovered:
                     config.Tint = Color.FromHSL(0.75, 0.5, 0.8 * reduction);
                     config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.IdleHovered:
+                case BasicVisualState.IdlePushed:
                     config.Tint = Color.FromHSL(0.75, 0.5, 0.2 * reduction);
                     config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.IdlePushed:
+                case BasicVisualState.SelectedBase:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.5 * reduction);
                     config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectedBase:
+                case BasicVisualState.SelectedHovered:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.8 * reduction);
                     config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectedHovered:
+                case BasicVisualState.SelectedPushed:
                     config.Tint = Color.FromHSL(0.14, 1.0, 0.2 * reduction);
                     config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.SelectedPushed:
+                case BasicVisualState.ActiveBase:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.5 * reduction);
                     config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
 
-                case BasicVisualState.ActiveBase:
+                case BasicVisualState.ActiveHovered:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.8 * reduction);
                     config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.ActiveHovered:
+                case BasicVisualState.ActivePushed:
                     config.Tint = Color.FromHSL(0.07, 1.0, 0.2 * reduction);
                     config.Visible = Logical.True;
                     config.RenderLayer = 102;
                     break;
 
-                case BasicVisualState.GeneralHidden:
+                case BasicVisualState.GeneralFaint:
                     // Here the reduction scales the alpha, not the lightness: 0.2 becomes 0.18.
                     config.Tint = Color.FromHSL(0.75, 0.0, 0.7, 0.2 * reduction);
                     config.Visible = Logical.True;
@@ -287,7 +287,7 @@ namespace Ixbera.Main.Design
                     break;
 
 
-                case BasicVisualState.ActivePushed:
+                case BasicVisualState.GeneralHidden:
                     config.Tint = Color.Clear;
                     config.Visible = Logical.False;
                     config.RenderLayer = 102;

@@ -1,3 +1,9 @@
+using System;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+
+using Ixbera.Base.Scripting;
 using Ixbera.Main;
 using Ixbera.Main.Protection;
 
@@ -27,6 +33,84 @@ namespace Ixbera.Tests.Main
 			Assert.False(application.CheckFeature((ulong)ProductFeatureCode.SculptingToolkit));
 			Assert.False(application.CheckFeature((ulong)(ProductFeatureCode.ModulusCalculation | ProductFeatureCode.PluginsAndScripting)));
 			Assert.False(application.HasDevelopmentLicense());
+		}
+
+		[Fact]
+		public void LicensedCommandsOfAProjectStayExcludedWithoutLicenceSession()
+		{
+			StandIn.Run(() =>
+			{
+				var project = Project.CreateNew();
+				var cube = (Ixbera.Base.Binding.Command)project.ModelingMenu.CubeCommand;
+				var plugins = (Ixbera.Base.Binding.Command)project.Plugins.MenuToggle;
+				var annotations = (Ixbera.Base.Binding.Command)project.Annotations.MenuToggle;
+
+				Assert.Equal((ulong)ProductFeatureCode.ConstructiveSolidGeometry, cube.Requirements);
+				Assert.Equal((ulong)ProductFeatureCode.PluginsAndScripting, plugins.Requirements);
+				Assert.Equal((ulong)ProductFeatureCode.SculptingToolkit, project.Discretization.SculptingUpdateCommand.Requirements);
+				Assert.Equal((ulong)ProductFeatureCode.GatingAndFeedingDesign, project.FeedingZones.MenuToggle.Requirements);
+				Assert.True(cube.Excluded);
+				Assert.True(plugins.Excluded);
+				Assert.False(annotations.Excluded);
+
+				var executed = false;
+				cube.Executed += (sender, e) => executed = true;
+				cube.Execute();
+				Assert.False(executed);
+			});
+		}
+	}
+
+	/// <summary>
+	/// Stands in for a service interface that a test does not exercise: every call returns nothing
+	/// (a further stand-in for an interface, the default for a value).
+	/// </summary>
+	internal sealed class StandIn : RealProxy
+	{
+		private StandIn(Type type) : base(type) { }
+
+		public static object Create(Type type) => new StandIn(type).GetTransparentProxy();
+
+		/// <summary>
+		/// Runs a test with stand-ins for the services and the console manager that Initialize
+		/// would set, but no licence provider, and takes them away afterwards.
+		/// </summary>
+		public static void Run(Action test)
+		{
+			var application = Application.Instance;
+			var fields = new System.Collections.Generic.List<FieldInfo>();
+			foreach (var field in typeof(Application).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+			{
+				if (field.FieldType.IsInterface && field.FieldType != typeof(ILicenseProviderAccessor) && field.GetValue(application) == null)
+				{
+					field.SetValue(application, Create(field.FieldType));
+					fields.Add(field);
+				}
+			}
+			// The project menu lists the console's toggle, so the console manager is made too.
+			var console = typeof(Application).GetField("<ConsoleManager>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
+			if (console.GetValue(application) == null)
+			{
+				console.SetValue(application, new ConsoleManager((IConsoleBackend)Create(typeof(IConsoleBackend))));
+				fields.Add(console);
+			}
+			try
+			{
+				test();
+			}
+			finally
+			{
+				foreach (var field in fields)
+					field.SetValue(application, null);
+			}
+		}
+
+		public override IMessage Invoke(IMessage message)
+		{
+			var call = (IMethodCallMessage)message;
+			var type = ((MethodInfo)call.MethodBase).ReturnType;
+			object result = type.IsInterface ? Create(type) : (type.IsValueType && type != typeof(void)) ? Activator.CreateInstance(type) : null;
+			return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
 		}
 	}
 }

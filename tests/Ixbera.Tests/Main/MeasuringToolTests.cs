@@ -1,8 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 
 using Ixbera.Base;
 using Ixbera.Base.Input;
@@ -11,8 +7,6 @@ using Ixbera.Base.Physics;
 using Ixbera.Main;
 using Ixbera.Main.Engine;
 using Ixbera.Main.Input;
-
-using Application = Ixbera.Main.Application;
 
 using Xunit;
 
@@ -24,13 +18,9 @@ namespace Ixbera.Tests.Main
 		[Fact]
 		public void LengthBetweenTwoPickedPoints()
 		{
-			// The render meshes of the gizmos come from the modeling kernel; a stand-in that
-			// answers every call with nothing serves here, since the length is measured in Main.
-			var field = typeof(Application).GetField("_modelingKernel", BindingFlags.NonPublic | BindingFlags.Instance);
-			var standIn = field.GetValue(Application.Instance) == null;
-			if (standIn)
-				field.SetValue(Application.Instance, StandIn.Create(field.FieldType));
-			try
+			// The gizmos' render meshes come from the modeling kernel; stand-ins serve, since the
+			// length is measured in Main.
+			StandIn.Run(() =>
 			{
 				var workspace = new ProjectWorkspace();
 				var tool = workspace.MeasuringTool;
@@ -51,12 +41,7 @@ namespace Ixbera.Tests.Main
 				tool.Enable = false;
 				Pick(workspace, MouseButton.Left, new Real3(100, 100, 100));
 				Assert.Equal(5.0, tool.TotalLength, 9);
-			}
-			finally
-			{
-				if (standIn)
-					field.SetValue(Application.Instance, null);
-			}
+			});
 		}
 
 		private static void Pick(ProjectWorkspace workspace, MouseButton button, Real3 position)
@@ -89,21 +74,6 @@ namespace Ixbera.Tests.Main
 		{
 			Assert.Empty(MeasuringTesselation.Tessellate(new double[] { 0, 0, 1, 0, 0, 0 }, null));
 			Assert.Empty(MeasuringTesselation.Tessellate(new double[] { 0, 0, 1, 1, 2, 2, 0, 0 }, null));
-		}
-
-		private sealed class StandIn : RealProxy
-		{
-			private StandIn(Type type) : base(type) { }
-
-			public static object Create(Type type) => new StandIn(type).GetTransparentProxy();
-
-			public override IMessage Invoke(IMessage message)
-			{
-				var call = (IMethodCallMessage)message;
-				var type = ((MethodInfo)call.MethodBase).ReturnType;
-				object result = type.IsInterface ? Create(type) : (type.IsValueType && type != typeof(void)) ? Activator.CreateInstance(type) : null;
-				return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-			}
 		}
 	}
 }
