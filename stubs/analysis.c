@@ -1,7 +1,8 @@
 /*
  * Stand-in for Ixbera.Analysis.dll (built as libIxbera.Analysis.so): the material database
  * entities (root, groups, casting and molding materials, exothermic compounds) with their
- * features and temperature curves. No computation is rebuilt.
+ * features and temperature curves, and a project's domains and interface conditions. No
+ * computation is rebuilt.
  */
 #include "runtime.h"
 
@@ -21,3 +22,4 @@ ENTITY(MaterialDatabaseRoot, 6)
 ENTITY(CastingMaterial, 6) COPY(CastingMaterial)
 ENTITY(MoldingMaterial, 6) COPY(MoldingMaterial)
 ENTITY(ExothermicCompound, 6) COPY(ExothermicCompound)
+ENTITY(Domain, 3) ENTITY(InterfaceCondition, 3)

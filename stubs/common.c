@@ -1,8 +1,8 @@
 /*
  * Stand-in for Ixbera.Common.dll (built as libIxbera.Common.so): shared objects, view models,
- * entities, features, properties, entity lists, commands, splines, textures, log pipes, callback
- * registration and licence providers. The licence entry points always refuse: no provider is
- * available, no session opens, nothing is valid and no feature is granted.
+ * entities, features, properties, entity lists, commands, splines, textures, render meshes, log
+ * pipes, callback registration and licence providers. The licence entry points always refuse: no
+ * provider is available, no session opens, nothing is valid and no feature is granted.
  */
 #include "runtime.h"
 
@@ -87,6 +87,8 @@ GS_S(P(Binding_PropertyEnumeration), Legend, S_LEGEND)
 typedef struct { f64 v[3]; } R3;
 PROP(PropertyReal3, R3) PROP(PropertyAlignedBox, Box)
 X H P(Binding_PropertyReal3_GetComponent)(H h, u64 i) { return part(h, i < 3 ? (int)i : 3); }
+typedef struct { f64 v[2]; } R2;
+PROP(PropertyReal2, R2) X H P(Binding_PropertyReal2_GetComponent)(H h, u64 i) { return part(h, i < 2 ? (int)i : 2); }
 #define BOX(N, i) X H P(Binding_PropertyAlignedBox_Get##N##ComponentProperty)(H h) { return part(h, i); }
 BOX(Min, 0) BOX(Max, 1) BOX(Center, 2) BOX(Size, 3)
 UP(P(Binding_PropertyComposite), 5) UP(P(Binding_PropertyVector), 6)
@@ -157,6 +159,39 @@ X H P(Data_SplineKnotReal_Instantiate_B)(Uid id) { Obj *o = mk("SplineKnotReal")
 X void P(Data_SplineKnotReal_CopyFrom)(H h, H src) { copy_entity(O(h), O(src)); }
 X void P(Data_SplineKnotReal_CopyTo)(H h, H dst) { copy_entity(O(dst), O(h)); }
 UP(P(Data_SplineKnotReal), 4)
+
+/* Render meshes hold the vertices, edges and triangles written to them; nothing is drawn. */
+X H P(Data_RenderMesh_Instantiate_A)(void) { return top(mk("RenderMesh")); }
+X H P(Data_RenderMesh_Instantiate_B)(Uid id) { Obj *o = mk("RenderMesh"); o->id = id; return top(o); }
+UP(P(Data_RenderMesh), 3)
+X void P(Data_RenderMesh_OnDataChangedSubscribe)(H h, void *c) { sub(h, E_ITEMS, c); }
+X void P(Data_RenderMesh_OnDataChangedUnsubscribe)(H h, void *c) { unsub(h, E_ITEMS, c); }
+typedef struct { u64 v[3]; } N3;
+static u64 cnt(H h, const char *n) { u64 v = 0; memcpy(&v, feat(O(h), n)->val, sizeof v); return v; }
+/* The data holds positions, normals, edges and triangles in turn; k picks one of them. */
+static unsigned char *mesh(H h, int k)
+{ u64 nv = cnt(h, "VertexCount"), ne = cnt(h, "WireframeEdgeCount"); size_t at[] = { 0, nv * 24, nv * 48, nv * 48 + ne * 16 }; return O(h)->data + at[k]; }
+X H P(Data_RenderMesh_SetData)(H h, u64 nv, u64 ne, u64 nt, const R3 *p, const R3 *n, const N2 *e, const N3 *t)
+{
+	Obj *o = O(h); size_t sz = (nv * 6 + ne * 2 + nt * 3) * 8; unsigned char *d = calloc(1, sz + 1); void *c[NCB];
+	if (p) memcpy(d, p, nv * 24);
+	if (n) memcpy(d + nv * 24, n, nv * 24);
+	if (e) memcpy(d + nv * 48, e, ne * 16);
+	if (t) memcpy(d + nv * 48 + ne * 16, t, nt * 24);
+	free(o->data); o->data = d; o->ndata = sz;
+	uset(feat(o, "VertexCount"), nv); uset(feat(o, "WireframeEdgeCount"), ne); uset(feat(o, "SurfaceTriangleCount"), nt); uset(feat(o, "Empty"), !nv);
+	snap(o, E_ITEMS, c); for (int i = 0; i < NCB; i++) if (c[i]) ((void (*)(H))c[i])(h);
+	return h;
+}
+X H P(Data_RenderMesh_SetWireframeData)(H h, u64 nv, u64 ne, const R3 *p, const R3 *n, const N2 *e) { return P(Data_RenderMesh_SetData)(h, nv, ne, 0, p, n, e, NULL); }
+X H P(Data_RenderMesh_SetSurfaceData)(H h, u64 nv, u64 nt, const R3 *p, const R3 *n, const N3 *t) { return P(Data_RenderMesh_SetData)(h, nv, 0, nt, p, n, NULL, t); }
+X void P(Data_RenderMesh_Clear)(H h) { P(Data_RenderMesh_SetData)(h, 0, 0, 0, NULL, NULL, NULL, NULL); }
+X u64 P(Data_RenderMesh_HasWireframe)(H h) { return cnt(h, "WireframeEdgeCount") > 0; }
+X u64 P(Data_RenderMesh_HasSurface)(H h) { return cnt(h, "SurfaceTriangleCount") > 0; }
+X R3 P(Data_RenderMesh_GetVertexPosition)(H h, u64 i) { R3 r; memcpy(&r, mesh(h, 0) + i * 24, sizeof r); return r; }
+X R3 P(Data_RenderMesh_GetVertexNormal)(H h, u64 i) { R3 r; memcpy(&r, mesh(h, 1) + i * 24, sizeof r); return r; }
+X N2 P(Data_RenderMesh_GetWireframeEdge)(H h, u64 i) { N2 r; memcpy(&r, mesh(h, 2) + i * 16, sizeof r); return r; }
+X N3 P(Data_RenderMesh_GetSurfaceTriangle)(H h, u64 i) { N3 r; memcpy(&r, mesh(h, 3) + i * 24, sizeof r); return r; }
 
 /* Textures hold their pixels. */
 static Obj *texture(N2 r, Col c)

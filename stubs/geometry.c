@@ -1,7 +1,8 @@
 /*
  * Stand-in for Ixbera.Geometry.dll (built as libIxbera.Geometry.so). The CAD kernel is not
  * rebuilt: a primitive builder's UpdateShape gives a design shape that records the builder's
- * properties (see build_act in runtime.h), and a design shape holds the bytes written to it.
+ * properties (see build_act in runtime.h), so does a pattern builder's UpdateModel for its model
+ * (pattern_act), and a design shape holds the bytes written to it.
  */
 #include "runtime.h"
 
@@ -10,6 +11,11 @@
 X H P(Modeling_PrimitiveBuilder_Upcast)(H h) { return up(h, 3); }
 X H P(Modeling_Primitives_CubeBuilder_Instantiate)(void) { return top(mk("CubeBuilder")); }
 X H P(Modeling_Primitives_CubeBuilder_Upcast)(H h) { return up(h, 4); }
+X H P(Design_PatternBuilder_Upcast)(H h) { return up(h, 3); }
+X H P(Design_FeederBuilder_Upcast)(H h) { return up(h, 4); }
+X H P(Design_FeederConeBuilder_Instantiate)(void) { return top(mk("FeederConeBuilder")); }
+X H P(Design_FeederConeBuilder_Upcast)(H h) { return up(h, 5); }
+X H P(Cascade_ModelData_Upcast)(H h) { return up(h, 3); }
 
 X H P(Cascade_DesignShape_Instantiate_A)(void) { return top(shape_new()); }
 X H P(Cascade_DesignShape_Instantiate_B)(Uid id) { Obj *o = shape_new(); o->id = id; return top(o); }

@@ -52,18 +52,27 @@ static pthread_mutex_t G = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
 
 U void prop_act(Obj *o, const char *c);
 U void build_act(Obj *o, const char *c);
+U void pattern_act(Obj *o, const char *c);
 
 #define HIER "PropertyEntity:Parent EntityList:Children "
 #define ARCH HIER "PropertyString:Description PropertyEntity:Thumbnail "
 #define MAT ARCH "PropertyInteger:DiscretizationRank PropertyReal:InitialTemperature PropertyReal:DefaultDiffusivity " \
 	"PropertyEntity:ThermalConductivity=SplineReal PropertyEntity:VolumetricMassDensity=SplineReal " \
 	"PropertyEntity:SpecificHeatCapacity=SplineReal "
+#define PATTERN "PropertyEntity:Model=ModelData PropertyEntity:Sketch=ModelData PropertyEntity:Message " \
+	"Command:UpdateProperties Command:UpdateModel Command:UpdateSketch "
+#define FEEDER PATTERN "PropertyReal3:Position PropertyReal3:Normal PropertyReal3:Tangent PropertyReal:PartModulus " \
+	"PropertyReal3:LocationOfFeedingDomain PropertyReal:HeadModulusFactor PropertyReal:NeckModulusFactor PropertyReal:FilletIncrement " \
+	"PropertyEntity:ProfileNeck PropertyEntity:Profile0 PropertyEntity:Profile1 PropertyEntity:Profile2 PropertyEntity:Profile3 " \
+	"PropertyInteger:ProfilesSize PropertyReal:PartingRatio PropertyReal:HeightRatio PropertyReal:VerticalNeckRatio " \
+	"PropertyReal:ActualModulus PropertyReal:HeadVolume "
 static const Ti TYPES[] = {
 	{ "PropertyReal", 6 }, { "PropertyInteger", 6 }, { "PropertyNatural", 6 },
 	{ "PropertyLogical", 4, 0, "Command", 1, prop_act }, { "PropertyEnumeration", 4, 0, "Command", 2, prop_act },
 	{ "PropertyColor", 4, 0, "PropertyReal", 4 }, { "PropertyUniqueId", 4 }, { "PropertyEntity", 4 },
 	{ "PropertyString", 4 }, { "EntityList", 3 }, { "Command", 3 },
 	{ "PropertyReal3", 7, 0, "PropertyReal", 3 }, { "PropertyAlignedBox", 4, 0, "PropertyReal3", 4 },
+	{ "PropertyReal2", 7, 0, "PropertyReal", 2 },
 	{ "SplineReal", 5, "PropertyReal:ParameterMin PropertyReal:ParameterMax PropertyString:ParameterSymbol "
 		"PropertyString:ParameterName PropertyString:ParameterUnit PropertyString:ValueSymbol PropertyString:ValueName "
 		"PropertyString:ValueUnit PropertyColor:Tint PropertyEnumeration:Interpolation PropertyEnumeration:Extrapolation "
@@ -83,6 +92,19 @@ static const Ti TYPES[] = {
 		"PropertyReal:Diameter", 0, 0, build_act },
 	{ "DesignShape", 3, "PropertyLogical:Empty PropertyReal:SolidVolume PropertyReal:SurfaceArea PropertyReal:Modulus "
 		"PropertyAlignedBox:Bounds Command:Clear" },
+	{ "RenderMesh", 3, "PropertyNatural:VertexCount PropertyNatural:WireframeEdgeCount PropertyNatural:SurfaceTriangleCount "
+		"PropertyLogical:Empty PropertyAlignedBox:Bounds PropertyReal:SolidVolume PropertyReal:SurfaceArea PropertyReal:Modulus "
+		"PropertyReal:Sphericity PropertyReal:Convexity PropertyReal:Anisotropy PropertyReal:Elongation PropertyString:DataString "
+		"Command:ReadFromString Command:WriteToString" },
+	{ "ModelData", 3, "PropertyEntity:Mesh PropertyEntity:Shape PropertyReal3:Scale PropertyReal3:Translation PropertyColor:Tint "
+		"PropertyLogical:Modified PropertyEntity:Analyzer PropertyEntity:Healer PropertyEntity:Simplifier Command:ApplyTransform" },
+	{ "FeederConeBuilder", 5, FEEDER "PropertyEnumeration:Shape PropertyReal:Diameter PropertyReal:CenterHeight "
+		"PropertyReal2:FilletRadius PropertyReal:HeightAtInflectionPoint PropertyReal:WidthAtInflectionPoint PropertyReal:InnerWidth "
+		"PropertyReal2:WidthAbove PropertyReal2:WidthBelow PropertyReal2:Height PropertyReal2:HeightBelow PropertyReal2:FilletDistance "
+		"PropertyReal:SharedFilletRadius", 0, 0, pattern_act },
+	{ "Domain", 3, "PropertyLogical:Selected PropertyColor:DisplayColor PropertyEntity:Material PropertyInteger:DiscretizationRank "
+		"PropertyReal:InitialTemperature" },
+	{ "InterfaceCondition", 3, "PropertyEntity:First_Domain PropertyEntity:Second_Domain PropertyReal:Heat_Transfer_Coefficient" },
 	{ "LicenseUplink", 2 }, { "LicenseDongle", 2 }, { "LicenseSession", 1 }, { "RenderSystem", 1 },
 };
 
@@ -202,11 +224,12 @@ U Obj *mk(const char *type)
 	pthread_mutexattr_init(&a); pthread_mutexattr_settype(&a, PTHREAD_MUTEX_RECURSIVE); pthread_mutex_init(&o->lock, &a);
 	o->ti = t; o->id = newid(); sset(&o->s[S_NAME], t->name);
 	o->v[V_VISIBLE] = o->v[V_EDIT] = o->v[V_MUTABLE] = o->v[V_ENABLED] = 1;
-	for (const char *p = t->feats; p && *p; ) {  /* "Type:Caption" or "Type:Caption=ValueType", space separated */
+	for (const char *p = t->feats; p && *p; ) {  /* "Type:Caption" or "Type:Caption=ValueType", space separated, '_' for a space */
 		const char *c = strchr(p, ':') + 1, *e = c + strcspn(c, " ="), *n = e;
 		char ty[64], cap[64], vt[64] = ""; Obj *f;
 		snprintf(ty, sizeof ty, "%.*s", (int)(c - 1 - p), p);
 		snprintf(cap, sizeof cap, "%.*s", (int)(e - c), c);
+		for (char *u = cap; *u; u++) if (*u == '_') *u = ' ';
 		if (*e == '=') n = e + 1 + strcspn(e + 1, " "), snprintf(vt, sizeof vt, "%.*s", (int)(n - e - 1), e + 1);
 		p = n + strspn(n, " ");
 		f = mk(ty); sset(&f->s[S_CAPTION], cap); sset(&f->s[S_NAME], cap); f->owner = o; f->refs = 1;
@@ -226,7 +249,7 @@ U H part(H h, int i)
 	Obj *o = O(h), *p; f64 *v = (f64 *)o->val, b[3]; char n[2] = { (char)('0' + i) };
 	if (i >= o->ti->nsub) return NULL;
 	p = mk(o->ti->sub); p->owner = o; sset(&p->s[S_CAPTION], n);
-	if (!strcmp(o->ti->name, "PropertyReal3")) memcpy(p->val, v + i, sizeof *v);
+	if (!strcmp(o->ti->name, "PropertyReal3") || !strcmp(o->ti->name, "PropertyReal2")) memcpy(p->val, v + i, sizeof *v);
 	if (!strcmp(o->ti->name, "PropertyAlignedBox"))
 		for (int k = 0; k < 3; k++) b[k] = i < 2 ? v[3 * i + k] : i == 2 ? (v[k] + v[k + 3]) / 2 : v[k + 3] - v[k];
 	if (!strcmp(o->ti->name, "PropertyAlignedBox")) memcpy(p->val, b, sizeof b);
@@ -314,4 +337,18 @@ U void build_act(Obj *o, const char *c)
 	uset(feat(shape, "Empty"), d <= 0); rset(feat(shape, "SolidVolume"), d * d * d); rset(feat(shape, "SurfaceArea"), 6 * d * d);
 	rset(feat(shape, "Modulus"), d / 6); bset(feat(shape, "Bounds"), b);
 	(void)c; hset(feat(o, "Shape"), ent(shape));
+}
+
+/* A pattern builder's UpdateModel (UpdateSketch) gives its model's (sketch's) shape, which records
+   the builder's real properties; a feeder's actual modulus is its part modulus times the head
+   modulus factor. */
+U void pattern_act(Obj *o, const char *c)
+{
+	char text[1024]; int n = snprintf(text, sizeof text, "%s", o->ti->name); Obj *shape, *data = O(hget(feat(o, !strcmp(c, "UpdateSketch") ? "Sketch" : "Model")));
+	rset(feat(o, "ActualModulus"), rget(feat(o, "PartModulus")) * rget(feat(o, "HeadModulusFactor")));
+	if (!strcmp(c, "UpdateProperties")) return;
+	for (size_t i = 0; i < o->nfeat && n < (int)sizeof text; i++)
+		if (!strcmp(o->feat[i]->ti->name, "PropertyReal")) n += snprintf(text + n, sizeof text - n, " %s=%g", str(o->feat[i]->s[S_CAPTION]), rget(o->feat[i]));
+	shape = shape_new(); shape->data = (unsigned char *)strdup(text); shape->ndata = strlen(text); shape->refs = 1;
+	uset(feat(shape, "Empty"), 0); hset(feat(data, "Shape"), ent(shape));
 }

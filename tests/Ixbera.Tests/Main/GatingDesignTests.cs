@@ -1,0 +1,69 @@
+using System.Reflection;
+using System.Text;
+
+using Ixbera.Base.Math;
+using Ixbera.Interop.Geometry;
+using Ixbera.Interop.Geometry.Cascade;
+using Ixbera.Main;
+using Ixbera.Main.Design;
+using Ixbera.Main.Design.Patterns;
+using Ixbera.Tests.Interop;
+
+using Xunit;
+
+namespace Ixbera.Tests.Main
+{
+	[Collection(nameof(ApplicationTests))]
+	public class GatingDesignTests : IClassFixture<NativeStandIns>
+	{
+		/// <summary>
+		/// The pattern command asks for the gating design feature, which no licence session grants
+		/// here, so the test runs its action, the path below that gate.
+		/// </summary>
+		[Fact]
+		public void FeederConeOnSelectedVertexIsBuiltByTheKernel()
+		{
+			var application = Application.Instance;
+			var kernel = typeof(Application).GetField("_modelingKernel", BindingFlags.NonPublic | BindingFlags.Instance);
+			var manager = typeof(Application).GetProperty(nameof(Application.ProjectManager));
+			var previous = new[] { kernel.GetValue(application), manager.GetValue(application) };
+			kernel.SetValue(application, new ModelingKernel());
+			manager.SetValue(application, new ArchiveManager());
+			try
+			{
+				StandIn.Run(() =>
+				{
+					var project = Project.CreateNew();
+					typeof(ArchiveManager).GetProperty(nameof(ArchiveManager.CurrentData)).SetValue(application.ProjectManager, project);
+					Assert.True(((Ixbera.Base.Binding.Command)project.PatternTools.SetFeederConeCommand).Excluded);
+
+					var vertex = Vertex.Create(project);
+					vertex.Position = new Real3(10, 20, 30);
+					vertex.Gizmo.Selected = true;
+					project.PatternTools.SetFeederCone();
+
+					var feeder = Assert.IsType<FeederCone>(vertex.Link);
+					feeder.PartModulus = 0.8;
+					feeder.HeadModulusFactor = 1.5;
+					project.Updater.BuildModels();
+
+					var shape = (DesignShape)feeder.Builder.Model.Shape;
+					var bytes = new byte[shape.DataSize];
+					shape.Serialize(bytes, shape.DataSize);
+					Assert.False(shape.Empty);
+					Assert.StartsWith("FeederConeBuilder PartModulus=0.8 HeadModulusFactor=1.5 ", Encoding.ASCII.GetString(bytes));
+					Assert.Equal(0.8 * 1.5, feeder.ActualModulus, 9);
+					Assert.Equal(new Real3(10, 20, 30), feeder.Builder.Position);
+					Assert.Equal(Real3.PositiveX3, feeder.Builder.Normal);
+					Assert.Equal(30 * 0.8 * 1.5, feeder.GetOffset(null), 9);
+					Assert.Equal(feeder.Name + " on " + vertex.Name, feeder.Builder.Model.Name);
+				});
+			}
+			finally
+			{
+				kernel.SetValue(application, previous[0]);
+				manager.SetValue(application, previous[1]);
+			}
+		}
+	}
+}
