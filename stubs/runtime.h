@@ -344,7 +344,8 @@ U void build_act(Obj *o, const char *c)
    modulus factor. */
 U void pattern_act(Obj *o, const char *c)
 {
-	char text[1024]; int n = snprintf(text, sizeof text, "%s", o->ti->name); Obj *shape, *data = O(hget(feat(o, !strcmp(c, "UpdateSketch") ? "Sketch" : "Model")));
+	char text[1024]; int n = snprintf(text, sizeof text, "%s", o->ti->name);
+	Obj *shape, *data = O(hget(feat(o, !strcmp(c, "UpdateSketch") ? "Sketch" : "Model")));
 	rset(feat(o, "ActualModulus"), rget(feat(o, "PartModulus")) * rget(feat(o, "HeadModulusFactor")));
 	if (!strcmp(c, "UpdateProperties")) return;
 	for (size_t i = 0; i < o->nfeat && n < (int)sizeof text; i++)
