@@ -23,3 +23,11 @@ ENTITY(CastingMaterial, 6) COPY(CastingMaterial)
 ENTITY(MoldingMaterial, 6) COPY(MoldingMaterial)
 ENTITY(ExothermicCompound, 6) COPY(ExothermicCompound)
 ENTITY(Domain, 3) ENTITY(InterfaceCondition, 3)
+
+/* The diffusive modulus computation keeps its modulus field and fills it plainly (see runtime.h). */
+#define A(n) Ixbera_Analysis_Algorithm_##n
+X H A(ModulusComputationDiffusive_Instantiate)(H modulus, H proximity, H buffer, u64 gpu)
+{ Obj *o = mk("ModulusComputationDiffusive"); (void)proximity; (void)buffer; (void)gpu; memcpy(o->val, &modulus, sizeof modulus); return top(o); }
+X H A(ModulusComputationDiffusive_Upcast)(H h) { return up(h, 2); }
+X H A(ModulusComputationBase_Upcast)(H h) { return up(h, 1); }
+X void A(ModulusComputationBase_Execute)(H h, H t) { fill_plain(O(hget(O(h)))); task_done(t); }

@@ -89,6 +89,8 @@ PROP(PropertyReal3, R3) PROP(PropertyAlignedBox, Box)
 X H P(Binding_PropertyReal3_GetComponent)(H h, u64 i) { return part(h, i < 3 ? (int)i : 3); }
 typedef struct { f64 v[2]; } R2;
 PROP(PropertyReal2, R2) X H P(Binding_PropertyReal2_GetComponent)(H h, u64 i) { return part(h, i < 2 ? (int)i : 2); }
+typedef struct { f64 v[4]; } R4;
+PROP(PropertyQuaternion, R4) X H P(Binding_PropertyQuaternion_GetComponent)(H h, u64 i) { return part(h, i < 4 ? (int)i : 4); }
 #define BOX(N, i) X H P(Binding_PropertyAlignedBox_Get##N##ComponentProperty)(H h) { return part(h, i); }
 BOX(Min, 0) BOX(Max, 1) BOX(Center, 2) BOX(Size, 3)
 UP(P(Binding_PropertyComposite), 5) UP(P(Binding_PropertyVector), 6)
@@ -186,6 +188,20 @@ X H P(Data_RenderMesh_SetData)(H h, u64 nv, u64 ne, u64 nt, const R3 *p, const R
 X H P(Data_RenderMesh_SetWireframeData)(H h, u64 nv, u64 ne, const R3 *p, const R3 *n, const N2 *e) { return P(Data_RenderMesh_SetData)(h, nv, ne, 0, p, n, e, NULL); }
 X H P(Data_RenderMesh_SetSurfaceData)(H h, u64 nv, u64 nt, const R3 *p, const R3 *n, const N3 *t) { return P(Data_RenderMesh_SetData)(h, nv, 0, nt, p, n, NULL, t); }
 X void P(Data_RenderMesh_Clear)(H h) { P(Data_RenderMesh_SetData)(h, 0, 0, 0, NULL, NULL, NULL, NULL); }
+/* A transform scales, rotates (unit quaternion x, y, z, w) and translates the positions, and rotates the normals. */
+X void P(Data_RenderMesh_ApplyTransform)(H h, R3 s, R4 q, R3 t)
+{
+	for (u64 i = 0, nv = cnt(h, "VertexCount"); i < 2 * nv; i++) {
+		f64 *v = (f64 *)(O(h)->data + i * 24), c[3], d[3];
+		for (int k = 0; k < 3; k++) v[k] *= i < nv ? s.v[k] : 1;
+		for (int k = 0; k < 3; k++) c[k] = q.v[(k + 1) % 3] * v[(k + 2) % 3] - q.v[(k + 2) % 3] * v[(k + 1) % 3];
+		for (int k = 0; k < 3; k++) d[k] = q.v[(k + 1) % 3] * c[(k + 2) % 3] - q.v[(k + 2) % 3] * c[(k + 1) % 3];
+		for (int k = 0; k < 3; k++) v[k] += 2 * (q.v[3] * c[k] + d[k]) + (i < nv ? t.v[k] : 0);
+	}
+}
+X void P(Data_RenderMesh_CopyFrom)(H h, H s)
+{ P(Data_RenderMesh_SetData)(h, cnt(s, "VertexCount"), cnt(s, "WireframeEdgeCount"), cnt(s, "SurfaceTriangleCount"), (R3 *)mesh(s, 0), (R3 *)mesh(s, 1), (N2 *)mesh(s, 2), (N3 *)mesh(s, 3)); }
+X void P(Data_RenderMesh_CopyTo)(H h, H d) { P(Data_RenderMesh_CopyFrom)(d, h); }
 X u64 P(Data_RenderMesh_HasWireframe)(H h) { return cnt(h, "WireframeEdgeCount") > 0; }
 X u64 P(Data_RenderMesh_HasSurface)(H h) { return cnt(h, "SurfaceTriangleCount") > 0; }
 X R3 P(Data_RenderMesh_GetVertexPosition)(H h, u64 i) { R3 r; memcpy(&r, mesh(h, 0) + i * 24, sizeof r); return r; }
@@ -237,6 +253,33 @@ X H P(Data_Texture2d_CreateGradient)(N2 r, Col tl, Col tr, Col bl, Col br)
 	}
 	return top(o);
 }
+
+/* Task infos of native tasks. */
+MAKE(P(Threading_TaskInfo), "TaskInfo", 1)
+X f64 P(Threading_TaskInfo_GetProgress)(H h) { return task(h)->progress; } X void P(Threading_TaskInfo_SetProgress)(H h, f64 v) { task(h)->progress = v; }
+X u64 P(Threading_TaskInfo_GetResult)(H h) { return task(h)->result; } X void P(Threading_TaskInfo_SetResult)(H h, u64 v) { task(h)->result = v; }
+X u64 P(Threading_TaskInfo_GetStatus)(H h) { return task(h)->status; } X void P(Threading_TaskInfo_SetStatus)(H h, u64 v) { task(h)->status = v; }
+X void P(Threading_TaskInfo_CheckStatus)(H h) { (void)h; }
+
+/* Regular fields (see field in runtime.h) report updates as item events; the fast marching method
+   fills its output field plainly. */
+UP(P(Data_RegularField), 3)
+X void P(Data_RegularField_OnUpdateSubscribe)(H h, void *c) { sub(h, E_ITEMS, c); }
+X void P(Data_RegularField_OnUpdateUnsubscribe)(H h, void *c) { unsub(h, E_ITEMS, c); }
+X u64 P(Data_RegularField_GetCellCount)(H h) { return cells(O(h)); }
+X N3 P(Data_RegularField_GetGridResolution)(H h) { N3 r; memcpy(&r, grid(O(h))->r, sizeof r); return r; }
+X Box P(Data_RegularField_GetWorldBounds)(H h) { return grid(O(h))->b; }
+typedef struct { i64 v[3]; } I3;
+#define FIELD(N, T) X H P(Data_##N##_Instantiate_B)(Box b, N3 r, T d) { return top(field(#N, b, r.v, &d, sizeof d)); } UP(P(Data_##N), 4) \
+	X T P(Data_##N##_GetValue_A)(H h, u64 i) { T v; memcpy(&v, cell(O(h), i), sizeof v); return v; } \
+	X void P(Data_##N##_SetValue_A)(H h, u64 i, T v) { memcpy(cell(O(h), i), &v, sizeof v); }
+FIELD(DenseScalarFieldReal, f64) FIELD(DenseScalarFieldInteger, i64) FIELD(DenseDataFieldUniqueId, Uid)
+FIELD(DenseVectorFieldReal3, R3) FIELD(DenseVectorFieldInteger3, I3)
+#define EXTREME(N, OP) X f64 P(Data_DenseScalarFieldReal_Get##N##Value)(H h) \
+	{ f64 m = 0, v; for (u64 i = 0; i < cells(O(h)); i++) { memcpy(&v, cell(O(h), i), sizeof v); if (!i || v OP m) m = v; } return m; }
+EXTREME(Min, <) EXTREME(Max, >)
+X void P(Algorithm_FastMarchingMethod_Execute_E)(H t, H global, H domains, H out, Uid id, u64 accurate)
+{ (void)global; (void)domains; (void)id; (void)accurate; fill_plain(O(out)); task_done(t); }
 
 /* Licence providers: the stand-in has none, so every check refuses and no session ever opens. */
 static H current;

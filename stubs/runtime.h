@@ -53,6 +53,7 @@ static pthread_mutex_t G = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
 U void prop_act(Obj *o, const char *c);
 U void build_act(Obj *o, const char *c);
 U void pattern_act(Obj *o, const char *c);
+U void op_act(Obj *o, const char *c);
 
 #define HIER "PropertyEntity:Parent EntityList:Children "
 #define ARCH HIER "PropertyString:Description PropertyEntity:Thumbnail "
@@ -96,8 +97,10 @@ static const Ti TYPES[] = {
 		"PropertyLogical:Empty PropertyAlignedBox:Bounds PropertyReal:SolidVolume PropertyReal:SurfaceArea PropertyReal:Modulus "
 		"PropertyReal:Sphericity PropertyReal:Convexity PropertyReal:Anisotropy PropertyReal:Elongation PropertyString:DataString "
 		"Command:ReadFromString Command:WriteToString" },
-	{ "ModelData", 3, "PropertyEntity:Mesh PropertyEntity:Shape PropertyReal3:Scale PropertyReal3:Translation PropertyColor:Tint "
+	{ "ModelData", 3, "PropertyEntity:Mesh=RenderMesh PropertyEntity:Shape=DesignShape PropertyReal3:Scale PropertyQuaternion:Rotation "
+		"PropertyReal3:Translation PropertyColor:Tint "
 		"PropertyLogical:Modified PropertyEntity:Analyzer PropertyEntity:Healer PropertyEntity:Simplifier Command:ApplyTransform" },
+	{ "UnionBuilder", 4, "PropertyEntity:Shape PropertyEntity:Message Command:UpdateShape EntityList:Operands", 0, 0, op_act },
 	{ "FeederConeBuilder", 5, FEEDER "PropertyEnumeration:Shape PropertyReal:Diameter PropertyReal:CenterHeight "
 		"PropertyReal2:FilletRadius PropertyReal:HeightAtInflectionPoint PropertyReal:WidthAtInflectionPoint PropertyReal:InnerWidth "
 		"PropertyReal2:WidthAbove PropertyReal2:WidthBelow PropertyReal2:Height PropertyReal2:HeightBelow PropertyReal2:FilletDistance "
@@ -106,9 +109,20 @@ static const Ti TYPES[] = {
 		"PropertyReal:InitialTemperature" },
 	{ "InterfaceCondition", 3, "PropertyEntity:First_Domain PropertyEntity:Second_Domain PropertyReal:Heat_Transfer_Coefficient" },
 	{ "LicenseUplink", 2 }, { "LicenseDongle", 2 }, { "LicenseSession", 1 }, { "RenderSystem", 1 },
+	{ "DenseScalarFieldReal", 4 }, { "DenseScalarFieldInteger", 4 }, { "DenseDataFieldUniqueId", 4 }, { "DenseVectorFieldReal3", 4 },
+	{ "DenseVectorFieldInteger3", 4 }, { "ModulusComputationDiffusive", 2 },
+	{ "PropertyQuaternion", 7, 0, "PropertyReal", 4 }, { "TaskInfo", 1 },
+	{ "ModelImporter", 3, "PropertyString:Filepath EntityList:Models" },
+	{ "ModelConverter", 3, "PropertyLogical:SurfaceExtraction PropertyLogical:WireframeExtraction PropertyLogical:SizeBasedTesselation "
+		"PropertyReal:RelativeDeviation PropertyReal:LinearDeviation PropertyReal:AngularDeviation PropertyReal:SewingTolerance "
+		"PropertyEntity:Shape PropertyEntity:Mesh Command:PresetLow Command:PresetMedium Command:PresetHigh" },
 };
 
 U Obj *O(H h) { return h ? ((Facet *)h)->o : NULL; }
+/* A task info holds its progress, result and status; a native task ends with progress 1 and success (1). */
+typedef struct { f64 progress; u64 result, status; } Task;
+U Task *task(H h) { return (Task *)((Facet *)h)->o->val; }
+U void task_done(H h) { task(h)->progress = 1; task(h)->result = 1; }
 U H F(Obj *o, int d) { return o ? &o->f[d < 0 ? 0 : d >= NF ? NF - 1 : d] : NULL; }
 U H top(Obj *o) { return o ? F(o, o->ti->depth) : NULL; }
 U H up(H h, int depth) { return F(O(h), depth - 1); }
@@ -324,16 +338,17 @@ U void copy_entity(Obj *d, Obj *s)
 	}
 }
 
-/* The modeling kernel is not rebuilt: a cube builder's shape records the builder's properties and
-   gets the volume, area and bounds of its cube. */
+/* The modeling kernel is not rebuilt: a cube builder's shape (the one it holds, else a new one)
+   records the builder's properties and gets the volume, area and bounds of its cube. */
 typedef struct { f64 v[6]; } Box;
 DEFSET(bset, Box)
 U Obj *shape_new(void) { Obj *o = mk("DesignShape"); uset(feat(o, "Empty"), 1); return o; }
 U void build_act(Obj *o, const char *c)
 {
-	char text[128]; Obj *shape = shape_new(); f64 d = rget(feat(o, "Diameter")); Box b = { { -d / 2, -d / 2, -d / 2, d / 2, d / 2, d / 2 } };
+	char text[128]; Obj *shape = O(hget(feat(o, "Shape"))); f64 d = rget(feat(o, "Diameter")); Box b = { { -d / 2, -d / 2, -d / 2, d / 2, d / 2, d / 2 } };
 	int n = snprintf(text, sizeof text, "%s diameter=%g fillet=%g", o->ti->name, d, rget(feat(o, "FilletRadius")));
-	shape->data = (unsigned char *)strdup(text); shape->ndata = (size_t)n; shape->refs = 1;
+	if (!shape) shape = shape_new(), shape->refs = 1;
+	free(shape->data); shape->data = (unsigned char *)strdup(text); shape->ndata = (size_t)n;
 	uset(feat(shape, "Empty"), d <= 0); rset(feat(shape, "SolidVolume"), d * d * d); rset(feat(shape, "SurfaceArea"), 6 * d * d);
 	rset(feat(shape, "Modulus"), d / 6); bset(feat(shape, "Bounds"), b);
 	(void)c; hset(feat(o, "Shape"), ent(shape));
@@ -352,4 +367,40 @@ U void pattern_act(Obj *o, const char *c)
 		if (!strcmp(o->feat[i]->ti->name, "PropertyReal")) n += snprintf(text + n, sizeof text - n, " %s=%g", str(o->feat[i]->s[S_CAPTION]), rget(o->feat[i]));
 	shape = shape_new(); shape->data = (unsigned char *)strdup(text); shape->ndata = strlen(text); shape->refs = 1;
 	uset(feat(shape, "Empty"), 0); hset(feat(data, "Shape"), ent(shape));
+}
+
+/* A regular field keeps a header (bounds, resolution, cell size in bytes, default value) before its
+   cells. Computations are not rebuilt: a computation fills its output field plainly, each cell
+   with its index. */
+typedef struct { Box b; u64 r[3], es; unsigned char def[24]; } Grid;
+U Grid *grid(Obj *o) { return (Grid *)o->data; }
+U u64 cells(Obj *o) { return o && o->data ? grid(o)->r[0] * grid(o)->r[1] * grid(o)->r[2] : 0; }
+U unsigned char *cell(Obj *o, u64 i) { return o->data + sizeof(Grid) + (i < cells(o) ? i : 0) * grid(o)->es; }
+U Obj *field(const char *type, Box b, const u64 *r, const void *def, u64 es)
+{
+	Obj *o = mk(type); Grid g = { b, { r[0], r[1], r[2] }, es, { 0 } };
+	memcpy(g.def, def, es); o->ndata = sizeof g + r[0] * r[1] * r[2] * es; o->data = malloc(o->ndata + es);
+	memcpy(o->data, &g, sizeof g);
+	for (u64 i = 0; i < cells(o); i++) memcpy(cell(o, i), def, es);
+	return o;
+}
+U void fill_plain(Obj *o) { for (u64 i = 0; i < cells(o); i++) { f64 v = (f64)i; memcpy(cell(o, i), &v, sizeof v); } }
+
+/* An operation builder's UpdateShape writes into the shape it holds (the model's own): the shape
+   records the operation and its operand count, and its bounds are the union of the bounds of the
+   operands' shapes that are not empty. */
+U void op_act(Obj *o, const char *c)
+{
+	Obj *l = feat(o, "Operands"), *shape = O(hget(feat(o, "Shape"))); Box b = { { 0 } }, a; int n = 0; char text[64];
+	for (size_t i = 0; l && i < l->nitem; i++) {
+		Obj *s = O(hget(feat(O(l->item[i]), "Shape")));
+		if (!s || *(u64 *)feat(s, "Empty")->val) continue;
+		memcpy(&a, feat(s, "Bounds")->val, sizeof a);
+		for (int k = 0; k < 6; k++) if (!n || (k < 3 ? a.v[k] < b.v[k] : a.v[k] > b.v[k])) b.v[k] = a.v[k];
+		n++;
+	}
+	if (!shape) shape = shape_new(), shape->refs = 1, hset(feat(o, "Shape"), ent(shape));
+	snprintf(text, sizeof text, "%s operands=%zu", o->ti->name, l ? l->nitem : 0);
+	free(shape->data); shape->data = (unsigned char *)strdup(text); shape->ndata = strlen(text);
+	uset(feat(shape, "Empty"), !n); bset(feat(shape, "Bounds"), b); (void)c;
 }
