@@ -107,9 +107,8 @@ namespace Ixbera.Main
         {
             get
             {
-                // Null before Initialize or when no provider is current, so callers must handle a
-                // null session.
-                var accessor = _licenseProviderAccessor?.Current;
+                // Null when no provider is current, so callers must handle a null session.
+                var accessor = _licenseProviderAccessor.Current;
                 return accessor?.Session;
             }
         }

@@ -26,13 +26,16 @@ namespace Ixbera.Tests.Main
 		[Fact]
 		public void FeatureCheckPassesEmptyMaskAndRefusesOthersWithoutLicenceSession()
 		{
-			var application = Application.Instance;
+			StandIn.Run(() =>
+			{
+				var application = Application.Instance;
 
-			Assert.Null(application.LicenseSession);
-			Assert.True(application.CheckFeature(0));
-			Assert.False(application.CheckFeature((ulong)ProductFeatureCode.SculptingToolkit));
-			Assert.False(application.CheckFeature((ulong)(ProductFeatureCode.ModulusCalculation | ProductFeatureCode.PluginsAndScripting)));
-			Assert.False(application.HasDevelopmentLicense());
+				Assert.Null(application.LicenseSession);
+				Assert.True(application.CheckFeature(0));
+				Assert.False(application.CheckFeature((ulong)ProductFeatureCode.SculptingToolkit));
+				Assert.False(application.CheckFeature((ulong)(ProductFeatureCode.ModulusCalculation | ProductFeatureCode.PluginsAndScripting)));
+				Assert.False(application.HasDevelopmentLicense());
+			});
 		}
 
 		[Fact]
@@ -73,7 +76,8 @@ namespace Ixbera.Tests.Main
 
 		/// <summary>
 		/// Runs a test with stand-ins for the services and the console manager that Initialize
-		/// would set, but no licence provider, and takes them away afterwards.
+		/// would set, with the program's licence accessor (no provider current), and takes them away
+		/// afterwards.
 		/// </summary>
 		public static void Run(Action test)
 		{
@@ -81,9 +85,10 @@ namespace Ixbera.Tests.Main
 			var fields = new System.Collections.Generic.List<FieldInfo>();
 			foreach (var field in typeof(Application).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
 			{
-				if (field.FieldType.IsInterface && field.FieldType != typeof(ILicenseProviderAccessor) && field.GetValue(application) == null)
+				if (field.FieldType.IsInterface && field.GetValue(application) == null)
 				{
-					field.SetValue(application, Create(field.FieldType));
+					// The licence accessor is the program's own, over the refusing licence stand-in.
+					field.SetValue(application, field.FieldType == typeof(ILicenseProviderAccessor) ? new Ixbera.Interop.Common.Protection.LicenseProviderAccessor() : Create(field.FieldType));
 					fields.Add(field);
 				}
 			}

@@ -53,7 +53,7 @@ namespace Ixbera.Tests.Main
 				foreach (var component in new[] { Ixbera.Base.AssemblyMetadata.Reference, Ixbera.Main.AssemblyMetadata.Reference, Ixbera.Interop.AssemblyMetadata.Reference })
 					if (!Ixbera.Base.Data.Persistence.TypeDatabase.TryGetId(component.GetTypes().First(type => typeof(IEntity).IsAssignableFrom(type)), out _))
 						Ixbera.Base.Data.Persistence.TypeDatabase.LoadAssembly(component);
-				application.Initialize(null, null, new ComputationModule(), new DataProvider(), new GraphicsEngine(), new ModelingKernel(), (IUserInterface)screen.GetTransparentProxy());
+				application.Initialize(null, new Ixbera.Interop.Common.Protection.LicenseProviderAccessor(), new ComputationModule(), new DataProvider(), new GraphicsEngine(), new ModelingKernel(), (IUserInterface)screen.GetTransparentProxy());
 
 				var created = application.ProjectManager.BeginNew(null, null, false);
 				screen.Step(() => created.Status == TaskStatus.Terminated);

@@ -96,7 +96,7 @@ namespace Ixbera.Tests.Main
 					if (!Ixbera.Base.Data.Persistence.TypeDatabase.TryGetId(component.GetTypes().First(type => typeof(IEntity).IsAssignableFrom(type)), out _))
 						Ixbera.Base.Data.Persistence.TypeDatabase.LoadAssembly(component);
 
-				application.Initialize(null, null, new ComputationModule(), new DataProvider(), new GraphicsEngine(), new ModelingKernel(), (IUserInterface)screen.GetTransparentProxy());
+				application.Initialize(null, new Ixbera.Interop.Common.Protection.LicenseProviderAccessor(), new ComputationModule(), new DataProvider(), new GraphicsEngine(), new ModelingKernel(), (IUserInterface)screen.GetTransparentProxy());
 				test(application, screen, path);
 
 				var closed = application.ProjectManager.BeginClose(false);
