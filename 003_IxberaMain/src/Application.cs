@@ -5,12 +5,12 @@ using System.Threading;
 using Ixbera.Base;
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
-using Ixbera.Base.Scripting.Python;
 using Ixbera.Base.Text;
 using ProtectedLicense = Ixbera.Main.Protection.ILicenseSession;
 using Ixbera.Main.Analysis;
 using Ixbera.Main.Input;
 using Ixbera.Main.Protection;
+using Ixbera.Base.Scripting.Python;
 
 namespace Ixbera.Main
 {
