@@ -31,3 +31,13 @@ X H A(ModulusComputationDiffusive_Instantiate)(H modulus, H proximity, H buffer,
 X H A(ModulusComputationDiffusive_Upcast)(H h) { return up(h, 2); }
 X H A(ModulusComputationBase_Upcast)(H h) { return up(h, 1); }
 X void A(ModulusComputationBase_Execute)(H h, H t) { fill_plain(O(hget(O(h)))); task_done(t); }
+
+/* Surface sampling fills the proximity field plainly; mesh preprocessing and surface extraction
+   leave the face tree and the render mesh as they are. */
+typedef struct { u64 min[3], max[3]; } Rng;
+typedef struct { f64 m[16]; } M4;
+X void A(MeshPreprocessing_Create)(H tree, H mesh, M4 transform) { (void)tree; (void)mesh; (void)transform; }
+X void A(SurfaceSampling_SampleGeometry)(H geometry, H proximity, H displacement, H parity, H faces, u64 ignore, Rng r, Uid id, u64 radius)
+{ (void)geometry; (void)displacement; (void)parity; (void)faces; (void)ignore; (void)r; (void)id; (void)radius; fill_plain(O(proximity)); }
+X void A(SurfaceExtraction_ExtractSculptingSurface)(H entity, H proximity, H index, Rng r, Uid id, H mesh, H area, H volume)
+{ (void)entity; (void)proximity; (void)index; (void)r; (void)id; (void)mesh; (void)area; (void)volume; }

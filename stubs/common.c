@@ -182,6 +182,9 @@ X H P(Data_RenderMesh_SetData)(H h, u64 nv, u64 ne, u64 nt, const R3 *p, const R
 	if (t) memcpy(d + nv * 48 + ne * 16, t, nt * 24);
 	free(o->data); o->data = d; o->ndata = sz;
 	uset(feat(o, "VertexCount"), nv); uset(feat(o, "WireframeEdgeCount"), ne); uset(feat(o, "SurfaceTriangleCount"), nt); uset(feat(o, "Empty"), !nv);
+	{ Box b = { { __DBL_MAX__, __DBL_MAX__, __DBL_MAX__, -__DBL_MAX__, -__DBL_MAX__, -__DBL_MAX__ } };  /* the bounds of the positions, empty without any */
+	  for (u64 i = 0; p && i < nv; i++) for (int k = 0; k < 6; k++) if (k < 3 ? p[i].v[k] < b.v[k] : p[i].v[k - 3] > b.v[k]) b.v[k] = p[i].v[k % 3];
+	  bset(feat(o, "Bounds"), b); }
 	snap(o, E_ITEMS, c); for (int i = 0; i < NCB; i++) if (c[i]) ((void (*)(H))c[i])(h);
 	return h;
 }
@@ -280,6 +283,38 @@ FIELD(DenseVectorFieldReal3, R3) FIELD(DenseVectorFieldInteger3, I3)
 EXTREME(Min, <) EXTREME(Max, >)
 X void P(Algorithm_FastMarchingMethod_Execute_E)(H t, H global, H domains, H out, Uid id, u64 accurate)
 { (void)global; (void)domains; (void)id; (void)accurate; fill_plain(O(out)); task_done(t); }
+
+/* Grid ranges (min, end) and cell sizes of regular fields, dense cells by grid position; a sparse
+   field is kept as a plain grid. A composite mesh holds one render mesh per block of its grid. */
+typedef struct { u64 min[3], max[3]; } Rng;
+static u64 at(Obj *o, N3 p) { return p.v[0] + grid(o)->r[0] * (p.v[1] + grid(o)->r[1] * p.v[2]); }
+static R3 size(Obj *o) { R3 s; for (int k = 0; k < 3; k++) s.v[k] = (grid(o)->b.v[k + 3] - grid(o)->b.v[k]) / (grid(o)->r[k] ? grid(o)->r[k] : 1); return s; }
+X Rng P(Data_RegularField_GetGridRange)(H h) { Rng r = { { 0 }, { 0 } }; memcpy(r.max, grid(O(h))->r, sizeof r.max); return r; }
+X R3 P(Data_RegularField_GetCellSize)(H h) { return size(O(h)); }
+X Box P(Data_RegularField_RangeToBounds)(H h, Rng r)
+{ Box b; R3 s = size(O(h)); for (int k = 0; k < 3; k++) b.v[k] = grid(O(h))->b.v[k] + s.v[k] * r.min[k], b.v[k + 3] = grid(O(h))->b.v[k] + s.v[k] * r.max[k]; return b; }
+#define GRID(N, T) X T P(Data_##N##_GetValue_B)(H h, N3 p) { return P(Data_##N##_GetValue_A)(h, at(O(h), p)); } \
+	X void P(Data_##N##_SetValue_B)(H h, N3 p, T v) { P(Data_##N##_SetValue_A)(h, at(O(h), p), v); } \
+	X T P(Data_##N##_GetDefaultValue)(H h) { T v; memcpy(&v, grid(O(h))->def, sizeof v); return v; } \
+	X void P(Data_##N##_Fill)(H h, T v) { for (u64 i = 0; i < cells(O(h)); i++) memcpy(cell(O(h), i), &v, sizeof v); }
+GRID(DenseScalarFieldReal, f64) GRID(DenseDataFieldUniqueId, Uid)
+#define SPARSE(N, T) X H P(Data_##N##_Instantiate)(Box b, N3 r, T d) { return top(field(#N, b, r.v, &d, sizeof d)); } UP(P(Data_##N), 4)
+SPARSE(SparseScalarFieldReal, f64) SPARSE(SparseDataFieldUniqueId, Uid)
+X H P(Data_CompositeMesh_Instantiate)(Box b, N3 r)
+{
+	Obj *o = mk("CompositeMesh"); (void)b; memcpy(o->val, &r, sizeof r);
+	for (u64 i = 0; i < r.v[0] * r.v[1] * r.v[2]; i++) { Obj *m = mk("RenderMesh"); m->refs = 1; list_insert(o, (u64)-1, top(m)); }
+	return top(o);
+}
+UP(P(Data_CompositeMesh), 3)
+X void P(Data_CompositeMesh_OnBlockDataChangedSubscribe)(H h, void *c) { sub(h, E_CHANGED, c); }
+X void P(Data_CompositeMesh_OnBlockDataChangedUnsubscribe)(H h, void *c) { unsub(h, E_CHANGED, c); }
+X u64 P(Data_CompositeMesh_GetBlockCount)(H h) { return O(h)->nitem; }
+X H P(Data_CompositeMesh_GetBlock_A)(H h, u64 i) { return i < O(h)->nitem ? O(h)->item[i] : NULL; }
+X H P(Data_CompositeMesh_GetBlock_B)(H h, N3 p) { u64 *r = (u64 *)O(h)->val; return P(Data_CompositeMesh_GetBlock_A)(h, p.v[0] + r[0] * (p.v[1] + r[1] * p.v[2])); }
+MAKE(P(Data_FaceTree), "FaceTree", 1)
+X void P(Algorithm_FastMarchingMethod_Execute_A)(H field, Rng r, f64 threshold, f64 depth, u64 accurate)
+{ (void)r; (void)threshold; (void)depth; (void)accurate; fill_plain(O(field)); }
 
 /* Licence providers: the stand-in has none, so every check refuses and no session ever opens. */
 static H current;

@@ -56,3 +56,14 @@ X void P(Cascade_DesignShape_ApplyPosition)(H h, R3 p)
 { Box b; memcpy(&b, feat(O(h), "Bounds")->val, sizeof b); for (int k = 0; k < 6; k++) b.v[k] += p.v[k % 3]; bset(feat(O(h), "Bounds"), b); }
 X void P(Cascade_DesignShape_CopyFrom)(H h, H src) { if (src) P(Cascade_DesignShape_Deserialize)(h, O(src)->data, O(src)->ndata); }
 X void P(Cascade_DesignShape_CopyTo)(H h, H dst) { if (dst) P(Cascade_DesignShape_Deserialize)(dst, O(h)->data, O(h)->ndata); }
+
+/* Sculpting: the toolbox keeps its fields; a boolean operation fills its output proximity field
+   plainly (see runtime.h). */
+X H P(Sculpting_Toolbox_Instantiate)(H geometry, H proximity, H incGeometry, H incProximity)
+{ Obj *o = mk("Toolbox"); H f[4] = { geometry, proximity, incGeometry, incProximity }; memcpy(o->val, f, sizeof f); return top(o); }
+X H P(Sculpting_Toolbox_Upcast)(H h) { return up(h, 1); }
+X H P(Sculpting_BooleanOperation_Instantiate)(H a, H b, H c, H d, H outIncidence, H outProximity)
+{ Obj *o = mk("BooleanOperation"); (void)a; (void)b; (void)c; (void)d; (void)outIncidence; memcpy(o->val, &outProximity, sizeof outProximity); return top(o); }
+X H P(Sculpting_BooleanOperation_Upcast)(H h) { return up(h, 1); }
+X void P(Sculpting_BooleanOperation_FindUnion)(H h) { fill_plain(O(hget(O(h)))); }
+X void P(Sculpting_BooleanOperation_FindDifference)(H h) { fill_plain(O(hget(O(h)))); }

@@ -116,6 +116,8 @@ static const Ti TYPES[] = {
 	{ "ModelConverter", 3, "PropertyLogical:SurfaceExtraction PropertyLogical:WireframeExtraction PropertyLogical:SizeBasedTesselation "
 		"PropertyReal:RelativeDeviation PropertyReal:LinearDeviation PropertyReal:AngularDeviation PropertyReal:SewingTolerance "
 		"PropertyEntity:Shape PropertyEntity:Mesh Command:PresetLow Command:PresetMedium Command:PresetHigh" },
+	{ "SparseScalarFieldReal", 4 }, { "SparseDataFieldUniqueId", 4 }, { "CompositeMesh", 3 }, { "FaceTree", 1 },
+	{ "Toolbox", 1 }, { "BooleanOperation", 1 },
 };
 
 U Obj *O(H h) { return h ? ((Facet *)h)->o : NULL; }
@@ -187,10 +189,12 @@ U f64 rget(Obj *o) { f64 v = 0; if (o) memcpy(&v, o->val, sizeof v); return v; }
 U H hget(Obj *o) { H v = NULL; if (o) memcpy(&v, o->val, sizeof v); return v; }
 
 typedef struct { u64 action; H item; u64 index; } ItemsArgs;
+U void spline_update(Obj *s);
 U void items_fire(Obj *l, u64 action, H item, u64 index)
 {
 	void *c[NCB]; ItemsArgs a = { action, item, index }; snap(l, E_ITEMS, c);
 	for (int i = 0; i < NCB; i++) if (c[i]) ((void (*)(H, ItemsArgs))c[i])(top(l), a);
+	if (l->owner && feat(l->owner, "Knots") == l) spline_update(l->owner);  /* a spline's knots changed */
 }
 U void list_insert(Obj *l, u64 i, H item)
 {

@@ -83,8 +83,8 @@ namespace Ixbera.Main.Plotting
 			this.AddFeature(this.VerticalAxisProperty = new PropertyEnumeration()
 			{
 				Caption = Format.Caption(nameof(this.VerticalAxis)),
-				Value = (ulong)CurveAxis.ValueX,
 				Type = typeof(CurveAxis),
+				Value = (ulong)CurveAxis.ValueX,
 			});
 
 			this.AddFeature(this.VerticalAxisNameProperty = new PropertyString()

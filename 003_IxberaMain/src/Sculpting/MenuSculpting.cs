@@ -1052,7 +1052,7 @@ namespace Ixbera.Main.Sculpting
             this.Modified(this, EventArgs.Empty);
 
             // Get dirty area with some safety margin.
-            var safe = new RegularRange(this.DirtyRange.Min == Natural3.Zero ? Natural3.Zero : this.DirtyRange.Min - 1, this.DirtyRange.Max + 1);
+            var safe = new RegularRange(Function.Max(this.DirtyRange.Min, Natural3.One) - 1, this.DirtyRange.Max + 1);
 
             foreach (var block in this.Project.Data.Sculpt.SculptLayout.Blocks)
             {
