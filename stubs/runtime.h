@@ -55,6 +55,9 @@ U void build_act(Obj *o, const char *c);
 U void pattern_act(Obj *o, const char *c);
 U void op_act(Obj *o, const char *c);
 
+#ifndef LOCAL_TYPES
+#define LOCAL_TYPES
+#endif
 #define HIER "PropertyEntity:Parent EntityList:Children "
 #define ARCH HIER "PropertyString:Description PropertyEntity:Thumbnail "
 #define MAT ARCH "PropertyInteger:DiscretizationRank PropertyReal:InitialTemperature PropertyReal:DefaultDiffusivity " \
@@ -118,6 +121,7 @@ static const Ti TYPES[] = {
 		"PropertyEntity:Shape PropertyEntity:Mesh Command:PresetLow Command:PresetMedium Command:PresetHigh" },
 	{ "SparseScalarFieldReal", 4 }, { "SparseDataFieldUniqueId", 4 }, { "CompositeMesh", 3 }, { "FaceTree", 1 },
 	{ "Toolbox", 1 }, { "BooleanOperation", 1 },
+	LOCAL_TYPES  /* each library's own types, defined before it includes this file */
 };
 
 U Obj *O(H h) { return h ? ((Facet *)h)->o : NULL; }
@@ -241,7 +245,7 @@ U Obj *mk(const char *type)
 	for (int i = 0; i < NF; i++) o->f[i].o = o;
 	pthread_mutexattr_init(&a); pthread_mutexattr_settype(&a, PTHREAD_MUTEX_RECURSIVE); pthread_mutex_init(&o->lock, &a);
 	o->ti = t; o->id = newid(); sset(&o->s[S_NAME], t->name);
-	o->v[V_VISIBLE] = o->v[V_EDIT] = o->v[V_MUTABLE] = o->v[V_ENABLED] = 1;
+	o->v[V_VISIBLE] = o->v[V_EDIT] = o->v[V_MUTABLE] = o->v[V_ENABLED] = o->v[V_PERSIST] = 1;  /* persistent unless set otherwise */
 	for (const char *p = t->feats; p && *p; ) {  /* "Type:Caption" or "Type:Caption=ValueType", space separated, '_' for a space */
 		const char *c = strchr(p, ':') + 1, *e = c + strcspn(c, " ="), *n = e;
 		char ty[64], cap[64], vt[64] = ""; Obj *f;
