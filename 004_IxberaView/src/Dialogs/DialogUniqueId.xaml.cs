@@ -145,6 +145,20 @@ namespace Ixbera.View.Dialogs
 
         }
 
+        /// <summary>
+        /// The typed id is taken once it reads as one of the id's text formats.
+        /// </summary>
+        void HandleInputTextChanged(object sender, TextChangedEventArgs e)
+        {
+            try
+            {
+                Model.InputIdProperty.Value = new Ixbera.Base.UniqueId(InputText.Text);
+            }
+            catch (ArgumentException)
+            {
+            }
+        }
+
         public DialogUniqueId()
         {
             InitializeComponent();
