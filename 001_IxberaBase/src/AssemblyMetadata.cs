@@ -15,6 +15,6 @@ namespace Ixbera.Base {
         /// </summary>
         public static Assembly Reference { get; } = typeof(AssemblyMetadata).Assembly;
 
-        public static ProductVersion Version { get; } = new ProductVersion(1ul, 1ul, 2721ul, ProductEdition.None, ProductStage.Stable, ProductPlatform.Windows);
+        public static ProductVersion Version { get; } = new ProductVersion(1ul, 1ul, 2722ul, ProductEdition.None, ProductStage.Stable, ProductPlatform.Windows);
     }
 }

@@ -28,6 +28,6 @@ namespace Ixbera.Interop
 		/// The version information of the assembly.
 		/// </summary>
 		public static ProductVersion Version { get; } =
-			new ProductVersion(1, 1, 2721, ProductEdition.Enterprise, ProductStage.Alpha, ProductPlatform.Windows);
+			new ProductVersion(1, 1, 2722, ProductEdition.Enterprise, ProductStage.Alpha, ProductPlatform.Windows);
 	}
 }

@@ -23,6 +23,6 @@ namespace Ixbera.Main
         public static ProductVersion Version
         {
             get;
-        } = new ProductVersion(1, 1, 2721, ProductEdition.Standard, ProductStage.Stable, ProductPlatform.Windows);
+        } = new ProductVersion(1, 1, 2722, ProductEdition.Standard, ProductStage.Stable, ProductPlatform.Windows);
     }
 }

@@ -384,7 +384,8 @@ namespace Ixbera.Main
                 context.Deserialize(v.GlobalsProperty);
                 // Build thresholds used in this method: above 1810 adds parting planes and
                 // demolding, above 1985 adds feeding zones, above 2054 adds the grid layout and
-                // camera angles, and above 2067 drops the legacy lists and adds the layout root.
+                // camera angles, above 2067 drops the legacy lists and adds the layout root, and
+                // above 2721 adds the sculpt.
                 if (context.Manifest.Version.Build > 2054)
                 {
                     context.Deserialize(v.CurrentGridLayoutProperty);
@@ -486,6 +487,11 @@ namespace Ixbera.Main
                 {
                     context.Deserialize(v.LayoutRootProperty);
                 }
+                // Files up to build 2721 carry no sculpt, so the fresh one from the constructor stays.
+                if (context.Manifest.Version.Build > 2721)
+                {
+                    context.Deserialize(v.SculptProperty);
+                }
             }
         }
         [Persistence.EntityInitialization]
@@ -548,6 +554,7 @@ namespace Ixbera.Main
                 context.Serialize(v.BasisForwardDirectionProperty);
                 context.Serialize(v.BasisHandednessProperty);
                 context.Serialize(v.LayoutRootProperty);
+                context.Serialize(v.SculptProperty);
             }
         }
         /// <summary>

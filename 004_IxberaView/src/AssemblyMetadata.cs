@@ -14,6 +14,6 @@ namespace Ixbera.View
         /// </summary>
         public static UniqueId Id { get; } = UniqueId.CreateFromText(Name);
         public static Assembly Reference { get; } = typeof(AssemblyMetadata).Assembly;
-        public static ProductVersion Version { get; } = new ProductVersion(1, 1, 2721, ProductEdition.Development, ProductStage.Stable, ProductPlatform.Windows);
+        public static ProductVersion Version { get; } = new ProductVersion(1, 1, 2722, ProductEdition.Development, ProductStage.Stable, ProductPlatform.Windows);
     }
 }

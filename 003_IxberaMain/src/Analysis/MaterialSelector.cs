@@ -13,8 +13,8 @@ namespace Ixbera.Main.Analysis
     {
         public override System.Collections.Generic.IEnumerable<Ixbera.Base.Binding.IEntity> Entities
         {
-            // Null until a material has been picked; a cancelled or empty dialog leaves the
-            // previous value.
+            // Empty until a material is picked in the current selection, so a cancelled or empty
+            // dialog selects nothing and the property keeps its material.
             get { return this.Selection; }
         }
 
@@ -24,6 +24,7 @@ namespace Ixbera.Main.Analysis
         public override System.Collections.IEnumerator SelectionRoutine(Ixbera.Base.Async.ICoroutineExecution execution)
         {
             Application app = Application.Instance;
+            this.Selection = new IEntity[0];
 
             // Without an assortment the dialog lists the database root's children, and a missing
             // root passes null.

@@ -128,6 +128,16 @@ namespace Ixbera.Main.Analysis
                 Description = "Clears the list of domains.",
                 Action = this.Clear,
             });
+
+            // Create command for opening the material database the domains' materials come from.
+            this.AddFeature(this.MaterialDatabaseCommand = new Command()
+            {
+                Caption = Format.Caption("MaterialDatabase"),
+                Glyph = GlyphType.FeatureMaterialDatabase,
+                Description = "Opens the material database.",
+                Action = () => { Application.Instance.UserInterface.ShowMenuDialog(this.Project.Materials); },
+                Requirements = 32,
+            });
         }
         #endregion
     }

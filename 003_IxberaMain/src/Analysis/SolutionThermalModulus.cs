@@ -165,6 +165,7 @@ namespace Ixbera.Main.Analysis
         public IPropertyReal CalibrationBoundsMarginProperty { get; }
 
         public ICommand EditPredefinedTimeIntervalsCommand { get; }
+        public ICommand ShowProtocolCurvesCommand { get; }
 
         private SolidificationSimulation Simulation { get; set; }
 
@@ -299,6 +300,12 @@ namespace Ixbera.Main.Analysis
         public void EditPredefinedTimeIntervals()
         {
             var dialog = new DialogSplineEditor(TimeIntervalTable, null);
+            dialog.Open();
+        }
+
+        public void ShowProtocolCurves()
+        {
+            var dialog = new DialogProtocolCurves(ProtocolCurveList.Filter<ISimulationLog>());
             dialog.Open();
         }
 
@@ -695,6 +702,7 @@ namespace Ixbera.Main.Analysis
             AddFeature(CalibrateModulusProperty                 = new PropertyLogical() { Caption = Text.Format.Caption("CalibrateModulus"), Boolean = true }, index: -1);
             AddFeature(CalibrationBoundsMarginProperty          = new PropertyReal() { Caption = Text.Format.Caption("CalibrationBoundsMargin"), Unit = "%", Value = 10 }, index: -1);
             AddFeature(EditPredefinedTimeIntervalsCommand       = new Command() { Caption = Text.Format.Caption("EditPredefinedTimeIntervals"), Action = EditPredefinedTimeIntervals }, index: -1);
+            AddFeature(ShowProtocolCurvesCommand                = new Command() { Caption = Text.Format.Caption("ShowProtocolCurves"), Action = ShowProtocolCurves }, index: -1);
 
             UpdateTint();
             CreateProtocolCurves();

@@ -81,8 +81,15 @@ namespace Ixbera.Main.Analysis
         /// </summary>
         protected override CoroutineTask OnUpdate(bool quiet)
         {
-            var update = new CoroutineTask(UpdateCoroutine, nameof(UpdateCoroutine), Application.Instance.UserInterface.DefaultClock);
+            var update = new CoroutineTask(UpdateCoroutine, nameof(UpdateCoroutine), Application.Instance.UserInterface.DefaultClock) { Name = "Undercut Detection" };
             update.Execute();
+
+            if (!quiet)
+            {
+                var dialog = new DialogTask(update);
+                dialog.Open();
+            }
+
             return update;
         }
 
@@ -99,7 +106,29 @@ namespace Ixbera.Main.Analysis
 
         private System.Collections.IEnumerator UpdateCoroutine(ICoroutineExecution execution)
         {
-            yield return null;
+            // Each subdomain is a part with its demolding direction; the detection marks the cells
+            // of the undercut field that these directions cannot demold.
+            var detection = Application.Instance.ComputationModule.CreateUndercutDetection(Project.Data.Subdomains, Discretization.Subdomains, Discretization.Undercuts, MarkingDepth);
+            var task = detection.Execute();
+            task.Execute();
+
+            while (task.Status == TaskStatus.Executing)
+            {
+                execution.Progress = task.Progress;
+                yield return null;
+            }
+
+            if (task.Result != TaskResult.Success)
+            {
+                execution.Result = TaskResult.Failure;
+                yield break;
+            }
+
+            State = SolutionState.Ready;
+            IsosurfaceThreshold = Field.MinValue + (Field.MaxValue - Field.MinValue) / 2;
+
+            Show();
+            execution.Result = TaskResult.Success;
         }
 
         private void HandleStateChanged(object sender, ValueChangedArgs<ulong> e)

@@ -54,6 +54,20 @@ namespace Ixbera.Main.Plotting {
         /// Invokes the command.
         /// </summary>
         public void ExportTable() {
+            var filepath = Application.Instance.UserInterface.ShowSaveFileDialog("Export Table", "CSV Files|*.csv", CurrentProtocol.Name + ".csv");
+            // An empty or null path means the user cancelled the dialog.
+            if(string.IsNullOrEmpty(filepath)) {
+                return;
+            }
+            // One row per knot with the parameter last, the column order the spline import reads.
+            var curve = CurrentProtocol.Curve;
+            var lines = new List<string> { $"{curve.ValueName} ({curve.ValueUnit}),{curve.ParameterName} ({curve.ParameterUnit})" };
+            lock(CurrentProtocol) {
+                foreach(var knot in curve.Knots) {
+                    lines.Add(FormattableString.Invariant($"{knot.Value},{knot.Parameter}"));
+                }
+            }
+            System.IO.File.WriteAllLines(filepath, lines);
         }
 
         /// <summary>

@@ -756,7 +756,7 @@ namespace Ixbera.Main.Sculpting
             }
         }
 
-        private void ExportProcedure(IParallelExecution execution)
+        private void ExportProcedure(IParallelExecution execution, IRenderMesh mesh)
         {
             Monitor.Enter(this.SyncSurface);
 
@@ -764,7 +764,7 @@ namespace Ixbera.Main.Sculpting
             {
                 // Surface blocks are merged under the lock so the background loop cannot rewrite
                 // them mid-copy.
-                MeshHelper.Merge(this.Surface.Mesh.Blocks, this.Project.Data.Sculpt.ExportedModel.Data.Mesh);
+                MeshHelper.Merge(this.Surface.Mesh.Blocks, mesh);
 
                 execution.Progress = 1.0;
                 execution.Result = TaskResult.Success;
@@ -846,15 +846,17 @@ namespace Ixbera.Main.Sculpting
             // Make sure the object is initialized.
             if (Surface.Mesh.BlockCount == 0)
             {
-                yield return new DialogFailure("The export mesh is empty.");
+                yield return new DialogFailure("The export mesh is empty.").Begin();
                 info.Result = TaskResult.Failure;
                 yield break;
             }
 
-            yield return Parallel.Run(ex => this.ExportProcedure(ex));
+            // The surface is merged into a mesh of its own, so no exported model is needed.
+            var mesh = Application.Instance.DataProvider.CreateRenderMesh();
+            yield return Parallel.Run(ex => this.ExportProcedure(ex, mesh));
 
             // Launch the exporter.
-            yield return new LegacyModelExporter().WriteToSTL(filepath, this.Project.Data.Sculpt.ExportedModel.Data.Mesh);
+            yield return new LegacyModelExporter().WriteToSTL(filepath, mesh);
 
             // Mark as finished.
             info.Progress = 1.0;
@@ -871,7 +873,7 @@ namespace Ixbera.Main.Sculpting
             }
 
             // Do the export.
-            yield return Parallel.Run(ex => this.ExportProcedure(ex));
+            yield return Parallel.Run(ex => this.ExportProcedure(ex, this.Project.Data.Sculpt.ExportedModel.Data.Mesh));
 
             // Mark as finished.
             info.Progress = 1.0;
@@ -883,7 +885,7 @@ namespace Ixbera.Main.Sculpting
             // No live model, no offset.
             if (this.UpdateSurfaceTask is null)
             {
-                yield return new DialogFailure("This operation can only be performed on an initialized sculpt.");
+                yield return new DialogFailure("This operation can only be performed on an initialized sculpt.").Begin();
                 info.Result = TaskResult.Failure;
                 yield break;
             }

@@ -74,7 +74,7 @@ namespace Ixbera.Main.View
         {
             // Marked planes are collected first and removed afterwards, because removing from
             // PartingPlanes while enumerating it would invalidate the enumerator. Entries that are
-            // not parting planes are skipped.
+            // not parting planes are skipped. A removed plane is no longer projected.
             var planes = new List<Analysis.PartingPlane>();
             foreach (var entity in Project.Data.PartingPlanes)
             {
@@ -85,6 +85,7 @@ namespace Ixbera.Main.View
             }
             foreach (var plane in planes)
             {
+                if (plane == Project.Data.Demolding.ProjectedPartingPlane) { Project.Data.Demolding.ProjectedPartingPlane = null; }
                 Project.Data.PartingPlanes.Remove(plane);
                 plane.Destroy();
             }
@@ -94,6 +95,7 @@ namespace Ixbera.Main.View
         {
             // Copies the filtered planes into a new list so the collection can be modified inside
             // the loop.
+            Project.Data.Demolding.ProjectedPartingPlane = null;
             foreach (var entity in new List<Analysis.PartingPlane>(Project.Data.PartingPlanes.Filter<Analysis.PartingPlane>()))
             {
                 Project.Data.PartingPlanes.Remove(entity);

@@ -427,6 +427,14 @@ namespace Ixbera.Main.View
 
                 // Unlocks manual editing of the shrinkage when auto computation is turned off.
                 AutoComputeShrinkageProperty.ValueChanged += HandleAutoComputeShrinkageChanged;
+
+                // Zones added later are subscribed by the list handler; zones of an opened project
+                // already exist and are subscribed here.
+                Project.Data.FeedingZones.ItemsChanged += HandleProjectFeedingZonesItemsChanged;
+                foreach (var zone in Project.Data.FeedingZones.Filter<FeedingZone>())
+                {
+                    zone.VolumeShareProperty.PropertyChanged += HandleFeedingZoneVolumeFractionPropertyChanged;
+                }
             }
         }
 

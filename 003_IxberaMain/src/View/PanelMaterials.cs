@@ -1146,15 +1146,25 @@ namespace Ixbera.Main.View
                     DescendsFrom(group, Root.ExothermicCompounds))
                 {
                     Application app = Application.Instance;
-                    IUserInterface userInterface = app.UserInterface;
+
+                    // The group is created only once its name and description are accepted.
+                    var dialog = new DialogMaterialGroupEditor("Enter the name and description of the new material group.", QuestionPhrasingType.OkCancel)
+                    {
+                        GroupName = "New Material Group",
+                        GroupDescription = "Enter description here..."
+                    };
+                    yield return dialog.Begin();
+                    if (dialog.Choice != true)
+                    {
+                        execution.Result = TaskResult.Failure;
+                        yield break;
+                    }
 
                     var newGroup = app.ComputationModule.CreateMaterialGroup();
                     newGroup.Thumbnail = TextureHelper.ReadFromResource("Ixbera.Main.Resources\\ThumbnailMaterial.png");
                     newGroup.LinkParent(group);
-                    newGroup.Name = "New Material Group";
-                    newGroup.Description = "Enter description here...";
-
-                    userInterface.ShowEntityDialog(newGroup);
+                    newGroup.Name = dialog.GroupName;
+                    newGroup.Description = dialog.GroupDescription;
 
                     CreateTiles(newGroup);
                     UpdateTileView();

@@ -1,9 +1,11 @@
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 
 using Ixbera.Base.Scripting;
+using Ixbera.Base.Scripting.Python;
 using Ixbera.Main;
 using Ixbera.Main.Protection;
 
@@ -87,8 +89,7 @@ namespace Ixbera.Tests.Main
 			{
 				if (field.FieldType.IsInterface && field.GetValue(application) == null)
 				{
-					// The licence accessor is the program's own, over the refusing licence stand-in.
-					field.SetValue(application, field.FieldType == typeof(ILicenseProviderAccessor) ? new Ixbera.Interop.Common.Protection.LicenseProviderAccessor() : Create(field.FieldType));
+					field.SetValue(application, Service(field.FieldType));
 					fields.Add(field);
 				}
 			}
@@ -96,7 +97,7 @@ namespace Ixbera.Tests.Main
 			var console = typeof(Application).GetField("<ConsoleManager>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
 			if (console.GetValue(application) == null)
 			{
-				console.SetValue(application, new ConsoleManager((IConsoleBackend)Create(typeof(IConsoleBackend))));
+				console.SetValue(application, new ConsoleManager(new ConsoleBackend()));
 				fields.Add(console);
 			}
 			try
@@ -108,6 +109,28 @@ namespace Ixbera.Tests.Main
 				foreach (var field in fields)
 					field.SetValue(application, null);
 			}
+		}
+
+		/// <summary>
+		/// The program's own Interop service for an interface, over the native stand-ins (the licence
+		/// accessor over the refusing licence stand-in), as the start creates them; a stand-in for the
+		/// user interface and the platform service.
+		/// </summary>
+		public static object Service(Type type)
+		{
+			foreach (var exportedType in Ixbera.Interop.AssemblyMetadata.Reference.ExportedTypes)
+				RuntimeHelpers.RunClassConstructor(exportedType.TypeHandle);
+			if (type == typeof(IGraphicsEngine))
+			{
+				var graphicsEngine = new Ixbera.Interop.Engine.GraphicsEngine();
+				graphicsEngine.Initialize();
+				return graphicsEngine;
+			}
+			return type == typeof(ILicenseProviderAccessor) ? new Ixbera.Interop.Common.Protection.LicenseProviderAccessor()
+				: type == typeof(IDataProvider) ? new Ixbera.Interop.Common.DataProvider()
+				: type == typeof(IComputationModule) ? new Ixbera.Interop.Analysis.ComputationModule()
+				: type == typeof(IModelingKernel) ? new Ixbera.Interop.Geometry.ModelingKernel()
+				: Create(type);
 		}
 
 		public override IMessage Invoke(IMessage message)

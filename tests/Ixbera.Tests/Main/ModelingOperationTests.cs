@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 
 using Ixbera.Base.Async;
@@ -83,39 +81,6 @@ namespace Ixbera.Tests.Main
 			{
 				for (int i = 0; i < fields.Length; i++)
 					fields[i].SetValue(application, previous[i]);
-			}
-		}
-
-		/// <summary>
-		/// Stands in for the View: one clock, ticked by the test, and a dialog stack; everything else
-		/// as the StandIn answers.
-		/// </summary>
-		private sealed class Screen : RealProxy, ICoroutineClock
-		{
-			public event CoroutineClockTickHandler Tick;
-			public TimeSpan Interval => TimeSpan.FromMilliseconds(10);
-			public DialogStack Dialogs { get; } = new DialogStack();
-
-			public Screen() : base(typeof(IUserInterface)) { }
-
-			public void Step(Func<bool> condition)
-			{
-				var end = DateTime.Now.AddSeconds(30);
-				while (!condition())
-				{
-					Assert.True(DateTime.Now < end, "timed out");
-					Tick?.Invoke(this, new CoroutineClockTickArgs(DateTime.Now, Interval));
-					System.Threading.Thread.Sleep(5);
-				}
-			}
-
-			public override IMessage Invoke(IMessage message)
-			{
-				var call = (IMethodCallMessage)message;
-				var type = ((MethodInfo)call.MethodBase).ReturnType;
-				object result = type == typeof(ICoroutineClock) ? this : type == typeof(DialogStack) ? Dialogs
-					: type.IsInterface ? StandIn.Create(type) : (type.IsValueType && type != typeof(void)) ? Activator.CreateInstance(type) : null;
-				return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
 			}
 		}
 	}

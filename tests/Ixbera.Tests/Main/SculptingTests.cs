@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 
 using Ixbera.Base.Async;
 using Ixbera.Base.Math;
@@ -114,25 +112,6 @@ namespace Ixbera.Tests.Main
 			{
 				for (int i = 0; i < fields.Length; i++)
 					fields[i].SetValue(application, previous[i]);
-			}
-		}
-
-		/// <summary>
-		/// Stands in for the View: a dialog stack; everything else as the StandIn answers.
-		/// </summary>
-		private sealed class Screen : RealProxy
-		{
-			public DialogStack Dialogs { get; } = new DialogStack();
-
-			public Screen() : base(typeof(IUserInterface)) { }
-
-			public override IMessage Invoke(IMessage message)
-			{
-				var call = (IMethodCallMessage)message;
-				var type = ((MethodInfo)call.MethodBase).ReturnType;
-				object result = type == typeof(DialogStack) ? Dialogs
-					: type.IsInterface ? StandIn.Create(type) : (type.IsValueType && type != typeof(void)) ? Activator.CreateInstance(type) : null;
-				return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
 			}
 		}
 	}

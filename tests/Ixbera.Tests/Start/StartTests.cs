@@ -144,6 +144,15 @@ namespace Ixbera.Tests.Start
 				Assert.DoesNotContain(nameof(IUserInterface.ShowMenuDialog), userInterface.Shown);
 				Assert.DoesNotContain(nameof(IUserInterface.ShowMainMenu), userInterface.Shown);
 
+				// The window loads: the editor page creates its three views, each on its own entity
+				// list, over the graphics engine's viewports.
+				for (int i = 0; i < userInterface.Views.Length; i++)
+				{
+					userInterface.Views[i] = new WorkspaceView(userInterface.Keyboard, userInterface.Mouse);
+					userInterface.Views[i].Initialize(new EntityList());
+					Assert.True(userInterface.Views[i].Initialized);
+				}
+
 				// Meanwhile the archive manager has restored its options and refreshed the project
 				// tiles, but the project named on the command line has not been opened.
 				userInterface.Step(() => application.Tasks.CurrentTask == null);
@@ -231,12 +240,13 @@ namespace Ixbera.Tests.Start
 			}
 
 			public InputListener InputListener => null;
-			public IKeyboardAdapter Keyboard => null;
-			public IMouseAdapter Mouse => null;
-			public IEnumerable<WorkspaceView> Views => Enumerable.Empty<WorkspaceView>();
-			public WorkspaceView PrimaryView => null;
-			public WorkspaceView SecondaryView => null;
-			public WorkspaceView TertiaryView => null;
+			public IKeyboardAdapter Keyboard { get; } = (IKeyboardAdapter)Ixbera.Tests.Main.StandIn.Create(typeof(IKeyboardAdapter));
+			public IMouseAdapter Mouse { get; } = (IMouseAdapter)Ixbera.Tests.Main.StandIn.Create(typeof(IMouseAdapter));
+			public WorkspaceView[] Views { get; } = new WorkspaceView[3];
+			IEnumerable<WorkspaceView> IUserInterface.Views => Views.Where(view => view != null);
+			public WorkspaceView PrimaryView => Views[0];
+			public WorkspaceView SecondaryView => Views[1];
+			public WorkspaceView TertiaryView => Views[2];
 			public IVisualTheme CurrentTheme => null;
 			public DialogStack Dialogs { get; } = new DialogStack();
 			public ICoroutineClock DefaultClock => this;

@@ -7,11 +7,11 @@ namespace Ixbera.Main.Blender.Types {
 
         public sealed override uint SdnaIndex => 72u;
 
-        public float[] Position { get; set; }
+        public float[] Position { get; set; } = new float[3];
         /// <summary>
         /// Normal components are stored as shorts, not floats.
         /// </summary>
-        public short[] Normal { get; set; }
+        public short[] Normal { get; set; } = new short[3];
         public byte Flag { get; set; }
         public byte BevelWeight { get; set; }
 
@@ -30,7 +30,7 @@ namespace Ixbera.Main.Blender.Types {
         }
 
         /// <summary>
-        /// Fills the arrays in place, so both must already be allocated with three elements.
+        /// Fills the arrays in place; their initializers allocate them before a reading constructor runs.
         /// </summary>
         public sealed override void Read(System.IO.BinaryReader reader) {
             for (var i = 0; i < 3; ++i) {
@@ -43,10 +43,7 @@ namespace Ixbera.Main.Blender.Types {
             BevelWeight = reader.ReadByte();
         }
 
-        public MeshVertex() {
-            Position = new float[3];
-            Normal = new short[3];
-        }
+        public MeshVertex() { }
 
         public MeshVertex(System.IO.BinaryReader reader) : base(reader) { }
 
