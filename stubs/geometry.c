@@ -280,12 +280,15 @@ X void P(Cascade_ModelData_CopyFrom)(H h, H src)
 X void P(Cascade_ModelData_CopyTo)(H h, H dst) { if (dst) P(Cascade_ModelData_CopyFrom)(dst, h); }
 
 NEW_AB(Cascade_DesignShape, DesignShape, 3, SAME)
-X u64 P(Cascade_DesignShape_GetDataSize)(H h) { return O(h)->ndata; }
-X void P(Cascade_DesignShape_Serialize)(H h, unsigned char *bytes, u64 n) { memcpy(bytes, O(h)->data, n < O(h)->ndata ? n : O(h)->ndata); }
-X void P(Cascade_DesignShape_Deserialize)(H h, const unsigned char *bytes, u64 n)
-{ Obj *o = O(h); o->data = realloc(o->data, n + 1); memcpy(o->data, bytes, n); o->ndata = n; }
-X void P(Cascade_DesignShape_CopyFrom)(H h, H src) { if (src) P(Cascade_DesignShape_Deserialize)(h, O(src)->data, O(src)->ndata); }
-X void P(Cascade_DesignShape_CopyTo)(H h, H dst) { if (dst) P(Cascade_DesignShape_Deserialize)(dst, O(h)->data, O(h)->ndata); }
+/* A shape is written as its bytes and a closing zero byte, so an unbuilt shape still writes one. */
+static void shape_set(Obj *o, const unsigned char *bytes, u64 n)
+{ o->data = realloc(o->data, n + 1); if (n) memcpy(o->data, bytes, n); o->data[n] = 0; o->ndata = n; }
+X u64 P(Cascade_DesignShape_GetDataSize)(H h) { return O(h)->ndata + 1; }
+X void P(Cascade_DesignShape_Serialize)(H h, unsigned char *bytes, u64 n)
+{ Obj *o = O(h); if (n > o->ndata) bytes[o->ndata] = 0, n = o->ndata; if (n) memcpy(bytes, o->data, n); }
+X void P(Cascade_DesignShape_Deserialize)(H h, const unsigned char *bytes, u64 n) { shape_set(O(h), bytes, n && !bytes[n - 1] ? n - 1 : n); }
+X void P(Cascade_DesignShape_CopyFrom)(H h, H src) { if (src) shape_set(O(h), O(src)->data, O(src)->ndata); }
+X void P(Cascade_DesignShape_CopyTo)(H h, H dst) { if (dst) shape_set(O(dst), O(h)->data, O(h)->ndata); }
 /* A transform (row-major, on column vectors) moves a shape's bounds to the box around its moved
    corners and scales its volume by the determinant, its area by the determinant's power 2/3. */
 X void P(Cascade_DesignShape_ApplyTransform_A)(H h, M4 m)

@@ -920,6 +920,13 @@ namespace Ixbera.Main
                     else
                         Log.Failure(error);
 
+                    if (operation.Interactive)
+                    {
+                        status.Message = "Please wait for the operation to complete...";
+                        yield return Coroutine.Wait(1000);
+                        status.Close();
+                    }
+
                     execution.Result = TaskResult.Failure;
                     yield break;
                 }

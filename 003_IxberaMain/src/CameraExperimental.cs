@@ -8,7 +8,7 @@ using Ixbera.Main.Input;
 namespace Ixbera.Main
 {
   /// <summary>
-  /// The orbit is expressed as offsets from the rotation locked on a left-button press, not as
+  /// The orbit is expressed as offsets from the rotation locked on a middle-button press, not as
   /// cumulative increments of the current rotation.
   /// </summary>
   public class CameraExperimental : CameraOrbiting
@@ -70,8 +70,9 @@ namespace Ixbera.Main
 
     protected override void OnMouseButtonPressed(MouseButtonEventArgs e)
     {
-      // The lock is taken only for left presses over a view showing this camera.
-      if (e.HoveredView?.Camera == this && e.Button == MouseButton.Left)
+      // The lock is taken on the middle press that starts rotating and tilting, over a view
+      // showing this camera.
+      if (e.HoveredView?.Camera == this && e.Button == MouseButton.Middle)
       {
         LockRotation();
       }

@@ -54,11 +54,11 @@ namespace Ixbera.Main
     }
 
     /// <summary>
-    /// The command is registered, but running it does nothing.
+    /// Shows the archive manager's options (tile sorting and filter).
     /// </summary>
     public void  Options()
     {
-
+      Application.Instance.UserInterface.ShowEntityDialog(Application.Instance.ProjectManager.Options);
     }
 
     /// <summary>

@@ -22,6 +22,8 @@ namespace Ixbera.Main
 
         public ICommand ShowLayoutCommand { get; }
 
+        public ICommand ShowInstancesCommand { get; }
+
         public ICommand ShowAssetsCommand { get; }
 
         public ICommand ShowFeedingZonesCommand { get; }
@@ -89,6 +91,11 @@ namespace Ixbera.Main
             var showLayoutCommand = project.Layout.MenuToggle;
             command = showLayoutCommand;
             ShowLayoutCommand = showLayoutCommand;
+            AddCommand(command);
+
+            var showInstancesCommand = project.Instances.MenuToggle;
+            command = showInstancesCommand;
+            ShowInstancesCommand = showInstancesCommand;
             AddCommand(command);
 
             var showAssetsCommand = project.Assets.MenuToggle;

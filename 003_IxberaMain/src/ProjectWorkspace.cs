@@ -50,6 +50,8 @@ namespace Ixbera.Main
 
         public TransformationManager Transformation => TransformationProperty.Value as TransformationManager;
 
+        public TransformTool TransformTool { get; }
+
         public Graticule Graticule
         {
             set => GraticuleProperty.Value = value;
@@ -209,6 +211,8 @@ namespace Ixbera.Main
             propertyEntity = transformationProperty;
             TransformationProperty = transformationProperty;
             AddFeature(propertyEntity);
+
+            TransformTool = new TransformTool(this);
 
             var basisProperty = new PropertyEntity()
             {

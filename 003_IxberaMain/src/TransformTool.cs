@@ -84,10 +84,6 @@ namespace Ixbera.Main
             get;
         }
 
-        /// <summary>
-        /// Neither AxisProperty nor OrientationProperty is assigned in the constructor, so reading
-        /// Axis or Orientation fails until something sets them.
-        /// </summary>
         public PropertyEnumeration AxisProperty
         {
             get;
@@ -289,6 +285,30 @@ namespace Ixbera.Main
                 property.Value = (UInt64)TransformMode.None;
 
                 this.ModeProperty = property;
+                this.AddFeature(property);
+            }
+
+            {
+                var property = new PropertyEnumeration();
+
+                property.Caption = Format.Caption("Axis");
+
+                property.Type = typeof(TransformAxis);
+                property.Value = (UInt64)TransformAxis.None;
+
+                this.AxisProperty = property;
+                this.AddFeature(property);
+            }
+
+            {
+                var property = new PropertyEnumeration();
+
+                property.Caption = Format.Caption("Orientation");
+
+                property.Type = typeof(TransformOrientation);
+                property.Value = (UInt64)TransformOrientation.Global;
+
+                this.OrientationProperty = property;
                 this.AddFeature(property);
             }
 

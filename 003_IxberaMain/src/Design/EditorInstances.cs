@@ -1,9 +1,15 @@
 #region Using Directives
 
+using System.Linq;
+
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Base.Math;
 using Ixbera.Base.Text;
+using Ixbera.Main.Analysis;
+using Ixbera.Main.Binding;
+using Ixbera.Main.Cascade;
+using Ixbera.Main.Design.Instances;
 
 #endregion
 
@@ -78,11 +84,16 @@ namespace Ixbera.Main.Design
 		public ICommand SortDescendingCommand { get; }
 
 		/// <summary>
-		/// Returns AlignedBox.Empty on every call; no instance is looked at.
+		/// Joins the bounds of all instance models; instances without a mesh add nothing, so with
+		/// none the result stays AlignedBox.Empty.
 		/// </summary>
 		public AlignedBox FindBounds() 
 		{
 			AlignedBox box = AlignedBox.Empty;
+
+			foreach ( var instance in this.Project.Data.Subdomains.Filter<Instance>() )
+				if ( instance.Model.Mesh != null )
+					box |= AlignedBox.Transformation( instance.Model.Mesh.Bounds, instance.Model.Transform.Matrix );
 
 			return box;
 		}
@@ -102,8 +113,19 @@ namespace Ixbera.Main.Design
 			task.Execute();
 		}
 
+		/// <summary>
+		/// Each marked instance is cloned onto a new origin placed, turned and scaled as its own.
+		/// </summary>
 		public void Duplicate()
 		{
+			foreach ( var instance in this.Project.Data.Subdomains.Filter<Instance>().Where( x => x.Sketch.Selected ).ToList() )
+			{
+				var origin = Origin.Create( this.Project );
+				origin.Position = instance.Origin.Position;
+				origin.Rotation = instance.Origin.Rotation;
+				origin.Scale = instance.Origin.Scale;
+				instance.Clone( this.Project.Workspace, this.Project.Data, origin );
+			}
 		}
 
 		public void Remove()
@@ -129,55 +151,116 @@ namespace Ixbera.Main.Design
 
 		public void ShowAll()
 		{
+			foreach ( var instance in this.Project.Data.Subdomains.Filter<Instance>() )
+			{
+				instance.Model.Visible = true;
+				instance.Sketch.Visible = true;
+			}
 		}
 
 		public void ShowNone()
 		{
+			foreach ( var instance in this.Project.Data.Subdomains.Filter<Instance>() )
+			{
+				instance.Model.Visible = false;
+				instance.Sketch.Visible = false;
+			}
 		}
 
 		public void MarkAll()
 		{
+			foreach ( var instance in this.Project.Data.Subdomains.Filter<Instance>() )
+				instance.Sketch.Selected = true;
 		}
 
 		public void MarkNone()
 		{
+			foreach ( var instance in this.Project.Data.Subdomains.Filter<Instance>() )
+				instance.Sketch.Selected = false;
 		}
 
+		/// <summary>
+		/// The instances are taken out of the project list and added back in name order, after the
+		/// other subdomains; the sort is stable, so equal names keep their relative order.
+		/// </summary>
 		public void SortAscending()
 		{
+			var list = this.Project.Data.Subdomains.Filter<Instance>().OrderBy( x => x.Name ).ToList();
+			this.Project.Data.Subdomains.Remove( list );
+			this.Project.Data.Subdomains.Add( list );
 		}
 
 		public void SortDescending()
 		{
+			var list = this.Project.Data.Subdomains.Filter<Instance>().OrderByDescending( x => x.Name ).ToList();
+			this.Project.Data.Subdomains.Remove( list );
+			this.Project.Data.Subdomains.Add( list );
 		}
+
 		/// <summary>
-		/// Each coroutine yields once with null and then ends.
+		/// The user picks the model data, as for the instance options; the instance is placed on a
+		/// new origin at the locator. A cancelled or empty pick creates nothing.
 		/// </summary>
 		private System.Collections.IEnumerator CreateInstance( ICoroutineExecution execution )
 		{
-			yield return null;
+			var dialog = new DialogSelectEntity( this.Project.Data.Models.Cast<Model>().Select( m => m.Data ), false );
+			yield return dialog.Begin( null );
+
+			if ( dialog.Canceled == false && dialog.Selection?.FirstOrDefault() is IModelData model )
+			{
+				var origin = Origin.Create( this.Project );
+				origin.Position = this.Workspace.Locator.Position;
+				UnknownObject.Create( this.Project.Workspace, this.Project.Data, origin, model );
+			}
 		}
 
 		private System.Collections.IEnumerator ReplaceInstance( ICoroutineExecution execution )
 		{
-			yield return null;
+			var dialog = new DialogSelectEntity( this.Project.Data.Models.Cast<Model>().Select( m => m.Data ), false );
+			yield return dialog.Begin( null );
+
+			if ( dialog.Canceled == false && dialog.Selection?.FirstOrDefault() is IModelData model )
+				foreach ( var instance in this.Project.Data.Subdomains.Filter<Instance>().Where( x => x.Sketch.Selected ) )
+					instance.DataProperty.Value = model;
 		}
 
+		/// <summary>
+		/// Each instance is destroyed, which detaches it from the project, and its origin is kept
+		/// but left without an instance.
+		/// </summary>
 		private System.Collections.IEnumerator RemoveInstances( ICoroutineExecution execution )
 		{
-
-			yield return null;
+			foreach ( var instance in this.Project.Data.Subdomains.Filter<Instance>().Where( x => x.Sketch.Selected ).ToList() )
+			{
+				var origin = instance.Origin;
+				instance.Destroy();
+				origin.Instance = null;
+				yield return null;
+			}
 		}
 
 		private System.Collections.IEnumerator ClearInstances( ICoroutineExecution execution )
 		{
-			yield return null;
+			foreach ( var instance in this.Project.Data.Subdomains.Filter<Instance>().ToList() )
+			{
+				var origin = instance.Origin;
+				instance.Destroy();
+				origin.Instance = null;
+				yield return null;
+			}
 		}
 
+		/// <summary>
+		/// Only the first picked entity is used; a cancelled pick changes nothing.
+		/// </summary>
 		private System.Collections.IEnumerator AssignDomain( ICoroutineExecution execution )
 		{
+			var selector = new DomainSelector();
+			yield return selector.Begin();
 
-			yield return null;
+			if ( selector.Entities?.FirstOrDefault() is IDomain domain )
+				foreach ( var instance in this.Project.Data.Subdomains.Filter<Instance>().Where( x => x.Sketch.Selected ) )
+					instance.Domain = domain;
 		}
 
 		

@@ -1610,7 +1610,7 @@ namespace Ixbera.Main.Design
         /// <param name="execution">Current coroutine execution.</param>
         public IEnumerator BuildPatternsCoroutine(ICoroutineExecution execution)
         {
-            double count = Project.Data.Subdomains.Count - 1, index = 0;
+            double count = Project.Data.Subdomains.Filter<Pattern>().Count(), index = 0;
 
             foreach (Pattern it in Project.Data.Subdomains.Filter<Pattern>())
             {

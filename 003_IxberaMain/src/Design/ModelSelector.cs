@@ -54,8 +54,8 @@ namespace Ixbera.Main.Design
             yield return dialog.Begin();
 
             // Selection stays unset until the dialog finishes, so Entities reads null before the
-            // routine has completed.
-            Selection = dialog.Selection;
+            // routine has completed; a cancelled dialog selects nothing.
+            Selection = dialog.Canceled == false ? dialog.Selection : Enumerable.Empty<IEntity>();
         }
 
         #endregion

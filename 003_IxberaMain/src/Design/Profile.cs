@@ -215,6 +215,7 @@ namespace Ixbera.Main.Design
             Data.FilletRatioProperty.ValueChanged += HandleDataPropertyChanged;
             Data.OffsetFactorProperty.ValueChanged += HandleDataPropertyChanged;
             ModifiedProperty.ValueChanged += HandleModifiedChanged;
+            Builder.MessageProperty.ValueChanged += HandleBuilderMessageChanged;
         }
         private void UnsubscribeEvents()
         {
@@ -231,6 +232,7 @@ namespace Ixbera.Main.Design
             Data.FilletRatioProperty.ValueChanged -= HandleDataPropertyChanged;
             Data.OffsetFactorProperty.ValueChanged -= HandleDataPropertyChanged;
             ModifiedProperty.ValueChanged -= HandleModifiedChanged;
+            Builder.MessageProperty.ValueChanged -= HandleBuilderMessageChanged;
         }
 
         public static Profile Create(ProjectWorkspace workspace, Link link, Path path)

@@ -56,7 +56,7 @@ namespace Ixbera.Tests.Main
 
 					var models = project.Data.Models.Cast<ImportModel>().ToArray();
 					Assert.Equal(new[] { "housing 0", "bracket" }, models.Select(model => model.Name));
-					Assert.Equal("ModelImporter STEP " + step, Encoding.ASCII.GetString(Shape(models[0])));
+					Assert.Equal("ModelImporter STEP " + step, Encoding.ASCII.GetString(Shape(models[0])).TrimEnd('\0'));
 					Assert.Equal(6UL, models[1].Data.Mesh.VertexCount);
 					Assert.Equal(2UL, models[1].Data.Mesh.SurfaceTriangleCount);
 					Assert.All(models, model => Assert.Same(model.Data.Shape, model.Converter.Shape));

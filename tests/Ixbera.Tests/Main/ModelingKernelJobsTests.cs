@@ -77,7 +77,7 @@ namespace Ixbera.Tests.Main
 		{
 			var bytes = new byte[shape.DataSize];
 			shape.Serialize(bytes, shape.DataSize);
-			return Encoding.ASCII.GetString(bytes);
+			return Encoding.ASCII.GetString(bytes).TrimEnd('\0');
 		}
 	}
 }

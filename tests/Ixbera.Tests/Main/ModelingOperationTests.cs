@@ -67,7 +67,7 @@ namespace Ixbera.Tests.Main
 					Assert.Same(shape, union.Builder.Shape);
 					var bytes = new byte[shape.DataSize];
 					shape.Serialize(bytes, shape.DataSize);
-					Assert.Equal("UnionBuilder operands=2", Encoding.ASCII.GetString(bytes));
+					Assert.Equal("UnionBuilder operands=2", Encoding.ASCII.GetString(bytes).TrimEnd('\0'));
 					Assert.False(shape.Empty);
 					Assert.Equal(new Real3(-15, -15, -10), shape.Bounds.Min);
 					Assert.Equal(new Real3(15, 15, 30), shape.Bounds.Max);

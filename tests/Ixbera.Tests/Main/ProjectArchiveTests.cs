@@ -11,6 +11,7 @@ using Ixbera.Interop.Engine;
 using Ixbera.Interop.Geometry;
 using Ixbera.Main;
 using Ixbera.Main.Binding;
+using Ixbera.Main.Modeling.Primitives;
 
 using Xunit;
 
@@ -43,6 +44,8 @@ namespace Ixbera.Tests.Main
 					project.Info.Title = "Pump housing";
 					project.Annotations.Add();
 					project.Data.Annotations.Cast<Annotation>().Single().Comment = "Gate here";
+					// A cube not built yet: its shape is still empty.
+					project.ModelingMenu.Cube();
 					// Saving captures the thumbnail from the primary view.
 					Assert.True(project.Info.AutoCapture);
 
@@ -63,6 +66,7 @@ namespace Ixbera.Tests.Main
 					Assert.Equal(path, reopened.Info.Filepath);
 					Assert.Equal("Gate here", reopened.Data.Annotations.Cast<Annotation>().Single().Comment);
 					Assert.Equal("Casting", reopened.Data.DefaultCastingDomain.Name);
+					Assert.Equal("Cube 1", Assert.IsType<Cube>(reopened.Data.Models.Cast<object>().Single()).Name);
 
 					// A damaged file opens nothing.
 					File.WriteAllBytes(path, new byte[] { 1, 2, 3 });

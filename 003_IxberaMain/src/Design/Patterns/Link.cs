@@ -95,6 +95,7 @@ namespace Ixbera.Main.Design.Patterns
 			PositionProperty.Source = Vertex.PositionProperty;
 			ModifiedProperty.ValueChanged += HandleModifiedValueChanged;
 			PositionProperty.ValueChanged += HandleOriginValueChanged;
+			Builder.MessageProperty.ValueChanged += HandleBuilderMessageChanged;
 		}
 
 		private void UnsubscribeEvents()
@@ -102,6 +103,7 @@ namespace Ixbera.Main.Design.Patterns
 			PositionProperty.Source = null;
 			ModifiedProperty.ValueChanged -= HandleModifiedValueChanged;
 			PositionProperty.ValueChanged -= HandleOriginValueChanged;
+			Builder.MessageProperty.ValueChanged -= HandleBuilderMessageChanged;
 		}
 
 		/// <summary>

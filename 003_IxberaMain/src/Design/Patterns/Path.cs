@@ -142,10 +142,12 @@ namespace Ixbera.Main.Design.Patterns
 
 		private void SubscribeEvents()
 		{
+			Builder.MessageProperty.ValueChanged += HandleBuilderMessageChanged;
 		}
 
 		private void UnsubscribeEvents()
 		{
+			Builder.MessageProperty.ValueChanged -= HandleBuilderMessageChanged;
 		}
 
 		private void HandleBuilderMessageChanged(object sender, ValueChangedArgs<IEntity> e)

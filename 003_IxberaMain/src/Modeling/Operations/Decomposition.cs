@@ -206,9 +206,9 @@ namespace Ixbera.Main.Modeling.Operations
         {
             if (target is null) throw new ArgumentNullException("The target reference cannot be null.");
 
-            // Only the compound is copied here besides the base data; the index is not.
             base.CopyTo(target);
             target.Compound = this.Compound;
+            target.Index = this.Index;
         }
 
         public override void RemoveOperand(Model model)
@@ -235,10 +235,10 @@ namespace Ixbera.Main.Modeling.Operations
             {
                 yield return this.Selector.Begin();
 
-                // First() throws if the selection ended with no entities; an entity that is not a
+                // A cancelled selection is empty and keeps the compound; an entity that is not a
                 // Model sets the compound to null.
-                IEntity entity = this.Selector.Entities.First();
-                this.Compound = entity as Model;
+                if (this.Selector.Entities.FirstOrDefault() is IEntity entity)
+                    this.Compound = entity as Model;
             }
         }
 

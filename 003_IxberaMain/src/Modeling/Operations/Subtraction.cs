@@ -126,11 +126,12 @@ namespace Ixbera.Main.Modeling.Operations
             if (Selector != null)
             {
                 // Execution resumes once the selection has completed, and the first selected
-                // entity becomes the minuend; a non-model selection assigns null.
+                // entity becomes the minuend; a non-model selection assigns null, a cancelled
+                // (empty) one keeps the minuend.
                 yield return Selector.Begin();
 
-                IEntity selectedEntity = Selector.Entities.First();
-                Minuend = selectedEntity as Model;
+                if (Selector.Entities.FirstOrDefault() is IEntity selectedEntity)
+                    Minuend = selectedEntity as Model;
             }
         }
 
@@ -141,9 +142,9 @@ namespace Ixbera.Main.Modeling.Operations
                 yield return Selector.Begin();
 
                 // Only the first selected entity is used; a selection that is not a model sets the
-                // subtrahend to null.
-                IEntity selectedEntity = Selector.Entities.First();
-                Subtrahend = selectedEntity as Model;
+                // subtrahend to null, a cancelled (empty) one keeps it.
+                if (Selector.Entities.FirstOrDefault() is IEntity selectedEntity)
+                    Subtrahend = selectedEntity as Model;
             }
         }
 

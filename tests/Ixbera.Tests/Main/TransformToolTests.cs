@@ -1,0 +1,40 @@
+using Ixbera.Base.Async;
+using Ixbera.Main;
+
+using Xunit;
+
+namespace Ixbera.Tests.Main
+{
+	[Collection(nameof(ApplicationTests))]
+	public class TransformToolTests
+	{
+		/// <summary>
+		/// The project's workspace creates its transform tool; the tool's mode attaches exactly one
+		/// of its gizmos to the pivot gizmo, which sits among the workspace's gizmos.
+		/// </summary>
+		[Fact]
+		public void TransformToolGizmoFollowsItsMode()
+		{
+			Screen.Start((application, screen) =>
+			{
+				var created = application.ProjectManager.BeginNew(null, null, false);
+				screen.Step(() => created.Status == TaskStatus.Terminated);
+				var workspace = application.ProjectManager.CurrentData.Workspace;
+				var tool = workspace.TransformTool;
+				Assert.Same(workspace.Gizmos, tool.PivotGizmo.Parent);
+				Assert.Equal(TransformAxis.None, tool.Axis);
+				Assert.Equal(TransformOrientation.Global, tool.Orientation);
+				Assert.Null(tool.TranslationGizmo.Parent);
+
+				tool.Mode = TransformMode.Rotation;
+				Assert.Same(tool.PivotGizmo, tool.RotationGizmo.Parent);
+				Assert.Null(tool.TranslationGizmo.Parent);
+				Assert.Null(tool.ScaleGizmo.Parent);
+
+				tool.Mode = TransformMode.Translation;
+				Assert.Same(tool.PivotGizmo, tool.TranslationGizmo.Parent);
+				Assert.Null(tool.RotationGizmo.Parent);
+			});
+		}
+	}
+}
