@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 
 using Ixbera.Base.Math;
-using Ixbera.Interop.Geometry;
 using Ixbera.Interop.Geometry.Cascade;
 using Ixbera.Main;
 using Ixbera.Main.Binding;
@@ -29,48 +27,34 @@ namespace Ixbera.Tests.Main
 		[Fact]
 		public void CylinderMinusCubeIsBuiltByTheKernel()
 		{
-			var application = Application.Instance;
-			var fields = new[] { "_modelingKernel", "_userInterface" }.Select(name => typeof(Application).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)).ToArray();
-			var previous = fields.Select(field => field.GetValue(application)).ToArray();
-			var screen = new Screen();
-			fields[0].SetValue(application, new ModelingKernel());
-			fields[1].SetValue(application, screen.GetTransparentProxy());
-			try
+			Screen.Start((application, screen) =>
 			{
-				StandIn.Run(() =>
-				{
-					var project = Project.CreateNew();
-					project.ModelingMenu.Cylinder();
-					project.ModelingMenu.Cube();
-					project.ModelingMenu.Subtraction();
-					var models = project.Data.Models.Cast<Model>().ToArray();
-					var cylinder = Assert.IsType<Cylinder>(models[0]);
-					var subtraction = Assert.IsType<Subtraction>(models[2]);
-					Assert.Equal(Real3.One, cylinder.Data.Scale);
-					Assert.Equal(Quaternion.Identity, cylinder.Data.Rotation);
-					subtraction.Minuend = cylinder;
-					subtraction.Subtrahend = models[1];
+				var project = Project.CreateNew();
+				project.ModelingMenu.Cylinder();
+				project.ModelingMenu.Cube();
+				project.ModelingMenu.Subtraction();
+				var models = project.Data.Models.Cast<Model>().ToArray();
+				var cylinder = Assert.IsType<Cylinder>(models[0]);
+				var subtraction = Assert.IsType<Subtraction>(models[2]);
+				Assert.Equal(Real3.One, cylinder.Data.Scale);
+				Assert.Equal(Quaternion.Identity, cylinder.Data.Rotation);
+				subtraction.Minuend = cylinder;
+				subtraction.Subtrahend = models[1];
 
-					subtraction.Update();
-					var dialog = Assert.IsType<DialogTask>(screen.Dialogs.Peek());
-					screen.Step(() => { dialog.Update(); return !dialog.Active; });
+				subtraction.Update();
+				var dialog = Assert.IsType<DialogTask>(screen.Dialogs.Peek());
+				screen.Step(() => { dialog.Update(); return !dialog.Active; });
 
-					var shape = (DesignShape)cylinder.Data.Shape;
-					Assert.StartsWith("CylinderBuilder ", Text(shape));
-					Assert.Equal(cylinder.SolidVolume, shape.SolidVolume, 6);
-					Assert.Equal(cylinder.SurfaceArea, shape.SurfaceArea, 6);
-					var result = (DesignShape)subtraction.Data.Shape;
-					Assert.Equal("SubtractionBuilder operands=2", Text(result));
-					Assert.False(result.Empty);
-					Assert.Equal(new Real3(-10, -10, -15), result.Bounds.Min);
-					Assert.Equal(new Real3(10, 10, 15), result.Bounds.Max);
-				});
-			}
-			finally
-			{
-				for (int i = 0; i < fields.Length; i++)
-					fields[i].SetValue(application, previous[i]);
-			}
+				var shape = (DesignShape)cylinder.Data.Shape;
+				Assert.StartsWith("CylinderBuilder ", Text(shape));
+				Assert.Equal(cylinder.SolidVolume, shape.SolidVolume, 6);
+				Assert.Equal(cylinder.SurfaceArea, shape.SurfaceArea, 6);
+				var result = (DesignShape)subtraction.Data.Shape;
+				Assert.Equal("SubtractionBuilder operands=2", Text(result));
+				Assert.False(result.Empty);
+				Assert.Equal(new Real3(-10, -10, -15), result.Bounds.Min);
+				Assert.Equal(new Real3(10, 10, 15), result.Bounds.Max);
+			});
 		}
 
 		private static string Text(DesignShape shape)
