@@ -76,7 +76,8 @@ static void record_act(struct Obj *o, const char *c);
 	{ "ExporterInstanceItem", 3, "PropertyEntity:Model PropertyReal4x4:Transform PropertyColor:Tint" }, \
 	{ "Importer", 3, "PropertyString:Filepath PropertyLogical:SolidifyFragments EntityList:Items" }, \
 	{ "ImporterSolidItem", 4, ITEM }, { "ImporterFragmentItem", 4, ITEM }, { "ImporterGroupItem", 4, ITEM "EntityList:Children" }, \
-	{ "ImporterInstanceItem", 4, ITEM "PropertyEntity:Target" },
+	{ "ImporterInstanceItem", 4, ITEM "PropertyEntity:Target" }, \
+	{ "Message", 3, "PropertyUniqueId:Source PropertyEnumeration:Category PropertyString:Text" },
 #include "runtime.h"
 #include <errno.h>
 #include <math.h>

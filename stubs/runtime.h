@@ -364,17 +364,23 @@ U void build_act(Obj *o, const char *c)
 
 /* A pattern builder's UpdateModel (UpdateSketch) gives its model's (sketch's) shape, which records
    the builder's real properties; a feeder's actual modulus is its part modulus times the head
-   modulus factor. */
+   modulus factor. A feeder whose part modulus is not positive can't be sized: its shape is empty
+   and the builder's message, a new one, is a failure that says so; a build clears the message. */
 U void pattern_act(Obj *o, const char *c)
 {
-	char text[1024]; int n = snprintf(text, sizeof text, "%s", o->ti->name);
-	Obj *shape, *data = O(hget(feat(o, !strcmp(c, "UpdateSketch") ? "Sketch" : "Model")));
+	char text[1024]; int n = snprintf(text, sizeof text, "%s", o->ti->name), fail = feat(o, "PartModulus") && !(rget(feat(o, "PartModulus")) > 0);
+	Obj *shape, *message, *data = O(hget(feat(o, !strcmp(c, "UpdateSketch") ? "Sketch" : "Model")));
 	rset(feat(o, "ActualModulus"), rget(feat(o, "PartModulus")) * rget(feat(o, "HeadModulusFactor")));
 	if (!strcmp(c, "UpdateProperties")) return;
 	for (size_t i = 0; i < o->nfeat && n < (int)sizeof text; i++)
 		if (!strcmp(o->feat[i]->ti->name, "PropertyReal")) n += snprintf(text + n, sizeof text - n, " %s=%g", str(o->feat[i]->s[S_CAPTION]), rget(o->feat[i]));
 	shape = shape_new(); shape->data = (unsigned char *)strdup(text); shape->ndata = strlen(text); shape->refs = 1;
-	uset(feat(shape, "Empty"), 0); hset(feat(data, "Shape"), ent(shape));
+	uset(feat(shape, "Empty"), fail); hset(feat(data, "Shape"), ent(shape));
+	if ((message = fail ? mk("Message") : NULL)) {  /* from the builder (Source), category 2 (Failure) */
+		message->refs = 1; memcpy(feat(message, "Source")->val, &o->id, sizeof o->id); uset(feat(message, "Category"), 2);
+		sset(&feat(message, "Text")->s[S_TEXT], "The feeder can't be sized: its part modulus is not positive.");
+	}
+	hset(feat(o, "Message"), message ? ent(message) : NULL);
 }
 
 /* A regular field keeps a header (bounds, resolution, cell size in bytes, default value) before its
