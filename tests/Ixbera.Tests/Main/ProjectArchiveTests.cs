@@ -63,6 +63,7 @@ namespace Ixbera.Tests.Main
 					Assert.NotSame(project, reopened);
 					Assert.True(project.Destroyed);
 					Assert.Equal("Pump housing", reopened.Info.Title);
+					Assert.Equal(ProjectInfo.ThumbnailSize, reopened.Info.Thumbnail.Resolution);
 					Assert.Equal(path, reopened.Info.Filepath);
 					Assert.Equal("Gate here", reopened.Data.Annotations.Cast<Annotation>().Single().Comment);
 					Assert.Equal("Casting", reopened.Data.DefaultCastingDomain.Name);
