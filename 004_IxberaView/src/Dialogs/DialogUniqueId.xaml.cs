@@ -146,13 +146,15 @@ namespace Ixbera.View.Dialogs
         }
 
         /// <summary>
-        /// The typed id is taken once it reads as one of the id's text formats.
+        /// The typed id is taken once it reads as one of the id's text formats; a dialog that is
+        /// being destroyed (no model left) takes nothing.
         /// </summary>
         void HandleInputTextChanged(object sender, TextChangedEventArgs e)
         {
             try
             {
-                Model.InputIdProperty.Value = new Ixbera.Base.UniqueId(InputText.Text);
+                if (Model != null)
+                    Model.InputIdProperty.Value = new Ixbera.Base.UniqueId(InputText.Text);
             }
             catch (ArgumentException)
             {
