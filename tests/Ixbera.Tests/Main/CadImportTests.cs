@@ -44,9 +44,7 @@ namespace Ixbera.Tests.Main
 				Screen.Start((application, screen) =>
 				{
 					screen.Answers[nameof(IUserInterface.OpenAnyFileDialog)] = new[] { stl, step };
-					var created = application.ProjectManager.BeginNew(null, null, false);
-					screen.Step(() => created.Status == TaskStatus.Terminated);
-					var project = application.ProjectManager.CurrentData;
+					var project = screen.NewProject();
 					var import = (Command)project.Models.ImportCommand;
 					Assert.Equal(0UL, import.Requirements);
 					Assert.False(import.Excluded);

@@ -26,9 +26,7 @@ namespace Ixbera.Tests.Main
 		{
 			Screen.Start((application, screen) =>
 			{
-				var created = application.ProjectManager.BeginNew(null, null, false);
-				screen.Step(() => created.Status == TaskStatus.Terminated);
-				var workspace = application.ProjectManager.CurrentData.Workspace;
+				var workspace = screen.NewProject().Workspace;
 				var view = application.UserInterface.PrimaryView;
 				view.Workspace = workspace;
 				var camera = new CameraExperimental { Parent = workspace.Cameras };

@@ -22,9 +22,7 @@ namespace Ixbera.Tests.Main
 		{
 			Screen.Start((application, screen) =>
 			{
-				var created = application.ProjectManager.BeginNew(null, null, false);
-				screen.Step(() => created.Status == TaskStatus.Terminated);
-				var project = application.ProjectManager.CurrentData;
+				var project = screen.NewProject();
 				var editor = project.Instances;
 				Assert.Contains(editor.MenuToggle, project.MainMenu.Commands);
 				project.ModelingMenu.Cube();

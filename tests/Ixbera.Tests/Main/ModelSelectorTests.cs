@@ -24,9 +24,7 @@ namespace Ixbera.Tests.Main
 		{
 			Screen.Start((application, screen) =>
 			{
-				var created = application.ProjectManager.BeginNew(null, null, false);
-				screen.Step(() => created.Status == TaskStatus.Terminated);
-				var project = application.ProjectManager.CurrentData;
+				var project = screen.NewProject();
 				project.ModelingMenu.Cube();
 				project.ModelingMenu.Union();
 				var cube = project.Data.Models.Cast<Model>().First();

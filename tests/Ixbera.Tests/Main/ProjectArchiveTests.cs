@@ -36,11 +36,7 @@ namespace Ixbera.Tests.Main
 				Screen.Start((application, screen) =>
 				{
 					var manager = application.ProjectManager;
-					var created = manager.BeginNew(null, null, false);
-					screen.Step(() => created.Status == TaskStatus.Terminated);
-					Assert.Equal(TaskResult.Success, created.Result);
-
-					var project = manager.CurrentData;
+					var project = screen.NewProject();
 					project.Info.Title = "Pump housing";
 					project.Annotations.Add();
 					project.Data.Annotations.Cast<Annotation>().Single().Comment = "Gate here";

@@ -26,8 +26,7 @@ namespace Ixbera.Tests.Main
 				Screen.Start((application, screen) =>
 				{
 					var manager = application.ProjectManager;
-					var created = manager.BeginNew(null, null, false);
-					screen.Step(() => created.Status == TaskStatus.Terminated);
+					screen.NewProject();
 					manager.CurrentData.Info.Password = "gating";
 					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = path;
 					manager.CurrentData.FileMenu.SaveCommand.Execute();

@@ -72,6 +72,18 @@ namespace Ixbera.Tests.Main
 		}
 
 		/// <summary>
+		/// Creates a new project through the archive manager, as the start page's New does, and gives
+		/// it once that task has succeeded.
+		/// </summary>
+		public Project NewProject()
+		{
+			var created = Application.Instance.ProjectManager.BeginNew(null, null, false);
+			Step(() => created.Status == TaskStatus.Terminated);
+			Assert.Equal(TaskResult.Success, created.Result);
+			return Application.Instance.ProjectManager.CurrentData;
+		}
+
+		/// <summary>
 		/// Creates the editor page's three views as its Initialize does, each on its own entity list,
 		/// and answers them as the primary, secondary and tertiary view.
 		/// </summary>

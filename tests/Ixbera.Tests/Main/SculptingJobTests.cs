@@ -101,11 +101,7 @@ namespace Ixbera.Tests.Main
 				Screen.Start((application, screen) =>
 				{
 					var manager = application.ProjectManager;
-					var created = manager.BeginNew(null, null, false);
-					screen.Step(() => created.Status == TaskStatus.Terminated);
-					Assert.Equal(TaskResult.Success, created.Result);
-
-					var project = manager.CurrentData;
+					var project = screen.NewProject();
 					var sculpt = project.Data.Sculpt;
 					sculpt.Initialize(AlignedBox.FromLimits(Real3.Zero, new Real3(8, 8, 4)), 1.0);
 					sculpt.SaveWithProjectProperty.Boolean = true;

@@ -17,9 +17,7 @@ namespace Ixbera.Tests.Main
 		{
 			Screen.Start((application, screen) =>
 			{
-				var created = application.ProjectManager.BeginNew(null, null, false);
-				screen.Step(() => created.Status == TaskStatus.Terminated);
-				var workspace = application.ProjectManager.CurrentData.Workspace;
+				var workspace = screen.NewProject().Workspace;
 				var tool = workspace.TransformTool;
 				Assert.Same(workspace.Gizmos, tool.PivotGizmo.Parent);
 				Assert.Equal(TransformAxis.None, tool.Axis);
