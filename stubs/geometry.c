@@ -258,13 +258,17 @@ NEW_AB(Cascade_ModelConverter, ModelConverter, 3, SAME)
 X void P(Cascade_ModelConverter_ShapeToMesh)(H h, H info) { (void)h; task_done(info); }
 X void P(Cascade_ModelConverter_MeshToShape)(H h, H info) { (void)h; task_done(info); }
 
+/* Sets an object's bytes (a shape's, a mesh's), kept with a closing zero byte. */
+static void bytes_set(Obj *o, const unsigned char *bytes, u64 n)
+{ o->data = realloc(o->data, n + 1); if (n) memcpy(o->data, bytes, n); o->data[n] = 0; o->ndata = n; }
+
 /* Copying model data copies its transform, tint and name, and what its shape and mesh hold
    (bytes and values) into the target's own; the target keeps its shape tools. */
 static void dup_into(Obj *d, Obj *s)
 {
 	void *c[NCB];
 	if (!d || !s || d == s) return;
-	copy_entity(d, s); free(d->data); d->ndata = s->ndata; d->data = s->data ? memcpy(malloc(s->ndata + 1), s->data, s->ndata) : NULL;
+	copy_entity(d, s); bytes_set(d, s->data, s->ndata);
 	snap(d, E_ITEMS, c); for (int i = 0; i < NCB; i++) if (c[i]) ((void (*)(H))c[i])(top(d));
 }
 X void P(Cascade_ModelData_CopyFrom)(H h, H src)
@@ -282,14 +286,12 @@ X void P(Cascade_ModelData_CopyTo)(H h, H dst) { if (dst) P(Cascade_ModelData_Co
 
 NEW_AB(Cascade_DesignShape, DesignShape, 3, SAME)
 /* A shape is written as its bytes and a closing zero byte, so an unbuilt shape still writes one. */
-static void shape_set(Obj *o, const unsigned char *bytes, u64 n)
-{ o->data = realloc(o->data, n + 1); if (n) memcpy(o->data, bytes, n); o->data[n] = 0; o->ndata = n; }
 X u64 P(Cascade_DesignShape_GetDataSize)(H h) { return O(h)->ndata + 1; }
 X void P(Cascade_DesignShape_Serialize)(H h, unsigned char *bytes, u64 n)
 { Obj *o = O(h); if (n > o->ndata) bytes[o->ndata] = 0, n = o->ndata; if (n) memcpy(bytes, o->data, n); }
-X void P(Cascade_DesignShape_Deserialize)(H h, const unsigned char *bytes, u64 n) { shape_set(O(h), bytes, n && !bytes[n - 1] ? n - 1 : n); }
-X void P(Cascade_DesignShape_CopyFrom)(H h, H src) { if (src) shape_set(O(h), O(src)->data, O(src)->ndata); }
-X void P(Cascade_DesignShape_CopyTo)(H h, H dst) { if (dst) shape_set(O(dst), O(h)->data, O(h)->ndata); }
+X void P(Cascade_DesignShape_Deserialize)(H h, const unsigned char *bytes, u64 n) { bytes_set(O(h), bytes, n && !bytes[n - 1] ? n - 1 : n); }
+X void P(Cascade_DesignShape_CopyFrom)(H h, H src) { if (src) bytes_set(O(h), O(src)->data, O(src)->ndata); }
+X void P(Cascade_DesignShape_CopyTo)(H h, H dst) { if (dst) bytes_set(O(dst), O(h)->data, O(h)->ndata); }
 /* A transform (row-major, on column vectors) moves a shape's bounds to the box around its moved
    corners and scales its volume by the determinant, its area by the determinant's power 2/3. */
 X void P(Cascade_DesignShape_ApplyTransform_A)(H h, M4 m)
