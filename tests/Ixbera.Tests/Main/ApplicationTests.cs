@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 
@@ -72,6 +71,9 @@ namespace Ixbera.Tests.Main
 	/// </summary>
 	internal sealed class StandIn : RealProxy
 	{
+		// The Interop types register their native callbacks once, before a service is made.
+		static StandIn() => new Ixbera.Tests.Interop.NativeStandIns();
+
 		private StandIn(Type type) : base(type) { }
 
 		public static object Create(Type type) => new StandIn(type).GetTransparentProxy();
@@ -118,8 +120,6 @@ namespace Ixbera.Tests.Main
 		/// </summary>
 		public static object Service(Type type)
 		{
-			foreach (var exportedType in Ixbera.Interop.AssemblyMetadata.Reference.ExportedTypes)
-				RuntimeHelpers.RunClassConstructor(exportedType.TypeHandle);
 			if (type == typeof(IGraphicsEngine))
 			{
 				var graphicsEngine = new Ixbera.Interop.Engine.GraphicsEngine();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 
@@ -50,8 +49,7 @@ namespace Ixbera.Tests.Main
 			var screen = new Screen();
 			try
 			{
-				foreach (var exportedType in Ixbera.Interop.AssemblyMetadata.Reference.ExportedTypes)
-					RuntimeHelpers.RunClassConstructor(exportedType.TypeHandle);
+				new Ixbera.Tests.Interop.NativeStandIns();
 				foreach (var component in new[] { Ixbera.Base.AssemblyMetadata.Reference, Ixbera.Main.AssemblyMetadata.Reference, Ixbera.Interop.AssemblyMetadata.Reference })
 					if (!TypeDatabase.TryGetId(component.GetTypes().First(type => typeof(IEntity).IsAssignableFrom(type)), out _))
 						TypeDatabase.LoadAssembly(component);
