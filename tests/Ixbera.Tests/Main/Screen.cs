@@ -47,6 +47,10 @@ namespace Ixbera.Tests.Main
 			var fields = typeof(Application).GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
 			var previous = fields.Select(field => field.GetValue(application)).ToArray();
 			var screen = new Screen();
+			// The earlier tests' garbage is finalized first: saving an archive forces a full
+			// collection, which would otherwise wait on it within a step.
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 			try
 			{
 				new Ixbera.Tests.Interop.NativeStandIns();

@@ -46,6 +46,10 @@ namespace Ixbera.Tests.Start
 			var registryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Ixbera", "Common", "LicenseProviders.dat");
 			var registry = File.Exists(registryPath) ? File.ReadAllBytes(registryPath) : null;
 			var project = Path.GetTempFileName();
+			// The earlier tests' garbage is finalized first: writing the licence registry below forces a
+			// full collection, which would otherwise wait on it within a step.
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 			try
 			{
 				foreach (var exportedType in Ixbera.Interop.AssemblyMetadata.Reference.ExportedTypes)
