@@ -111,13 +111,8 @@ X H P(Binding_PropertyLogical_GetToggleCommand)(H h) { return part(h, 0); }
 X H P(Binding_PropertyEnumeration_GetIncrementCommand)(H h) { return part(h, 0); }
 X H P(Binding_PropertyEnumeration_GetDecrementCommand)(H h) { return part(h, 1); }
 GS_S(P(Binding_PropertyEnumeration), Legend, S_LEGEND)
-typedef struct { f64 v[3]; } R3;
-PROP(PropertyReal3, R3) PROP(PropertyAlignedBox, Box)
-X H P(Binding_PropertyReal3_GetComponent)(H h, u64 i) { return part(h, i < 3 ? (int)i : 3); }
-typedef struct { f64 v[2]; } R2;
-PROP(PropertyReal2, R2) X H P(Binding_PropertyReal2_GetComponent)(H h, u64 i) { return part(h, i < 2 ? (int)i : 2); }
-typedef struct { f64 v[4]; } R4;
-PROP(PropertyQuaternion, R4) X H P(Binding_PropertyQuaternion_GetComponent)(H h, u64 i) { return part(h, i < 4 ? (int)i : 4); }
+typedef struct { f64 v[3]; } R3; typedef struct { f64 v[2]; } R2; typedef struct { f64 v[4]; } R4;
+PROP(PropertyReal3, R3) PROP(PropertyAlignedBox, Box) PROP(PropertyReal2, R2) PROP(PropertyQuaternion, R4)
 #define BOX(N, i) X H P(Binding_PropertyAlignedBox_Get##N##ComponentProperty)(H h) { return part(h, i); }
 BOX(Min, 0) BOX(Max, 1) BOX(Center, 2) BOX(Size, 3)
 UP(P(Binding_PropertyComposite), 5) UP(P(Binding_PropertyVector), 6)
@@ -128,7 +123,9 @@ COMPONENT(R, 0) COMPONENT(G, 1) COMPONENT(B, 2) COMPONENT(A, 3)
 UP(P(Binding_PropertyMatrix), 6)
 
 /* Vector and matrix properties keep their value (in data when above the 48 bytes of val) and raise
-   ValueExpired/ValueChanged as PROP does; a component holds the component's current value. */
+   ValueExpired/ValueChanged as PROP does. Each component handed out (in its owner's item list, its
+   index in res) reads and writes its element: a set of either one sets the other through its own
+   setter, whose return on an unchanged value ends the round. */
 typedef struct { u64 v[3]; } N3;
 typedef struct { i64 v[2]; } I2; typedef struct { i64 v[3]; } I3; typedef struct { i64 v[4]; } I4;
 typedef struct { i64 v[9]; } I9; typedef struct { i64 v[16]; } I16; typedef struct { u64 v[4]; } N4;
@@ -139,22 +136,37 @@ static unsigned char *pv(Obj *o, size_t n)
 	if (!o->data) o->data = calloc(1, n), o->ndata = n;
 	return o->data;
 }
-static H comp(H h, u64 i)
+static void down(Obj *o)  /* the owner's elements into its components */
+{
+	H *c; size_t n; pthread_mutex_lock(&G); n = o->nitem; c = malloc(n * sizeof *c + 1); memcpy(c, o->item, n * sizeof *c); pthread_mutex_unlock(&G);
+	for (size_t k = 0; k < n; k++) {
+		Obj *p = O(c[k]); u64 e; f64 r; memcpy(&e, pv(o, o->ti->nsub * 8) + p->res.v[0] * 8, 8); memcpy(&r, &e, 8);
+		if (strcmp(p->ti->name, "PropertyReal")) uset(p, e); else rset(p, r);
+	}
+	free(c);
+}
+static H comp(H h, u64 i, void (*fn)(Obj *))
 {
 	Obj *o = O(h), *p; char n[4];
 	if (i >= (u64)o->ti->nsub) return NULL;
 	p = mk(o->ti->sub); p->owner = o; snprintf(n, sizeof n, "%d", (int)i); sset(&p->s[S_CAPTION], n);
-	memcpy(p->val, pv(o, o->ti->nsub * 8) + i * 8, 8);
+	memcpy(p->val, pv(o, o->ti->nsub * 8) + i * 8, 8); p->res.v[0] = i; p->sync = o->sync = fn;
+	list_insert(o, (u64)-1, top(p));
 	return top(p);
 }
+#define PARTS(N, Ty) static void sync_##N(Obj *o) { \
+	Ty v; if (o->nitem) { down(o); return; } \
+	memcpy(&v, pv(o->owner, sizeof v), sizeof v); memcpy((unsigned char *)&v + o->res.v[0] * 8, o->val, 8); set_##N(o->owner, v); } \
+	X H P(Binding_##N##_GetComponent)(H h, u64 i) { return comp(h, i, sync_##N); }
+PARTS(PropertyReal3, R3) PARTS(PropertyReal2, R2) PARTS(PropertyQuaternion, R4)
 #define VPROP(N, Ty) static void set_##N(Obj *o, Ty v) { \
 	Ty a; void *c[NCB]; unsigned char *p = pv(o, sizeof v); memcpy(&a, p, sizeof a); if (!memcmp(&a, &v, sizeof v)) return; \
 	snap(o, E_EXPIRED, c); for (int i = 0; i < NCB; i++) if (c[i]) ((void (*)(Ty, Ty))c[i])(a, v); \
-	memcpy(p, &v, sizeof v); \
+	memcpy(p, &v, sizeof v); if (o->sync) o->sync(o); \
 	snap(o, E_CHANGED, c); for (int i = 0; i < NCB; i++) if (c[i]) ((void (*)(Ty, Ty))c[i])(a, v); } \
 	MAKE(P(Binding_##N), #N, ti(#N)->depth) X void P(Binding_##N##_SetValue)(H h, Ty v) { set_##N(O(h), v); } \
 	X Ty P(Binding_##N##_GetValue)(H h) { Ty v; memcpy(&v, pv(O(h), sizeof v), sizeof v); return v; } \
-	X H P(Binding_##N##_GetComponent)(H h, u64 i) { return comp(h, i); } \
+	PARTS(N, Ty) \
 	EV(P(Binding_##N), ValueChanged, E_CHANGED) EV(P(Binding_##N), ValueExpired, E_EXPIRED)
 VPROP(PropertyReal4, R4) VPROP(PropertyReal2x2, R4) VPROP(PropertyReal3x3, R9) VPROP(PropertyReal4x4, R16)
 VPROP(PropertyInteger2, I2) VPROP(PropertyInteger3, I3) VPROP(PropertyInteger4, I4)

@@ -45,6 +45,7 @@ struct Obj {
 	H *item; size_t nitem;               /* entity list items */
 	unsigned char *data; size_t ndata;   /* texture pixels, shape bytes */
 	N2 res; Col def;
+	void (*sync)(Obj *o);                /* after a value set: keeps a vector and its components in step */
 	pthread_mutex_t lock;
 };
 
@@ -184,7 +185,7 @@ U void unsub(H h, int e, void *c)
 #define DEFSET(NAME, T) U void NAME(Obj *o, T v) { \
 	T a; void *c[NCB]; if (!o) return; memcpy(&a, o->val, sizeof a); if (!memcmp(&a, &v, sizeof v)) return; \
 	snap(o, E_EXPIRED, c); for (int i = 0; i < NCB; i++) if (c[i]) ((void (*)(T, T))c[i])(a, v); \
-	memcpy(o->val, &v, sizeof v); \
+	memcpy(o->val, &v, sizeof v); if (o->sync) o->sync(o); \
 	snap(o, E_CHANGED, c); for (int i = 0; i < NCB; i++) if (c[i]) ((void (*)(T, T))c[i])(a, v); }
 DEFSET(hset, H)
 DEFSET(rset, f64)
@@ -264,14 +265,13 @@ U Obj *mk(const char *type)
 	return o;
 }
 
-/* A component property or command of a value property, made anew on each request (the wrappers
-   register each one they are handed), holding the component's current value. */
+/* A command of a value property, or a component of an aligned box (a copy of its current value) or
+   of a color, made anew on each request (the wrappers register each one they are handed). */
 U H part(H h, int i)
 {
 	Obj *o = O(h), *p; f64 *v = (f64 *)o->val, b[3]; char n[2] = { (char)('0' + i) };
 	if (i >= o->ti->nsub) return NULL;
 	p = mk(o->ti->sub); p->owner = o; sset(&p->s[S_CAPTION], n);
-	if (!strcmp(o->ti->name, "PropertyReal3") || !strcmp(o->ti->name, "PropertyReal2")) memcpy(p->val, v + i, sizeof *v);
 	if (!strcmp(o->ti->name, "PropertyAlignedBox"))
 		for (int k = 0; k < 3; k++) b[k] = i < 2 ? v[3 * i + k] : i == 2 ? (v[k] + v[k + 3]) / 2 : v[k + 3] - v[k];
 	if (!strcmp(o->ti->name, "PropertyAlignedBox")) memcpy(p->val, b, sizeof b);
