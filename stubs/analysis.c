@@ -57,6 +57,28 @@ U void fail(H t, Obj *o, const char *e) { sset(&feat(o, "LastError")->s[S_TEXT],
 U H keep(const char *type, H a, H b, H c, Uid id) { Obj *o = mk(type); H v[3] = { a, b, c }; memcpy(o->val, v, sizeof v); memcpy(o->val + sizeof v, &id, sizeof id); return top(o); }
 U void run(H h, H t) { Uid id; memcpy(&id, O(h)->val + 3 * sizeof(H), sizeof id); for (int i = 0; i < 3; i++) fill(((H *)O(h)->val)[i], id); task_done(t); }
 static const Uid nil;
+/* A thermal run also keeps its domain and log lists, its time and the ambient temperature: each run
+   adds a log to the list for each domain that has none and refills every domain's log curve, from
+   the domain's initial temperature at the start to the ambient one at the run's time. */
+typedef struct { H domains, logs; f64 time, ambient; } Thermal;
+U void protocol(const Thermal *th)
+{
+	static const char *const cap[] = { "ParameterName", "Time", "ParameterUnit", "s", "ValueName", "Temperature", "ValueUnit", "\u00b0C" };
+	Obj *d = O(th->domains), *l = O(th->logs);
+	for (size_t i = 0; d && l && i < d->nitem; i++) {
+		Obj *dom = O(d->item[i]), *p = NULL, *c, *k;
+		for (size_t j = 0; j < l->nitem && !p; j++) if (O(hget(feat(O(l->item[j]), "Domain"))) == dom) p = O(l->item[j]);
+		if (!p) {  /* a new log: the temperature in the domain (2), its average (2), over time */
+			p = mk("SimulationLog"); p->refs = 1; sset(&p->s[S_NAME], dom->s[S_NAME]); hset(feat(p, "Domain"), d->item[i]);
+			uset(feat(p, "Value"), 2); uset(feat(p, "Aggregation"), 2);
+			for (int n = 0; n < 8; n += 2) sset(&feat(O(hget(feat(p, "Curve"))), cap[n])->s[S_TEXT], cap[n + 1]);
+			list_insert(l, (u64)-1, ent(p));
+		}
+		if (!(c = O(hget(feat(p, "Curve"))))) continue;
+		for (k = feat(c, "Knots"); k->nitem; ) list_remove(k, k->nitem - 1);
+		spline_append(c, 0, rget(feat(dom, "InitialTemperature"))); spline_append(c, th->time, th->ambient);
+	}
+}
 X H A(ModulusComputationDiffusive_Instantiate)(H modulus, H proximity, H buffer, u64 gpu)
 { (void)proximity; (void)buffer; (void)gpu; return keep("ModulusComputationDiffusive", modulus, 0, 0, nil); }
 X H A(ModulusComputationThermal_Instantiate)(H displacement, H interfaces, H domains, H modulus, H niyama, H temperature, H buffer,
@@ -64,14 +86,15 @@ X H A(ModulusComputationThermal_Instantiate)(H displacement, H interfaces, H dom
 	u64 limit, u64 target, f64 tolerance, f64 step, f64 stepLimit, f64 stepRatio, f64 time, f64 process, f64 power, f64 ambient,
 	f64 film, f64 niyamaPoint, f64 snapshot, u64 gpu, u64 import)
 {
-	(void)displacement; (void)interfaces; (void)domains; (void)buffer; (void)domainList; (void)interfaceList; (void)logList; (void)stepList;
+	H h = keep("ModulusComputationThermal", modulus, niyama, temperature, nil); Thermal th = { domainList, logList, time, ambient };
+	(void)displacement; (void)interfaces; (void)domains; (void)buffer; (void)interfaceList; (void)stepList;
 	(void)table; (void)casting; (void)molding; (void)temporal; (void)phase; (void)termination; (void)limit; (void)target; (void)tolerance;
-	(void)step; (void)stepLimit; (void)stepRatio; (void)time; (void)process; (void)power; (void)ambient; (void)film; (void)niyamaPoint;
+	(void)step; (void)stepLimit; (void)stepRatio; (void)process; (void)power; (void)film; (void)niyamaPoint;
 	(void)snapshot; (void)gpu; (void)import;
-	return keep("ModulusComputationThermal", modulus, niyama, temperature, nil);
+	O(h)->data = malloc(sizeof th); memcpy(O(h)->data, &th, sizeof th); return h;
 }
 UP(ModulusComputationDiffusive, 2) UP(ModulusComputationThermal, 2) UP(ModulusComputationBase, 1)
-X void A(ModulusComputationBase_Execute)(H h, H t) { run(h, t); }
+X void A(ModulusComputationBase_Execute)(H h, H t) { if (O(h)->data) protocol((Thermal *)O(h)->data); run(h, t); }
 X H A(VolumeComputation_Instantiate)(H displacement, H volume) { (void)displacement; return keep("VolumeComputation", volume, 0, 0, nil); }
 X H A(InterfaceComputation_Instantiate)(H domains, H surface, H interfaces) { (void)domains; (void)surface; return keep("InterfaceComputation", interfaces, 0, 0, nil); }
 X H A(UndercutDetection_Instantiate)(H infos, H entities, H undercut, u64 depth) { (void)infos; (void)entities; (void)depth; return keep("UndercutDetection", undercut, 0, 0, nil); }
@@ -83,7 +106,8 @@ X H A(DualMarchingCubes_Instantiate)(H partition, H interfaces, H displacement, 
 RUN(VolumeComputation) RUN(InterfaceComputation) RUN(UndercutDetection) RUN(DualScanline) RUN(DualMarchingCubes)
 
 /* Algorithms called in one go fill their output fields plainly; a blur of width zero copies its
-   input; the scanline marks its geometry's cells; mesh preprocessing leaves the face tree as it is. */
+   input; the scanline and the surface sampling mark their geometry's cells with their id; mesh
+   preprocessing leaves the face tree as it is. */
 typedef struct { u64 min[3], max[3]; } Rng;
 typedef struct { f64 m[16]; } M4;
 X void A(BlockAccumulation_UpdateValues)(H areaBlock, H areaDetail, H volumeBlock, H volumeDetail, Rng r, N3 block)
@@ -98,7 +122,7 @@ X void A(GaussianBlur_Execute)(H in, H out, H temp, u64 radius, f64 deviation, R
 X void A(ProximityComputation_Execute)(H geometry, H faces, Rng r, f64 radius, Uid mask, H proximity)
 { (void)geometry; (void)faces; (void)r; (void)radius; (void)mask; fill(proximity, nil); }
 X void A(SurfaceSampling_SampleGeometry)(H geometry, H proximity, H displacement, H parity, H faces, u64 ignore, Rng r, Uid id, u64 radius)
-{ (void)geometry; (void)displacement; (void)parity; (void)faces; (void)ignore; (void)r; (void)id; (void)radius; fill_plain(O(proximity)); }
+{ (void)displacement; (void)parity; (void)faces; (void)ignore; (void)r; (void)radius; fill(geometry, id); fill_plain(O(proximity)); }
 X void A(SurfaceSampling_SampleProximity)(H proximity, H faces, Rng r, u64 radius) { (void)faces; (void)r; (void)radius; fill(proximity, nil); }
 X void A(ThicknessComputation_Execute)(H volume, H faces, Rng r, H thickness) { (void)volume; (void)faces; (void)r; fill(thickness, nil); }
 X void A(TricubicInterpolation_Resampling)(H in, H out, Rng r) { (void)in; (void)r; fill(out, nil); }

@@ -149,9 +149,9 @@ namespace Ixbera.Tests.Main
 		}
 
 		/// <summary>
-		/// The thermal modulus's Show Protocol Curves command opens the protocol curves over its
-		/// protocol list; with a protocol pushed, Export Table asks for a path and writes the
-		/// protocol's curve as a table, one row per knot with the parameter last.
+		/// A thermal modulus run by its Update command, stopped by time, fills the protocol list; Show
+		/// Protocol Curves opens it, and with a protocol pushed, Export Table asks for a path and
+		/// writes the protocol's curve as a table, one row per knot with the parameter last.
 		/// </summary>
 		[Fact]
 		public void ProtocolTableIsWritten()
@@ -161,28 +161,30 @@ namespace Ixbera.Tests.Main
 				var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
 				try
 				{
-					var project = Project.CreateNew();
+					var project = screen.NewProject();
+					project.Data.DefaultCastingDomain.Material = application.ComputationModule.CreateCastingMaterial();
+					project.Data.DefaultMoldingDomain.Material = application.ComputationModule.CreateMoldingMaterial();
+					project.Data.Analysis.Initialize(RegularGridLayout.Create(AlignedBox.FromLimits(Real3.Zero, new Real3(40, 30, 20)), 10));
 					var modulus = project.Solution.AdvancedModulus;
-					var protocol = application.ComputationModule.CreateSimulationLog();
-					protocol.Name = "Pouring Cup";
-					protocol.Curve = application.DataProvider.CreateSplineReal();
-					protocol.Curve.ParameterName = "Time";
-					protocol.Curve.ParameterUnit = "s";
-					protocol.Curve.ValueName = "Temperature";
-					protocol.Curve.ValueUnit = "°C";
-					protocol.Curve.Append(0.0, 700.0);
-					protocol.Curve.Append(12.5, 640.25);
-					modulus.ProtocolCurveList.Add(protocol);
+					modulus.TerminationCriterion = TerminationCriterionCode.Time;
+					modulus.TerminationTime = 120;
+
+					modulus.UpdateCommand.Execute();
+					// The View updates the task dialogs from its timer.
+					screen.Step(() => { (screen.Dialogs.Peek() as DialogTask)?.Update(); return modulus.State == SolutionState.Ready; });
+					Assert.Equal(project.Data.Domains.Count, modulus.ProtocolCurveList.Count);
 
 					modulus.ShowProtocolCurvesCommand.Execute();
 					var dialog = screen.Until<DialogProtocolCurves>();
-					dialog.ProtocolListView.Items.Single().PushCommand.Execute();
-					Assert.Same(protocol, dialog.CurrentProtocol);
+					dialog.ProtocolListView.Items.First().PushCommand.Execute();
+					var curve = dialog.CurrentProtocol.Curve;
+					Assert.NotEmpty(curve.Knots);
 
 					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = path;
 					dialog.ExportTableCommand.Execute();
 
-					Assert.Equal(new[] { "Temperature (°C),Time (s)", "700,0", "640.25,12.5" }, File.ReadAllLines(path));
+					Assert.Equal(new[] { "Temperature (°C),Time (s)" }.Concat(curve.Knots.Select(knot => FormattableString.Invariant($"{knot.Value},{knot.Parameter}"))),
+						File.ReadAllLines(path));
 				}
 				finally
 				{
@@ -194,7 +196,7 @@ namespace Ixbera.Tests.Main
 		/// <summary>
 		/// Counts the exceptions the log is given.
 		/// </summary>
-		private sealed class Records : ILogWriter
+		internal sealed class Records : ILogWriter
 		{
 			public int Count { get; private set; }
 

@@ -6,6 +6,8 @@ using Ixbera.Base.Async;
 using Ixbera.Base.Math;
 using Ixbera.Main;
 using Ixbera.Main.Binding;
+using Ixbera.Main.Design;
+using Ixbera.Main.Design.Instances;
 using Ixbera.Tests.Interop;
 
 using Xunit;
@@ -83,6 +85,67 @@ namespace Ixbera.Tests.Main
 			}
 			finally
 			{
+				File.Delete(path);
+			}
+		}
+
+		/// <summary>
+		/// A 10 mm block read from a text STL through the Models editor's Import, instantiated and made
+		/// a cast part, is discretized for sculpting in ±10 mm mold bounds at 1 mm; Export To File
+		/// writes the sculpt's surface around it with triangles.
+		/// </summary>
+		[Fact]
+		public void SculptAroundAnStlCastPartExportsTriangles()
+		{
+			var stl = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".stl");
+			var path = Path.ChangeExtension(stl, ".out.stl");
+			// Six faces of two triangles each, over the block's eight corners.
+			var corners = new[] { "-5 -5 -5", "5 -5 -5", "-5 5 -5", "5 5 -5", "-5 -5 5", "5 -5 5", "-5 5 5", "5 5 5" };
+			var quads = new[] { 0, 2, 3, 1, 4, 5, 7, 6, 0, 1, 5, 4, 2, 6, 7, 3, 0, 4, 6, 2, 1, 3, 7, 5 };
+			File.WriteAllText(stl, "solid block\n" + string.Concat(Enumerable.Range(0, 12).Select(t => "facet normal 0 0 0\nouter loop\n"
+				+ string.Concat(new[] { 0, t % 2 + 1, t % 2 + 2 }.Select(k => "vertex " + corners[quads[t / 2 * 4 + k]] + "\n")) + "endloop\nendfacet\n")) + "endsolid block\n");
+			try
+			{
+				Screen.Start((application, screen) =>
+				{
+					screen.Answers[nameof(IUserInterface.OpenAnyFileDialog)] = new[] { stl };
+					var project = screen.NewProject();
+					project.Models.ImportCommand.Execute();
+					screen.Step(() => application.Tasks.CurrentTask == null);
+					project.Models.Instantiate(project.Data.Models.Cast<Model>());
+					screen.Step(() => application.Tasks.CurrentTask == null);
+					project.InstanceTools.CreateCastPartCommand.Execute();
+					screen.Step(() => project.Data.Subdomains.Filter<CastPart>().Any());
+					project.Data.DefaultCastingDomain.Material = application.ComputationModule.CreateCastingMaterial();
+					project.Data.DefaultMoldingDomain.Material = application.ComputationModule.CreateMoldingMaterial();
+					project.Data.Globals.MoldBounds = AlignedBox.FromLimits(-10 * Real3.One, 10 * Real3.One);
+					project.Discretization.CellSpacing = 1.0;
+
+					project.Discretization.SculptingUpdate(false);
+					var sculpting = project.Sculpting;
+					try
+					{
+						// The View updates the task dialogs from its timer.
+						var update = screen.Until<DialogTask>();
+						screen.Step(() => { update.Update(); return update.Status == TaskStatus.Terminated; });
+						screen.Answers[nameof(IUserInterface.OpenExportFileDialog)] = path;
+						sculpting.ExportToFile();
+						var export = screen.Until<DialogTask>();
+						screen.Step(() => { export.Update(); return export.Status == TaskStatus.Terminated; });
+
+						var bytes = File.ReadAllBytes(path);
+						Assert.NotEqual(0u, BitConverter.ToUInt32(bytes, 80));
+						Assert.Equal(84 + 50L * BitConverter.ToUInt32(bytes, 80), bytes.LongLength);
+					}
+					finally
+					{
+						sculpting.UpdateSurfaceTask?.Cancel();
+					}
+				});
+			}
+			finally
+			{
+				File.Delete(stl);
 				File.Delete(path);
 			}
 		}
