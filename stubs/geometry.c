@@ -105,12 +105,15 @@ static Obj *unit(Obj *o)
 	}
 	return o;
 }
+/* New profile data is a circular section of area 100 parted in half, recalculated as its inputs are. */
+static Obj *section(Obj *o)
+{ uset(feat(o, "Shape"), 3); rset(feat(o, "TotalArea"), 100); rset(feat(o, "PartingRatio"), 50); profile_act(o, "Recalculate"); return o; }
 /* A pattern builder's model and sketch are model data as above; a feeder's neck profile is its own. */
 static H pattern(const char *type)
 {
 	Obj *o = mk(type), *neck = feat(o, "ProfileNeck"), *d;
 	unit(O(hget(feat(o, "Model")))); unit(O(hget(feat(o, "Sketch"))));
-	if (neck) d = mk("ProfileData"), d->refs = 1, hset(neck, ent(d));
+	if (neck) d = section(mk("ProfileData")), d->refs = 1, hset(neck, ent(d));
 	return top(o);
 }
 
@@ -131,7 +134,7 @@ X H P(Design_Message_Upcast)(H h) { return up(h, 3); }
 PATTERN_NEW(FeederConeBuilder, 5) PATTERN_NEW(FeederVerticalBuilder, 5) PATTERN_NEW(EndBuilder, 4) PATTERN_NEW(JointBuilder, 4)
 PATTERN_NEW(SlopeBuilder, 4) PATTERN_NEW(FunnelBuilder, 4) PATTERN_NEW(StraightBuilder, 4) PATTERN_NEW(FilterBuilder, 4)
 PATTERN_NEW(DownsprueBuilder, 4)
-NEW(Design_ProfileBuilder, ProfileBuilder, 3) NEW_AB(Design_ProfileData, ProfileData, 3, SAME)
+NEW(Design_ProfileBuilder, ProfileBuilder, 3) NEW_AB(Design_ProfileData, ProfileData, 3, section)
 NEW_AB(Cascade_ModelData, ModelData, 3, unit)
 
 /* A builder's shape (the one it holds, else a new one) gets the given text as its bytes, with the

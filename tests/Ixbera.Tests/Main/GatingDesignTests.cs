@@ -1,6 +1,8 @@
+using System.Linq;
 using System.Reflection;
 using System.Text;
 
+using Ixbera.Base;
 using Ixbera.Base.Math;
 using Ixbera.Interop.Geometry;
 using Ixbera.Interop.Geometry.Cascade;
@@ -10,6 +12,8 @@ using Ixbera.Main.Design.Patterns;
 using Ixbera.Tests.Interop;
 
 using Xunit;
+
+using Application = Ixbera.Main.Application;
 
 namespace Ixbera.Tests.Main
 {
@@ -64,6 +68,41 @@ namespace Ixbera.Tests.Main
 				kernel.SetValue(application, previous[0]);
 				manager.SetValue(application, previous[1]);
 			}
+		}
+
+		/// <summary>
+		/// Two edges drawn from the locator with the layout tools (below their licence gate) meet in a
+		/// vertex; the project's updater gives that vertex a joint, whose offset reads the new profiles'
+		/// diameters, and runs its passes without an exception.
+		/// </summary>
+		[Fact]
+		public void JointBetweenTwoEdgesUpdates()
+		{
+			Screen.Start((application, screen) =>
+			{
+				var exceptions = new AnalysisPanelTests.Records();
+				Log.RegisterWriter(exceptions);
+				try
+				{
+					var project = screen.NewProject();
+					Assert.True(((Ixbera.Base.Binding.Command)project.LayoutTools.ExtendGraphCommand).Excluded);
+					project.Layout.CreateVertex();
+					var middle = project.Workspace.Locator.Position = new Real3(50, 0, 0);
+					project.Layout.ExtendGraph();
+					project.Workspace.Locator.Position = new Real3(50, 50, 0);
+					project.Layout.ExtendGraph();
+
+					var vertex = project.Data.LayoutRoot.Filter<Vertex>().Single(v => v.Position == middle);
+					var ticks = 0;
+					screen.Step(() => vertex.Link is Joint && ++ticks > 10);
+					Assert.Equal(0, exceptions.Count);
+					Assert.True(vertex.Link.GetOffset(null) > 0);
+				}
+				finally
+				{
+					Log.UnregisterWriter(exceptions);
+				}
+			});
 		}
 	}
 }
