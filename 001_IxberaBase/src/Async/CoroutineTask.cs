@@ -79,6 +79,10 @@ namespace Ixbera.Base.Async
             // subtask running, and that tick runs the final action.
             if (Status != TaskStatus.Terminated)
             {
+                if (Status == TaskStatus.Pending)
+                {
+                    Clock.Tick += HandleClockTick;
+                }
                 Status = TaskStatus.Cancelled;
             }
         }
