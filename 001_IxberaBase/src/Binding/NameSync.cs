@@ -45,19 +45,25 @@ namespace Ixbera.Base.Binding
         }
 
         /// <summary>
-        /// Also runs from the finalizer; it assumes Target and Source are still set and throws if
-        /// they were already cleared.
+        /// Also runs from the finalizer; it skips Target and Source when they were already cleared
+        /// or never set.
         /// </summary>
         private void ClearReferences(bool disposing)
         {
             // Deactivated first so that no handler call during teardown copies a name.
             Active = false;
 
-            Target.PropertyChanged -= HandleEntityPropertyChanged;
-            Target = null;
+            if (Target != null)
+            {
+                Target.PropertyChanged -= HandleEntityPropertyChanged;
+                Target = null;
+            }
 
-            Source.PropertyChanged -= HandleEntityPropertyChanged;
-            Source = null;
+            if (Source != null)
+            {
+                Source.PropertyChanged -= HandleEntityPropertyChanged;
+                Source = null;
+            }
 
             if (Toggle != null)
             {
@@ -77,9 +83,9 @@ namespace Ixbera.Base.Binding
         {
             // The guard stops the copy made here from re-entering through the other object's
             // PropertyChanged.
-            if (Guard.TryEnter() && Active)
+            if (Guard.TryEnter())
             {
-                if (e.PropertyName == "Name")
+                if (Active && e.PropertyName == "Name")
                 {
                     if (ReferenceEquals(sender, Target))
                         Source.Name = Target.Name;
@@ -126,7 +132,7 @@ namespace Ixbera.Base.Binding
 
             // Set last, once both handlers are attached, so the first copy runs with the guard in
             // place.
-            Active = true;
+            Active = Toggle == null || Toggle.Boolean;
         }
 
         ~NameSync()
