@@ -110,7 +110,7 @@ namespace Ixbera.Base.Binding
 
             foreach (var property in properties)
             {
-                if (value.Equals(property.Get()) == false)
+                if (object.Equals(value, property.Get()) == false)
                 {
                     if (proxy is IPropertyScalar scalar)
                     {
