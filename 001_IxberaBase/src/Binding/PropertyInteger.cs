@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Ixbera.Base.Binding
 {
     /// <summary>
@@ -11,8 +13,8 @@ namespace Ixbera.Base.Binding
         /// <inheritdoc/>
         protected override bool TryParse(string text, out long value)
         {
-            // Plain long parsing, so the "#,##0" form that ToString produces may not parse back.
-            return long.TryParse(text, out value);
+            // Accepts group separators, so the "#,##0" form that ToString produces parses back.
+            return long.TryParse(text, NumberStyles.Integer | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out value);
         }
 
         /// <inheritdoc/>
