@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Ixbera.Base.Text;
 
@@ -22,9 +23,9 @@ namespace Ixbera.Base.Binding
     /// <returns>True if parsed successfully, false otherwise.</returns>
     protected override bool TryParse(string text, out ulong value)
     {
-      // Grouping separators such as those written by ToString are not accepted here, so "1,000"
-      // fails to parse; negative input fails too.
-      return ulong.TryParse(text, out value);
+      // Grouping separators such as those written by ToString are accepted here, so "1,000"
+      // parses; negative input fails.
+      return ulong.TryParse(text, NumberStyles.Integer | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out value);
     }
 
     /// <summary>
