@@ -68,7 +68,7 @@ namespace Ixbera.Base.Binding
         {
             // With no regex built yet, Match counts as true, so an unset pattern never flags a
             // value.
-            Match = Expression?.IsMatch(Value) ?? true;
+            Match = Expression?.IsMatch(Value ?? string.Empty) ?? true;
         }
 
         private void HandlePropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -77,19 +77,24 @@ namespace Ixbera.Base.Binding
             // PropertyChanged.
             if (LegacyFeedbackGuard.Lock(this))
             {
-                if (e.PropertyName == nameof(Value))
+                try
                 {
-                    UpdateMatch();
+                    if (e.PropertyName == nameof(Value))
+                    {
+                        UpdateMatch();
+                    }
+                    else if (e.PropertyName == nameof(Pattern))
+                    {
+                        // The regex has to be rebuilt before the match is re-evaluated, or Match would
+                        // test against the old pattern.
+                        UpdateRegex();
+                        UpdateMatch();
+                    }
                 }
-                else if (e.PropertyName == nameof(Pattern))
+                finally
                 {
-                    // The regex has to be rebuilt before the match is re-evaluated, or Match would
-                    // test against the old pattern.
-                    UpdateRegex();
-                    UpdateMatch();
+                    LegacyFeedbackGuard.Unlock(this);
                 }
-
-                LegacyFeedbackGuard.Unlock(this);
             }
         }
 
