@@ -173,10 +173,10 @@ namespace Ixbera.Base {
         /// is not a total order. The &lt;, &gt;, &lt;= and &gt;= operators inherit this.
         /// </summary>
         public Int32 CompareTo(Color other) {
-            if (R.CompareTo(other.R) == -1 && G.CompareTo(other.G) == -1 && B.CompareTo(other.B) == -1 && A.CompareTo(other.A) == -1) {
+            if (R.CompareTo(other.R) < 0 && G.CompareTo(other.G) < 0 && B.CompareTo(other.B) < 0 && A.CompareTo(other.A) < 0) {
                 return -1;
             }
-            if (R.CompareTo(other.R) == 1 && G.CompareTo(other.G) == 1 && B.CompareTo(other.B) == 1 && A.CompareTo(other.A) == 1) {
+            if (R.CompareTo(other.R) > 0 && G.CompareTo(other.G) > 0 && B.CompareTo(other.B) > 0 && A.CompareTo(other.A) > 0) {
                 return 1;
             }
             return 0;
