@@ -49,6 +49,7 @@ namespace Ixbera.Base.Data.Persistence
             // Clear own lists
             UnwrittenContent.Clear();
             WrittenContent.Clear();
+            Manifest.Entities = 0uL;
 
             // Initialize with exported types
             EnqueueContent(Content);
@@ -203,8 +204,7 @@ namespace Ixbera.Base.Data.Persistence
                 {
                     WrittenContent.Add(instance);
                     SerializeEntity(writer, instance);
-                    // Entities is never reset between calls, so writing twice with one writer
-                    // counts every entity twice.
+                    // Entities is reset at the start of each binary write.
                     Manifest.Entities++;
                 }
             }
