@@ -16,6 +16,11 @@ namespace Ixbera.Base
 
         public void Write(LogRecord record)
         {
+            if (Writer == null)
+            {
+                return;
+            }
+
             string content = Format.Columns(Width, $"{record.Timestamp:yy-MM-dd HH:mm:ss}\n({record.Category})", (record.Content ?? string.Empty));
 
             Writer.Write(content);
