@@ -66,28 +66,28 @@ namespace Ixbera.Base.Math
         #region Quotients
 
         /// <summary>
-        /// Rounds up by adding n2 − 1 before the truncating divide. For example, 7 and 3 give 9 / 3
-        /// = 3, and 6 and 3 give 8 / 3 = 2. The sum n1 + n2 − 1 can overflow when n1 is near
-        /// long.MaxValue. A zero n2 throws DivideByZeroException.
+        /// Takes the truncating quotient and adds one when the remainder is nonzero and the operands
+        /// share a sign. For example, 7 and 3 give 2 + 1 = 3, and 6 and 3 give 2. A zero n2 throws
+        /// DivideByZeroException.
         /// </summary>
         public static long QuotientCeiling(long n1, long n2)
-            => (n1 + n2 - 1) / n2;
+            => n1 / n2 + ((n1 % n2 != 0 && (n1 < 0) == (n2 < 0)) ? 1 : 0);
 
         /// <summary>
-        /// Each component uses the same add-then-divide rounding, so the per-component overflow and
-        /// zero-divisor rules of the long overload apply here too.
+        /// Each component uses the same rounding, so the zero-divisor rule of the long overload
+        /// applies here too.
         /// </summary>
         public static Integer2 QuotientCeiling(Integer2 i1, Integer2 i2)
-            => new Integer2((i1.N1 + i2.N1 - 1) / i2.N1, (i1.N2 + i2.N2 - 1) / i2.N2);
+            => new Integer2(QuotientCeiling(i1.N1, i2.N1), QuotientCeiling(i1.N2, i2.N2));
 
         public static Integer3 QuotientCeiling(Integer3 i1, Integer3 i2)
-            => new Integer3((i1.N1 + i2.N1 - 1) / i2.N1, (i1.N2 + i2.N2 - 1) / i2.N2, (i1.N3 + i2.N3 - 1) / i2.N3);
+            => new Integer3(QuotientCeiling(i1.N1, i2.N1), QuotientCeiling(i1.N2, i2.N2), QuotientCeiling(i1.N3, i2.N3));
 
         public static Integer4 QuotientCeiling(Integer4 i1, Integer4 i2)
-            => new Integer4((i1.N1 + i2.N1 - 1) / i2.N1, (i1.N2 + i2.N2 - 1) / i2.N2, (i1.N3 + i2.N3 - 1) / i2.N3, (i1.N4 + i2.N4 - 1) / i2.N4);
+            => new Integer4(QuotientCeiling(i1.N1, i2.N1), QuotientCeiling(i1.N2, i2.N2), QuotientCeiling(i1.N3, i2.N3), QuotientCeiling(i1.N4, i2.N4));
 
         /// <summary>
-        /// This uses the same add-then-divide rounding as the signed version, so 10 and 4 give 13 /
+        /// This uses add-then-divide rounding, so 10 and 4 give 13 /
         /// 4 = 3. The sum wraps silently when n1 + n2 − 1 exceeds ulong.MaxValue. A zero n2 throws.
         /// </summary>
         public static ulong QuotientCeiling(ulong n1, ulong n2)
