@@ -215,11 +215,11 @@ namespace Ixbera.Base.Math
 			// as given and is not re-orthogonalized against forward.
 			Real3 N3, N2, N1;
 			N3 = forward.Normalized;
-			// Only the cross-product order differs between the two branches, which flips the side
-			// vector's direction for the two handedness conventions.
+			// The side vector is built so that the columns (right, up, forward) form a proper
+			// rotation rather than a reflection.
 			if (handedness != Orientation.LeftHanded)
 			{
-				N1 = Function.ProductCross(forward, upward).Normalized;
+				N1 = Function.ProductCross(upward, forward).Normalized;
 				N2 = upward.Normalized;
 			}
 			else
@@ -245,9 +245,14 @@ namespace Ixbera.Base.Math
 			// Nearly (anti)parallel vectors
 			else if (cosTheta < epsilon - 1)
 			{
-				// Opposite directions have no unique rotation axis. A half turn about +X is
-				// returned regardless of the actual vectors.
-				return Quaternion.FromAxisAngle(Real3.PositiveX1, System.Math.PI);
+				// Opposite directions have no unique rotation axis. A half turn about any axis
+				// perpendicular to the start direction is returned.
+				Real3 axis = Function.ProductCross(Real3.PositiveX1, startDirection);
+				if (Function.IsApproxZero(axis, 1e-6))
+				{
+					axis = Function.ProductCross(new Real3(0, 1, 0), startDirection);
+				}
+				return Quaternion.FromAxisAngle(axis.Normalized, System.Math.PI);
 			}
 
 			// Half-angle trick: (a×b, 1 + a·b) normalized equals the rotation from a to b. It
