@@ -34,7 +34,7 @@ namespace Ixbera.Base
         /// <summary>
         /// Win32API
         /// </summary>
-        [DllImport("kernel32.dll", EntryPoint = "GetProcAddress", SetLastError = true, CharSet = CharSet.Unicode)]
+        [DllImport("kernel32.dll", EntryPoint = "GetProcAddress", SetLastError = true, CharSet = CharSet.Ansi)]
         private static extern IntPtr _Kernel_GetProcAddress(IntPtr moduleHandle, string procedureName);
 
         /// <summary>
