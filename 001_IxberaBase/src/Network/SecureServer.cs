@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -77,7 +78,7 @@ namespace Ixbera.Base.Network
 
         /// <summary>
         /// Runs the TLS 1.2 handshake synchronously, without requesting a client certificate; only
-        /// authentication failures are caught, so other exceptions reach the caller.
+        /// authentication and I/O failures are caught, so other exceptions reach the caller.
         /// </summary>
         private void CreateSecureLink(TcpClient client)
         {
@@ -100,7 +101,7 @@ namespace Ixbera.Base.Network
                 // Inform the derived class about the connect event.
                 this.OnClientConnect(link);
             }
-            catch (AuthenticationException exception)
+            catch (Exception exception) when (exception is AuthenticationException || exception is IOException)
             {
                 Log.Exception(exception);
                 Log.Failure("Secure network stream authentication failed.");
