@@ -27,6 +27,8 @@ namespace Ixbera.Base
         /// </summary>
         public bool Equals(ProductVersion other)
         {
+            if (ReferenceEquals(other, null)) return false;
+
             if (Major.Equals(other.Major))
             {
                 if (Minor.Equals(other.Minor))
