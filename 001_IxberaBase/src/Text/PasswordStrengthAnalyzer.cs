@@ -36,7 +36,7 @@ namespace Ixbera.Base.Text
 
             // The ranges below are contiguous and do not overlap. At most one flag is true, so the
             // order of the returns does not change the result.
-            bool veryWeak   = 0 <= E  && E <= VeryWeakUpperBoundEntropy;
+            bool veryWeak   = !(E > VeryWeakUpperBoundEntropy);
             bool weak       = VeryWeakUpperBoundEntropy < E  && E <= WeakUpperBoundEntropy;
             bool normal     = WeakUpperBoundEntropy < E      && E <= NormalUpperBoundEntropy;
             bool strong     = NormalUpperBoundEntropy < E    && E <= StrongUpperBoundEntropy;
