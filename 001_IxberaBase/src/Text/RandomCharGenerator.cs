@@ -80,8 +80,9 @@ namespace Ixbera.Base.Text
         }
 
         /// <summary>
-        /// Draws one cryptographic random byte per character and maps it into charSet with a
-        /// modulo. charSet must be non-empty, or the modulo divides by zero.
+        /// Draws cryptographic random bytes per character, discarding bytes at or above the largest
+        /// multiple of the set size, and maps the kept byte into charSet with a modulo. charSet
+        /// must be non-empty, or the modulo divides by zero.
         /// </summary>
         private static char[] GenerateRandomChars(int count, char[] charSet)
         {
@@ -90,12 +91,17 @@ namespace Ixbera.Base.Text
             using (var provider = new RNGCryptoServiceProvider())
             {
                 var randByteArray = new Byte[1];
+                var rejectionLimit = charSet.Length > 256 ? 256 : 256 - (256 % charSet.Length);
 
                 for (int i = 0; i < chars.Length; i++)
                 {
-                    provider.GetBytes(randByteArray, 0, randByteArray.Length);
-                    // due to the rand byte count of 1, the following cast is value preserving:
-                    var randNonNegative = (int)randByteArray[0];
+                    int randNonNegative;
+                    do
+                    {
+                        provider.GetBytes(randByteArray, 0, randByteArray.Length);
+                        // due to the rand byte count of 1, the following cast is value preserving:
+                        randNonNegative = (int)randByteArray[0];
+                    } while (randNonNegative >= rejectionLimit);
                     // The byte range is 0..255, so the index always falls within
                     // 0..charSet.Length-1.
                     var randIndexInBounds = randNonNegative % charSet.Length;
