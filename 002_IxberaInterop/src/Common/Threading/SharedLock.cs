@@ -1,5 +1,6 @@
 using Ixbera.Interop.Common;
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
 
@@ -15,12 +16,19 @@ namespace Ixbera.Interop.Common.Threading
             // Acquire and release go through the same wrapper because the registry returns the
             // existing instance; a different wrapper would make Monitor.Exit fail.
             Monitor.Enter(obj);
+            lock (_held) { _held.Add(obj); }
         }
 
         private static void Release(SharedObject obj)
         {
+            lock (_held) { _held.Remove(obj); }
             Monitor.Exit(obj);
         }
+
+        /// <summary>
+        /// Keeps each locked wrapper reachable until native code unlocks it.
+        /// </summary>
+        private static readonly List<SharedObject> _held = new List<SharedObject>();
 
         static SharedLock()
         {
