@@ -30,6 +30,11 @@ namespace Ixbera.Interop.Engine
         /// </summary>
         private WorkspaceView _view;
 
+        /// <summary>
+        /// The view mode whose configs currently carry the config handlers.
+        /// </summary>
+        private ViewMode _subscribedMode;
+
         #endregion
 
         #region Properties
@@ -187,6 +192,7 @@ namespace Ixbera.Interop.Engine
             // HandleViewModeChanged moves these subscriptions whenever the mode changes.
             SubscribeSurfaceConfig(Entity.GetSurfaceConfig(View.Mode));
             SubscribeWireframeConfig(Entity.GetWireframeConfig(View.Mode));
+            _subscribedMode = (ViewMode) View.Mode;
         }
 
         /// <summary>
@@ -198,10 +204,10 @@ namespace Ixbera.Interop.Engine
             Entity.Transform.MatrixProperty.ValueChanged -= HandleTransformChanged;
             View.ModeProperty.ValueChanged -= HandleViewModeChanged;
 
-            // This relies on View.Mode still naming the configs subscribed to. If a mode change is
-            // deferred and not yet handled, the handlers stay on the configs for the older mode.
-            UnsubscribeSurfaceConfig(Entity.GetSurfaceConfig(View.Mode));
-            UnsubscribeWireframeConfig(Entity.GetWireframeConfig(View.Mode));
+            // The mode last subscribed to is used rather than View.Mode, so a deferred mode change
+            // not yet handled still has its handlers removed from the older mode's configs.
+            UnsubscribeSurfaceConfig(Entity.GetSurfaceConfig(_subscribedMode));
+            UnsubscribeWireframeConfig(Entity.GetWireframeConfig(_subscribedMode));
         }
 
         /// <summary>
@@ -218,6 +224,7 @@ namespace Ixbera.Interop.Engine
                 Application.Instance.DataEvents.Defer<ValueChangedArgs<ulong>>(HandleViewModeChanged, sender, e);
                 return;
             }
+            if (_entity == null) return;
 
             // The mode travels as a UInt64 and is cast back to ViewMode. Both the previous and
             // current values are needed, so handlers come off the configs being left before going
@@ -237,6 +244,7 @@ namespace Ixbera.Interop.Engine
             WireframeConfig currentWireframeConfig = Entity.GetWireframeConfig(currentViewMode);
             SubscribeSurfaceConfig(currentSurfaceConfig);
             SubscribeWireframeConfig(currentWireframeConfig);
+            _subscribedMode = currentViewMode;
 
             // Switching modes raises no property events on the new configs, so the renderer is
             // pushed their full state directly.
@@ -254,6 +262,7 @@ namespace Ixbera.Interop.Engine
                 Application.Instance.DataEvents.Defer<BlockDataChangedArgs>(HandleBlockDataChanged, sender, e);
                 return;
             }
+            if (_entity == null) return;
 
             // Only the changed block is sent, identified by its index, rather than every block of
             // the mesh.
@@ -270,6 +279,7 @@ namespace Ixbera.Interop.Engine
                 Application.Instance.DataEvents.Defer<ValueChangedArgs<Real4x4>>(HandleTransformChanged, sender, e);
                 return;
             }
+            if (_entity == null) return;
 
             // The matrix is read from the entity when the handler runs, not taken from the event
             // args. A deferred call therefore sends the latest value.
@@ -286,6 +296,7 @@ namespace Ixbera.Interop.Engine
                 Application.Instance.DataEvents.Defer<EventArgs>(HandleSurfaceChanged, sender, e);
                 return;
             }
+            if (_entity == null) return;
 
             // The configuration is looked up for the view mode at handling time, so a deferred
             // event resends whatever config is current then.
@@ -302,6 +313,7 @@ namespace Ixbera.Interop.Engine
                 Application.Instance.DataEvents.Defer<EventArgs>(HandleWireframeChanged, sender, e);
                 return;
             }
+            if (_entity == null) return;
 
             Renderer.SetWireframeConfig(Entity.GetWireframeConfig(View.Mode));
         }
