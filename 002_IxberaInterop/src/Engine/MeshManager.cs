@@ -137,8 +137,9 @@ namespace Ixbera.Interop.Engine
             }
 
             var mesh = sender as IRenderMesh;
-            // This throws if the mesh was removed between a deferred event and its replay.
-            SingularMeshes[mesh].Update(mesh);
+            // The mesh may have been removed between a deferred event and its replay.
+            if (SingularMeshes.TryGetValue(mesh, out SingularMesh singularMesh))
+                singularMesh.Update(mesh);
         }
 
         private void HandleCompositeMeshDataChanged(Object sender, BlockDataChangedArgs e)
@@ -151,8 +152,10 @@ namespace Ixbera.Interop.Engine
             }
 
             var mesh = sender as ICompositeMesh;
-            // Only the changed block is pushed to the native mesh, not the whole composite.
-            CompositeMeshes[mesh].Update(e.BlockIndex, e.BlockMesh);
+            // Only the changed block is pushed to the native mesh, not the whole composite. The
+            // mesh may have been removed between a deferred event and its replay.
+            if (CompositeMeshes.TryGetValue(mesh, out CompositeMesh compositeMesh))
+                compositeMesh.Update(e.BlockIndex, e.BlockMesh);
         }
     }
 }
