@@ -149,7 +149,7 @@ namespace Ixbera.Interop.Engine
 
 		private void RemoveClippingEntity(WorkspaceEntity entity)
 		{
-			if (entity is RenderableEntity renderable)
+			if (entity is Ixbera.Main.Engine.ClippingEntity renderable)
 			{
 				Entities[renderable.Id].Dispose();
 				Entities.Remove(renderable.Id);
@@ -158,7 +158,7 @@ namespace Ixbera.Interop.Engine
 
 		private void ClearEntities()
 		{
-			// Clearing the clipping volume first runs RemoveClippingEntity for its children, which
+			// Clearing the clipping volume first runs RemoveClippingEntity for its subtree, which
 			// disposes their observers and removes them from Entities. The loop below then
 			// disposes only the observers still left in the dictionary.
 			ClippingEntity = default;
@@ -202,7 +202,7 @@ namespace Ixbera.Interop.Engine
 			// the old entity is still reachable.
 			if (ClippingEntity != default)
 			{
-				foreach (var entity_ in ClippingEntity.Children)
+				foreach (var entity_ in ClippingEntity.Subtree)
 				{
 					RemoveClippingEntity(entity_);
 				}
