@@ -536,6 +536,7 @@ namespace Ixbera.Interop.Geometry.Design
             HeightProperty = FindFeature<PropertyReal2>("Height");
             FilletUpperHeightProperty = FindFeature<PropertyReal2>("FilletUpperHeight");
             FilletLowerHeightProperty = FindFeature<PropertyReal2>("FilletLowerHeight");
+            ActualAreaProperty = FindFeature<PropertyReal>("ActualArea");
             CircumferenceProperty = FindFeature<PropertyReal>("Circumference");
             OffsetFactorProperty = FindFeature<PropertyReal>("OffsetFactor");
             // The enumeration types are assigned after the lookups, because both properties must
