@@ -211,9 +211,8 @@ namespace Ixbera.Main
         {
             base.OnMouseButtonReleased(e);
 
-            // The reference is cleared without calling Release on the gizmo, unlike DragGizmo. Any
-            // release state on the gizmo stays as it was pushed.
-            DraggedGizmo = null;
+            // The dragged gizmo is released through DragGizmo and the reference is cleared.
+            DragGizmo(null);
         }
 
         protected override void OnMouseCursorMoved(MouseCursorEventArgs e)
