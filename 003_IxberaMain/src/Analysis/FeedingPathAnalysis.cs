@@ -123,11 +123,24 @@ namespace Ixbera.Main.Analysis
             Traces.Clear();
 
             var random = new System.Random((int)Seed);
-            
-            for (var n = 0; n < (int)TraceCount; ++n)
+
+            var domains = Project.Domains.Cast<IDomain>().ToList();
+            var castingCellCount = 0ul;
+
+            for (var c = 0ul; c < (ulong)ModulusField.CellCount; ++c)
             {
-                // Keeps drawing until a usable cell is found, so this never ends if the field has
-                // fewer casting cells than TraceCount.
+                var domainIdC = DomainMap[c];
+
+                if (domains.Where(domain => domain.Id == domainIdC).Select(domain => domain.Material).FirstOrDefault() is ICastingMaterial)
+                    ++castingCellCount;
+            }
+
+            var traceCount = Math.Min(TraceCount, castingCellCount);
+            
+            for (var n = 0; n < (int)traceCount; ++n)
+            {
+                // Keeps drawing until a usable cell is found; the trace count is limited to the
+                // number of casting cells in the field.
                 while (Traces.Count <= n)
                 {
                     var indexP0 = (ulong)random.Next(0, (int)ModulusField.CellCount);
