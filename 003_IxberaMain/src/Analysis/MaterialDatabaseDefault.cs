@@ -375,15 +375,15 @@ namespace Ixbera.Main.Analysis
             m3.ThermalConductivity.Append(20.0, 170.0);
             m3.ThermalConductivity.Append(574.0, 150.0);
             m3.ThermalConductivity.Append(582.0, 80.0);
-            m3.ThermalConductivity.Append(150.0, 100.0);
+            m3.ThermalConductivity.Append(1500.0, 100.0);
             m3.VolumetricMassDensity.Append(20.0, 2680.0);
             m3.VolumetricMassDensity.Append(574.0, 2570.0);
             m3.VolumetricMassDensity.Append(582.0, 2480.0);
-            m3.VolumetricMassDensity.Append(150.0, 2100.0);
+            m3.VolumetricMassDensity.Append(1500.0, 2100.0);
             m3.SpecificHeatCapacity.Append(20.0, 870.0);
             m3.SpecificHeatCapacity.Append(574.0, 1120.0);
             m3.SpecificHeatCapacity.Append(582.0, 1120.0);
-            m3.SpecificHeatCapacity.Append(150.0, 1140.0);
+            m3.SpecificHeatCapacity.Append(1500.0, 1140.0);
 
             // Solidus and liquidus are only 8 apart (574 to 582), a near-eutectic range. The drop
             // in conductivity and density is confined to this narrow band.
@@ -724,8 +724,8 @@ namespace Ixbera.Main.Analysis
             m3.SpecificHeatCapacity.Append(1400.0, 890.0);
 
             // Keys match SolidusTemperature 1142 and LiquidusTemperature 1172 set below.
-            m3.FractionSolid.Append(1142.0, 0.0);
-            m3.FractionSolid.Append(1172.0, 1.0);
+            m3.FractionSolid.Append(1142.0, 1.0);
+            m3.FractionSolid.Append(1172.0, 0.0);
             m3.SolidusTemperature = 1142;
             m3.LiquidusTemperature = 1172;
 
@@ -776,8 +776,8 @@ namespace Ixbera.Main.Analysis
             m4.SpecificHeatCapacity.Append(1400.0, 895.0);
 
             // Keys match SolidusTemperature 1144 and LiquidusTemperature 1175 set below.
-            m4.FractionSolid.Append(1144.0, 0.0);
-            m4.FractionSolid.Append(1175.0, 1.0);
+            m4.FractionSolid.Append(1144.0, 1.0);
+            m4.FractionSolid.Append(1175.0, 0.0);
             m4.SolidusTemperature = 1144;
             m4.LiquidusTemperature = 1175;
 
@@ -828,8 +828,8 @@ namespace Ixbera.Main.Analysis
             m5.SpecificHeatCapacity.Append(1400.0, 900.0);
 
             // Keys match SolidusTemperature 1146 and LiquidusTemperature 1178 set below.
-            m5.FractionSolid.Append(1146.0, 0.0);
-            m5.FractionSolid.Append(1178.0, 1.0);
+            m5.FractionSolid.Append(1146.0, 1.0);
+            m5.FractionSolid.Append(1178.0, 0.0);
             m5.SolidusTemperature = 1146;
             m5.LiquidusTemperature = 1178;
 
@@ -880,8 +880,8 @@ namespace Ixbera.Main.Analysis
             m6.SpecificHeatCapacity.Append(1400.0, 900.0);
 
             // Keys match SolidusTemperature 1145 and LiquidusTemperature 1176 set below.
-            m6.FractionSolid.Append(1145.0, 0.0);
-            m6.FractionSolid.Append(1176.0, 1.0);
+            m6.FractionSolid.Append(1145.0, 1.0);
+            m6.FractionSolid.Append(1176.0, 0.0);
             m6.SolidusTemperature = 1145;
             m6.LiquidusTemperature = 1176;
 
@@ -931,8 +931,8 @@ namespace Ixbera.Main.Analysis
             m7.SpecificHeatCapacity.Append(1300.0, 890.0);
             m7.SpecificHeatCapacity.Append(1400.0, 910.0);
 
-            m7.FractionSolid.Append(1147.0, 0.0);
-            m7.FractionSolid.Append(1179.0, 1.0);
+            m7.FractionSolid.Append(1147.0, 1.0);
+            m7.FractionSolid.Append(1179.0, 0.0);
             m7.SolidusTemperature = 1149;
             m7.LiquidusTemperature = 1179;
 
@@ -983,8 +983,8 @@ namespace Ixbera.Main.Analysis
             m8.SpecificHeatCapacity.Append(1400.0, 915.0);
 
             // Keys match SolidusTemperature 1148 and LiquidusTemperature 1182 set below.
-            m8.FractionSolid.Append(1148.0, 0.0);
-            m8.FractionSolid.Append(1182.0, 1.0);
+            m8.FractionSolid.Append(1148.0, 1.0);
+            m8.FractionSolid.Append(1182.0, 0.0);
             m8.SolidusTemperature = 1148;
             m8.LiquidusTemperature = 1182;
 
@@ -1035,8 +1035,8 @@ namespace Ixbera.Main.Analysis
             m9.SpecificHeatCapacity.Append(1400.0, 920.0);
 
             // Keys match SolidusTemperature 1150 and LiquidusTemperature 1185 set below.
-            m9.FractionSolid.Append(1150.0, 0.0);
-            m9.FractionSolid.Append(1185.0, 1.0);
+            m9.FractionSolid.Append(1150.0, 1.0);
+            m9.FractionSolid.Append(1185.0, 0.0);
             m9.SolidusTemperature = 1150;
             m9.LiquidusTemperature = 1185;
 
