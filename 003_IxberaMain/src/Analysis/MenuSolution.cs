@@ -233,19 +233,23 @@ namespace Ixbera.Main.Analysis
                 // Only one extraction runs at a time. A value changed while a task is running is
                 // picked up on a later tick, because LastIsovalue still holds the value that task
                 // was started with.
-                if (LastIsovalue != IsosurfaceConfig.Value && Task == null)
+                var solution = CurrentSolution;
+                if (LastIsovalue != IsosurfaceConfig.Value && Task == null && solution != null)
                 {
-                    Task = new ParallelTask("RecalculateIsosurface",(ParallelFunction) delegate
+                    double isovalue = IsosurfaceConfig.Value;
+                    ITask task = null;
+                    task = new ParallelTask("RecalculateIsosurface",(ParallelFunction) delegate
                     {
-                        RecalculateIsosurface(CurrentSolution,IsosurfaceConfig.Value);
-                        // The task clears itself from the worker when it finishes, which lets the
-                        // polling loop start the next extraction.
-                        Task = null;
+                        RecalculateIsosurface(solution,isovalue);
+                        // The task clears itself from the worker when it finishes, if it is still
+                        // the current task, which lets the polling loop start the next extraction.
+                        if (Task == task) Task = null;
                     });
+                    Task = task;
                     Task.Execute();
                     // The value is recorded when the task is launched, not when it finishes, so
                     // the same level is not queued again on the next tick.
-                    LastIsovalue = IsosurfaceConfig.Value;
+                    LastIsovalue = isovalue;
                 }
             }
         }
