@@ -94,9 +94,9 @@ namespace Ixbera.Main.Analysis
 				dlg.Open();
 				return;
 			}
-			// Only one background run is allowed; a second Start while Task is set does nothing,
-			// and Task is never cleared here, so later calls are ignored too.
-			if(this.Task == null)
+			// Only one background run is allowed; a second Start while Task has not terminated
+			// does nothing, and a terminated Task is replaced by a new run.
+			if(this.Task == null || this.Task.Status == TaskStatus.Terminated)
 			{
 				this.Task = new ParallelTask(Format.Caption("ComputeModulusField"), ComputeModulusField);
 				this.Task.Execute();
@@ -429,7 +429,7 @@ namespace Ixbera.Main.Analysis
 						// The crossing of Ts happens between the two time levels; the fraction
 						// locates it inside the step. For example, Up = 0.6 and Uc = 0.4 give 0.5,
 						// so the time is Time + Dt/2.
-						var interp = Function.InverseLerp(this.Ts, this.Uc[node], this.Up[node]);
+						var interp = Function.InverseLerp(this.Ts, this.Up[node], this.Uc[node]);
 						var time = Function.Lerp(this.Time, this.Time + this.Dt, interp);
 
 						// Inverts time = K * M^N, so with N = 2 the modulus is sqrt(time / K).
