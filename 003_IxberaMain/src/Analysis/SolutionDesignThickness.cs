@@ -127,6 +127,12 @@ public sealed class SolutionDesignThickness : SolutionBase {
          yield return null;
       }
 
+      if(task.Result != TaskResult.Success) {
+         State = SolutionState.Outdated;
+         execution.Result = task.Result;
+         yield break;
+      }
+
       // Marked Outdated before the fields are rewritten, so a partially converted Thickness is
       // never reported as Ready.
       State = SolutionState.Outdated;
