@@ -480,9 +480,10 @@ namespace Ixbera.Main.Analysis
                     var dialog = new DialogFailure("Failed to complete the modulus calibration.");
                     yield return dialog.Begin();
                 }
-                // A failed calibration resets the state, but the caller still continues to the
-                // main computation afterwards with ProcessFactor and ModulusPower at 1.
+                // A failed calibration resets the state and reports failure, so the caller stops
+                // before the main computation.
                 State = SolutionState.Uninitialized;
+                execution.Result = TaskResult.Failure;
                 yield break;
             }
 
@@ -494,6 +495,7 @@ namespace Ixbera.Main.Analysis
             // giving the length in the unit the formula expects. Example: radius 30 gives 0.01,
             // squared 1.0E-04, so a maxModulus of 0.5 yields ProcessFactor 5000.
             ProcessFactor = maxModulus / Function.Pow(radius * 0.001 / 3, ModulusPower);
+            execution.Result = TaskResult.Success;
             yield return null;
         }
 
@@ -570,6 +572,12 @@ namespace Ixbera.Main.Analysis
                     calibrationCoroutine.Execute();
                     var calibrationDialog = new DialogTask(calibrationCoroutine);
                     yield return calibrationDialog.Begin();
+                }
+                if (calibrationCoroutine.Result != TaskResult.Success)
+                {
+                    State = SolutionState.Uninitialized;
+                    execution.Result = TaskResult.Failure;
+                    yield break;
                 }
             }
 
