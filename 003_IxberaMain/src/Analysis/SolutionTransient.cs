@@ -187,6 +187,10 @@ namespace Ixbera.Main.Analysis
                 UpdateWindow(time);
 
                 var indexInf = FindInfIndex(time);
+                if (indexInf > 0 && Timesteps[indexInf].Time > time)
+                {
+                    indexInf--;
+                }
                 var indexSup = FindSupIndex(time);
 
                 var timestepInf = Timesteps[indexInf];
@@ -232,18 +236,21 @@ namespace Ixbera.Main.Analysis
             // creates it on demand.
             CreateTempFolder();
 
-            // Runs until the application stops, paging steps in and out.
+            // Runs until the application stops or the entity is destroyed, paging steps in and out.
             CacheTask = new ParallelTask(nameof(BackgroundUpdateFunction), BackgroundUpdateFunction);
             CacheTask.Execute();
         }
         protected override void OnDestroy()
         {
+            lock (SyncData)
+            {
+                CacheTask.Cancel();
+                CacheTask = null;
+            }
+
             // Deletes every cached step file recursively, including steps that were never packed
             // into an archive.
             RemoveTempFolder();
-
-            CacheTask.Cancel();
-            CacheTask = null;
 
             base.OnDestroy();
         }
@@ -328,7 +335,7 @@ namespace Ixbera.Main.Analysis
                 var filepath = GetTimestepFilepath(timestep);
 
                 var bytes = new byte[timestep.Field.DataSize];
-                timestep.Field.Deserialize(bytes);
+                timestep.Field.Serialize(bytes);
                 File.WriteAllBytes(filepath, bytes);
 
                 timestep.Modified = false;
@@ -387,6 +394,11 @@ namespace Ixbera.Main.Analysis
             {
                 lock (SyncData)
                 {
+                    if (CacheTask == null)
+                    {
+                        break;
+                    }
+
                     // Wraps around, because Timesteps can change between passes.
                     if (insertIndex >= Timesteps.Count)
                     {
@@ -429,7 +441,7 @@ namespace Ixbera.Main.Analysis
                     var filepath = GetTimestepFilepath(timestep);
 
                     var bytes = new byte[timestep.Field.DataSize];
-                    timestep.Field.Deserialize(bytes);
+                    timestep.Field.Serialize(bytes);
                     File.WriteAllBytes(filepath, bytes);
 
                     timestep.Modified = false;
