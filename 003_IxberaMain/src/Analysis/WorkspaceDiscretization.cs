@@ -226,6 +226,7 @@ namespace Ixbera.Main.Analysis
                 context.Deserialize(self.ThicknessStateProperty);
                 context.Deserialize(self.ModulusStateProperty);
                 context.Deserialize(self.UndercutsStateProperty);
+                self.UndercutsState = SolutionState.Outdated;
 
                 // Each field is rebuilt as a 1-cell placeholder and then deserialized from the
                 // blob just loaded into the buffer. Its real size comes from the stored data.
@@ -268,8 +269,8 @@ namespace Ixbera.Main.Analysis
             }
         }
         /// <summary>
-        /// Runs after loading; rebuilds the scratch fields from the restored layout because they
-        /// are never stored. Skipped when not initialized, since BaseLayout may then be null.
+        /// Runs after loading; rebuilds the scratch and other unstored fields from the restored layout
+        /// because they are never stored. Skipped when not initialized, since BaseLayout may then be null.
         /// </summary>
         [EntityInitialization]
         public static void Initialize(IEntityInitializationContext context, IEntity entity)
@@ -279,6 +280,11 @@ namespace Ixbera.Main.Analysis
                 self.TempIds = Application.Instance.DataProvider.CreateDenseDataFieldUniqueId(self.BaseLayout.Bounds, self.BaseLayout.Resolution, UniqueId.Nil);
                 self.TempScalars = Application.Instance.DataProvider.CreateDenseScalarFieldReal(self.BaseLayout.Bounds, self.BaseLayout.Resolution, 0.0);
                 self.TempVectors = Application.Instance.DataProvider.CreateDenseVectorFieldReal3(self.BaseLayout.Bounds, self.BaseLayout.Resolution, Real3.Zero);
+                self.Interfaces = Application.Instance.DataProvider.CreateDenseVectorFieldReal3(self.BaseLayout.Bounds, self.BaseLayout.Resolution, Real3.Zero);
+                self.Volume = Application.Instance.DataProvider.CreateDenseScalarFieldReal(self.BaseLayout.Bounds, self.BaseLayout.Resolution, 0.0);
+                self.ThermalModulus = Application.Instance.DataProvider.CreateDenseScalarFieldReal(self.BaseLayout.Bounds, self.BaseLayout.Resolution, 0.0);
+                self.Temperature = Application.Instance.DataProvider.CreateDenseScalarFieldReal(self.BaseLayout.Bounds, self.BaseLayout.Resolution, 0.0);
+                self.Undercuts = Application.Instance.DataProvider.CreateDenseScalarFieldReal(self.BaseLayout.Bounds, self.BaseLayout.Resolution, 0.0);
             }
         }
         /// <summary>
