@@ -234,7 +234,7 @@ namespace Ixbera.Main.Binding
 
 			// A zero-width range would divide by zero in the mapping, so the geometry is left as
 			// default points instead.
-			if (visibleRangeHorizontal.Max - visibleRangeHorizontal.Min > 0)
+			if (visibleRangeHorizontal.Max - visibleRangeHorizontal.Min > 0 && visibleRangeVertical.Max - visibleRangeVertical.Min > 0)
 			{
 				for (ulong i = 0; i < SampleCount; i++)
 				{
