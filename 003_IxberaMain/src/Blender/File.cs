@@ -176,17 +176,33 @@ namespace Ixbera.Main.Blender
         }
 
         /// <summary>
-        /// ScriptData is not emptied here. BaseBlocks, CollectionObjectBlocks and the template
-        /// blocks patched by earlier adds are also left as they are, because Initialize only
-        /// re-scans indices and addresses.
+        /// ScriptData is not emptied here. BaseBlocks and CollectionObjectBlocks are emptied, the
+        /// template blocks patched by earlier adds are reloaded from the template, and MaxAddr
+        /// keeps its value so addresses held by kept scripts are not handed out again.
         /// </summary>
         public void Clear()
         {
             MeshData.Clear();
             CameraData.Clear();
+            BaseBlocks.Clear();
+            CollectionObjectBlocks.Clear();
+
+            using (var stream = AssemblyResources.GetFileStream(@"Ixbera.Main.Resources\Empty.blend"))
+            {
+                var template = new FileData(new FileReader(stream), null, null);
+
+                BlendData.FileBlocks[TreeStoreBlockIndex] = template.FileBlocks[TreeStoreBlockIndex];
+                BlendData.FileBlocks[TreeStoreElemBlockIndex] = template.FileBlocks[TreeStoreElemBlockIndex];
+                BlendData.FileBlocks[ViewLayerBlockIndex] = template.FileBlocks[ViewLayerBlockIndex];
+                BlendData.FileBlocks[CollectionBlockIndex] = template.FileBlocks[CollectionBlockIndex];
+            }
+
+            var maxAddr = MaxAddr;
 
             // reset writing data
             Initialize();
+
+            MaxAddr = maxAddr;
         }
 
         public CoroutineTask Write(string file)
