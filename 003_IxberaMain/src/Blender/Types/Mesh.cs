@@ -168,8 +168,8 @@ namespace Ixbera.Main.Blender.Types {
         }
 
         /// <summary>
-        /// Fills the existing arrays in place, so TextureSpaceLocation and TextureSpaceSize must
-        /// already be allocated with three elements before this runs.
+        /// Allocates TextureSpaceLocation and TextureSpaceSize with three elements each and fills
+        /// them from the stream.
         /// </summary>
         public sealed override void Read(System.IO.BinaryReader reader) {
             Id = new Id(reader);
@@ -206,6 +206,8 @@ namespace Ixbera.Main.Blender.Types {
             AttributesActiveIndex = reader.ReadInt32();
             VertexGroupActiveIndex = reader.ReadInt32();
             ActiveFace = reader.ReadInt32();
+            TextureSpaceLocation = new float[3];
+            TextureSpaceSize = new float[3];
             for (var i = 0; i < 3; ++i) {
                 TextureSpaceLocation[i] = reader.ReadSingle();
             }
@@ -236,8 +238,7 @@ namespace Ixbera.Main.Blender.Types {
         }
 
         /// <summary>
-        /// Allocates every nested record and fixed array so Write never meets a null and Read can
-        /// fill the arrays in place.
+        /// Allocates every nested record and fixed array so Write never meets a null.
         /// </summary>
         public Mesh() {
             Id = new Id();
