@@ -7,7 +7,7 @@ namespace Ixbera.Main.Blender.Types {
 
         public sealed override uint SdnaIndex => 85u;
 
-        public float[] UV { get; set; }
+        public float[] UV { get; set; } = new float[2];
         public int Flag { get; set; }
 
         /// <summary>
