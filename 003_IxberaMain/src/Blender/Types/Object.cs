@@ -349,8 +349,8 @@ namespace Ixbera.Main.Blender.Types
         }
 
         /// <summary>
-        /// Fills the arrays in place, so Location, Size, the matrices and the other arrays must
-        /// already be allocated with the right lengths before this runs.
+        /// Allocates Location, Size, the matrices and the other arrays with the right lengths,
+        /// then fills them.
         /// </summary>
         public override void Read(BinaryReader reader)
         {            
@@ -392,6 +392,23 @@ namespace Ixbera.Main.Blender.Types
             MaterialBits = reader.ReadUInt64();
             ColorCount = reader.ReadInt32();
             ActiveColor = reader.ReadInt32();
+            Location = new float[3];
+            DLocation = new float[3];
+            Size = new float[3];
+            DSize = new float[3];
+            DScale = new float[3];
+            Rotation = new float[3];
+            DRotation = new float[3];
+            Quaternion = new float[4];
+            DQuaternion = new float[4];
+            RotationAxis = new float[3];
+            DRotationAxis = new float[3];
+            ObjectMatrix = new float[4, 4];
+            ParentInverse = new float[4, 4];
+            ConstraintInverse = new float[4, 4];
+            InverseObjectMatrix = new float[4, 4];
+            Color = new float[4];
+            ImageOffset = new float[2];
             for (int i = 0; i < 3; i++)
                 Location[i] = reader.ReadSingle();
             for (int i = 0; i < 3; i++)
