@@ -72,6 +72,7 @@ namespace Ixbera.Main.Blender.Types
             LastDataMask = new Types.CustomDataMeshMasks(reader);
             LastNeedMapping = reader.ReadByte();
             reader.ReadBytes(3); // Padding.
+            ParentDisplayOrigin = new float[3];
             for (int i = 0; i < 3; i++)
                 ParentDisplayOrigin[i] = reader.ReadSingle();
             SelectId = reader.ReadInt32();
