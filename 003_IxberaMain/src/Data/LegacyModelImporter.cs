@@ -479,7 +479,7 @@ namespace Ixbera.Main.Data
 		{
 			// Picks numeric tokens such as "-1.5e+3" out of a vertex line. Fewer than three
 			// matches means the line cannot give a vertex.
-			Regex regex = new Regex("-?[0-9]+\\.?[0-9]*e*[\\+|\\-]*[0-9]*");
+			Regex regex = new Regex("-?([0-9]+\\.?[0-9]*|\\.[0-9]+)([eE][\\+\\-]?[0-9]+)?");
 			MatchCollection matches = regex.Matches(data);
 			if (3 > matches.Count)
 			{
