@@ -215,7 +215,7 @@ namespace Ixbera.Main.Data
 			// Clamping to one before subtracting keeps the unsigned result from wrapping below
 			// zero.
 			Natural3 low = Function.Max(block.Position, Natural3.One) - Natural3.One;
-			Natural3 high = Function.Min(block.Position, GridBlockResolution - Natural3.One) + Natural3.One;
+			Natural3 high = Function.Min(block.Position + Natural3.One, GridBlockResolution - Natural3.One) + Natural3.One;
 
 			RegularRange blockRange = new RegularRange(low, high);
 
@@ -231,9 +231,9 @@ namespace Ixbera.Main.Data
 		public IEnumerable<RegularBlock> GetNeighbors(RegularBlock block, ulong radius)
 		{
 			Natural3 low = Function.Max(block.Position, Natural3.One * radius) - Natural3.One * radius;
-			// With a radius above GridBlockResolution the subtraction inside Min can wrap the
-			// unsigned value.
-			Natural3 high = Function.Min(block.Position, GridBlockResolution - Natural3.One * radius) + Natural3.One * radius;
+			// Adding the radius before clamping keeps the unsigned value from wrapping when the
+			// radius exceeds GridBlockResolution.
+			Natural3 high = Function.Min(block.Position + Natural3.One * radius, GridBlockResolution - Natural3.One) + Natural3.One;
 
 			RegularRange blockRange = new RegularRange(low, high);
 
