@@ -81,9 +81,12 @@ namespace Ixbera.Main.Data
     public IEnumerable<RegularRange> Subdivision(ulong count)
     {
       // Integer division per axis, so each block spans Resolution / count cells; for a resolution
-      // of (10, 10, 10) and count 3 the step is (3, 3, 3). A count above any axis gives a zero
-      // step on that axis, and a count of zero divides by zero.
+      // of (10, 10, 10) and count 3 the step is (3, 3, 3). A count above any axis gives a step
+      // of one cell on that axis, and a count of zero divides by zero.
       var step = Resolution / count;
+      step = new Natural3(step.N1 == 0 ? 1UL : step.N1,
+                          step.N2 == 0 ? 1UL : step.N2,
+                          step.N3 == 0 ? 1UL : step.N3);
 
       // The loops step by whole blocks, so a resolution that is not a multiple of the step yields
       // extra partial blocks at the far edges; (10, 10, 10) split by 3 gives 4 blocks per axis, 64
