@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Ixbera.Base;
 
@@ -83,12 +84,14 @@ namespace Ixbera.Main.Data
 
         int columnCount = values.Length;
 
-        // Rows whose parameter does not parse are skipped entirely.
-        if (double.TryParse(values[timeColumnIndex], out double parameter))
+        // Rows whose field count differs from the header, or whose parameter does not parse, are
+        // skipped entirely.
+        if (columnCount == columnNames.Length &&
+            double.TryParse(values[timeColumnIndex], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double parameter))
         {
           for (int c = 0; c < values.Length - 1; c++)
           {
-            if (double.TryParse(values[c], out double value))
+            if (double.TryParse(values[c], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value))
             {
               // Splines are filled by column position, so data rows are expected to have the same
               // columns as the header.
