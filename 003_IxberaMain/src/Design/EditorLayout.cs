@@ -165,8 +165,9 @@ namespace Ixbera.Main.Design
                     // (0,0,0) to (2,0,0) splits at (1,0,0).
                     vnew.Position = old.Center;
                     // The edge's path is destroyed first, because it belongs to the edge being
-                    // replaced. The edge is then removed from the root's child list by hand.
+                    // replaced. The edge is then unlinked from its parent before it is destroyed.
                     old.Path?.Destroy();
+                    old.LinkParent(null);
                     old.Destroy();
                     Project.Data.LayoutRoot.ChildrenList.Remove(old);
                     // The two new edges keep the original direction: head to midpoint, then
@@ -1310,6 +1311,15 @@ namespace Ixbera.Main.Design
             // selected even when their own gizmo is not.
             return element.Gizmo.Selected || (element.Parent != null && IsSelected(element.Parent));
         }
+        /// <summary>
+        /// Determines whether an origin, vertex or compound references the given constraint.
+        /// </summary>
+        private static bool IsBoundTo(LayoutElement element, Constraint constraint)
+        {
+            return (element is Origin origin && origin.ConstraintList.Contains(constraint))
+                || (element is Vertex vertex && vertex.ConstraintList.Contains(constraint))
+                || (element is Compound compound && compound.ConstraintList.Contains(constraint));
+        }
         #endregion
 
         #region Coroutines
@@ -1319,9 +1329,9 @@ namespace Ixbera.Main.Design
         /// <param name="execution">Current coroutine execution.</param>
         private IEnumerator MoveIntoCompoundRoutine(ICoroutineExecution execution)
         {
-            // Selected compounds are excluded as targets, so nothing can be moved into itself or
-            // into a compound being moved.
-            var candidates = Project.Data.LayoutRoot.Subtree.Where(x => x is Compound && !x.Gizmo.Selected).ToList();
+            // Selected compounds and their descendants are excluded as targets, so nothing can be
+            // moved into itself or into a compound being moved.
+            var candidates = Project.Data.LayoutRoot.Subtree.Where(x => x is Compound && !IsSelected(x)).ToList();
 
             // The layout root is offered as well, so elements can be moved back to the top level.
             candidates.Add(Project.Data.LayoutRoot);
@@ -1365,13 +1375,13 @@ namespace Ixbera.Main.Design
             {
                 if (e is Constraint constr1 && !clearDependent)
                 {
-                    foreach (var it in Project.Data.LayoutRoot.Filter<Vertex>())
+                    foreach (var it in Project.Data.LayoutRoot.Subtree)
                     {
-                        // A constraint counts as still in use only when a vertex that is not
-                        // itself being removed still references it.
-                        if (!elements.Contains(it) && it.ConstraintList.Contains(constr1))
+                        // A constraint counts as still in use only when an origin, vertex or
+                        // compound that is not itself being removed still references it.
+                        if (!elements.Contains(it) && IsBoundTo(it, constr1))
                         {
-                            var dialog1 = new DialogQuestion("The current selection contains constraints that are still referenced by vertices not designated for removal.\nDo you want to continue?", QuestionPhrasingType.YesNo);
+                            var dialog1 = new DialogQuestion("The current selection contains constraints that are still referenced by origins, vertices or compounds not designated for removal.\nDo you want to continue?", QuestionPhrasingType.YesNo);
 
                             yield return dialog1.Begin();
                             // Any answer other than yes, including closing the dialog, aborts the
@@ -1414,11 +1424,13 @@ namespace Ixbera.Main.Design
                 it.Destroy();
             }
 
-            // Removed constraints are then taken out of every remaining vertex's list, so no
-            // vertex keeps a reference to a destroyed constraint.
+            // Removed constraints are then taken out of every remaining origin, vertex and compound
+            // list, so none of them keeps a reference to a destroyed constraint.
             var removedConstraints = elements.Where(x => x is Constraint).ToList();
 
             Project.Data.LayoutRoot.Filter<Vertex>().ToList().ForEach(x => x.ConstraintList.Remove(removedConstraints));
+            Project.Data.LayoutRoot.Filter<Origin>().ToList().ForEach(x => x.ConstraintList.Remove(removedConstraints));
+            Project.Data.LayoutRoot.Filter<Compound>().ToList().ForEach(x => x.ConstraintList.Remove(removedConstraints));
         }
         /// <summary>
         /// Coroutine routine which updates all outdated patterns, references the model data behind any marked element and prepares an exporter configuration.
