@@ -126,11 +126,10 @@ namespace Ixbera.Main.Design.Extension.Obnevo
             foreach (var feeder in this.AssetList.Filter<TeleFeeder>())
             {
                 // Matching is by name, so a feeder whose material name is missing from the list
-                // gets a null material. MaterialCap and MaterialBase must be non-null here or the
-                // lookup throws.
-                var cache = this.MaterialList.Filter<IMaterial>().FirstOrDefault((x) => x.Name == feeder.MaterialCap.Name);
+                // gets a null material. A null MaterialCap or MaterialBase stays null.
+                var cache = (feeder.MaterialCap == null) ? null : this.MaterialList.Filter<IMaterial>().FirstOrDefault((x) => x.Name == feeder.MaterialCap.Name);
                 feeder.MaterialCap = cache;
-                cache = this.MaterialList.Filter<IMaterial>().FirstOrDefault((x) => x.Name == feeder.MaterialBase.Name);
+                cache = (feeder.MaterialBase == null) ? null : this.MaterialList.Filter<IMaterial>().FirstOrDefault((x) => x.Name == feeder.MaterialBase.Name);
                 feeder.MaterialBase = cache;
             }
         }
