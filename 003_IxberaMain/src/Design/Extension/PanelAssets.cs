@@ -821,6 +821,8 @@ namespace Ixbera.Main.Design.Extension
                     CreateTile(asset);
                     yield return null;
                 }
+
+                ApplyFilter();
             }
 
             // This is the only place the command states are recomputed after navigation or a sort.
