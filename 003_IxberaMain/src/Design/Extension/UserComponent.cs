@@ -254,9 +254,9 @@ namespace Ixbera.Main.Design.Extension
                     model.Mesh.Persistent = true;
                     model.Shape.Persistent = true;
                     this.Model = model;
-                    // Assumes the selected instance has a domain with a material; a missing one
-                    // throws here after Model was already replaced.
-                    var material = instance.Domain.Material.Clone();
+                    // An instance without a domain or material leaves the component without a
+                    // material.
+                    var material = instance.Domain?.Material?.Clone();
                     this.Material = material;
                 }
             }
