@@ -179,9 +179,17 @@ namespace Ixbera.Main.Design
 			// Unsubscribe
 			UnsubscribeEvents();
 			// Model
+			if (this.Domain != null)
+			{
+				UnsetDomain(this.Domain);
+			}
+			if (this.Model != null)
+			{
+				UnsetModel(this.Model);
+			}
 			this.Domain = null;
 			// With handlers already unsubscribed, clearing Domain and Model does not unhook their
-			// events; those hooks stay attached to the old objects.
+			// events; those hooks are removed explicitly above.
 			this.Model = null;
 			this.ConstraintList.Clear();
 			// Parting plane
