@@ -37,6 +37,10 @@ namespace Ixbera.Main.Engine
                     cylinder.Top = top;
                 }
             }
+            else
+            {
+                endPosition = draggingStart;
+            }
 
             return endPosition;
         }
