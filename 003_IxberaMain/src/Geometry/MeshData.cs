@@ -34,14 +34,13 @@ namespace Ixbera.Main.Geometry
 
         /// <summary>
         /// Normals and texels are read per vertex index, so this path expects at least as many
-        /// normals and texels as vertices. The arrays are never null after construction, so the
-        /// first branch is always taken.
+        /// normals and texels as vertices. When either array is shorter, only vertices are read.
         /// </summary>
         public IEnumerable<MeshTriangle> Triangles
         {
             get
             {
-                if (_Normals != null && _Texels != null)
+                if (_Normals.Length >= _Vertices.Length && _Texels.Length >= _Vertices.Length)
                 {
                     // Lazy iteration: each triangle is built only when the caller advances the
                     // enumerator.
@@ -213,17 +212,19 @@ namespace Ixbera.Main.Geometry
         }
 
         /// <summary>
-        /// The fold starts from an empty Faces mesh, so every input must have the Faces structure
-        /// or the first Combine throws. An empty sequence returns an empty mesh.
+        /// The fold starts from an empty mesh with the first input's structure, so every input
+        /// must share that structure or Combine throws. An empty sequence returns an empty mesh.
         /// </summary>
         public static MeshData Combine(IEnumerable<MeshData> meshes)
         {
-            MeshData result = new MeshData();
+            MeshData result = null;
             foreach (var mesh in meshes)
             {
+                if (result == null)
+                    result = new MeshData("Empty Mesh", mesh.Structure, null, null, null, null, null);
                 result = Combine(result, mesh);
             }
-            return result;
+            return result ?? new MeshData();
         }
 
         public static void Serialize(MeshData instance, BinaryWriter writer)
