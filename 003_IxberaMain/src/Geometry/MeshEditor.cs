@@ -98,9 +98,8 @@ namespace Ixbera.Main.Geometry
             }
 
             Real4x4 normalTransform = transform.Inverted.Transposed;
-            // This loop runs to the vertex count, so it assumes the normal count equals the vertex
-            // count.
-            for (Int32 i = 0; i < _Vertices.Count; i++)
+            // This loop runs to the normal count, which may differ from the vertex count.
+            for (Int32 i = 0; i < _Normals.Count; i++)
             {
                 _Normals[i] = Function.TransformPosition(normalTransform, _Normals[i]);
             }
@@ -113,7 +112,7 @@ namespace Ixbera.Main.Geometry
                 _Vertices[i] = Function.Rotate(rotation, _Vertices[i]);
             }
             // Normals get the same rotation as positions, with no translation involved.
-            for (Int32 i = 0; i < _Vertices.Count; i++)
+            for (Int32 i = 0; i < _Normals.Count; i++)
             {
                 _Normals[i] = Function.Rotate(rotation, _Normals[i]);
             }
