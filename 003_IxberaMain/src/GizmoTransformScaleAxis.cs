@@ -52,10 +52,9 @@ namespace Ixbera.Main
             {
                 if (Parent is GizmoTransformScale gizmoParent)
                 {
-                    // The pivot's coordinate along the axis is taken away from every component
-                    // through Real3.One, not only from the axis component.
-                    var auxILine = ManipulationReference - Real3.One * Function.ProductDot(Real3.FromAxis(Axis), gizmoParent.Pivot.Transform.GlobalPosition);
-                    var auxJLine = projection - Real3.One * Function.ProductDot(Real3.FromAxis(Axis), gizmoParent.Pivot.Transform.GlobalPosition);
+                    // Both points are taken relative to the pivot position.
+                    var auxILine = ManipulationReference - gizmoParent.Pivot.Transform.GlobalPosition;
+                    var auxJLine = projection - gizmoParent.Pivot.Transform.GlobalPosition;
 
                     var sign = Function.ProductDot(Real3.FromAxis(Axis), auxJLine) > 0.0 ? 1.0 : -1.0;
 
