@@ -71,15 +71,14 @@ namespace Ixbera.Main
 
     /// <summary>
     /// Design tint is a paler, washed-out version of the model tint. Example: lightness 0.3 and
-    /// saturation 0.8 give lightness 0.6, saturation 0.4, alpha 0.25.
+    /// saturation 0.8 give lightness 0.65, saturation 0.4, alpha 0.25.
     /// </summary>
     private Color CreateDesignTint()
     {
       var h = Tint.Hue;
       var s = Tint.SaturationHSI * 0.5;
-      // Doubling can push lightness above 1 once the base lightness exceeds 0.5; the result
-      // depends on how Color.FromHSL treats values out of range.
-      var l = Tint.Lightness * 2;
+      // Lightness moves halfway towards 1, so it stays in range and reaches 1 only for white.
+      var l = (Tint.Lightness + 1) * 0.5;
       var a = 0.25;
       return Color.FromHSL(h, s, l, a);
     }
