@@ -123,7 +123,7 @@ namespace Ixbera.Main.Plotting
         {
             base.OnMouseButtonReleased(e);
 
-            if (e.HoveredView != this.Editor.View.View || e.HoveredView.Mode != ViewMode.Plot)
+            if (e.Button != MouseButton.Primary && (e.HoveredView != this.Editor.View.View || e.HoveredView.Mode != ViewMode.Plot))
             {
                 return;
             }
