@@ -54,6 +54,9 @@ namespace Ixbera.Main.Plotting {
         /// Invokes the command.
         /// </summary>
         public void ExportTable() {
+            if(CurrentProtocol == null) {
+                return;
+            }
             var filepath = Application.Instance.UserInterface.ShowSaveFileDialog("Export Table", "CSV Files|*.csv", CurrentProtocol.Name + ".csv");
             // An empty or null path means the user cancelled the dialog.
             if(string.IsNullOrEmpty(filepath)) {
@@ -79,7 +82,10 @@ namespace Ixbera.Main.Plotting {
         /// </summary>
         public void CreateImage() {
             // Needs a selected protocol: CurrentProtocol stays null until a list entry is pushed,
-            // so this throws before any selection.
+            // so nothing is taken before any selection.
+            if(CurrentProtocol == null) {
+                return;
+            }
             View.View.TakeScreenshot(CurrentProtocol.Curve.ValueName, false);
         }
 
