@@ -183,14 +183,14 @@ namespace Ixbera.Main.Plotting
 
         /// <summary>
         /// Picks a decade-based spacing for about five intervals across the range. For example, a
-        /// range from 0 to 100 gives an interval of 20, a log of 1, and returns 10.
+        /// range from 0 to 100 gives an interval of 20, a log of 1, and returns 20.
         /// </summary>
         public double FindBaseSize(Range<double> range)
         {
             double interval = (range.Max - range.Min) / 5;
             double log = Function.Floor(Function.Log10(interval));
 
-            for (int i = 0; i < _ZoomFactors.Length; ++i)
+            for (int i = _ZoomFactors.Length - 1; i >= 0; --i)
             {
                 var factor = Function.Pow10(log) * _ZoomFactors[i];
 
