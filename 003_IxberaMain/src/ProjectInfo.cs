@@ -253,10 +253,26 @@ namespace Ixbera.Main
             yield return Coroutine.Wait(1000);
 
             // Load the source image.
-            ITexture2d sourceImage = TextureHelper.ReadFromFile(filepath);
+            ITexture2d sourceImage = null;
+            try
+            {
+                sourceImage = TextureHelper.ReadFromFile(filepath);
+            }
+            catch (Exception)
+            {
+                sourceImage = null;
+            }
 
             // Close the status dialog.
             status.Close();
+
+            // Stop if the file could not be read as an image.
+            if (sourceImage == null)
+            {
+                var readFailure = new DialogFailure("The specified file could not be read as an image.");
+                readFailure.Open();
+                yield break;
+            }
 
             // Create and open an image editor.
             var editor = new ImageEditor(sourceImage)
