@@ -597,7 +597,8 @@ namespace Ixbera.Main
                 BottomRightCorner = new Real2(r, b);
                 Width = (ulong)(r - l);
                 Height = (ulong)(t - b);
-                AspectRatio = (double)Width / Height;
+                if (Height != 0)
+                    AspectRatio = (double)Width / Height;
                 // Position is the rounded centre of the unrounded rectangle. The rounded corners
                 // are not used here, so it can differ by a pixel from their midpoint.
                 Position = new Integer2((long)Function.Round((Rectangle.X1 + Rectangle.X2) / 2, 0), (long)Function.Round((Rectangle.X3 + Rectangle.X4) / 2, 0));
