@@ -171,11 +171,12 @@ namespace Ixbera.Main.Sculpting
                                                                                                                          CurrentTask = null;
                                                                                                                      }
                                                                                                                  }));
-                CurrentTask.Execute();
+                var task = CurrentTask;
+                task.Execute();
 
                 if (showDialog)
                 {
-                    var dtask = new DialogTask(CurrentTask);
+                    var dtask = new DialogTask(task);
                     dtask.Open();
                 }
             }
