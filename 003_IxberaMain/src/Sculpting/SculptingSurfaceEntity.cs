@@ -145,7 +145,8 @@ namespace Ixbera.Main.Sculpting
 		{
 			if (e.View.Mode == ViewMode.Sculpting &&
 			    e.Code == KeyCode.Z &&
-			    e.View.Keyboard.GetState(KeyModifier.Control) == KeyState.Pressed)
+			    e.View.Keyboard.GetState(KeyModifier.Control) == KeyState.Pressed &&
+			    e.View.Keyboard.GetState(KeyModifier.Shift) == KeyState.Released)
 			{
 				Sculpting.Undo();
 			}
