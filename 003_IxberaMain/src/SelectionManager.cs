@@ -49,7 +49,7 @@ namespace Ixbera.Main
         {
             get 
             {
-                var box = AlignedBox.Zero;
+                var box = AlignedBox.Empty;
                 foreach (var selectedEntity in SelectedEntities)
                 {
                     if (selectedEntity is RenderableEntity renderEntity)
