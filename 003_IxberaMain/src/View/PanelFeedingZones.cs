@@ -773,7 +773,8 @@ namespace Ixbera.Main.View
             }
 
             // This walks the annotations in the same order as the hotspot query that fed the
-            // computation, keeping index i aligned with each hotspot's volume.
+            // computation, counting only hotspots so the index stays aligned with each hotspot's volume.
+            ulong hotspotIndex = 0;
             for (ulong i = 0; i < Project.Data.Annotations.Count; i++)
             {
                 if (Project.Data.Annotations[i] is Annotation annotation && annotation.Name == "Hotspot")
@@ -785,11 +786,12 @@ namespace Ixbera.Main.View
                     var ff = FeedingZone.Create(Project);
                     ff.Position = annotation.Position;
                     ff.LocalModulus = modulus;
-                    // The annotation index i is passed to the computation, so the zone volumes
+                    // The hotspot index is passed to the computation, so the zone volumes
                     // must follow the same annotation order used when the hotspots were added
                     // above; the annotation list must not change between adding hotspots and
                     // reading the results.
-                    ff.VolumeShare = 100.0 * computation.GetFeedingZoneVolume(i) / computation.CastPartVolume;
+                    ff.VolumeShare = 100.0 * computation.GetFeedingZoneVolume(hotspotIndex) / computation.CastPartVolume;
+                    hotspotIndex++;
                 }
             }
         }
