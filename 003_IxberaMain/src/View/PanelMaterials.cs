@@ -1429,13 +1429,13 @@ namespace Ixbera.Main.View
         /// <summary>
         /// Runs whenever Root is assigned, including the first assignment at the end of the
         /// constructor. The previous root's tiles are dropped and its subtree unlinked before the
-        /// cache is rebuilt for the new root. A previous root that is the same reference as
-        /// Application.Instance.DefaultMaterials is left linked.
+        /// cache is rebuilt for the new root. A previous root that is the same reference as the
+        /// root of Application.Instance.DefaultMaterials is left linked.
         /// </summary>
         private void HandleRootChanged(object sender, ValueChangedArgs<IEntity> e)
         {
             if (e.PreviousValue is IMaterialDatabaseRoot oldRoot && 
-                !ReferenceEquals(oldRoot, Application.Instance.DefaultMaterials))
+                !ReferenceEquals(oldRoot, Application.Instance.DefaultMaterials.Root))
             {
                 if (TryFindTile(oldRoot, out var tile))
                 {
