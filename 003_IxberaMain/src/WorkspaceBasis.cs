@@ -305,8 +305,8 @@ namespace Ixbera.Main
 				Value   = (UID)Real3.Direction.NegativeX2
 			};
 			// Defaults are up = -X2, forward = +X1 and right-handed. These lie on different axes,
-			// so ValidConfiguration starts true. Matrix starts as identity and is only derived
-			// once a direction or handedness change fires a handler.
+			// so ValidConfiguration starts true. Matrix is derived at the end of the constructor
+			// and again whenever a direction or handedness change fires a handler.
 			AddFeature(UpwardDirectionProperty);
 
 			ForwardDirectionProperty = new PropertyEnumeration()
@@ -397,6 +397,8 @@ namespace Ixbera.Main
 			ForwardDirectionProperty.ValueChanged  += HandleForwardDirectionChanged;
 			HandednessProperty.ValueChanged        += HandleHandednessChanged;
 			GizmoLabelingProperty.ValueChanged     += HandleGizmoLabelingChanged;
+
+			UpdateTransformation();
 		}
 
 		#endregion
