@@ -286,6 +286,16 @@ namespace Ixbera.View.Binding
                 WorldRay = HoveredView.ScreenToWorldRay(ScreenPosition);
             }
 
+            //Treat held buttons that are no longer down as released
+
+            foreach (var button in HeldButtons)
+            {
+                if (button != MouseButton.None && PressedButtons.Contains(button) == false && GetState(button) == MouseButtonState.Up)
+                {
+                    ReleasedButtons.Add(button);
+                }
+            }
+
             //Raise pressed button events based only on the pressed buttons
 
             foreach (var button in PressedButtons)
