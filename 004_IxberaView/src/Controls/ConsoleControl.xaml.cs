@@ -207,7 +207,7 @@ public partial class ConsoleControl : UserControl
     void HandleUpdateTimerTick(object sender,EventArgs args)
     {
         // Update console model
-        if(Model.Update()) {
+        if(Model != null && Model.Update()) {
             // Scrolls only when Update reports new output, so the user's scroll position is kept
             // otherwise.
             ScrollDown();
@@ -223,6 +223,12 @@ public partial class ConsoleControl : UserControl
         // Scroll down if loading messages from a previous session
         ScrollDown();
         InputTextBox.ScrollToEnd();
+    }
+
+    void HandleUnloaded(object sender,RoutedEventArgs args)
+    {
+        // Loading starts the timer again
+        UpdateTimer.Stop();
     }
 
     void HandleInputTextChanged(object sender,TextChangedEventArgs args)
@@ -320,6 +326,7 @@ public partial class ConsoleControl : UserControl
 
         // Main window loaded event
         Loaded += HandleLoaded;
+        Unloaded += HandleUnloaded;
 
         // Data context mutation events
         DataContextChanged += HandleDataContextChanged;
