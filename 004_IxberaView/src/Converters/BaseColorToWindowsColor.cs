@@ -37,7 +37,7 @@ namespace Ixbera.View.Converters
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			if (targetType == typeof(WpfColor))
+			if (targetType == typeof(Color))
 			{
 				if (value is WpfColor v)
 				{
