@@ -40,7 +40,7 @@ namespace Ixbera.View.Converters
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			if (targetType == typeof(WpfColor))
+			if (targetType == typeof(double))
 			{
 				if (value is WpfColor v)
 				{
