@@ -167,7 +167,7 @@ namespace Ixbera.View.Dialogs
 
                 // Unhooks the hover handlers before re-adding them, so each model swap leaves
                 // exactly one subscription.
-                ButtonItems.MouseEnter -= HandleButtonsMouseEnter;
+                ButtonItems.MouseMove -= HandleButtonsMouseEnter;
                 ButtonItems.MouseLeave -= HandleButtonsMouseLeave;
             }
 
@@ -180,7 +180,7 @@ namespace Ixbera.View.Dialogs
                 else
                     MainGrid.Visibility = Visibility.Hidden;
 
-                ButtonItems.MouseEnter += HandleButtonsMouseEnter;
+                ButtonItems.MouseMove += HandleButtonsMouseEnter;
                 ButtonItems.MouseLeave += HandleButtonsMouseLeave;
             }
             else
