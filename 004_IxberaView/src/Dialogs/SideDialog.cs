@@ -125,8 +125,11 @@ namespace Ixbera.View.Dialogs
                 };
             }
 
-            Storyboard.SetTarget( positionAnimation, this );
-            Storyboard.SetTargetProperty( positionAnimation, new PropertyPath( property ) );
+            if ( positionAnimation != null )
+            {
+                Storyboard.SetTarget( positionAnimation, this );
+                Storyboard.SetTargetProperty( positionAnimation, new PropertyPath( property ) );
+            }
 
             // Opacity runs from 0 to 1 when restoring and from 1 to 0 otherwise, in step with the
             // slide.
@@ -144,12 +147,16 @@ namespace Ixbera.View.Dialogs
             {
                 Children =
                 {
-                    positionAnimation,
                     opacyAnimation
                 }
             };
 
-            // Each call builds a new storyboard, and both animations start together.
+            if ( positionAnimation != null )
+            {
+                storyboard.Children.Add( positionAnimation );
+            }
+
+            // Each call builds a new storyboard, and its animations start together.
             storyboard.Begin( );
         }
 
