@@ -140,6 +140,9 @@ namespace Ixbera.View.Menus {
 		private void ClearChildControls() {
 
 			ContentPanel.Children.Clear();
+			_controlsAdded = 0;
+			_controlsLoaded = 0;
+			_animationHelper.Reset();
 		}
 
 		private void AddChildControls() {
@@ -319,6 +322,12 @@ namespace Ixbera.View.Menus {
 
 				AnimateTextOnMouseHoverOf(button);
 				SetAndCacheAnimationOf(button);
+			}
+
+			public void Reset() {
+
+				_buttons.Clear();
+				_buttonAnimations.Clear();
 			}
 
 			public Animations(RadialMenu menu) {
