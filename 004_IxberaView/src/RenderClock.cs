@@ -12,8 +12,8 @@ namespace Ixbera.View
 		public event CoroutineClockTickHandler Tick;
 
 		/// <summary>
-		/// Starts at DateTime default, so the first tick reports a very long interval measured from
-		/// year one.
+		/// Starts at the creation time of the clock, so the first tick reports the interval measured
+		/// from construction.
 		/// </summary>
 		private DateTime PreviousTime { get; set; }
 
@@ -52,6 +52,7 @@ namespace Ixbera.View
 		{
 			// Subscribing to a static event roots this instance; it is never unsubscribed, so the
 			// clock keeps ticking for the process lifetime.
+			PreviousTime = DateTime.Now;
 			CompositionTarget.Rendering += HandleCompositionTargetRendering;
 		}
 	}
