@@ -92,6 +92,25 @@ namespace Ixbera.Tests.Base
 		}
 
 		[Fact]
+		public void CoroutineWaitingOnASubtaskCancelledBeforeItsStartEnds()
+		{
+			var clock = new ManualClock();
+			var inner = new CoroutineTask(CountToThree, "inner", clock);
+			IEnumerator Outer(ICoroutineExecution execution)
+			{
+				inner.Cancel();
+				yield return inner;
+			}
+			var outer = Coroutine.Run(Outer, "outer", clock);
+
+			for (int ticks = 0; ticks < 10 && outer.Status != TaskStatus.Terminated; ticks++)
+				clock.Step();
+
+			Assert.Equal(TaskStatus.Terminated, inner.Status);
+			Assert.Equal(TaskStatus.Terminated, outer.Status);
+		}
+
+		[Fact]
 		public void TaskQueueRunsAQueuedTaskAfterTheCurrentOne()
 		{
 			var order = new List<string>();
