@@ -32,6 +32,8 @@ internal sealed class ModelEntityObserver : IDisposable
     private readonly RenderSystem _renderSystem;
     private IRenderMesh _mesh;
     private ModelEntityRenderer _renderer;
+    private ViewMode _subscribedMode;
+    private bool _disposed;
 
     #endregion
 
@@ -88,6 +90,7 @@ internal sealed class ModelEntityObserver : IDisposable
     /// </summary>
     public void Dispose()
     {
+        _disposed = true;
         UnsubscribeEvents();
         if (Renderer != null)
         { 
@@ -280,6 +283,7 @@ internal sealed class ModelEntityObserver : IDisposable
         // subscriptions when the mode changes.
         SubscribeSurfaceConfig(Entity.GetSurfaceConfig(View.Mode));
         SubscribeWireframeConfig(Entity.GetWireframeConfig(View.Mode));
+        _subscribedMode = View.Mode;
     }
 
     private void UnsubscribeEvents()
@@ -291,10 +295,10 @@ internal sealed class ModelEntityObserver : IDisposable
         Entity.Transform.MatrixProperty.ValueChanged -= HandleTransformChanged;
         Entity.VisibleProperty.ValueChanged -= HandleVisibleChanged;
         View.ModeProperty.ValueChanged -= HandleViewModeChanged;
-        // Relies on View.Mode still being the mode whose configs were subscribed; a mode change
-        // that was deferred but not yet handled would leave the older mode's configs attached.
-        UnsubscribeSurfaceConfig(Entity.GetSurfaceConfig(View.Mode));
-        UnsubscribeWireframeConfig(Entity.GetWireframeConfig(View.Mode));
+        // The mode last subscribed to is used rather than View.Mode, so a deferred mode change
+        // not yet handled still has its handlers removed from the older mode's configs.
+        UnsubscribeSurfaceConfig(Entity.GetSurfaceConfig(_subscribedMode));
+        UnsubscribeWireframeConfig(Entity.GetWireframeConfig(_subscribedMode));
     }
     
     private void HandleViewModeChanged(object sender,
@@ -310,6 +314,8 @@ internal sealed class ModelEntityObserver : IDisposable
                 HandleViewModeChanged, sender, e);
             return;
         }
+        // A mode change deferred before Dispose attaches nothing to the new configs.
+        if (_disposed) return;
         
         // The mode arrives as an unsigned value and is converted through a signed integer before
         // the cast to ViewMode.
@@ -326,6 +332,7 @@ internal sealed class ModelEntityObserver : IDisposable
         UnsubscribeWireframeConfig(oldWireframeCfg);
         SubscribeSurfaceConfig(newSurfaceCfg);
         SubscribeWireframeConfig(newWireframeCfg);
+        _subscribedMode = newMode;
         // The renderer is refreshed right away, since switching modes fires no value change on the
         // config properties themselves.
         Renderer?.SetSurfaceConfig(newSurfaceCfg, Entity.Visible);
