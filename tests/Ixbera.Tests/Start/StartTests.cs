@@ -202,6 +202,21 @@ namespace Ixbera.Tests.Start
 			}
 		}
 
+		[Fact]
+		public void StartLogsOnWhenTheLogFileCannotBeOpened()
+		{
+			var logFileWriter = new LogFileWriter(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "App.log"));
+			Log.RegisterWriter(logFileWriter);
+			try
+			{
+				Log.Report("The log file could not be opened.");
+			}
+			finally
+			{
+				Log.UnregisterWriter(logFileWriter);
+			}
+		}
+
 		/// <summary>
 		/// Stands in for the View's WPF user interface: one clock, ticked by the test, a dialog
 		/// stack, and a record of the pages and menus shown.
