@@ -128,6 +128,12 @@ public sealed class SolutionSculptThickness : SolutionBase {
          yield return null;
       }
 
+      if(task.Result != TaskResult.Success) {
+         State = SolutionState.Outdated;
+         execution.Result = task.Result;
+         yield break;
+      }
+
       // Outdated before conversion so a half-written Thickness is never seen as Ready.
       State = SolutionState.Outdated;
 
