@@ -42,6 +42,8 @@ namespace Ixbera.Tests.Main
 					Assert.Equal("300", read.Version);
 					Assert.Equal("ENDB", blocks.Last().Code);
 					Assert.Single(blocks, block => block.Code == "ME  ");
+					// The mesh block reads back with its three corners.
+					Assert.Equal(3, new Ixbera.Main.Blender.Types.Mesh((byte[])blocks.Single(block => block.Code == "ME  ").Body).VertexCount);
 
 					// The vertex block holds the triangle's corners, 20 bytes a vertex.
 					var vertices = (byte[])blocks.Single(block => block.MemAddr.SequenceEqual(added.VertexBlock.MemAddr)).Body;
