@@ -66,6 +66,37 @@ namespace Ixbera.Tests.Main
 			}
 		}
 
+		/// <summary>
+		/// Coordinates written with an uppercase exponent marker or without a digit before the point
+		/// are read as the numbers they are.
+		/// </summary>
+		[Fact]
+		public void StlCoordinatesWithUppercaseExponentOrLeadingPointAreRead()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			var stl = Path.Combine(folder, "plate.stl");
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(stl, "solid plate\n" + Facet("0 0 0", "1.5E+1 0 0", "0 .5 0") + "endsolid plate\n");
+			try
+			{
+				Screen.Start((application, screen) =>
+				{
+					screen.Answers[nameof(IUserInterface.OpenAnyFileDialog)] = new[] { stl };
+					var project = screen.NewProject();
+					((Command)project.Models.ImportCommand).Execute();
+					screen.Step(() => application.Tasks.CurrentTask == null);
+
+					var bounds = project.Data.Models.Cast<ImportModel>().Single().Data.Mesh.Bounds;
+					Assert.Equal(15.0, bounds.Max.X1, 9);
+					Assert.Equal(0.5, bounds.Max.X2, 9);
+				});
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
 		private static string Facet(string a, string b, string c) =>
 			"facet normal 0 0 0\nouter loop\nvertex " + a + "\nvertex " + b + "\nvertex " + c + "\nendloop\nendfacet\n";
 
