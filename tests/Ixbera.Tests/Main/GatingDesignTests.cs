@@ -104,5 +104,32 @@ namespace Ixbera.Tests.Main
 				}
 			});
 		}
+
+		/// <summary>
+		/// An edge moved into a compound and then split leaves the compound; only the two new edges
+		/// remain in the layout.
+		/// </summary>
+		[Fact]
+		public void SplitEdgeInsideACompoundLeavesNoDestroyedEdge()
+		{
+			Screen.Start((application, screen) =>
+			{
+				var project = screen.NewProject();
+				project.Layout.CreateVertex();
+				project.Workspace.Locator.Position = new Real3(50, 0, 0);
+				project.Layout.ExtendGraph();
+				var edge = project.Data.LayoutRoot.Filter<Edge>().Single();
+				edge.Gizmo.Selected = true;
+				project.Layout.Compound();
+				var compound = edge.Parent;
+				Assert.NotSame(project.Data.LayoutRoot, compound);
+
+				edge.Gizmo.Selected = true;
+				project.Layout.SplitEdge();
+
+				Assert.DoesNotContain(edge, compound.Children);
+				Assert.Equal(2, project.Data.LayoutRoot.Filter<Edge>().Count());
+			});
+		}
 	}
 }
