@@ -222,8 +222,23 @@ namespace Ixbera.Main
             // is visible even when reading is fast.
             yield return Coroutine.Wait(1000);
 
-            var image = TextureHelper.ReadFromFile(filepath);
+            ITexture2d image = null;
+            try
+            {
+                image = TextureHelper.ReadFromFile(filepath);
+            }
+            catch (Exception)
+            {
+                image = null;
+            }
             status.Close();
+
+            if (image == null)
+            {
+                var failure = new DialogFailure("The specified file could not be read as an image.");
+                failure.Open();
+                yield break;
+            }
 
             // The output size is fixed and cannot be unlocked, so every thumbnail comes out at the
             // target size, for example 512 × 512. The source selection can be resized but keeps
