@@ -68,9 +68,25 @@ namespace Ixbera.Main.Analysis
             // blocks this routine.
             yield return Coroutine.Wait(500);
 
-            ITexture2d sourceTexture = (Ixbera.Main.Data.TextureHelper.ReadFromFile(filepath));
+            ITexture2d sourceTexture = null;
+            try
+            {
+                sourceTexture = (Ixbera.Main.Data.TextureHelper.ReadFromFile(filepath));
+            }
+            catch (Exception)
+            {
+                sourceTexture = null;
+            }
 
             status.Close();
+
+            if (sourceTexture == null)
+            {
+                DialogFailure failure = new DialogFailure("The specified file could not be read as an image.");
+                yield return failure.Begin(null);
+                execution.Result = TaskResult.Failure;
+                yield break;
+            }
 
             // The target is locked to 320 by 320 pixels and cannot be unlocked; the source may be
             // rescaled but keeps its aspect ratio unless the user unlocks it.
