@@ -188,8 +188,23 @@ namespace Ixbera.Main.Design.Extension
             // This waits 1000 ms so the status dialog gets a chance to appear before the blocking
             // file read starts.
             yield return Coroutine.Wait(1000ul);
-            var sourceImage = TextureHelper.ReadFromFile(filepath);
+            ITexture2d sourceImage = null;
+            try
+            {
+                sourceImage = TextureHelper.ReadFromFile(filepath);
+            }
+            catch (Exception)
+            {
+                sourceImage = null;
+            }
             status.Close();
+
+            if (sourceImage == null)
+            {
+                var failure = new DialogFailure("The specified file could not be read as an image.");
+                failure.Open();
+                yield break;
+            }
 
             // The target size is fixed to the tile thumbnail size and cannot be unlocked. The user
             // can rescale the source, but only the target image is stored.
