@@ -78,5 +78,29 @@ namespace Ixbera.Tests.Main
 				File.Delete(path);
 			}
 		}
+
+		/// <summary>
+		/// A thumbnail file that is no image closes the reading dialog and reports a failure.
+		/// </summary>
+		[Fact]
+		public void ImportedThumbnailThatIsNoImageReportsAFailure()
+		{
+			var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+			try
+			{
+				File.WriteAllText(path, "no image");
+				Screen.Start((application, screen) =>
+				{
+					var project = screen.NewProject();
+					screen.Answers[nameof(IUserInterface.ShowOpenFileDialog)] = path;
+					project.Info.ImportImageCommand.Execute();
+					screen.Until<DialogFailure>();
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
