@@ -176,6 +176,8 @@ namespace Ixbera.Tests.Main
 
 					modulus.ShowProtocolCurvesCommand.Execute();
 					var dialog = screen.Until<DialogProtocolCurves>();
+					// Before a protocol is pushed, Create Image takes nothing.
+					dialog.CreateImageCommand.Execute();
 					dialog.ProtocolListView.Items.First().PushCommand.Execute();
 					var curve = dialog.CurrentProtocol.Curve;
 					Assert.NotEmpty(curve.Knots);
