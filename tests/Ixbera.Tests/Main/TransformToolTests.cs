@@ -1,4 +1,7 @@
+using System.Linq;
+
 using Ixbera.Base.Async;
+using Ixbera.Base.Math;
 using Ixbera.Main;
 
 using Xunit;
@@ -32,6 +35,27 @@ namespace Ixbera.Tests.Main
 				tool.Mode = TransformMode.Translation;
 				Assert.Same(tool.PivotGizmo, tool.TranslationGizmo.Parent);
 				Assert.Null(tool.RotationGizmo.Parent);
+			});
+		}
+
+		/// <summary>
+		/// With the bounding box centre as pivot, the pivot gizmo sits at the centre of the selection,
+		/// here an annotation away from the origin.
+		/// </summary>
+		[Fact]
+		public void BoundingBoxCenterPivotSitsAtTheSelection()
+		{
+			Screen.Start((application, screen) =>
+			{
+				var project = screen.NewProject();
+				var tool = project.Workspace.TransformTool;
+				project.Annotations.Add();
+				var annotation = project.Data.Annotations.Cast<Annotation>().Single();
+				annotation.Position = new Real3(10, 20, 30);
+				annotation.Gizmo.Selected = true;
+
+				tool.Pivot = TransformPivot.BoundingBoxCenter;
+				Assert.Equal(new Real3(10, 20, 30), tool.PivotGizmo.Transform.GlobalPosition);
 			});
 		}
 	}
