@@ -4,6 +4,7 @@ using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Design;
+using Ixbera.Main.Design.Extension;
 
 using Xunit;
 
@@ -69,6 +70,38 @@ namespace Ixbera.Tests.Main
 				screen.Step(() => Instances().Length == 2);
 				Assert.DoesNotContain(first, Instances());
 				Assert.Null(origin.Instance);
+			});
+		}
+
+		/// <summary>
+		/// A user component takes its model from an instance picked in the selection dialog; an
+		/// instance placed without a domain leaves the component without a material.
+		/// </summary>
+		[Fact]
+		public void UserComponentFromAnInstanceWithoutDomainHasNoMaterial()
+		{
+			Screen.Start((application, screen) =>
+			{
+				var project = screen.NewProject();
+				project.ModelingMenu.Cube();
+				var cube = project.Data.Models.Cast<Model>().Single();
+				project.Instances.CreateCommand.Execute();
+				var dialog = screen.Until<DialogSelectEntity>();
+				dialog.Selection = new IEntity[] { cube.Data };
+				dialog.OkCommand.Execute();
+				screen.Step(() => project.Data.Subdomains.Filter<Instance>().Any());
+				var instance = project.Data.Subdomains.Filter<Instance>().Single();
+				var component = new UserComponent();
+				component.Initialize(new EntityList());
+				component.Material = application.ComputationModule.CreateCastingMaterial();
+				instance.Domain = null;
+
+				component.SelectComponent();
+				dialog = screen.Until<DialogSelectEntity>();
+				dialog.Selection = new IEntity[] { instance };
+				dialog.OkCommand.Execute();
+				screen.Step(() => component.Model != null);
+				Assert.Null(component.Material);
 			});
 		}
 	}
