@@ -34,8 +34,7 @@ namespace Ixbera.Main.Design
         /// <param name="value">The new tinting <see cref="Color"/>.</param>
         public void UpdateTint(Color value)
         {
-            // Tint is stored here, but UpdateWireframeConfig sets the colour from the visual state
-            // alone and never reads it.
+            // Tint is stored here and read by UpdateWireframeConfig for the normal state.
             Tint = value;
 
             UpdateRenderConfig();
@@ -86,9 +85,9 @@ namespace Ixbera.Main.Design
             {
                 case BasicVisualState.IdleBase:
                 {
-                        // Normal is a mid grey, hovered is lighter and selected is darker, all
-                        // with saturation 0 so hue has no effect.
-                        config.Tint = Color.FromHSL(0d, 0.0, 0.4);
+                        // Normal uses the constant tint (a mid grey unless changed), hovered is
+                        // lighter and selected is darker, with saturation 0 so hue has no effect.
+                        config.Tint = Tint;
                         // Hovered and selected states draw at thickness 2 so they stand out from
                         // the thickness 1 resting states.
                         config.Thickness = 1.0;
@@ -240,6 +239,8 @@ namespace Ixbera.Main.Design
 
         public ModelSketchEntity()
         {
+            Tint = Color.FromHSL(0d, 0.0, 0.4);
+
             // The handler is subscribed first so that visual state changes from here on redraw the
             // outline.
             VisualStateProperty.ValueChanged += HandleVisualStateChanged;
