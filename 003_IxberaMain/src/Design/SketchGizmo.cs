@@ -37,8 +37,8 @@ namespace Ixbera.Main.Design
         private Subdomain SubdomainReference { get; }
 
         /// <summary>
-        /// Stored but not read by the wireframe styling below, which picks its own gray or yellow
-        /// tints per visual state.
+        /// Read by the wireframe styling below for the idle state; the other visual states pick
+        /// their own gray or yellow tints.
         /// </summary>
         private Color Tint { get; set; }
 
@@ -82,9 +82,9 @@ namespace Ixbera.Main.Design
             switch (state)
             {
                 case BasicVisualState.IdleBase:
-                    // Inert is a mid gray at lightness 0.4; Flashing brightens to 0.8 and Active
-                    // darkens to 0.2, both at thickness 2.
-                    config.Tint = Color.FromHSL(0, 0, 0.4);
+                    // Inert takes the tint (a mid gray at lightness 0.4 unless changed); Flashing
+                    // brightens to 0.8 and Active darkens to 0.2, both at thickness 2.
+                    config.Tint = Tint;
                     config.Thickness = 1;
                     config.Visible = Logical.True;
                     config.Blending = BlendingMode.Opaque;
@@ -191,6 +191,7 @@ namespace Ixbera.Main.Design
         public SketchGizmo(Subdomain component)
         {
             SubdomainReference = component;
+            Tint = Color.FromHSL(0, 0, 0.4);
             // The handler is attached before the first style pass, so later state changes rebuild
             // the configs.
             VisualStateProperty.ValueChanged += HandleVisualStateChanged;
