@@ -104,7 +104,7 @@ namespace Ixbera.Base
         {
             // Invalid dates throw ArgumentOutOfRangeException. Casting a ulong above int.MaxValue
             // yields a different int.
-            DateTime dt = new DateTime((int)year, (int)month, (int)day, (int)0, (int)0, (int)0);
+            DateTime dt = new DateTime((int)year, (int)month, (int)day, 0, 0, 0);
 
             return new Timestamp((ulong)dt.Ticks);
         }

@@ -161,7 +161,7 @@ namespace Ixbera.Base.Math
         {
             unchecked // Overflow is fine, just wrap
             {
-                int hash = (int)1;
+                int hash = 1;
                 hash = (hash * 397) ^ N11.GetHashCode();
                 hash = (hash * 397) ^ N12.GetHashCode();
                 hash = (hash * 397) ^ N13.GetHashCode();

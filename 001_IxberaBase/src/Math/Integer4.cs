@@ -360,7 +360,7 @@ namespace Ixbera.Base.Math
         {
             unchecked // Overflow is fine, just wrap
             {
-                int hash = (int)1;
+                int hash = 1;
                 hash = (hash * 397) ^ N1.GetHashCode();
                 hash = (hash * 397) ^ N2.GetHashCode();
                 hash = (hash * 397) ^ N3.GetHashCode();
