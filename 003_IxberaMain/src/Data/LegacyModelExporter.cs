@@ -84,11 +84,11 @@ namespace Ixbera.Main.Data
                 }
                 // Progress is set only at the end; no progress is reported per triangle.
                 execution.Progress = 1.0;
-                execution.Result = (TaskResult)1;
+                execution.Result = TaskResult.Success;
             }
             catch
             {
-                execution.Result = (TaskResult)2;
+                execution.Result = TaskResult.Failure;
             }
             finally
             {

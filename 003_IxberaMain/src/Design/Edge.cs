@@ -251,8 +251,8 @@ namespace Ixbera.Main.Design {
             // Links start visible and with automatic assignment on.
             this.VisibleProperty = this.AddFeature(new PropertyLogical {
                 Caption = Format.Caption(nameof(this.Visible)),
-                GlyphFalse = (GlyphType)0x148,
-                GlyphTrue = (GlyphType)0x149,
+                GlyphFalse = GlyphType.VisibilityFalse,
+                GlyphTrue = GlyphType.VisibilityTrue,
                 Boolean = true
             });
         }

@@ -284,7 +284,7 @@ namespace Ixbera.Main.Design
             AddFeature(LinkProperty = new PropertyEntity { Caption = Format.Caption(nameof(Link)), Editable = false }, -1);
 
             // Visibility.
-            AddFeature(VisibleProperty = new PropertyLogical { Caption = Format.Caption(nameof(Visible)), GlyphFalse = (GlyphType)328, GlyphTrue = (GlyphType)329, Boolean = true }, -1);
+            AddFeature(VisibleProperty = new PropertyLogical { Caption = Format.Caption(nameof(Visible)), GlyphFalse = GlyphType.VisibilityFalse, GlyphTrue = GlyphType.VisibilityTrue, Boolean = true }, -1);
         }
 
         #endregion Construction

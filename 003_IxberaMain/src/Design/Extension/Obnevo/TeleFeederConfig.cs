@@ -173,8 +173,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
             this.AddFeature((IFeature)propertyEntity2);
             Command instantiateCommand = new Command();
             instantiateCommand.Caption = Format.Caption("Instantiate");
-            // The glyph is picked by its enum value.
-            instantiateCommand.Glyph = (GlyphType)191;
+            instantiateCommand.Glyph = GlyphType.ItemAdd;
             instantiateCommand.Action = new CommandAction(this.Instantiate);
             ICommand command = (ICommand)instantiateCommand;
             this.InstantiateCommand = (ICommand)instantiateCommand;
