@@ -39,10 +39,10 @@ namespace Ixbera.Main.Data
         /// </summary>
         private void Execute(IParallelExecution execution, string filepath, IEnumerable<IRenderMesh> meshes)
         {
-            BinaryWriter binaryWriter = (BinaryWriter)null;
+            BinaryWriter binaryWriter = null;
             try
             {
-                binaryWriter = new BinaryWriter((Stream)new FileStream(filepath, FileMode.Create));
+                binaryWriter = new BinaryWriter(new FileStream(filepath, FileMode.Create));
                 byte[] buffer1 = new byte[80];
                 byte[] buffer2 = new byte[2];
                 ulong num1 = 0;

@@ -47,7 +47,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
 
         public TeleFeederMaterialSelector(TeleFeeder feeder)
         {
-            this.Selection = (IEnumerable<IMaterial>)null;
+            this.Selection = null;
             this.Feeder = feeder;
         }
     }

@@ -15,7 +15,7 @@ namespace Ixbera.Main.Design.Extension.Obnevo
 
         public TeleFeederMaterialsRequestEventArgs()
         {
-            this.Materials = (IEnumerable<IMaterial>)null;
+            this.Materials = null;
         }
     }
 }
