@@ -43,16 +43,16 @@ namespace Ixbera.Main.Data
             try
             {
                 binaryWriter = new BinaryWriter(new FileStream(filepath, FileMode.Create));
-                byte[] buffer1 = new byte[80];
-                byte[] buffer2 = new byte[2];
-                ulong num1 = 0;
+                byte[] header = new byte[80];
+                byte[] attribute = new byte[2];
+                ulong triangleCount = 0;
                 // The total is needed ahead of the triangle data, so meshes is enumerated twice
                 // and must give the same meshes both times.
                 foreach (IRenderMesh mesh in meshes)
-                    num1 += mesh.SurfaceTriangleCount;
-                binaryWriter.Write(buffer1);
+                    triangleCount += mesh.SurfaceTriangleCount;
+                binaryWriter.Write(header);
                 // The 64-bit total is cut to 32 bits, the width binary STL allows for the count.
-                binaryWriter.Write((uint)num1);
+                binaryWriter.Write((uint)triangleCount);
                 foreach (IRenderMesh mesh in meshes)
                 {
                     ulong surfaceTriangleCount = mesh.SurfaceTriangleCount;
@@ -65,11 +65,11 @@ namespace Ixbera.Main.Data
                         // The normal is (v1−v2)×(v1−v3), for example v1=(0,0,0), v2=(1,0,0),
                         // v3=(0,1,0) gives (−1,0,0)×(0,−1,0)=(0,0,1). The winding order therefore
                         // sets which way it points.
-                        Real3 real3 = Function.Normalization(Function.ProductCross(vertexPosition1 - vertexPosition2, vertexPosition1 - vertexPosition3));
+                        Real3 normal = Function.Normalization(Function.ProductCross(vertexPosition1 - vertexPosition2, vertexPosition1 - vertexPosition3));
                         // Doubles are cut down to single-precision floats, as STL stores them.
-                        binaryWriter.Write((float)real3.X1);
-                        binaryWriter.Write((float)real3.X2);
-                        binaryWriter.Write((float)real3.X3);
+                        binaryWriter.Write((float)normal.X1);
+                        binaryWriter.Write((float)normal.X2);
+                        binaryWriter.Write((float)normal.X3);
                         binaryWriter.Write((float)vertexPosition1.X1);
                         binaryWriter.Write((float)vertexPosition1.X2);
                         binaryWriter.Write((float)vertexPosition1.X3);
@@ -79,7 +79,7 @@ namespace Ixbera.Main.Data
                         binaryWriter.Write((float)vertexPosition3.X1);
                         binaryWriter.Write((float)vertexPosition3.X2);
                         binaryWriter.Write((float)vertexPosition3.X3);
-                        binaryWriter.Write(buffer2);
+                        binaryWriter.Write(attribute);
                     }
                 }
                 // Progress is set only at the end; no progress is reported per triangle.
