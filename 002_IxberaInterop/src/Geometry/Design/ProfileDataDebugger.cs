@@ -497,115 +497,115 @@ namespace Ixbera.Interop.Geometry.Design
 			// result between 1.999999 and 2.000001, assuming IsApproxEqual measures absolute
 			// difference.
 			double epsilon = 1E-06;
-			bool flag = Function.IsApproxEqual(pd.Position, this.Position, epsilon);
-			bool flag2 = Function.IsApproxEqual(pd.Tangent, this.Tangent, epsilon);
-			bool flag3 = Function.IsApproxEqual(pd.Normal, this.Normal, epsilon);
-			bool flag4 = pd.FindNormal == this.FindNormal;
-			bool flag5 = pd.CalculationBasis == this.CalculationBasis;
-			bool flag6 = pd.Shape == this.Shape;
-			bool flag7 = Function.IsApproxEqual(pd.TotalArea, this.Area, epsilon);
-			bool flag8 = Function.IsApproxEqual(pd.TotalHeight, this.TotalHeight, epsilon);
-			bool flag9 = pd.PartingRatio == this.PartingRatio;
-			bool flag10 = pd.DraftAngle == this.DraftAngle;
-			bool flag11 = Function.IsApproxEqual(pd.Diameter, this.Diameter, epsilon);
-			bool flag12 = pd.FilletRatio == this.FilletRatio;
-			bool flag13 = pd.FilletIncrement == this.FilletIncrement;
-			bool flag14 = Function.IsApproxEqual(pd.FilletRadius, this.FilletRadius, epsilon);
-			bool flag15 = Function.IsApproxEqual(pd.FilletCenterHeight, this.FilletDistance, epsilon);
-			bool flag16 = Function.IsApproxEqual(pd.Width, this.Width, epsilon);
-			bool flag17 = Function.IsApproxEqual(pd.FilletInnerWidth, this.WidthAbove, epsilon);
-			bool flag18 = Function.IsApproxEqual(pd.FilletOuterWidth, this.WidthBelow, epsilon);
-			bool flag19 = Function.IsApproxEqual(pd.Height, this.Height, epsilon);
-			bool flag20 = Function.IsApproxEqual(pd.FilletLowerHeight, this.HeightBelow, epsilon);
-			bool flag21 = Function.IsApproxEqual(pd.Circumference, this.Circumference, epsilon);
+			bool positionEqual = Function.IsApproxEqual(pd.Position, this.Position, epsilon);
+			bool tangentEqual = Function.IsApproxEqual(pd.Tangent, this.Tangent, epsilon);
+			bool normalEqual = Function.IsApproxEqual(pd.Normal, this.Normal, epsilon);
+			bool findNormalEqual = pd.FindNormal == this.FindNormal;
+			bool calculationBasisEqual = pd.CalculationBasis == this.CalculationBasis;
+			bool shapeEqual = pd.Shape == this.Shape;
+			bool totalAreaEqual = Function.IsApproxEqual(pd.TotalArea, this.Area, epsilon);
+			bool totalHeightEqual = Function.IsApproxEqual(pd.TotalHeight, this.TotalHeight, epsilon);
+			bool partingRatioEqual = pd.PartingRatio == this.PartingRatio;
+			bool draftAngleEqual = pd.DraftAngle == this.DraftAngle;
+			bool diameterEqual = Function.IsApproxEqual(pd.Diameter, this.Diameter, epsilon);
+			bool filletRatioEqual = pd.FilletRatio == this.FilletRatio;
+			bool filletIncrementEqual = pd.FilletIncrement == this.FilletIncrement;
+			bool filletRadiusEqual = Function.IsApproxEqual(pd.FilletRadius, this.FilletRadius, epsilon);
+			bool filletCenterHeightEqual = Function.IsApproxEqual(pd.FilletCenterHeight, this.FilletDistance, epsilon);
+			bool widthEqual = Function.IsApproxEqual(pd.Width, this.Width, epsilon);
+			bool filletInnerWidthEqual = Function.IsApproxEqual(pd.FilletInnerWidth, this.WidthAbove, epsilon);
+			bool filletOuterWidthEqual = Function.IsApproxEqual(pd.FilletOuterWidth, this.WidthBelow, epsilon);
+			bool heightEqual = Function.IsApproxEqual(pd.Height, this.Height, epsilon);
+			bool filletLowerHeightEqual = Function.IsApproxEqual(pd.FilletLowerHeight, this.HeightBelow, epsilon);
+			bool circumferenceEqual = Function.IsApproxEqual(pd.Circumference, this.Circumference, epsilon);
 			// Mismatches are listed in a fixed order, one "* Name: expected 'x', got 'y'" line
 			// each.
 			StringBuilder stringBuilder = new StringBuilder();
-			if (!flag)
+			if (!positionEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("Position", this.Position, pd.Position));
 			}
-			if (!flag2)
+			if (!tangentEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("Tangent", this.Tangent, pd.Tangent));
 			}
-			if (!flag3)
+			if (!normalEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("Normal", this.Normal, pd.Normal));
 			}
-			if (!flag4)
+			if (!findNormalEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("FindNormal", this.FindNormal, pd.FindNormal));
 			}
-			if (!flag5)
+			if (!calculationBasisEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("CalculationBasis", this.CalculationBasis, pd.CalculationBasis));
 			}
-			if (!flag6)
+			if (!shapeEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("Shape", this.Shape, pd.Shape));
 			}
-			if (!flag7)
+			if (!totalAreaEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("TotalArea", this.Area, pd.TotalArea));
 			}
-			if (!flag8)
+			if (!totalHeightEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("TotalHeight", this.TotalHeight, pd.TotalHeight));
 			}
-			if (!flag9)
+			if (!partingRatioEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("PartingRatio", this.PartingRatio, pd.PartingRatio));
 			}
-			if (!flag10)
+			if (!draftAngleEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("DraftAngle", this.DraftAngle, pd.DraftAngle));
 			}
-			if (!flag11)
+			if (!diameterEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("Diameter", this.Diameter, pd.Diameter));
 			}
-			if (!flag12)
+			if (!filletRatioEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("FilletRatio", this.FilletRatio, pd.FilletRatio));
 			}
-			if (!flag13)
+			if (!filletIncrementEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("FilletIncrement", this.FilletIncrement, pd.FilletIncrement));
 			}
-			if (!flag14)
+			if (!filletRadiusEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("FilletRadius", this.FilletRadius, pd.FilletRadius));
 			}
-			if (!flag15)
+			if (!filletCenterHeightEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("FilletCenterHeight", this.FilletDistance, pd.FilletCenterHeight));
 			}
-			if (!flag16)
+			if (!widthEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("Width", this.Width, pd.Width));
 			}
-			if (!flag17)
+			if (!filletInnerWidthEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("FilletInnerWidth", this.WidthAbove, pd.FilletInnerWidth));
 			}
-			if (!flag18)
+			if (!filletOuterWidthEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("FilletOuterWidth", this.WidthBelow, pd.FilletOuterWidth));
 			}
-			if (!flag19)
+			if (!heightEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("Height", this.Height, pd.Height));
 			}
-			if (!flag20)
+			if (!filletLowerHeightEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("FilletLowerHeight", this.HeightBelow, pd.FilletLowerHeight));
 			}
-			if (!flag21)
+			if (!circumferenceEqual)
 			{
 				stringBuilder.Append(this.CommentEntry("Circumference", this.Circumference, pd.Circumference));
 			}
-			if (flag && flag2 && flag3 && flag4 && flag5 && flag6 && flag7 && flag8 && flag9 && flag10 && flag11 && flag12 && flag13 && flag14 && flag15 && flag16 && flag17 && flag18 && flag19 && flag20 && flag21)
+			if (positionEqual && tangentEqual && normalEqual && findNormalEqual && calculationBasisEqual && shapeEqual && totalAreaEqual && totalHeightEqual && partingRatioEqual && draftAngleEqual && diameterEqual && filletRatioEqual && filletIncrementEqual && filletRadiusEqual && filletCenterHeightEqual && widthEqual && filletInnerWidthEqual && filletOuterWidthEqual && heightEqual && filletLowerHeightEqual && circumferenceEqual)
 			{
 				return true;
 			}
