@@ -125,8 +125,7 @@ namespace Ixbera.Main
         /// </summary>
         private void UpdateRotation()
         {
-            double epsissa = (1E-06);
-            var initRot = Quaternion.FromDirections(Real3.PositiveX1, Axis, epsissa);
+            var initRot = Quaternion.FromDirections(Real3.PositiveX1, Axis, Epsilon.UnitMicro);
             // Angle is in degrees and converted to radians here: 90 gives about 1.5708.
             var axisRot = Quaternion.FromAxisAngle(Axis, Angle * 0.017453292519943295);
             Transform.GlobalRotation = axisRot * initRot;
