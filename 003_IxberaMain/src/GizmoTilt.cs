@@ -113,7 +113,7 @@ namespace Ixbera.Main
                 var cross = Function.ProductCross(start, target);
                 var dot = Function.ProductDot(Axis, cross);
                 var dir = dot < 0f ? -1f : 1f;
-                Angle += angle * dir * 57.29577951308232;
+                Angle += angle * dir * Constant.RadToDeg;
                 // Resetting the start to this point means each move adds only its own increment.
                 DraggingStart = projTarget;
             }
@@ -127,7 +127,7 @@ namespace Ixbera.Main
         {
             var initRot = Quaternion.FromDirections(Real3.PositiveX1, Axis, Epsilon.UnitMicro);
             // Angle is in degrees and converted to radians here: 90 gives about 1.5708.
-            var axisRot = Quaternion.FromAxisAngle(Axis, Angle * 0.017453292519943295);
+            var axisRot = Quaternion.FromAxisAngle(Axis, Angle * Constant.DegToRad);
             Transform.GlobalRotation = axisRot * initRot;
         }
 

@@ -140,7 +140,7 @@ namespace Ixbera.Main.Modeling.Primitives
                 }
             }
 
-            return value * Height * Function.Pow( Radius, 2.0 ) * 3.141592653589793;
+            return value * Height * Function.Pow( Radius, 2.0 ) * Constant.Pi;
         }
 
         /// <summary>
@@ -175,8 +175,8 @@ namespace Ixbera.Main.Modeling.Primitives
                 value += 2.0 * Radius * Height;
             }
 
-            value += scale * ( 6.283185307179586 * Function.Pow( Radius, 2.0 ) +
-                               6.283185307179586 * Radius * Height );
+            value += scale * ( Constant.TwoPi * Function.Pow( Radius, 2.0 ) +
+                               Constant.TwoPi * Radius * Height );
 
             return value;
         }

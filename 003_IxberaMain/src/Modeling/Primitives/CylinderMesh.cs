@@ -22,8 +22,8 @@ namespace Ixbera.Main.Modeling.Primitives
         {
             // The degrees are converted to radians. Inverted swaps the ends so that the
             // complementary arc is drawn.
-            Double internalAngle1 = angle.X1 * 0.017453292519943295;
-            Double internalAngle2 = angle.X2 * 0.017453292519943295;
+            Double internalAngle1 = angle.X1 * Constant.DegToRad;
+            Double internalAngle2 = angle.X2 * Constant.DegToRad;
             if ( inverted )
             {
                 var swap = internalAngle1;
@@ -35,7 +35,7 @@ namespace Ixbera.Main.Modeling.Primitives
             // 300 to 60 degrees becomes -60 to 60.
             if ( internalAngle2 < internalAngle1 )
             {
-                internalAngle1 -= 6.283185307179586;
+                internalAngle1 -= Constant.TwoPi;
             }
 
             // A zero or negative size, or an open arc of zero width, produces an empty mesh and no
@@ -68,7 +68,7 @@ namespace Ixbera.Main.Modeling.Primitives
             var radiusIndices = new List<UInt64>( 4 );
 
             // Angular step between samples. At medium detail this is 2*pi/64, about 5.6 degrees.
-            Double scale = 6.283185307179586 / factor;
+            Double scale = Constant.TwoPi / factor;
             
             var outlineIndex = new List<Double>( );
             

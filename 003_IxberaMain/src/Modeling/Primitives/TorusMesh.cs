@@ -10,8 +10,8 @@ namespace Ixbera.Main.Modeling.Primitives
         public static void Create(IRenderMesh mesh, double radius, double thickness, Real2 angle, bool closed, bool inverted, MeshTesselationDetail tesselationDetail, MeshWireframeDetail wireframeDetail)
         {
             // Degrees to radians; one degree is pi/180, about 0.0174533 radians.
-            double angle1 = angle.X1 * 0.017453292519943295;
-            double angle2 = angle.X2 * 0.017453292519943295;
+            double angle1 = angle.X1 * Constant.DegToRad;
+            double angle2 = angle.X2 * Constant.DegToRad;
 
             // Swapping the bounds makes the arc run over the complementary range, so an inverted
             // 30..90 sweep builds 90..390 degrees.
@@ -26,7 +26,7 @@ namespace Ixbera.Main.Modeling.Primitives
             // becomes -60..60, a 120 degree arc.
             if (angle2 < angle1)
             {
-                angle1 = angle1 - 6.283185307179586;
+                angle1 = angle1 - Constant.TwoPi;
             }
 
             double rectAngle = angle2 - angle1;
@@ -67,7 +67,7 @@ namespace Ixbera.Main.Modeling.Primitives
             {
                 // Ring normals are unit vectors in the X1-X3 plane, rotated about X2, so each ring
                 // lies in a plane through the sweep axis X3.
-                Real3 normalVector = Quaternion.FromAxisAngle(Real3.PositiveX2, 6.283185307179586 * i / circleVertexCount) * Real3.PositiveX1;
+                Real3 normalVector = Quaternion.FromAxisAngle(Real3.PositiveX2, Constant.TwoPi * i / circleVertexCount) * Real3.PositiveX1;
                 Real3 vector = normalVector * thickness;
                 thicknessVectorList.Add(vector);
                 normalVectorList.Add(normalVector);
@@ -89,7 +89,7 @@ namespace Ixbera.Main.Modeling.Primitives
                 // Create the mesh's vertices
                 for (uint i = 0; i < circleEdgeCount; ++i)
                 {
-                    Quaternion rotation = Quaternion.FromAxisAngle(Real3.PositiveX3, 6.283185307179586 * i / circleEdgeCount);
+                    Quaternion rotation = Quaternion.FromAxisAngle(Real3.PositiveX3, Constant.TwoPi * i / circleEdgeCount);
 
                     for (uint j = 0; j < circleVertexCount; ++j)
                     {
@@ -147,7 +147,7 @@ namespace Ixbera.Main.Modeling.Primitives
             {
                 // Intermediate rings sit on the same global grid as the closed torus, so partial
                 // and full shapes share ring positions.
-                double edgeAngle = 6.283185307179586 / circleEdgeCount;
+                double edgeAngle = Constant.TwoPi / circleEdgeCount;
                 long beginEdge = (long)Function.Ceiling(angle1 / edgeAngle);
                 long endEdge = (long)Function.Floor(angle2 / edgeAngle);
 
