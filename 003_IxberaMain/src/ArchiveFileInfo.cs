@@ -222,15 +222,7 @@ namespace Ixbera.Main
             // is visible even when reading is fast.
             yield return Coroutine.Wait(1000);
 
-            ITexture2d image = null;
-            try
-            {
-                image = TextureHelper.ReadFromFile(filepath);
-            }
-            catch (Exception)
-            {
-                image = null;
-            }
+            var image = TextureHelper.ReadFromFile(filepath);
             status.Close();
 
             if (image == null)

@@ -253,15 +253,7 @@ namespace Ixbera.Main
             yield return Coroutine.Wait(1000);
 
             // Load the source image.
-            ITexture2d sourceImage = null;
-            try
-            {
-                sourceImage = TextureHelper.ReadFromFile(filepath);
-            }
-            catch (Exception)
-            {
-                sourceImage = null;
-            }
+            ITexture2d sourceImage = TextureHelper.ReadFromFile(filepath);
 
             // Close the status dialog.
             status.Close();

@@ -68,15 +68,7 @@ namespace Ixbera.Main.Analysis
             // blocks this routine.
             yield return Coroutine.Wait(500);
 
-            ITexture2d sourceTexture = null;
-            try
-            {
-                sourceTexture = (Ixbera.Main.Data.TextureHelper.ReadFromFile(filepath));
-            }
-            catch (Exception)
-            {
-                sourceTexture = null;
-            }
+            ITexture2d sourceTexture = (Ixbera.Main.Data.TextureHelper.ReadFromFile(filepath));
 
             status.Close();
 

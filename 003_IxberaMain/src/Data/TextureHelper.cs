@@ -86,9 +86,22 @@ namespace Ixbera.Main.Data
       }
     }
 
+    /// <summary>
+    /// Returns null when the file can't be read as an image.
+    /// </summary>
     public static ITexture2d ReadFromFile(string filepath)
     {
-      using (var bitmap = new Bitmap(filepath, false))
+      Bitmap bitmap;
+      try
+      {
+        bitmap = new Bitmap(filepath, false);
+      }
+      catch (Exception)
+      {
+        return null;
+      }
+
+      using (bitmap)
       {
         Application app = Application.Instance;
         ITexture2d texture = app.DataProvider.CreateTexture2d(new Natural2((ulong)bitmap.Width, (ulong)bitmap.Height),

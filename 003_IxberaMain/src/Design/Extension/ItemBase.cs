@@ -188,15 +188,7 @@ namespace Ixbera.Main.Design.Extension
             // This waits 1000 ms so the status dialog gets a chance to appear before the blocking
             // file read starts.
             yield return Coroutine.Wait(1000ul);
-            ITexture2d sourceImage = null;
-            try
-            {
-                sourceImage = TextureHelper.ReadFromFile(filepath);
-            }
-            catch (Exception)
-            {
-                sourceImage = null;
-            }
+            var sourceImage = TextureHelper.ReadFromFile(filepath);
             status.Close();
 
             if (sourceImage == null)
