@@ -55,39 +55,10 @@ namespace Ixbera.Tests.Main
 					var link = new Ixbera.Main.Blender.Types.Base((byte[])blocks.Single(block => BitConverter.ToUInt64(block.MemAddr, 0) == first).Body);
 					Assert.Equal(BitConverter.ToUInt64(added.ObjectBlock.MemAddr, 0), link.Object);
 					Assert.Equal("OB  ", blocks.Single(block => block.MemAddr.SequenceEqual(added.ObjectBlock.MemAddr)).Code);
-				});
-			}
-			finally
-			{
-				System.IO.File.Delete(path);
-			}
-		}
 
-		/// <summary>
-		/// The object block written for a surface mesh is read back through the object type's own
-		/// reader, runtime tail included, and links the mesh block.
-		/// </summary>
-		[Fact]
-		public void ObjectBlockIsReadBack()
-		{
-			var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".blend");
-			try
-			{
-				StandIn.Run(() =>
-				{
-					var mesh = new Ixbera.Interop.Common.DataProvider().CreateRenderMesh();
-					mesh.SetSurfaceData(3, 1, new[] { new Real3(0, 0, 0), new Real3(2, 0, 0), new Real3(0, 3, 0) }, Enumerable.Repeat(Real3.PositiveX3, 3).ToArray(), new[] { new Natural3(0, 1, 2) });
-					var file = new Ixbera.Main.Blender.File();
-					var added = file.AddSurfaceMesh(mesh, Real4x4.Identity);
-					var task = file.Write(path);
-					task.Execute();
-					task.Await();
-
-					FileData read;
-					using (var stream = System.IO.File.OpenRead(path))
-						read = new FileData(new FileReader(stream), null, null);
-					var body = (byte[])read.FileBlocks.Single(block => block.MemAddr.SequenceEqual(added.ObjectBlock.MemAddr)).Body;
-					var obj = new Ixbera.Main.Blender.Types.Object(body);
+					// The object block reads back through the object type's own reader, runtime tail
+					// included, and links the mesh block.
+					var obj = new Ixbera.Main.Blender.Types.Object((byte[])blocks.Single(block => block.MemAddr.SequenceEqual(added.ObjectBlock.MemAddr)).Body);
 					Assert.Equal(BitConverter.ToUInt64(added.MeshBlock.MemAddr, 0), obj.Data);
 					Assert.Equal(new[] { 1f, 1f, 1f }, obj.Size);
 					Assert.Equal(3, obj.Runtime.ParentDisplayOrigin.Length);
