@@ -192,7 +192,7 @@ namespace Ixbera.Interop.Engine
             // HandleViewModeChanged moves these subscriptions whenever the mode changes.
             SubscribeSurfaceConfig(Entity.GetSurfaceConfig(View.Mode));
             SubscribeWireframeConfig(Entity.GetWireframeConfig(View.Mode));
-            _subscribedMode = (ViewMode) View.Mode;
+            _subscribedMode = View.Mode;
         }
 
         /// <summary>
