@@ -565,6 +565,9 @@ namespace Ixbera.Main
 
         private IEnumerator ImportRoutine(ICoroutineExecution execution, OperationState operation)
         {
+            // Close the current project and ask for confirmation.
+            yield return Coroutine.Branch(execution, ex => CloseCurrentProjectRoutine(ex, operation), nameof(CloseCurrentProjectRoutine));
+
             // Open file dialog to select the file path.
             yield return Coroutine.Branch(execution, ex => OpenFileDialogRoutine(ex, operation), nameof(OpenFileDialogRoutine));
 

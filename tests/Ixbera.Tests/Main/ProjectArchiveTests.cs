@@ -80,6 +80,36 @@ namespace Ixbera.Tests.Main
 		}
 
 		/// <summary>
+		/// Importing a project while another is open closes the open one first, as opening does.
+		/// </summary>
+		[Fact]
+		public void ImportingAProjectClosesTheOpenOne()
+		{
+			var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vmp");
+			try
+			{
+				Screen.Start((application, screen) =>
+				{
+					var manager = application.ProjectManager;
+					var project = screen.NewProject();
+					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = path;
+					project.FileMenu.SaveCommand.Execute();
+					screen.Step(() => application.Tasks.CurrentTask == null);
+
+					var imported = manager.BeginImport(path, null, false);
+					screen.Step(() => imported.Status == TaskStatus.Terminated);
+					Assert.Equal(TaskResult.Success, imported.Result);
+					Assert.NotSame(project, manager.CurrentData);
+					Assert.True(project.Destroyed);
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		/// <summary>
 		/// A thumbnail file that is no image closes the reading dialog and reports a failure.
 		/// </summary>
 		[Fact]
