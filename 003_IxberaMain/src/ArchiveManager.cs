@@ -331,7 +331,7 @@ namespace Ixbera.Main
             {
                 var info = new IO.FileInfo(filepath);
 
-                IArchiveReader reader = Archive.Read();
+                using IArchiveReader reader = Archive.Read();
                 if (reader.ProbeFile(filepath))
                 {
                     Boolean isProject = reader.Manifest.Format == FormatProject;
