@@ -686,12 +686,15 @@ namespace Ixbera.Main
             if (String.IsNullOrEmpty(fileName))
                 yield break;
 
-            // The JSON path replaces the stored path, so a later plain save writes a project
-            // archive to the .json file.
+            // The JSON path stands in for the stored path during the export only, so a later plain
+            // save still writes the project archive to its own file.
+            String projectPath = CurrentData.Info.Filepath;
             CurrentData.Info.Filepath = fileName;
 
             // Write project data to JSON.
             yield return Coroutine.Run(ExportArchiveToJsonRoutine, nameof(ExportArchiveToJsonRoutine));
+
+            CurrentData.Info.Filepath = projectPath;
         }
 
         private IEnumerator BrowseFolderRoutine(ICoroutineExecution execution)

@@ -110,6 +110,40 @@ namespace Ixbera.Tests.Main
 		}
 
 		/// <summary>
+		/// Exporting to JSON writes the JSON file only: a later save still writes the project file.
+		/// </summary>
+		[Fact]
+		public void SavingAfterAJsonExportWritesTheProjectFile()
+		{
+			var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vmp");
+			var json = Path.ChangeExtension(path, ".json");
+			try
+			{
+				Screen.Start((application, screen) =>
+				{
+					var project = screen.NewProject();
+					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = path;
+					project.FileMenu.SaveCommand.Execute();
+					screen.Step(() => application.Tasks.CurrentTask == null);
+					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = json;
+					project.FileMenu.ExportToJsonCommand.Execute();
+					screen.Step(() => application.Tasks.CurrentTask == null);
+					var exported = File.ReadAllText(json);
+
+					project.FileMenu.SaveCommand.Execute();
+					screen.Step(() => application.Tasks.CurrentTask == null);
+					Assert.Equal(path, project.Info.Filepath);
+					Assert.Equal(exported, File.ReadAllText(json));
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+				File.Delete(json);
+			}
+		}
+
+		/// <summary>
 		/// A thumbnail file that is no image closes the reading dialog and reports a failure.
 		/// </summary>
 		[Fact]
