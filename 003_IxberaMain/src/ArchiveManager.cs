@@ -661,12 +661,15 @@ namespace Ixbera.Main
             if (String.IsNullOrEmpty(fileName))
                 yield break;
 
-            // The template path replaces the project path, so later plain saves write to the
-            // template file, and still in project format.
+            // The template path stands in for the project path while the template is written
+            // only, so later plain saves still write the project file and leave the template.
+            String projectPath = CurrentData.Info.Filepath;
             CurrentData.Info.Filepath = fileName;
 
             // Write project template to archive.
             yield return Coroutine.Run(ex => WriteArchiveRoutine(ex, FormatTemplate), nameof(WriteArchiveRoutine));
+
+            CurrentData.Info.Filepath = projectPath;
         }
 
         private IEnumerator ExportProjectToJsonRoutine(ICoroutineExecution execution)

@@ -144,6 +144,41 @@ namespace Ixbera.Tests.Main
 		}
 
 		/// <summary>
+		/// Saving as a template writes the template file only: a later save still writes the project
+		/// file and leaves the template as it is.
+		/// </summary>
+		[Fact]
+		public void SavingAfterSavingAsTemplateWritesTheProjectFile()
+		{
+			var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vmp");
+			var template = Path.ChangeExtension(path, ".vmt");
+			try
+			{
+				Screen.Start((application, screen) =>
+				{
+					var project = screen.NewProject();
+					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = path;
+					project.FileMenu.SaveCommand.Execute();
+					screen.Step(() => application.Tasks.CurrentTask == null);
+					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = template;
+					project.FileMenu.SaveAsTemplateCommand.Execute();
+					screen.Step(() => application.Tasks.CurrentTask == null);
+					var saved = File.ReadAllBytes(template);
+
+					project.FileMenu.SaveCommand.Execute();
+					screen.Step(() => application.Tasks.CurrentTask == null);
+					Assert.Equal(path, project.Info.Filepath);
+					Assert.Equal(saved, File.ReadAllBytes(template));
+				});
+			}
+			finally
+			{
+				File.Delete(path);
+				File.Delete(template);
+			}
+		}
+
+		/// <summary>
 		/// A thumbnail file that is no image closes the reading dialog and reports a failure.
 		/// </summary>
 		[Fact]
