@@ -38,8 +38,9 @@ namespace Ixbera.Main.Geometry
         }
 
         /// <summary>
-        /// Heron's formula on the triangle formed by corners 0, 1 and 2. Example: sides 3, 4 and 5
-        /// give s = 6 and area sqrt(6·3·2·1) = 6.
+        /// Heron's formula on the triangles formed by corners 0, 1, 2 and 0, 2, 3, which share the
+        /// diagonal from corner 0 to 2. Example: a 3 by 4 rectangle gives two triangles with sides
+        /// 3, 4 and 5, each with s = 6 and area sqrt(6·3·2·1) = 6, so 12 in all.
         /// </summary>
         public Double SurfaceArea
         {
@@ -50,6 +51,10 @@ namespace Ixbera.Main.Geometry
                 Double length3 = (Vertices[0] - Vertices[2]).Magnitude;
                 Double halfSurP = (length1 + length2 + length3) / 2d;
                 Double surface = System.Math.Sqrt(halfSurP * (halfSurP - length1) * (halfSurP - length2) * (halfSurP - length3));
+                Double length4 = (Vertices[3] - Vertices[2]).Magnitude;
+                Double length5 = (Vertices[0] - Vertices[3]).Magnitude;
+                Double halfSurQ = (length3 + length4 + length5) / 2d;
+                surface += System.Math.Sqrt(halfSurQ * (halfSurQ - length3) * (halfSurQ - length4) * (halfSurQ - length5));
                 return surface;
             }
         }
