@@ -83,6 +83,7 @@ namespace Ixbera.Base.Physics
 
                 if ((distancePointOnLine - distanceHead) > 0 && (distancePointOnLine - distanceTail) < 0)
                 {
+                    distance = FindEntryDistance(ray, lineClosest, cylinderNormal, cylinderHeight);
                     return true;
                 }
             }
@@ -111,7 +112,8 @@ namespace Ixbera.Base.Physics
 
             if (distanceSquared <= (Radius * Radius))
             {
-                // hit is assigned before the cap check and cleared to Zero if that check fails.
+                // hit first holds the closest approach for the cap check; it is moved to where the
+                // ray enters if that check passes and cleared to Zero if it fails.
                 distance = lineClosest;
                 hit = ray.Origin + (ray.Direction * lineClosest);
 
@@ -121,6 +123,8 @@ namespace Ixbera.Base.Physics
 
                 if ((distancePointOnLine - distanceHead) > 0 && (distancePointOnLine - distanceTail) < 0)
                 {
+                    distance = FindEntryDistance(ray, lineClosest, cylinderNormal, cylinderHeight);
+                    hit = ray.Origin + (ray.Direction * distance);
                     return true;
                 }
             }
@@ -128,6 +132,29 @@ namespace Ixbera.Base.Physics
             distance = 0;
             hit = Real3.Zero;
             return false;
+        }
+
+        /// <summary>
+        /// Steps back along the ray from the closest approach, which lies inside the cylinder, to
+        /// where the ray enters it: through the side or a cap, whichever it crosses last. A ray
+        /// that starts inside enters at 0.
+        /// </summary>
+        private double FindEntryDistance(WorldRay ray, double lineClosest, Real3 cylinderNormal, double cylinderHeight)
+        {
+            var offset = ray.Origin + (ray.Direction * lineClosest) - Head;
+            double cosine = Function.ProductDot(ray.Direction, cylinderNormal);
+            double height = Function.ProductDot(cylinderNormal, offset);
+            var radialOffset = offset - (height * cylinderNormal);
+            var radialDirection = ray.Direction - (cosine * cylinderNormal);
+
+            // Quarter discriminant as in ColliderSphere; clamped at 0 for a ray that grazes the side.
+            double a = radialDirection.MagnitudeSquared;
+            double b = Function.ProductDot(radialOffset, radialDirection);
+            double c = radialOffset.MagnitudeSquared - (Radius * Radius);
+            double side = Function.IsApproxZero(a) ? double.NegativeInfinity : (-b - Function.Sqrt(Function.Max(0d, b * b - a * c))) / a;
+            double cap = Function.IsApproxZero(cosine) ? double.NegativeInfinity : ((cosine > 0) ? -height : cylinderHeight - height) / cosine;
+
+            return Function.Max(0d, lineClosest + Function.Max(side, cap));
         }
 
         private double FindSqrDistanceLineSegment(Real3 lineSupport, Real3 lineDirection, Real3 segmentCenter, Real3 segmentDirection, double segmentExtent,

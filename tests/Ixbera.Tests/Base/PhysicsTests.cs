@@ -73,6 +73,15 @@ namespace Ixbera.Tests.Base
 		}
 
 		[Fact]
+		public void CylinderReportsWhereTheRayEntersThroughSideOrCap()
+		{
+			var cylinder = new ColliderCylinder { Head = new Real3(0, 0, 0), Tail = new Real3(0, 0, 2), Radius = 1 };
+
+			AssertHit(cylinder, new WorldRay(new Real3(-5, 0, 1), new Real3(1, 0, 0)), 4, new Real3(-1, 0, 1));
+			AssertHit(cylinder, new WorldRay(new Real3(0.5, 0, 5), new Real3(0, 0, -1)), 3, new Real3(0.5, 0, 2));
+		}
+
+		[Fact]
 		public void RayBoxSlabTestHandlesHitInsideBehindAndMiss()
 		{
 			var box = AlignedBox.FromLimits(new Real3(0, 0, 0), new Real3(1, 1, 1));
