@@ -119,20 +119,21 @@ namespace Ixbera.Base.Math
             => new Real4(System.Math.Ceiling(v1.X1 / v2.X1), System.Math.Ceiling(v1.X2 / v2.X2), System.Math.Ceiling(v1.X3 / v2.X3), System.Math.Ceiling(v1.X4 / v2.X4));
 
         /// <summary>
-        /// Integer division in C# truncates toward zero. For example, 7 and 2 give 3, and −7 and 2
-        /// give −3. A zero n2 throws.
+        /// Takes the truncating quotient and subtracts one when the remainder is nonzero and the
+        /// operands differ in sign. For example, 7 and 2 give 3, and −7 and 2 give −4. A zero n2
+        /// throws.
         /// </summary>
         public static long QuotientFloor(long n1, long n2)
-            => n1 / n2;
+            => n1 / n2 - ((n1 % n2 != 0 && (n1 < 0) != (n2 < 0)) ? 1 : 0);
 
         public static Integer2 QuotientFloor(Integer2 i1, Integer2 i2)
-            => new Integer2(i1.N1 / i2.N1, i1.N2 / i2.N2);
+            => new Integer2(QuotientFloor(i1.N1, i2.N1), QuotientFloor(i1.N2, i2.N2));
 
         public static Integer3 QuotientFloor(Integer3 i1, Integer3 i2)
-            => new Integer3(i1.N1 / i2.N1, i1.N2 / i2.N2, i1.N3 / i2.N3);
+            => new Integer3(QuotientFloor(i1.N1, i2.N1), QuotientFloor(i1.N2, i2.N2), QuotientFloor(i1.N3, i2.N3));
 
         public static Integer4 QuotientFloor(Integer4 i1, Integer4 i2)
-            => new Integer4(i1.N1 / i2.N1, i1.N2 / i2.N2, i1.N3 / i2.N3, i1.N4 / i2.N4);
+            => new Integer4(QuotientFloor(i1.N1, i2.N1), QuotientFloor(i1.N2, i2.N2), QuotientFloor(i1.N3, i2.N3), QuotientFloor(i1.N4, i2.N4));
 
         public static ulong QuotientFloor(ulong n1, ulong n2)
             => n1 / n2;
@@ -427,9 +428,8 @@ namespace Ixbera.Base.Math
 
         /// <summary>
         /// Wraps n into the span starting at min with width max − min by subtracting whole spans.
-        /// For example, 7 with min 0 and max 3 gives 7 − 2·3 = 1. Because the long QuotientFloor
-        /// truncates, the result depends on the sign of n − min. Equal bounds throw
-        /// DivideByZeroException.
+        /// For example, 7 with min 0 and max 3 gives 7 − 2·3 = 1, and −1 gives −1 + 3 = 2, since the
+        /// long QuotientFloor floors. Equal bounds throw DivideByZeroException.
         /// </summary>
         public static long Repeat(this long n, long min, long max)
             => n - (QuotientFloor(n - min, max - min) * (max - min));
