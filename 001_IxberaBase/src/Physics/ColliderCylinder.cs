@@ -35,22 +35,22 @@ namespace Ixbera.Base.Physics
 
             if (distance <= (Radius * Radius))
             {
-                // The point of closest approach on the ray is used for the cap check; an actual
-                // cap-face intersection is never computed.
+                // The point of closest approach on the ray is used for the cap check; a ray whose
+                // closest approach lies beyond a cap is tested against that cap's face below.
                 var p = ray.Origin + (ray.Direction * lineClosest);
                 double distanceHead = Function.ProductDot(cylinderNormal, Head);
                 double distanceTail = Function.ProductDot(cylinderNormal, Tail);
                 double distancePointOnLine = Function.ProductDot(cylinderNormal, p);
 
-                // Accepts only points strictly between the head and tail planes along the axis, so
-                // a hit exactly on a cap plane is rejected.
+                // Accepts only points strictly between the head and tail planes along the axis; a
+                // hit exactly on a cap plane is left to the cap test below.
                 if ((distancePointOnLine - distanceHead) > 0 && (distancePointOnLine - distanceTail) < 0)
                 {
                     return true;
                 }
             }
 
-            return false;
+            return FindCapCrossing(ray, cylinderNormal, cylinderHeight, out double _);
         }
 
         public override bool TryDetectCollision(WorldRay ray, out double distance)
@@ -86,6 +86,12 @@ namespace Ixbera.Base.Physics
                     distance = FindEntryDistance(ray, lineClosest, cylinderNormal, cylinderHeight);
                     return true;
                 }
+            }
+
+            if (FindCapCrossing(ray, cylinderNormal, cylinderHeight, out double capClosest))
+            {
+                distance = FindEntryDistance(ray, capClosest, cylinderNormal, cylinderHeight);
+                return true;
             }
            
             distance = 0;
@@ -128,6 +134,13 @@ namespace Ixbera.Base.Physics
                     return true;
                 }
             }
+
+            if (FindCapCrossing(ray, cylinderNormal, cylinderHeight, out double capClosest))
+            {
+                distance = FindEntryDistance(ray, capClosest, cylinderNormal, cylinderHeight);
+                hit = ray.Origin + (ray.Direction * distance);
+                return true;
+            }
            
             distance = 0;
             hit = Real3.Zero;
@@ -135,9 +148,9 @@ namespace Ixbera.Base.Physics
         }
 
         /// <summary>
-        /// Steps back along the ray from the closest approach, which lies inside the cylinder, to
-        /// where the ray enters it: through the side or a cap, whichever it crosses last. A ray
-        /// that starts inside enters at 0.
+        /// Steps back along the ray from a point of it inside the cylinder (the closest approach or
+        /// a cap crossing) to where the ray enters: through the side or a cap, whichever it crosses
+        /// last. A ray that starts inside enters at 0.
         /// </summary>
         private double FindEntryDistance(WorldRay ray, double lineClosest, Real3 cylinderNormal, double cylinderHeight)
         {
@@ -155,6 +168,33 @@ namespace Ixbera.Base.Physics
             double cap = Function.IsApproxZero(cosine) ? double.NegativeInfinity : ((cosine > 0) ? -height : cylinderHeight - height) / cosine;
 
             return Function.Max(0d, lineClosest + Function.Max(side, cap));
+        }
+
+        /// <summary>
+        /// Finds the nearest point at or after the ray origin where the ray crosses the head or tail
+        /// cap face. A ray through a cap whose closest approach to the axis lies beyond that cap is
+        /// found only here.
+        /// </summary>
+        private bool FindCapCrossing(WorldRay ray, Real3 cylinderNormal, double cylinderHeight, out double capClosest)
+        {
+            double cosine = Function.ProductDot(ray.Direction, cylinderNormal);
+            double height = Function.ProductDot(cylinderNormal, ray.Origin - Head);
+            capClosest = double.PositiveInfinity;
+
+            if (!Function.IsApproxZero(cosine))
+            {
+                foreach (double capHeight in new[] { 0, cylinderHeight })
+                {
+                    double t = (capHeight - height) / cosine;
+                    var offset = ray.Origin + (ray.Direction * t) - (Head + (capHeight * cylinderNormal));
+                    if (t >= 0 && t < capClosest && offset.MagnitudeSquared <= (Radius * Radius))
+                    {
+                        capClosest = t;
+                    }
+                }
+            }
+
+            return capClosest < double.PositiveInfinity;
         }
 
         private double FindSqrDistanceLineSegment(Real3 lineSupport, Real3 lineDirection, Real3 segmentCenter, Real3 segmentDirection, double segmentExtent,

@@ -79,6 +79,8 @@ namespace Ixbera.Tests.Base
 
 			AssertHit(cylinder, new WorldRay(new Real3(-5, 0, 1), new Real3(1, 0, 0)), 4, new Real3(-1, 0, 1));
 			AssertHit(cylinder, new WorldRay(new Real3(0.5, 0, 5), new Real3(0, 0, -1)), 3, new Real3(0.5, 0, 2));
+			// Through the cap and out of the side, its closest approach to the axis lying above the cap.
+			AssertHit(cylinder, new WorldRay(new Real3(0, 0, 2.5), new Real3(1, 0, -1).Normalized), System.Math.Sqrt(0.5), new Real3(0.5, 0, 2));
 		}
 
 		[Fact]
