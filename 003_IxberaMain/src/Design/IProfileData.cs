@@ -48,8 +48,8 @@ namespace Ixbera.Main.Design
 		Real2 FilletRatio { get; set; }
 		IPropertyReal2 FilletRatioProperty { get; }
 		/// <summary>
-		/// The getter-only values from here on are results. They change only through Recalculate or
-		/// the setters, never by direct assignment.
+		/// The getter-only values from here on are results, but for OffsetFactor, an input set through
+		/// its property. They change only through Recalculate or the setters, never by direct assignment.
 		/// </summary>
 		Real2 FilletRadius { get; }
 		IPropertyReal2 FilletRadiusProperty { get; }

@@ -131,5 +131,30 @@ namespace Ixbera.Tests.Main
 				Assert.Equal(2, project.Data.LayoutRoot.Filter<Edge>().Count());
 			});
 		}
+
+		/// <summary>
+		/// An edge duplicated with its profiles carries the offset factor set on the original's
+		/// head profile to the copy's.
+		/// </summary>
+		[Fact]
+		public void DuplicatedEdgeKeepsItsProfileOffsetFactor()
+		{
+			Screen.Start((application, screen) =>
+			{
+				var project = screen.NewProject();
+				project.Layout.CreateVertex();
+				project.Workspace.Locator.Position = new Real3(50, 0, 0);
+				project.Layout.ExtendGraph();
+				var edge = project.Data.LayoutRoot.Filter<Edge>().Single();
+				edge.HeadProfileData.OffsetFactorProperty.Value = 0.5;
+				edge.Head.Gizmo.Selected = true;
+				edge.Tail.Gizmo.Selected = true;
+
+				project.Duplicate.Apply();
+
+				var copy = project.Data.LayoutRoot.Filter<Edge>().Single(x => x != edge);
+				Assert.Equal(0.5, copy.HeadProfileData.OffsetFactor);
+			});
+		}
 	}
 }

@@ -376,8 +376,7 @@ namespace Ixbera.Interop.Geometry.Design
         public void CopyPropertiesTo(IProfileData target)
         {
             // Only inputs are copied; the derived values are left alone because their setters are
-            // private. OffsetFactor is also not copied here. The target's derived values stay as
-            // they were until the target recalculates.
+            // private. The target's derived values stay as they were until the target recalculates.
             target.Position = Position;
             target.Tangent = Tangent;
             target.Normal = Normal;
@@ -394,6 +393,7 @@ namespace Ixbera.Interop.Geometry.Design
             target.Diameter = Diameter;
             target.FilletIncrement = FilletIncrement;
             target.FilletRatio = FilletRatio;
+            target.OffsetFactorProperty.Value = OffsetFactor;
         }
         /// <summary>
         /// Reevaluates the derived properties
