@@ -216,6 +216,11 @@ namespace Ixbera.Main
         {
             if (UpdateGuard.TryEnter())
             {
+                // As for a new target, the angles take the rotation that Update rebuilds.
+                Real3 angles = Quaternion.ToEulerAngles(Rotation);
+                Pitch = angles.X1 * (180 / Math.PI);
+                Roll = angles.X2 * (180 / Math.PI);
+                Yaw = angles.X3 * (180 / Math.PI);
                 Target = Position + Transform.Forward;
                 UpdateGuard.Exit();
             }
@@ -228,10 +233,15 @@ namespace Ixbera.Main
             {
                 // If Target equals Position, the direction has zero length.
                 Real3 forward = (Target - Position).Normalized;
-                Real3 upward = Function.IsApproxEqual(Function.ProductDot(forward, Workspace.Basis.Upward), 1, 1e-6)
+                Real3 upward = Function.IsApproxEqual(Function.Abs(Function.ProductDot(forward, Workspace.Basis.Upward)), 1, 1e-6)
                     ? Workspace.Basis.Forward
                     : Workspace.Basis.Upward;
                 Rotation = FromLookRotation(forward, upward, Workspace.Basis);
+                // The angles take the new rotation, so that Update below rebuilds the same one.
+                Real3 angles = Quaternion.ToEulerAngles(Rotation);
+                Pitch = angles.X1 * (180 / Math.PI);
+                Roll = angles.X2 * (180 / Math.PI);
+                Yaw = angles.X3 * (180 / Math.PI);
                 double distance = (Target - Position).Magnitude;
                 // This size matches the perspective view height at the target distance: with a 90
                 // degree field of view and a distance of 5, it gives 10.

@@ -44,5 +44,32 @@ namespace Ixbera.Tests.Main
 				Assert.Equal(preset.W, camera.Rotation.W, 9);
 			});
 		}
+
+		/// <summary>
+		/// A floating camera in the workspace, told to look at a point, turns toward it and keeps that
+		/// direction; a rotation set on it is kept too.
+		/// </summary>
+		[Fact]
+		public void FloatingCameraKeepsATargetOrRotationSetOnIt()
+		{
+			Screen.Start((application, screen) =>
+			{
+				var workspace = screen.NewProject().Workspace;
+				var camera = new CameraFloating { Parent = workspace.Cameras };
+				var direction = (workspace.Basis.Rightward + workspace.Basis.Forward).Normalized;
+				camera.Target = camera.Position + direction * 5;
+
+				Assert.Equal(direction.X, camera.Transform.Forward.X, 9);
+				Assert.Equal(direction.Y, camera.Transform.Forward.Y, 9);
+				Assert.Equal(direction.Z, camera.Transform.Forward.Z, 9);
+
+				var preset = Quaternion.FromAxisAngle(Real3.PositiveX3, Math.PI / 2);
+				camera.Rotation = preset;
+				Assert.Equal(preset.X, camera.Rotation.X, 9);
+				Assert.Equal(preset.Y, camera.Rotation.Y, 9);
+				Assert.Equal(preset.Z, camera.Rotation.Z, 9);
+				Assert.Equal(preset.W, camera.Rotation.W, 9);
+			});
+		}
 	}
 }
