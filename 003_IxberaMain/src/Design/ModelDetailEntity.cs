@@ -146,9 +146,6 @@ namespace Ixbera.Main.Design
             config2.Culling = CullingMode.BackFaces;
             config2.Lighting = LightingMode.BlinnPhong;
 
-            // The design wireframe handles fewer states than the surface. IdleSelected,
-            // IdleSelectedHovered, IdleSelectedHoveredMitigation and IdleSelectedAccentuation all
-            // reach the default and throw.
             var config3 = GetWireframeConfig(ViewMode.Design);
             UpdateWireframeConfig(config3, this.VisualState);
         }
@@ -306,6 +303,8 @@ namespace Ixbera.Main.Design
                         break;
                     }
                 case BasicVisualState.SelectedBase:
+                case BasicVisualState.SelectedHovered:
+                case BasicVisualState.SelectedPushed:
                     {
                         config.Tint = new Color(0.25f, 0.25f, 0.25f, 0.5f);
                         config.Thickness = 1;
@@ -315,6 +314,8 @@ namespace Ixbera.Main.Design
                         break;
                     }
                 case BasicVisualState.ActiveBase:
+                case BasicVisualState.ActiveHovered:
+                case BasicVisualState.ActivePushed:
                     {
                         config.Tint = new Color(0.25f, 0.25f, 0.25f, 0.5f);
                         config.Thickness = 1;

@@ -46,9 +46,6 @@ namespace Ixbera.Main.Design
             config2.Lighting = LightingMode.BlinnPhong;
 
             var config3 = GetWireframeConfig(ViewMode.Design);
-            // The wireframe switch lacks IdleSelected, IdleSelectedHovered,
-            // IdleSelectedHoveredMitigation and IdleSelectedAccentuation. Those states reach the
-            // default and throw.
             UpdateWireframeConfig(config3, this.VisualState);
         }
 
@@ -198,6 +195,8 @@ namespace Ixbera.Main.Design
                         break;
                     }
                 case BasicVisualState.SelectedBase:
+                case BasicVisualState.SelectedHovered:
+                case BasicVisualState.SelectedPushed:
                     {
                         config.Tint = new Color(0.25f, 0.25f, 0.25f, 0.5f);
                         config.Thickness = 1.0;
@@ -207,6 +206,8 @@ namespace Ixbera.Main.Design
                         break;
                     }
                 case BasicVisualState.ActiveBase:
+                case BasicVisualState.ActiveHovered:
+                case BasicVisualState.ActivePushed:
                     {
                         config.Tint = new Color(0.25f, 0.25f, 0.25f, 0.5f);
                         config.Thickness = 1.0;

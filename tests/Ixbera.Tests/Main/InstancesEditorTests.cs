@@ -2,6 +2,7 @@ using System.Linq;
 
 using Ixbera.Base.Async;
 using Ixbera.Base.Binding;
+using Ixbera.Main;
 using Ixbera.Main.Binding;
 using Ixbera.Main.Design;
 using Ixbera.Main.Design.Extension;
@@ -16,7 +17,8 @@ namespace Ixbera.Tests.Main
 		/// <summary>
 		/// The Instances editor's commands ask for no feature; the two cubes come from the modeling
 		/// menu's actions, below its licence gate. Each instance is created from the model picked in
-		/// the selection dialog, then duplicated, shown, marked, sorted and removed by the editor.
+		/// the selection dialog, then duplicated, shown, marked, sorted and removed by the editor. A
+		/// model that the View menu shows takes the cursor while selected.
 		/// </summary>
 		[Fact]
 		public void InstancesEditorCreatesDuplicatesShowsMarksSortsAndRemovesInstances()
@@ -70,6 +72,12 @@ namespace Ixbera.Tests.Main
 				screen.Step(() => Instances().Length == 2);
 				Assert.DoesNotContain(first, Instances());
 				Assert.Null(origin.Instance);
+
+				((ViewMenu)project.ViewMenu).ShowModels();
+				var model = Instances().First().Model;
+				model.Selected = true;
+				model.Enter();
+				Assert.Equal(BasicVisualState.SelectedHovered, model.VisualState);
 			});
 		}
 
