@@ -818,7 +818,6 @@ namespace Ixbera.Main.Plotting
 			this.VerticalAxisProperty.ValueChanged -= this.HandleAxisChanged;
 			this.VerticalRangeMinProperty.ValueChanged -= this.HandleVerticalRangeMinChanged;
 			this.VerticalRangeMaxProperty.ValueChanged -= this.HandleVerticalRangeMaxChanged;
-			this.PlotProperty.ValueChanged -= this.HandlePlotChanged;
 			this.Graticule.BaseSizeProperty.ValueChanged -= this.HandleGraticuleBaseSizeChanged;
 			this.Graticule.SubdivisionProperty.ValueChanged -= this.HandleGraticuleSubdivisionChanged;
 			this.LabelConfigHorizontal.DecimalPlacesProperty.ValueChanged -= this.HandleDecimalPlacesChanged;
@@ -843,6 +842,7 @@ namespace Ixbera.Main.Plotting
 			// Setting this to null raises HandlePlotChanged, which detaches the plot and unbinds
 			// its axes.
 			this.Plot = null;
+			this.PlotProperty.ValueChanged -= this.HandlePlotChanged;
 
 			// The action adapter created in OnInitialize is destroyed here, before the workspace
 			// reference is dropped.

@@ -151,7 +151,8 @@ namespace Ixbera.Tests.Main
 		/// <summary>
 		/// A thermal modulus run by its Update command, stopped by time, fills the protocol list; Show
 		/// Protocol Curves opens it, and with a protocol pushed, Export Table asks for a path and
-		/// writes the protocol's curve as a table, one row per knot with the parameter last.
+		/// writes the protocol's curve as a table, one row per knot with the parameter last; Close
+		/// detaches the shown plot from the view.
 		/// </summary>
 		[Fact]
 		public void ProtocolTableIsWritten()
@@ -187,6 +188,12 @@ namespace Ixbera.Tests.Main
 
 					Assert.Equal(new[] { "Temperature (°C),Time (s)" }.Concat(curve.Knots.Select(knot => FormattableString.Invariant($"{knot.Value},{knot.Parameter}"))),
 						File.ReadAllLines(path));
+
+					// Closing the dialog destroys its view, which hands the shown plot back.
+					var plot = dialog.View.Plot;
+					dialog.CloseCommand.Execute();
+					Assert.Null(plot.Parent);
+					Assert.Null(plot.HorizontalAxisProperty.Source);
 				}
 				finally
 				{
