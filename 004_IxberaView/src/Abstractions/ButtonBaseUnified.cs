@@ -109,7 +109,7 @@ namespace Ixbera.View.Abstractions {
             base.OnMouseDown(e);
 
             if (this.DataContext is ICommandToggle toggle) {
-                if (this.IsMouseOver && this.Clicking) {
+                if (this.IsMouseOver && this.Clicking && toggle.Enabled) {
                     // State is read after Execute, so the hover look matches the value the toggle
                     // now holds.
                     toggle.Execute();
@@ -132,8 +132,8 @@ namespace Ixbera.View.Abstractions {
             }
             else if (this.DataContext is ICommand context) {
                 // A plain command does not check Clicking, so a release over the control runs it
-                // even if the press began elsewhere.
-                if (this.IsMouseOver) {
+                // even if the press began elsewhere; a disabled command never runs.
+                if (this.IsMouseOver && context.Enabled) {
                     context.Execute();
 
                     VisualStateManager.GoToState(this, "HoverFalse", true);
