@@ -55,11 +55,11 @@ namespace Ixbera.View
         public override Color ExpressionNegativeColor   => Color.FromArgb(0xFF, 0xCD, 0x4C, 0x32);
 
         /// <summary>
-        /// Inputs are white while InputHoverColor is near black (0x28), so hovering flips the
-        /// input's brightness sharply.
+        /// Inputs are white and turn light grey (0xE8) on hover, so the near-black text (0x28)
+        /// stays readable.
         /// </summary>
         public override Color InputBaseColor   => Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF);
-        public override Color InputHoverColor   => Color.FromArgb(0xFF, 0x28, 0x28, 0x28);
+        public override Color InputHoverColor   => Color.FromArgb(0xFF, 0xE8, 0xE8, 0xE8);
         public override Color InputLockColor   => Color.FromArgb(0xFF, 0x30, 0x30, 0x30);
         
         public override Color SignatureDarkColor   => Color.FromArgb(0xFF, 0x30, 0x50, 0x90);
