@@ -172,6 +172,12 @@ namespace Ixbera.Main
             this.SubscribeRootEvents(this.Workspace.Root);
         }
 
+        protected override void OnDestroy()
+        {
+            this.UnsubscribeRootEvents(this.Workspace.Root);
+            base.OnDestroy();
+        }
+
         #endregion
     }
 }
