@@ -426,8 +426,8 @@ public sealed class Texture2d : Entity, ITexture2d
 
     protected override void OnReleaseHandle()
     {
-        // The native subscription is removed after the base releases the handle, and NativeHandle
-        // is still passed to the unsubscribe call.
+        // The base only unregisters the wrapper; SharedObject releases the native reference after
+        // this returns, so NativeHandle is still valid for the unsubscribe call.
         base.OnReleaseHandle();
         UnsubscribeNativeEvents();
     }
