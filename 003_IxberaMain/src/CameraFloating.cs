@@ -193,6 +193,17 @@ namespace Ixbera.Main
                 UpdateGuard.Exit();
             }
         }
+        /// <summary>
+        /// Stores the current rotation's Euler angles in degrees, so that Update rebuilds the same
+        /// rotation.
+        /// </summary>
+        private void TakeAnglesFromRotation()
+        {
+            Real3 angles = Quaternion.ToEulerAngles(Rotation);
+            Pitch = angles.X1 * (180 / Math.PI);
+            Roll = angles.X2 * (180 / Math.PI);
+            Yaw = angles.X3 * (180 / Math.PI);
+        }
         protected override void HandleOrthographicSizeChanged(object sender, ValueChangedArgs<double> e) { }
         protected override void HandlePositionChanged(object sender, ValueChangedArgs<Real3> e)
         {
@@ -216,11 +227,7 @@ namespace Ixbera.Main
         {
             if (UpdateGuard.TryEnter())
             {
-                // As for a new target, the angles take the rotation that Update rebuilds.
-                Real3 angles = Quaternion.ToEulerAngles(Rotation);
-                Pitch = angles.X1 * (180 / Math.PI);
-                Roll = angles.X2 * (180 / Math.PI);
-                Yaw = angles.X3 * (180 / Math.PI);
+                TakeAnglesFromRotation();
                 Target = Position + Transform.Forward;
                 UpdateGuard.Exit();
             }
@@ -237,11 +244,7 @@ namespace Ixbera.Main
                     ? Workspace.Basis.Forward
                     : Workspace.Basis.Upward;
                 Rotation = FromLookRotation(forward, upward, Workspace.Basis);
-                // The angles take the new rotation, so that Update below rebuilds the same one.
-                Real3 angles = Quaternion.ToEulerAngles(Rotation);
-                Pitch = angles.X1 * (180 / Math.PI);
-                Roll = angles.X2 * (180 / Math.PI);
-                Yaw = angles.X3 * (180 / Math.PI);
+                TakeAnglesFromRotation();
                 double distance = (Target - Position).Magnitude;
                 // This size matches the perspective view height at the target distance: with a 90
                 // degree field of view and a distance of 5, it gives 10.
