@@ -110,63 +110,37 @@ namespace Ixbera.Tests.Main
 		}
 
 		/// <summary>
-		/// Exporting to JSON writes the JSON file only: a later save still writes the project file.
+		/// Exporting to JSON and saving as a template write their own files only: a save after each
+		/// still writes the project file and leaves the export and the template as they are.
 		/// </summary>
 		[Fact]
-		public void SavingAfterAJsonExportWritesTheProjectFile()
+		public void SavingAfterAJsonExportOrATemplateWritesTheProjectFile()
 		{
 			var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vmp");
 			var json = Path.ChangeExtension(path, ".json");
-			try
-			{
-				Screen.Start((application, screen) =>
-				{
-					var project = screen.NewProject();
-					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = path;
-					project.FileMenu.SaveCommand.Execute();
-					screen.Step(() => application.Tasks.CurrentTask == null);
-					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = json;
-					project.FileMenu.ExportToJsonCommand.Execute();
-					screen.Step(() => application.Tasks.CurrentTask == null);
-					var exported = File.ReadAllText(json);
-
-					project.FileMenu.SaveCommand.Execute();
-					screen.Step(() => application.Tasks.CurrentTask == null);
-					Assert.Equal(path, project.Info.Filepath);
-					Assert.Equal(exported, File.ReadAllText(json));
-				});
-			}
-			finally
-			{
-				File.Delete(path);
-				File.Delete(json);
-			}
-		}
-
-		/// <summary>
-		/// Saving as a template writes the template file only: a later save still writes the project
-		/// file and leaves the template as it is.
-		/// </summary>
-		[Fact]
-		public void SavingAfterSavingAsTemplateWritesTheProjectFile()
-		{
-			var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vmp");
 			var template = Path.ChangeExtension(path, ".vmt");
 			try
 			{
 				Screen.Start((application, screen) =>
 				{
 					var project = screen.NewProject();
-					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = path;
-					project.FileMenu.SaveCommand.Execute();
-					screen.Step(() => application.Tasks.CurrentTask == null);
-					screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = template;
-					project.FileMenu.SaveAsTemplateCommand.Execute();
-					screen.Step(() => application.Tasks.CurrentTask == null);
-					var saved = File.ReadAllBytes(template);
+					void Run(ICommand command, String answer)
+					{
+						screen.Answers[nameof(IUserInterface.ShowSaveFileDialog)] = answer;
+						command.Execute();
+						screen.Step(() => application.Tasks.CurrentTask == null);
+					}
 
-					project.FileMenu.SaveCommand.Execute();
-					screen.Step(() => application.Tasks.CurrentTask == null);
+					Run(project.FileMenu.SaveCommand, path);
+					Run(project.FileMenu.ExportToJsonCommand, json);
+					var exported = File.ReadAllText(json);
+					Run(project.FileMenu.SaveCommand, null);
+					Assert.Equal(path, project.Info.Filepath);
+					Assert.Equal(exported, File.ReadAllText(json));
+
+					Run(project.FileMenu.SaveAsTemplateCommand, template);
+					var saved = File.ReadAllBytes(template);
+					Run(project.FileMenu.SaveCommand, null);
 					Assert.Equal(path, project.Info.Filepath);
 					Assert.Equal(saved, File.ReadAllBytes(template));
 				});
@@ -174,6 +148,7 @@ namespace Ixbera.Tests.Main
 			finally
 			{
 				File.Delete(path);
+				File.Delete(json);
 				File.Delete(template);
 			}
 		}
