@@ -39,10 +39,9 @@ namespace Ixbera.Main.Testing {
     public CountingDialog () : base(Format.Caption(nameof(CountingDialog)), GlyphType.DialogReport) {
       Count = 0;
 
-      // The text property is not added as a feature here, so the dialog does not show it by
-      // itself.
       TextProperty = new PropertyString() {
       };
+      AddFeature(TextProperty);
       
       ButtonBar.CenterButtonCommand.Visible = true;
       ButtonBar.CenterButtonCommand.Caption = "Close";
