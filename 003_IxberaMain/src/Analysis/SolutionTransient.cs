@@ -109,6 +109,13 @@ namespace Ixbera.Main.Analysis
             lock (SyncData)
             {
                 UpdateWindow(time);
+                // With no step stored there is nothing to fetch.
+                if (Timesteps.Count == 0)
+                {
+                    field = default(TField);
+                    return false;
+                }
+
                 // Lower bound: the first step with Time >= time, or the last step when every step
                 // is earlier.
                 var hintIndex = FindInfIndex(time);
