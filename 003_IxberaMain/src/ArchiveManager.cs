@@ -1224,10 +1224,9 @@ namespace Ixbera.Main
             // Test whether the archive contains a Ixbera project.
             Boolean isProject = operation.Manifest.Format == FormatProject;
             Boolean isTemplate = operation.Manifest.Format == FormatTemplate;
-            Boolean isAsset = operation.Manifest.Format == FormatAsset;
-            // Assets are accepted here even though the tile list only shows projects and
-            // templates.
-            if (isProject || isTemplate || isAsset)
+            // Assets are refused like any other format: they are opened through the assets panel,
+            // and the read here loads only projects and templates.
+            if (isProject || isTemplate)
             {
                 execution.Result = TaskResult.Success;
                 yield break;

@@ -11,6 +11,7 @@ using Ixbera.Interop.Engine;
 using Ixbera.Interop.Geometry;
 using Ixbera.Main;
 using Ixbera.Main.Binding;
+using Ixbera.Main.Design.Extension;
 using Ixbera.Main.Modeling.Primitives;
 
 using Xunit;
@@ -71,6 +72,22 @@ namespace Ixbera.Tests.Main
 					screen.Step(() => failed.Status == TaskStatus.Terminated);
 					Assert.Equal(TaskResult.Failure, failed.Result);
 					Assert.Null(manager.CurrentData);
+
+					// An asset catalog archive, as the assets panel saves it, holds no project:
+					// opening it as the File menu does shows the format failure.
+					var catalog = new CatalogUserComponents();
+					catalog.Initialize(new EntityList());
+					var info = new ArchiveFileInfo(null, path, null);
+					info.Initialize(new EntityList());
+					var saved = AssetFileHelper.BeginSave(catalog, info, false);
+					screen.Step(() => saved.Status == TaskStatus.Terminated);
+					var asset = manager.BeginOpen(path, null, true);
+					screen.Step(() => { (screen.Dialogs.Peek() as DialogTask)?.Update(); return asset.Status == TaskStatus.Terminated || screen.Dialogs.Peek() is DialogFailure; });
+					var failure = Assert.IsType<DialogFailure>(screen.Dialogs.Peek());
+					Assert.Equal("The format of the specified archive is invalid for this operation.", failure.MessageProperty.Value);
+					failure.ButtonBar.CenterButtonCommand.Execute();
+					screen.Step(() => asset.Status == TaskStatus.Terminated);
+					Assert.Equal(TaskResult.Failure, asset.Result);
 				});
 			}
 			finally
