@@ -900,6 +900,9 @@ namespace Ixbera.Main.Sculpting
                 yield break;
             }
 
+            // Invalidate all current redo options.
+            this.RedoDeltas.Clear();
+
             // Create and run main task.
             var task = new ParallelTask("ApplyOffsetProcedure", ex => this.ApplyOffsetProcedure(ex, dialog1.Offset));
             task.Execute();

@@ -26,8 +26,9 @@ namespace Ixbera.Tests.Main
 		/// The sculpting tools ask for the sculpting toolkit feature, which no licence session
 		/// grants here, so the test runs their actions, the path below that gate: a discretized
 		/// sculpt taken up as from a saved project, the cuboid stencil sized and merged into it,
-		/// then undone and redone, and the background surface update. The stand-in boolean
-		/// operation and fast marching fill the distance field plainly, each cell with its index.
+		/// then undone and redone, an offset after an undo, and the background surface update. The
+		/// stand-in boolean operation and fast marching fill the distance field plainly, each cell
+		/// with its index.
 		/// </summary>
 		[Fact]
 		public void CuboidStencilIsMergedIntoTheSculptAndUndone()
@@ -46,6 +47,7 @@ namespace Ixbera.Tests.Main
 				{
 					var project = Project.CreateNew();
 					project.Data.DefaultCastingDomain = application.ComputationModule.CreateDomain(project.Data);
+					project.Data.DefaultMoldingDomain = application.ComputationModule.CreateDomain(project.Data);
 					var sculpting = project.Sculpting;
 					Assert.True(((Ixbera.Base.Binding.Command)sculpting.Tools.CuboidCommand).Excluded);
 
@@ -91,6 +93,18 @@ namespace Ixbera.Tests.Main
 						Assert.Equal(5.0, sculpt.DistanceField[cells - 1]);
 						sculpting.Tools.Redo();
 						Assert.Equal(cells - 1.0, sculpt.DistanceField[cells - 1]);
+
+						// An offset applied after an undo leaves nothing to redo, so the last cell, above the
+						// offset, stays molding.
+						sculpting.Tools.Undo();
+						sculpting.Tools.Offset();
+						var offset = screen.Until<DialogOffset>();
+						offset.OffsetProperty.Value = 1;
+						offset.ButtonBar.LeftButtonCommand.Execute();
+						var applying = screen.Until<DialogTask>();
+						screen.Step(() => { applying.Update(); return applying.Status == TaskStatus.Terminated; });
+						sculpting.Tools.Redo();
+						Assert.Equal(project.Data.DefaultMoldingDomain.Id, sculpt.Domains[cells - 1]);
 
 						// The background surface update takes the dirty range into its blocks and tells of
 						// the change.
