@@ -654,6 +654,8 @@ namespace Ixbera.Main.Sculpting
         {
             Monitor.Enter(this.SyncSurface);
 
+            var delta = default(DeltaStencil);
+
             try
             {
                 // Turn off surface updates.
@@ -665,6 +667,10 @@ namespace Ixbera.Main.Sculpting
 
                 // Create histrogram delta.
                 CreateStencilDelta();
+
+                // Set only after the push, so the catch block can tell a failure before it from one
+                // after it.
+                delta = this.UndoDeltas.Last() as DeltaStencil;
 
                 // Clear temporary fields.
                 ClearStencilFields();
@@ -695,6 +701,31 @@ namespace Ixbera.Main.Sculpting
                 info.Result = TaskResult.Success;
             }
 
+            catch (Exception)
+            {
+                // On failure after the push, the stencil's cells are restored from the original
+                // snapshot, the half-finished delta is dropped from the undo list, and the range is
+                // queued for a surface refresh.
+                if (!(delta is null))
+                {
+                    this.UndoDeltas.RemoveLast();
+
+                    foreach (var i in delta.Range)
+                    {
+                        var j = i - delta.Offset;
+                        this.Project.Data.Sculpt.Domains[i] = delta.OriginalIncidence[j];
+                        this.Project.Data.Sculpt.DistanceField[i] = delta.OriginalProximity[j];
+                        this.DirtyRange |= delta.Range;
+                    }
+                }
+
+                // Turn surface updates back on.
+                AutoUpdateSurface = true;
+                AutoUpdateModulus = true;
+
+                info.Result = TaskResult.Failure;
+            }
+
             finally
             { 
                 // This is cleared in finally so that a failed or cancelled run does not block
@@ -708,6 +739,8 @@ namespace Ixbera.Main.Sculpting
         {
             Monitor.Enter(this.SyncSurface);
 
+            var delta = default(DeltaStencil);
+
             try
             {
                 // Turn off surface updates.
@@ -719,6 +752,10 @@ namespace Ixbera.Main.Sculpting
 
                 // Create histrogram delta.
                 CreateStencilDelta();
+
+                // Set only after the push, so the catch block can tell a failure before it from one
+                // after it.
+                delta = this.UndoDeltas.Last() as DeltaStencil;
 
                 // Clear temporary fields.
                 ClearStencilFields();
@@ -747,6 +784,31 @@ namespace Ixbera.Main.Sculpting
 
                 info.Progress = 1.0;
                 info.Result = TaskResult.Success;
+            }
+
+            catch (Exception)
+            {
+                // On failure after the push, the stencil's cells are restored from the original
+                // snapshot, the half-finished delta is dropped from the undo list, and the range is
+                // queued for a surface refresh.
+                if (!(delta is null))
+                {
+                    this.UndoDeltas.RemoveLast();
+
+                    foreach (var i in delta.Range)
+                    {
+                        var j = i - delta.Offset;
+                        this.Project.Data.Sculpt.Domains[i] = delta.OriginalIncidence[j];
+                        this.Project.Data.Sculpt.DistanceField[i] = delta.OriginalProximity[j];
+                        this.DirtyRange |= delta.Range;
+                    }
+                }
+
+                // Turn surface updates back on.
+                AutoUpdateSurface = true;
+                AutoUpdateModulus = true;
+
+                info.Result = TaskResult.Failure;
             }
 
             finally

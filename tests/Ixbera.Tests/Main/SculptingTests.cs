@@ -26,9 +26,9 @@ namespace Ixbera.Tests.Main
 		/// The sculpting tools ask for the sculpting toolkit feature, which no licence session
 		/// grants here, so the test runs their actions, the path below that gate: a discretized
 		/// sculpt taken up as from a saved project, the cuboid stencil sized and merged into it,
-		/// then undone and redone, an offset after an undo, and the background surface update. The
-		/// stand-in boolean operation and fast marching fill the distance field plainly, each cell
-		/// with its index.
+		/// then undone and redone, an offset after an undo, a merge that fails, and the background
+		/// surface update. The stand-in boolean operation and fast marching fill the distance field
+		/// plainly, each cell with its index.
 		/// </summary>
 		[Fact]
 		public void CuboidStencilIsMergedIntoTheSculptAndUndone()
@@ -105,6 +105,14 @@ namespace Ixbera.Tests.Main
 						screen.Step(() => { applying.Update(); return applying.Status == TaskStatus.Terminated; });
 						sculpting.Tools.Redo();
 						Assert.Equal(project.Data.DefaultMoldingDomain.Id, sculpt.Domains[cells - 1]);
+
+						// A merge that fails (no room for its delta on an undo stack 0 deep) turns the
+						// surface updates back on.
+						sculpting.UndoStackDepth = 0;
+						stencil.Merge();
+						var failing = screen.Until<DialogTask>();
+						screen.Step(() => { failing.Update(); return failing.Status == TaskStatus.Terminated; });
+						Assert.True(sculpting.AutoUpdateSurface && sculpting.AutoUpdateModulus);
 
 						// The background surface update takes the dirty range into its blocks and tells of
 						// the change.
