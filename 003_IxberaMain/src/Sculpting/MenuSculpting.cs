@@ -703,27 +703,7 @@ namespace Ixbera.Main.Sculpting
 
             catch (Exception)
             {
-                // On failure after the push, the stencil's cells are restored from the original
-                // snapshot, the half-finished delta is dropped from the undo list, and the range is
-                // queued for a surface refresh.
-                if (!(delta is null))
-                {
-                    this.UndoDeltas.RemoveLast();
-
-                    foreach (var i in delta.Range)
-                    {
-                        var j = i - delta.Offset;
-                        this.Project.Data.Sculpt.Domains[i] = delta.OriginalIncidence[j];
-                        this.Project.Data.Sculpt.DistanceField[i] = delta.OriginalProximity[j];
-                        this.DirtyRange |= delta.Range;
-                    }
-                }
-
-                // Turn surface updates back on.
-                AutoUpdateSurface = true;
-                AutoUpdateModulus = true;
-
-                info.Result = TaskResult.Failure;
+                RollBackStencilProcedure(info, delta);
             }
 
             finally
@@ -788,27 +768,7 @@ namespace Ixbera.Main.Sculpting
 
             catch (Exception)
             {
-                // On failure after the push, the stencil's cells are restored from the original
-                // snapshot, the half-finished delta is dropped from the undo list, and the range is
-                // queued for a surface refresh.
-                if (!(delta is null))
-                {
-                    this.UndoDeltas.RemoveLast();
-
-                    foreach (var i in delta.Range)
-                    {
-                        var j = i - delta.Offset;
-                        this.Project.Data.Sculpt.Domains[i] = delta.OriginalIncidence[j];
-                        this.Project.Data.Sculpt.DistanceField[i] = delta.OriginalProximity[j];
-                        this.DirtyRange |= delta.Range;
-                    }
-                }
-
-                // Turn surface updates back on.
-                AutoUpdateSurface = true;
-                AutoUpdateModulus = true;
-
-                info.Result = TaskResult.Failure;
+                RollBackStencilProcedure(info, delta);
             }
 
             finally
@@ -1349,6 +1309,34 @@ namespace Ixbera.Main.Sculpting
             }
 
             else throw new Exception();
+        }
+
+        /// <summary>
+        /// Ends a failed stencil merge or subtraction. Once its delta was pushed, the stencil's
+        /// cells are restored from the original snapshot, the half-finished delta is dropped from
+        /// the undo list, and the range is queued for a surface refresh.
+        /// </summary>
+        private void RollBackStencilProcedure(IParallelExecution info, DeltaStencil delta)
+        {
+            if (!(delta is null))
+            {
+                this.UndoDeltas.RemoveLast();
+
+                foreach (var i in delta.Range)
+                {
+                    var j = i - delta.Offset;
+                    this.Project.Data.Sculpt.Domains[i] = delta.OriginalIncidence[j];
+                    this.Project.Data.Sculpt.DistanceField[i] = delta.OriginalProximity[j];
+                }
+
+                this.DirtyRange |= delta.Range;
+            }
+
+            // Turn surface updates back on.
+            AutoUpdateSurface = true;
+            AutoUpdateModulus = true;
+
+            info.Result = TaskResult.Failure;
         }
 
         private void ClearStencilFields()
